@@ -1,0 +1,21 @@
+using AllShare.Media;
+using AllShareCore.Models.Event;
+using Common.Data;
+using Common.Storage;
+using Common.Resources;
+using Common.Log;
+using AllShareCore.Util;
+
+
+namespace AllShare.ViewModel
+{
+    /// <summary>
+    /// Screen 상태
+    /// </summary>
+    public enum EScreenMode
+    {
+        Player,
+        Contents,
+        AddPopup,
+    }
+}

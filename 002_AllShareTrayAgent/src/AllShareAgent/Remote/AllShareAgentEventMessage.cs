@@ -1,0 +1,159 @@
+using System;
+using AllShareRemote;
+using Message = AllShareRemote.Message;
+using System.Windows.Forms;
+using System.Threading;
+
+namespace AllShareAgent.Remote
+{
+    /// <summary>
+    /// Target of the remote callbacks. Scan and client-access callbacks only log; backup start and
+    /// completion show balloon tips through TrayContext.Instance.
+    /// </summary>
+    public class AllShareAgentEventMessage : AllShareUIRemoteObject
+    {
+        #region event
+
+        #region pair of event handler.
+        public override void OnScanCompleted(String arg)
+        {
+            Win32.OutputDebugString("[AllShareAgent] OnScanCompleted");
+        }
+
+        private void OnScanCompletedThreadProc(object arg)
+        {
+            // Copied to a local so an unsubscribe between the null check and the call cannot leave
+            // it null.
+            RaiseEvent e = this.ScanCompleted;
+            if (e != null)
+            {
+                e(arg.ToString());
+            }
+        }
+
+        public override void OnScanStarted(String arg)
+        {
+            Win32.OutputDebugString("[AllShareAgent] OnScanStarted");
+        }
+
+        private void OnScanStartedThreadProc(object arg)
+        {
+            RaiseEvent e = this.ScanStarted;
+            if (e != null)
+            {
+                e(arg.ToString());
+            }
+        }
+
+        public override void OnClientAccess(String ip, String userAgent)
+        {
+            Win32.OutputDebugString("[AllShareAgent] IP/UAgent:" + ip + "/" + userAgent);
+        }
+
+        #region autobackup event
+        public override void OnBackupStarted(Message.AutoBackupStartedEvent e)
+        {
+            Win32.OutputDebugString("AutoBackup OnBackupStarted");
+            // A new background thread per event lets the remote call return without waiting on the
+            // balloon, and it does not keep the process alive.
+            Thread messageThread = new Thread(OnBackupStartedThreadProc);
+            messageThread.IsBackground = true;
+            messageThread.Start(e);
+		}
+
+        private void OnBackupStartedThreadProc(Object arg)
+        {
+            NotifyIcon mNotifyIcon = AllShareTrayAgent.TrayContext.Instance.mNotifyIcon;
+            // Fixed literals rather than Res strings, so this text does not follow the configured
+            // language.
+            mNotifyIcon.ShowBalloonTip(100, "AutoBackup", "AutoBackup이 시작되었습니다", ToolTipIcon.Info);
+        }
+
+        public override void OnBackupCompleted(Message.AutoBackupCompletedEvent e)
+        {
+            Win32.OutputDebugString("AutoBackup Completed");
+   
+            Thread messageThread = new Thread(OnBackupCompletedThreadProc);
+            messageThread.IsBackground = true;
+            messageThread.Start(e);
+        }
+
+        private void OnBackupCompletedThreadProc(Object arg)
+        {
+            NotifyIcon mNotifyIcon = AllShareTrayAgent.TrayContext.Instance.mNotifyIcon;
+            mNotifyIcon.ShowBalloonTip(100, "AutoBackup", "AutoBackup이 종료되었습니다.", ToolTipIcon.Info);
+        }
+
+        public override void OnBackupProgressChanged(Message.AutoBackupHttpPostEvent e)
+        {
+            try
+            {
+                Thread messageThread = new Thread(OnBackupStartedThreadProc);
+                messageThread.IsBackground = true;
+                messageThread.Start(e);
+
+                // Runs synchronously on the caller's thread; any exception from either step is
+                // only logged.
+                OnBackupProgressChangedThreadProc(e);
+            }
+            catch (Exception ex)
+            {
+                Win32.OutputDebugString(ex.ToString());
+            }
+        }
+
+        private void OnBackupProgressChangedThreadProc(Object arg)
+        {
+            try
+            {
+                // `as` gives null for any other message type, so nothing is logged for those.
+                Message.AutoBackupHttpPostEvent e = arg as Message.AutoBackupHttpPostEvent;
+                if (e != null)
+                {
+                    Win32.OutputDebugString("<< AutoBackup Progress Changed >>");
+                }
+            }
+            catch (Exception ex)
+            {
+                Win32.OutputDebugString(ex.ToString());
+			}
+        }
+
+        public override void OnBackupCreateObject(Message.AutoBackupCreateObjectEvent e)
+        {
+            try
+            {
+                Thread messageThread = new Thread(OnBackupStartedThreadProc);
+                messageThread.IsBackground = true;
+                messageThread.Start(e);
+
+                OnBackupreateObjectThreadProc(e);
+            }
+            catch (Exception ex)
+            {
+                Win32.OutputDebugString(ex.ToString());
+            }
+        }
+
+        private void OnBackupreateObjectThreadProc(Object arg)
+        {
+            try
+            {
+                Message.AutoBackupCreateObjectEvent e = arg as Message.AutoBackupCreateObjectEvent;
+                if (e != null)
+                {
+                    Win32.OutputDebugString("<< AutoBackup CreateObject >>");
+                }
+            }
+            catch (Exception ex)
+            {
+                Win32.OutputDebugString(ex.ToString());
+            }
+        }
+
+		#endregion autobackup event
+		#endregion pair of event handler
+
+#endregion event
+	}
+}

@@ -1,0 +1,7 @@
+using AllShareCore.Util.ObjectConverter;
+
+namespace AllShareCore.Module
+{
+    // dest type
+    internal enum DestType { Local, UDN, URL, Unknown }
+}

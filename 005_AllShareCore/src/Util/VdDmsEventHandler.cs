@@ -1,0 +1,11 @@
+using AllshareDmsVD;
+
+namespace AllShareCore.Util
+{
+    /// <summary>
+    /// Contains no members.
+    /// </summary>
+    class VdDmsEventHandler
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace AllShareRemote.Message
+{
+    [Serializable]
+    public class UpnpActionReceviedEvent : IDMSEventMessage
+    {
+        public UpnpActionReceviedEvent()
+        {
+            // Listeners identify this message by EventType, so the constructor always sets it.
+            EventType = E_EventType.UpnpActionRecevied;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+namespace DLNA.Media
+{
+    /// <summary>
+    /// 对象类型
+    /// </summary>
+    public enum ObjectType
+    {
+        // 目录
+        Container = 0,
+
+        // 图片
+        Image = 1,
+
+        // 视频
+        Video = 2,
+
+        // 音乐
+        Audio = 3,
+
+        // 文本
+        Text = 4,
+
+        // 未知
+        Unknown = 5,
+    }
+}
