@@ -13,6 +13,11 @@ namespace AllShareRemote.Remote
         IDictionary props = new Hashtable();
         Type MessageType;
         string URL;
+
+        /// <summary>
+        /// A secured channel is available on the .NET Framework only; Mono refuses it as not securable.
+        /// </summary>
+        internal static readonly bool ChannelSecurable = Type.GetType("Mono.Runtime") == null;
         
         public string Initialize(Type messageType, string name, string url, string port)
         {
@@ -70,7 +75,7 @@ namespace AllShareRemote.Remote
             
             try
             {
-                ChannelServices.RegisterChannel(DMSChannel, true);
+                ChannelServices.RegisterChannel(DMSChannel, ChannelSecurable);
                 // REGISTER
                 // If using Well-Known Messages, registr to the message type
                 RemotingConfiguration.RegisterWellKnownServiceType(

@@ -21,7 +21,7 @@ namespace AllShareRemote.RemoteClients
                 try
                 {
                     TcpChannel tcp = new TcpChannel();
-                    ChannelServices.RegisterChannel(tcp, true);
+                    ChannelServices.RegisterChannel(tcp, Remote.AllShareRemoteServer.ChannelSecurable);
                 }
                 catch
                 {

@@ -1,11 +1,10 @@
 using System;
 using System.IO;
-using System.Windows;
 
 using Common.Resources;
 using Microsoft.Win32;
 
-namespace AllShareCore
+namespace Common.Util
 {
     /// <summary>
     /// Holds the default icon URIs and the storage paths under AppData and Documents.
@@ -206,6 +205,38 @@ namespace AllShareCore
                 catch { myVideos = MyDocuments + "\\My Videos"; return myVideos; }
             }
             
+        }
+
+        /// <summary>
+        /// Title of the entry that leads back to the parent folder in a browsed list.
+        /// </summary>
+        public static string ParantFolderName = "..";
+
+        /// <summary>
+        /// Folder of the files that publish the remoting ports of the main window and the tray agent.
+        /// </summary>
+        public static string RemoteServerPortPath = GetAllShareDataPath() + "\\";
+
+        /// <summary>
+        /// Folder where the players keep downloaded streams, captions and images.
+        /// </summary>
+        public static string PlayerTempPath = GetAllShareDataPath() + "\\PlayerTemp\\";
+
+        /// <summary>
+        /// Empties the player temp folder left by the last run, creating it if missing.
+        /// </summary>
+        public static void InitializeTempPath()
+        {
+            try
+            {
+                if (Directory.Exists(PlayerTempPath))
+                {
+                    Directory.Delete(PlayerTempPath, true);
+                }
+
+                Directory.CreateDirectory(PlayerTempPath);
+            }
+            catch { }
         }
 
         public static string KiesDefaultFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\quavilor\\Kies";
