@@ -13,11 +13,12 @@ dotnet build AllShare.sln -nologo -v q -clp:ErrorsOnly || exit 1
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 tests=$(for p in tests/*/*.csproj; do n=$(basename "$p" .csproj); [ -f "bin/$n.dll" ] && echo "bin/$n.dll"; done)
 log=$(mktemp)
-./netns.sh mono "$runner" $tests -noshadow -nologo -parallel none 2>&1 | tee "$log"
-total=$(grep -oE 'Total: *[0-9]+, Errors: *[0-9]+, Failed: *[0-9]+, Skipped: *[0-9]+' "$log" | tail -1)
-n=$(echo "$total" | grep -oE '[0-9]+' | head -4 | tr '\n' ' ')
-set -- $n 0 0 0 0
+./netns.sh mono "$runner" $tests -noshadow -noappdomain -nologo -parallel none 2>&1 | tee "$log"
+# one summary line per test assembly: add them up
+set -- $(grep -oE 'Total: *[0-9]+, Errors: *[0-9]+, Failed: *[0-9]+, Skipped: *[0-9]+' "$log" |
+  awk -F'[^0-9]+' '{t+=$2; e+=$3; f+=$4; s+=$5; n++} END {print n+0, t+0, e+0, f+0, s+0}')
 rm -f "$log"
-failed=$(( $2 + $3 ))
-echo "$(( $1 - failed - $4 )) passed, $failed failed, $4 skipped"
-[ -n "$total" ] && [ "$failed" -eq 0 ]
+failed=$(( $3 + $4 ))
+echo "$(( $2 - failed - $5 )) passed, $failed failed, $5 skipped"
+# an assembly that printed no summary (a crash) fails the run
+[ "$1" -gt 0 ] && [ "$1" -eq $(echo $tests | wc -w) ] && [ "$failed" -eq 0 ]

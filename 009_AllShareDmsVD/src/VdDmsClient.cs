@@ -331,7 +331,7 @@ namespace AllshareDmsVD
 
                         bool isAllow = false;
 
-                        if (type == upnp_acl_t.UPNP_ACL_TYPE_ALLOW)
+                        if (type == upnp_acl_t.UPNP_ACL_P)
                         {
                             isAllow = true;
                         }

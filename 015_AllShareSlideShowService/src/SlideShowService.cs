@@ -163,7 +163,8 @@ namespace AllShareSlideShowService
 					listener.Start();
 					isSucceeded = true;
 				}
-				catch (HttpListenerException ex)
+				// Mono reports a port that another process holds as a SocketException.
+				catch (Exception ex) when (ex is HttpListenerException || ex is System.Net.Sockets.SocketException)
 				{
 					Win32.OutputDebugString("HttpListenerException: " + ex.ToString());
 					//다른 사람이 사용중이라면 다른 번호로 변경해서 다시 시도한다.

@@ -43,7 +43,10 @@ namespace Database
 			SynchronousFULL,
 			SynchronousOff,
 			NormalLockMode,
-			ExclusiveLockMode 
+			ExclusiveLockMode,
+			DBCMD_PRAGMA_CACHE_SIZE_SET,
+			DBCMD_PRAGMA_TEMP_STORE_MEMORY,
+			DBCMD_PRAGMA_SYNC_OFF = SynchronousOff
 		}
 		
 		private DBManager()
@@ -1443,6 +1446,14 @@ namespace Database
 		            
 		        case DBManager._dbCommandEnum.ExclusiveLockMode:
 		            command.CommandText = "PRAGMA locking_mode=EXCLUSIVE;";
+		            break;
+
+		        case DBManager._dbCommandEnum.DBCMD_PRAGMA_CACHE_SIZE_SET:
+		            command.CommandText = "PRAGMA cache_size=10000;";
+		            break;
+
+		        case DBManager._dbCommandEnum.DBCMD_PRAGMA_TEMP_STORE_MEMORY:
+		            command.CommandText = "PRAGMA temp_store=MEMORY;";
 		            break;
 		
 		        default :

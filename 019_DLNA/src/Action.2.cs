@@ -9,7 +9,8 @@ namespace DLNA
     public enum Direction
     {
         In,
-        Out
+        Out,
+        IN = In
     }
 
     /// <summary>

@@ -52,7 +52,8 @@ namespace DLNA
         /// Identifies the placeholder NoneService rather than an unrecognised service type, which
         /// is Unknown.
         /// </summary>
-        NoneService = 8
+        NoneService = 8,
+        csds = ContentDirectory
     }
 
 

@@ -50,5 +50,9 @@ namespace QUADATO
         /// </summary>
         [DispId(0x16), MethodImpl(MethodImplOptions.InternalCall)]
         public virtual extern void FullSCRhWnd([In] ref int pVal);
+        public virtual extern event _IDSCDMPlayerEvents_PlayStateChangedEventHandler PlayStateChanged;
+        public virtual extern event _IDSCDMPlayerEvents_PlayPositionChangedEventHandler PlayPositionChanged;
+        public virtual extern event _IDSCDMPlayerEvents_PlayErrorEventHandler PlayError;
+        public virtual extern event _IDSCDMPlayerEvents_FullScreenChangedEventHandler FullScreenChanged;
     }
 }

@@ -40,16 +40,16 @@ namespace FENLEVEL.Thunder.MediaPlatform
 
             switch (currentPlayItem.nObjectType)
             {
-                case ((int)PlayItemType.CONTAINER):
+                case ((int)OBJECT_TYPE.OBJECT_CONTAINER):
                     SMPMSCP.MSCP_SET_OBJECTTYPE(out iMediaI, "CONTAINER");
                     break;
-                case ((int)PlayItemType.IMAGE):
+                case ((int)OBJECT_TYPE.OBJECT_IMAGE):
                     SMPMSCP.MSCP_SET_OBJECTTYPE(out iMediaI, "IMAGE");
                     break;
-                case ((int)PlayItemType.VIDEO):
+                case ((int)OBJECT_TYPE.OBJECT_VIDEO):
                     SMPMSCP.MSCP_SET_OBJECTTYPE(out iMediaI, "VIDEO");
                     break;
-                case ((int)PlayItemType.AUDIO):
+                case ((int)OBJECT_TYPE.OBJECT_MUSIC):
                     SMPMSCP.MSCP_SET_OBJECTTYPE(out iMediaI, "AUDIO");
                     break;
                 default:

@@ -4,18 +4,6 @@ using FENLEVEL.Thunder.MediaPlatform.Native;
 
 namespace FENLEVEL.Thunder.MediaPlatform
 {
-#region Delegate Declaration
-    /// <summary>
-    /// Replacement delegate declaration for SMP_MEDIARENDERER_CALLBACK
-    /// </summary>
-    /// <param name="obj"> Media DMR details </param>
-    public delegate void MediaRendererAdded( DMR obj );
-    /// <summary>
-    /// Replacement delegate declaration for SMP_MEDIARENDERER_CALLBACK
-    /// </summary>
-    /// <param name="obj"> Media DMR details </param>
-    public delegate void MediaRendererRemoved( DMR obj );
-#endregion
 
     public class MediaRndrCtrlPnt : IDisposable
     {

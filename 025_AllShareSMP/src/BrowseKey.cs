@@ -1,6 +1,6 @@
 using System;
 using AllShare.SMP.Native;
-using AllShare.Common.Util;
+using Common.Util;
 
 namespace AllShare.SMP
 {

@@ -1,6 +1,6 @@
 using System.Net.NetworkInformation;
 using AllShare.SMP.Native;
-using AllShare.Common.Util;
+using Common.Util;
 using AllShare.SMP.Net;
 
 namespace AllShare.SMP

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Net;
+using AllShare.SMP.Net;
 
 namespace AllShare.SMP
 {

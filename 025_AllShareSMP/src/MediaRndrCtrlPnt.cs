@@ -632,7 +632,7 @@ namespace AllShare.SMP
                                 // Duration is multiplied by 1000 before the native call, so 90
                                 // becomes 90000, the same milliseconds scale
                                 // ProcessGetPositionInfoResponse divides back by 1000.
-                                bRet &= (SMPmscp.HSmpMSCPRQSetObjectDuration(pItemResource, (UInt64)res.Duration * 1000) == SMP_ERROR_CODE.DERR_NO_ERROR);
+                                bRet &= (SMPmscp.HSmpMSCPRQSetObjectDuration(pItemResource, res.Duration * 1000) == SMP_ERROR_CODE.DERR_NO_ERROR);
                             }
 
                             if (!String.IsNullOrEmpty(res.ProtocolInfo))

@@ -5,7 +5,7 @@ using System.Threading;
 using System.Xml;
 using AllShare.SMP.Native;
 using AllShare.SMP.MessageQueue;
-using AllShare.SMP.Extension;
+using AllShare.SMP.Net;
 using System.Web;
 
 using System.Runtime.CompilerServices;
@@ -21,44 +21,6 @@ namespace AllShare.SMP
 	/// </summary>
 	public class MediaServCtrlPnt : System.IDisposable
 	{
-		#region {SmartView™ 2.0} API Events Delegate
-		/// <summary>
-		/// Media Server Added Event
-		/// </summary>
-		/// <param name="server"></param>
-		public delegate void MediaServerAdded(IDMS server);
-		/// <summary>
-		/// Media Server Removed Event
-		/// </summary>
-		/// <param name="server"></param>
-		public delegate void MediaServerRemoved(IDMS server);
-		/// <summary>
-		/// Browse Event Handler
-		/// </summary>
-		/// <param name="response"></param>
-		public delegate void BrowseComplete(BrowseResponse response);
-		/// <summary>
-		/// Search Event Handler
-		/// </summary>
-		/// <param name="response"></param>
-		public delegate void SearchComplete(BrowseResponse response);
-		/// <summary>
-		/// DMS Described Event Handler
-		/// </summary>
-		/// <param name="e"></param>
-		public delegate void DeviceDescribed(DeviceStatusNotification e);
-		/// <summary>
-		/// GetSystemUpdateID Event Handler
-		/// </summary>
-		/// <param name="e"></param>
-		public delegate void SystemUpdateIDReceived(string pUdn, string pUpdateID, bool IsSucceed);
-		/// <summary>
-		/// CreateObject Event Redier
-		/// </summary>
-		/// <param name="e"></param>
-		internal delegate void CreateObjectResponseReceived(CreateObjectResponse e);
-		#endregion
-
 		#region Fields
 		private int ProfileID;
 		public volatile bool IsRunning;
@@ -336,7 +298,7 @@ namespace AllShare.SMP
 		{
 			// Only directories can be browsed. Any other media type fails at once, with reqID set
 			// to -1.
-			if (!(media.Type == MediaType.Directory))
+			if (!(media.Type == ObjectType.Container))
 			{
 				reqID = -1;
 				return false;
@@ -366,7 +328,7 @@ namespace AllShare.SMP
 		/// <returns></returns>
 		public bool BrowseAsync(SMPMedia media)
 		{
-			if (!(media.Type == MediaType.Directory))
+			if (!(media.Type == ObjectType.Container))
 				return false;
 
 			lock (this.BrowseLock)

@@ -2,7 +2,7 @@ using System;
 using AllShare.SMP.Native;
 using System.Xml.Linq;
 using System.Collections.Generic;
-using AllShare.Common.Util;
+using Common.Util;
 
 namespace AllShare.SMP
 {

@@ -1,5 +1,5 @@
 using AllShare.SMP.Native;
-using AllShare.Common.Util;
+using Common.Util;
 
 namespace AllShare.SMP
 {

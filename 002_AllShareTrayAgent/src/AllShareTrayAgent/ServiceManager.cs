@@ -54,10 +54,10 @@ namespace AllShareTrayAgent
                 }
                 if (allshareService.Status != ServiceControllerStatus.Running)
                 {
-                    // A missing value reads as 0 and takes the direct ServiceController path; a
+                    // A missing key or value reads as 0 and takes the direct ServiceController path; a
                     // value of another type makes the cast throw, which the catch turns into
                     // false.
-                    int ret = (int)Registry.GetValue(REG_KEY_ENABLELUA, REG_VALUE_ENABLELUA, 0);
+                    int ret = (int)(Registry.GetValue(REG_KEY_ENABLELUA, REG_VALUE_ENABLELUA, 0) ?? 0);
                     if (ret == 1)
                     {
                         // Only a non-administrator with account control on goes through the
@@ -111,7 +111,7 @@ namespace AllShareTrayAgent
                     // A service already stopped or stopping counts as success without any call.
                     if ((allshareService.Status != ServiceControllerStatus.Stopped) && (allshareService.Status != ServiceControllerStatus.StopPending))
                     {
-                        int ret = (int)Registry.GetValue(REG_KEY_ENABLELUA, REG_VALUE_ENABLELUA, 0);
+                        int ret = (int)(Registry.GetValue(REG_KEY_ENABLELUA, REG_VALUE_ENABLELUA, 0) ?? 0);
                         if (ret == 1)
                         {
                             if (!UACManager.IsAdministrator())

@@ -111,10 +111,10 @@ namespace AllShareTrayAgent
             serviceOff = Res.ATA_CTX_ServerStop;
             
             // Null when the key is missing; an empty value falls back to the same default.
-            DMSServcieName = (string)Registry.GetValue(@"HKEY_CURRENT_USER\Software\Quavilor\AllShareDMS", "ServiceName", "QuavilorAllShare");
+            DMSServcieName = (string)Registry.GetValue(@"HKEY_CURRENT_USER\Software\Quavilor\AllShareDMS", "ServiceName", "QuavilorAllShareV2.0");
             if (String.IsNullOrEmpty(DMSServcieName))
             {
-                DMSServcieName = "QuavilorAllShare";
+                DMSServcieName = "QuavilorAllShareV2.0";
             }
 
             // Only "true", in any letter case, starts the service. A missing Setting key gives
@@ -200,7 +200,12 @@ namespace AllShareTrayAgent
                 this.rServer = new AllShareRemoteServer();
                 // AllShareAgentEventMessage receives the remote callbacks and reaches the icon
                 // through TrayContext.Instance.
-                this.rServer.Initialize(typeof(AllShareAgent.Remote.AllShareAgentEventMessage), "TrayRemoteAgent", "AllShare.TrayRemoteAgent", "50010");
+                string portNumber = this.rServer.Initialize(typeof(AllShareAgent.Remote.AllShareAgentEventMessage), "TrayRemoteAgent", "AllShare.TrayRemoteAgent", "50010");
+                // The media server dials the port published here.
+                if (!string.IsNullOrEmpty(portNumber))
+                {
+                    Common.Util.RegistryManager.TrayRemoteAgentPortNumber = portNumber;
+                }
             }
             catch (Exception ex)                            
             {                   
@@ -457,7 +462,15 @@ namespace AllShareTrayAgent
                 {
                     // Display context menu.
                     MethodInfo mi = typeof(NotifyIcon).GetMethod("ShowContextMenu", BindingFlags.Instance | BindingFlags.NonPublic);
-                    mi.Invoke(mNotifyIcon, null);
+                    // Mono's NotifyIcon has no such method: the menu is shown directly there.
+                    if (mi != null)
+                    {
+                        mi.Invoke(mNotifyIcon, null);
+                    }
+                    else
+                    {
+                        mNotifyIcon.ContextMenuStrip.Show(lastMousePoint);
+                    }
                     // Places the menu's bottom-right corner at the click point. For example, a
                     // click at (1800, 1050) with a 200×120 menu puts its top-left at (1600, 930).
                     mNotifyIcon.ContextMenuStrip.Left = lastMousePoint.X - mNotifyIcon.ContextMenuStrip.Width;

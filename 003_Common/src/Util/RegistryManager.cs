@@ -350,6 +350,24 @@ namespace Common.Util
             }
         }
 
+        public static int BrowseAmountAtOnce
+        {
+            get
+            {
+                RegistryKey key = GetSubKey(DlnaKey);
+                return int.Parse(key.GetValue("BrowseAmountAtOnce", (int)50).ToString());
+            }
+        }
+
+        public static int BrowseRequestTimeout
+        {
+            get
+            {
+                RegistryKey key = GetSubKey(DlnaKey);
+                return int.Parse(key.GetValue("BrowseRequestTimeout", (int)3000).ToString());
+            }
+        }
+
         /// <summary>
         /// The subkey is opened only so that it exists before callers use Root + SettingKey. The
         /// property returns the relative name "\Setting", not the key.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AllShareRemote;
-using AllShareRemote.ClientDelegate;
 using AllShareRemote.Message;
 using AllShareRemote.RemoteClients;
 using Common.Util;

@@ -4,7 +4,7 @@ using static AllShareDMSWrap.NativeMethods;
 
 namespace AllShareDMSWrap
 {
-    public class ContentDirectoryManager
+    public partial class ContentDirectoryManager
     {
         // Methods
 

@@ -3,8 +3,6 @@ using System.IO;
 using AllShare.Media.Player;
 using AllShare.Media.CaptionParser.SmiParser;
 using AllShare.Media.Util;
-using AllShare.Media.DPTraceManager.Logger;
-using AllShare.Media.DPTraceManager.Events;
 using AllShare.Media.CaptionParser.SrtParser;
 using AllShare.Media.CaptionParser.TtxtParser;
 

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using AllShare.Devices;
 using System.Threading;
 using AllShare.Media.Net;
 using AllShare.Media.MediaUtils;

@@ -23,25 +23,25 @@ namespace AllShare.Media.Player
             switch (State)
             {
                 case PlayerState.EJECTED:
-                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.DMR_AVTS_TSTATE_STOP);
+                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_STOPPED);
                     break;
                 case PlayerState.STOPPED:
-                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.DMR_AVTS_TSTATE_STOP);
+                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_STOPPED);
                     break;
                 case PlayerState.PAUSED:
-                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.DMR_AVTS_TSTATE_PAUSE);
+                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_PAUSED_PLAYBACK);
                     break;
                 case PlayerState.PLAYING:
-                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.DMR_AVTS_TSTATE_PLAY);
+                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_PLAYING);
                     break;
                 case PlayerState.INJECTED:
-                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.DMR_AVTS_TSTATE_TRANSITON);
+                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_TRANSITIONING);
                     break;
                 case PlayerState.TRANSITIONING:
-                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.DMR_AVTS_TSTATE_TRANSITON);
+                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_TRANSITIONING);
                     break;
                 case PlayerState.BUFFERING:
-                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.DMR_AVTS_TSTATE_TRANSITON);
+                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_TRANSITIONING);
                     break;
             }
         }

@@ -1,4 +1,3 @@
-using AllShare.Services;
 using AllShare.DLNADmrStack;
 
 namespace AllShare.Media.Player
@@ -22,20 +21,20 @@ namespace AllShare.Media.Player
             switch (this.State)
             {
                 case PlayerState.EJECTED:
-                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TSTATE_EJECTED);
+                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_STOPPED);
                     
                     break;
                 // Stopped is reported with the same transport state as ejected.
                 case PlayerState.STOPPED:
-                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TSTATE_EJECTED);
+                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_STOPPED);
                     
                     break;
                 case PlayerState.PAUSED:
-                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TSTATE_PAUSED);
+                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_PAUSED_PLAYBACK);
                     
                     break;
                 case PlayerState.PLAYING:
-                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TSTATE_PLAYING);
+                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_PLAYING);
                     
                     break;
                 // The loading states all map to transitioning so the controller waits instead of
@@ -43,7 +42,7 @@ namespace AllShare.Media.Player
                 case PlayerState.INJECTED:
                 case PlayerState.TRANSITIONING:
                 case PlayerState.BUFFERING:
-                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TSTATE_TRANSITIONING);
+                    DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_TRANSITIONING);
 
                     break;
                 default:

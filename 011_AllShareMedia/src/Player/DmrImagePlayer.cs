@@ -50,38 +50,38 @@ namespace AllShare.Media.Player
                 // EJECTED is reported as STOPPED, the same as STOPPED itself.
                 case PlayerState.EJECTED:
                     AllShare.DLNADmrStack.DmrAPIWrapper.UpdateAVTSSate(0,
-                        AllShare.DLNADmrStack.dmr_avts_tstate_t.DMR_TST_STOPPED);
+                        AllShare.DLNADmrStack.dmr_avts_tstate_t.TS_STOPPED);
                     break;
 
                 case PlayerState.STOPPED:
                     AllShare.DLNADmrStack.DmrAPIWrapper.UpdateAVTSSate(0,
-                        AllShare.DLNADmrStack.dmr_avts_tstate_t.DMR_TST_STOPPED);
+                        AllShare.DLNADmrStack.dmr_avts_tstate_t.TS_STOPPED);
                     break;
 
                 case PlayerState.PAUSED:
                     AllShare.DLNADmrStack.DmrAPIWrapper.UpdateAVTSSate(0,
-                        AllShare.DLNADmrStack.dmr_avts_tstate_t.DMR_TST_PAUSED_PLAYBACK);
+                        AllShare.DLNADmrStack.dmr_avts_tstate_t.TS_PAUSED_PLAYBACK);
                     break;
 
                 case PlayerState.PLAYING:
                     AllShare.DLNADmrStack.DmrAPIWrapper.UpdateAVTSSate(0,
-                        AllShare.DLNADmrStack.dmr_avts_tstate_t.DMR_TST_PLAYING);
+                        AllShare.DLNADmrStack.dmr_avts_tstate_t.TS_PLAYING);
                     break;
 
                 // INJECTED, TRANSITIONING and BUFFERING are all reported as TRANSITIONING.
                 case PlayerState.INJECTED:
                     AllShare.DLNADmrStack.DmrAPIWrapper.UpdateAVTSSate(0,
-                        AllShare.DLNADmrStack.dmr_avts_tstate_t.DMR_TST_TRANSITIONING);
+                        AllShare.DLNADmrStack.dmr_avts_tstate_t.TS_TRANSITIONING);
                     break;
 
                 case PlayerState.TRANSITIONING:
                     AllShare.DLNADmrStack.DmrAPIWrapper.UpdateAVTSSate(0,
-                        AllShare.DLNADmrStack.dmr_avts_tstate_t.DMR_TST_TRANSITIONING);
+                        AllShare.DLNADmrStack.dmr_avts_tstate_t.TS_TRANSITIONING);
                     break;
 
                 case PlayerState.BUFFERING:
                     AllShare.DLNADmrStack.DmrAPIWrapper.UpdateAVTSSate(0,
-                        AllShare.DLNADmrStack.dmr_avts_tstate_t.DMR_TST_TRANSITIONING);
+                        AllShare.DLNADmrStack.dmr_avts_tstate_t.TS_TRANSITIONING);
                     break;
 
                 // Any other state leaves the reported transport state unchanged.

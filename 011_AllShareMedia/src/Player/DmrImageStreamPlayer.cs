@@ -1,7 +1,5 @@
 using System.Windows;
-using AllShare.ComponentModel;
 using AllShare.DLNADmrStack;
-using AllShare.Media.Image;
 using AllShare.Media.Player;
 using AllShare.Media.Util;
 
@@ -56,32 +54,32 @@ namespace AllShare.Media.Player
             {
                 // EJECTED is reported as STOPPED, the same as STOPPED itself.
                 case PlayerState.EJECTED:
-                    DmrAPIWrapper.UpdateAVTSSate(0, AllShare.DLNADmrStack.dmr_avts_tstate_t.DMR_TST_STOPPED);
+                    DmrAPIWrapper.UpdateAVTSSate(0, AllShare.DLNADmrStack.dmr_avts_tstate_t.TS_STOPPED);
                     break;
 
                 case PlayerState.STOPPED:
-                    DmrAPIWrapper.UpdateAVTSSate(0, AllShare.DLNADmrStack.dmr_avts_tstate_t.DMR_TST_STOPPED);
+                    DmrAPIWrapper.UpdateAVTSSate(0, AllShare.DLNADmrStack.dmr_avts_tstate_t.TS_STOPPED);
                     break;
 
                 case PlayerState.PAUSED:
-                    DmrAPIWrapper.UpdateAVTSSate(0, AllShare.DLNADmrStack.dmr_avts_tstate_t.DMR_TST_PAUSED_PLAYBACK);
+                    DmrAPIWrapper.UpdateAVTSSate(0, AllShare.DLNADmrStack.dmr_avts_tstate_t.TS_PAUSED_PLAYBACK);
                     break;
 
                 case PlayerState.PLAYING:
-                    DmrAPIWrapper.UpdateAVTSSate(0, AllShare.DLNADmrStack.dmr_avts_tstate_t.DMR_TST_PLAYING);
+                    DmrAPIWrapper.UpdateAVTSSate(0, AllShare.DLNADmrStack.dmr_avts_tstate_t.TS_PLAYING);
                     break;
 
                 // INJECTED, TRANSITIONING and BUFFERING are all reported as TRANSITIONING.
                 case PlayerState.INJECTED:
-                    DmrAPIWrapper.UpdateAVTSSate(0, AllShare.DLNADmrStack.dmr_avts_tstate_t.DMR_TST_TRANSITIONING);
+                    DmrAPIWrapper.UpdateAVTSSate(0, AllShare.DLNADmrStack.dmr_avts_tstate_t.TS_TRANSITIONING);
                     break;
 
                 case PlayerState.TRANSITIONING:
-                    DmrAPIWrapper.UpdateAVTSSate(0, AllShare.DLNADmrStack.dmr_avts_tstate_t.DMR_TST_TRANSITIONING);
+                    DmrAPIWrapper.UpdateAVTSSate(0, AllShare.DLNADmrStack.dmr_avts_tstate_t.TS_TRANSITIONING);
                     break;
 
                 case PlayerState.BUFFERING:
-                    DmrAPIWrapper.UpdateAVTSSate(0, AllShare.DLNADmrStack.dmr_avts_tstate_t.DMR_TST_TRANSITIONING);
+                    DmrAPIWrapper.UpdateAVTSSate(0, AllShare.DLNADmrStack.dmr_avts_tstate_t.TS_TRANSITIONING);
                     break;
 
                 // Any other state leaves the reported transport state unchanged.

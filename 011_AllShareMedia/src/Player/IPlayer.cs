@@ -24,7 +24,9 @@ namespace AllShare.Media.Player
         EJECTED,
         BUFFERING,
         TRANSITIONING,
-        INJECTED
+        INJECTED,
+        SEEKING,
+        FAST_FORWARDING
     }
 
     public enum PlayerType

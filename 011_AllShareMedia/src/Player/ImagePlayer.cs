@@ -1,7 +1,6 @@
 using System;
 
 using System.IO;
-using AllShare.Media.Service;
 using System.Timers;
 using DLNA.Media;
 using AllShare.Media.Util;

@@ -3,7 +3,6 @@ using AllShare.Media.Net;
 using System.ComponentModel;
 using System.IO;
 using System.Net;
-using AllShare.Media.Service;
 using DLNA.Media;
 using AllShare.Media.MediaUtils;
 using DLNA.Policy;

@@ -1,5 +1,4 @@
 using System;
-using AllShare.Media.Service;
 using System.Timers;
 using AllShare.Media.MediaUtils;
 using AllShare.Media.Util;

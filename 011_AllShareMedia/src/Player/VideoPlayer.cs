@@ -9,7 +9,6 @@ using AllShare;
 using AllShare.Media.DirectShow;
 using AllShare.Media.DirectShow.Controls;
 using AllShare.Media.DirectShow.MediaPlayers;
-using AllShare.Media.FormatConverter;
 using AllShare.DLNADmrStack;
 
 using DLNA.Media;
@@ -812,13 +811,13 @@ namespace AllShare.Media.Player
 
             switch (adjustValue)
             {
-                case EAdjustScreen.Half:
+                case EAdjustScreen.ADJUST_ASPECT_50:
                     zoomFactor = 0.5;
                     break;
-                case EAdjustScreen.Normal:
+                case EAdjustScreen.ADJUST_ASPECT_100:
                     zoomFactor = 1;
                     break;
-                case EAdjustScreen.ToScreenSize:
+                case EAdjustScreen.FIT_TO_SCREEN:
                     // This factor is not used, because ToScreenSize removes the size limits
                     // instead.
                     zoomFactor = 0;
@@ -827,7 +826,7 @@ namespace AllShare.Media.Player
 
             if (isUIThread)
             {
-                if (adjustValue == EAdjustScreen.ToScreenSize)
+                if (adjustValue == EAdjustScreen.FIT_TO_SCREEN)
                 {
                     // With infinite limits the view fills whatever space its container gives it.
                     m_VideoView.MaxWidth = double.PositiveInfinity;
@@ -844,7 +843,7 @@ namespace AllShare.Media.Player
             else
                 m_VideoView.Dispatcher.Invoke(DispatcherPriority.ContextIdle, (Action)(() =>
                 {
-                    if (adjustValue == EAdjustScreen.ToScreenSize)
+                    if (adjustValue == EAdjustScreen.FIT_TO_SCREEN)
                     {
                         m_VideoView.MaxWidth = double.PositiveInfinity;
                         m_VideoView.MaxHeight = double.PositiveInfinity;
@@ -878,15 +877,15 @@ namespace AllShare.Media.Player
             switch (this.State)
             {
                 // EJECTED and STOPPED both appear to the controller as STOPPED.
-                case PlayerState.EJECTED: DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.DMR_AVTS_TSTATE_STOPPED); break;
-                case PlayerState.STOPPED: DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.DMR_AVTS_TSTATE_STOPPED); break;
-                case PlayerState.PAUSED: DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.DMR_AVTS_TSTATE_PAUSED); break;
-                case PlayerState.PLAYING: DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.DMR_AVTS_TSTATE_PLAYING); break;
+                case PlayerState.EJECTED: DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_STOPPED); break;
+                case PlayerState.STOPPED: DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_STOPPED); break;
+                case PlayerState.PAUSED: DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_PAUSED_PLAYBACK); break;
+                case PlayerState.PLAYING: DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_PLAYING); break;
                 // INJECTED, TRANSITIONING and BUFFERING all appear as TRANSITIONING, because the
                 // controller has no separate loading or buffering state.
-                case PlayerState.INJECTED: DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.DMR_AVTS_TSTATE_TRANSITIONING); break;
-                case PlayerState.TRANSITIONING: DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.DMR_AVTS_TSTATE_TRANSITIONING); break;
-                case PlayerState.BUFFERING: DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.DMR_AVTS_TSTATE_TRANSITIONING); break;
+                case PlayerState.INJECTED: DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_TRANSITIONING); break;
+                case PlayerState.TRANSITIONING: DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_TRANSITIONING); break;
+                case PlayerState.BUFFERING: DmrAPIWrapper.UpdateAVTSSate(0, dmr_avts_tstate_t.TS_TRANSITIONING); break;
                 default:
                     break;
             }

@@ -22,5 +22,13 @@ namespace DLNA.Media
 
         // 未知
         Unknown = 5,
+
+        // Names used by the DIDL-Lite parser and the main program for the same kinds
+        AudioItem = Audio,
+        ImageItem = Image,
+        VideoItem = Video,
+        TextItem = Text,
+        MediaServerObject = Container,
+        NotDefined = Unknown,
     }
 }

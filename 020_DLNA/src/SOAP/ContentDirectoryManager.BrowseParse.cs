@@ -4,7 +4,6 @@ namespace DLNA.SOAP
     using System.Collections.Generic;
     using System.Xml.Linq;
     using DLNA.Media;
-    using DLNA.Util;
     using System.Xml;
     using System.Linq;
     using System.Text.RegularExpressions;

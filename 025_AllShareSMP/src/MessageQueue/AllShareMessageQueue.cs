@@ -79,7 +79,7 @@ namespace AllShare.SMP.MessageQueue
             {
                 // Any exception from Execute ends the worker thread as well, so later messages are
                 // never run.
-                AllShare.Common.Util.AllShareLogger.OutputDebugString(e.ToString());
+                global::Common.Util.AllShareLogger.OutputDebugString(e.ToString());
             }
         }
     }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AllShare.Common.Util;
+using Common.Util;
 
 namespace AllShare.SMP.Net
 {

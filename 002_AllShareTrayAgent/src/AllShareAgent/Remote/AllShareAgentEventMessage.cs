@@ -24,7 +24,7 @@ namespace AllShareAgent.Remote
         {
             // Copied to a local so an unsubscribe between the null check and the call cannot leave
             // it null.
-            RaiseEvent e = this.ScanCompleted;
+            ScanCompletedDelegate e = this.ScanCompleted;
             if (e != null)
             {
                 e(arg.ToString());
@@ -38,17 +38,29 @@ namespace AllShareAgent.Remote
 
         private void OnScanStartedThreadProc(object arg)
         {
-            RaiseEvent e = this.ScanStarted;
+            ScanStartedDelegate e = this.ScanStarted;
             if (e != null)
             {
                 e(arg.ToString());
             }
         }
 
-        public override void OnClientAccess(String ip, String userAgent)
+        public override void OnClientAccess(String ip, String userAgent, String mac)
         {
             Win32.OutputDebugString("[AllShareAgent] IP/UAgent:" + ip + "/" + userAgent);
         }
+
+        public override void OnScanCanceled(String arg) { Win32.OutputDebugString("[AllShareAgent] OnScanCanceled"); }
+        public override void OnScanProgressChanged() { Win32.OutputDebugString("[AllShareAgent] OnScanProgressChanged"); }
+        public override void OnWakeUpStarted(Message.WakeUpStartedEvent e) { Win32.OutputDebugString("[AllShareAgent] OnWakeUpStarted"); }
+        public override void OnDownloadCompleted(Message.DownloadCompletedEvent e) { Win32.OutputDebugString("[AllShareAgent] OnDownloadCompleted"); }
+        public override void OnDownloadStarted(Message.DownloadStartedEvent e) { Win32.OutputDebugString("[AllShareAgent] OnDownloadStarted"); }
+        public override void OnHttpGetRequestReceived(Message.HttpGetRequestReceivedEvent e) { Win32.OutputDebugString("[AllShareAgent] OnHttpGetRequestReceived"); }
+        public override void OnHttpGetResponsed(Message.HttpGetResponsedEvent e) { Win32.OutputDebugString("[AllShareAgent] OnHttpGetResponsed"); }
+        public override void OnUpnpActionReceived(Message.UpnpActionReceivedEvent e) { Win32.OutputDebugString("[AllShareAgent] OnUpnpActionReceived"); }
+        public override void OnUpnpActionResponsed(Message.UpnpActionResponsedEvent e) { Win32.OutputDebugString("[AllShareAgent] OnUpnpActionResponsed"); }
+        public override void OnSystemOffStarted(Message.SystemOffStartedEvent e) { Win32.OutputDebugString("[AllShareAgent] OnSystemOffStarted"); }
+        public override void OnBackupCompletedByOtherApp(Message.AutoBackupCompletedByOtherAppEvent e) { Win32.OutputDebugString("[AllShareAgent] OnBackupCompletedByOtherApp"); }
 
         #region autobackup event
         public override void OnBackupStarted(Message.AutoBackupStartedEvent e)

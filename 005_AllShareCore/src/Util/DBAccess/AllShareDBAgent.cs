@@ -80,6 +80,11 @@ namespace AllShareCore.Util.DBAccess
 
             DBManager.Instance.SetConnectionURL(dbPath);
             // Each table is created only when missing, so existing data survives restarts.
+            if (!DBManager.Instance.CheckTables(DBSchema.DMSListTable))
+            {
+                DBManager.Instance.CreateTable(DBSchema.DMSListTable, dmsList);
+            }
+
             if (!DBManager.Instance.CheckTables(DBSchema.MusicObjectTable))
             {
                 DBManager.Instance.CreateTable(DBSchema.MusicObjectTable, mobject);

@@ -19,7 +19,7 @@ namespace AllShare.Media.Net.Streaming
         private Thread streamThread;
         private long StartPos;
 
-        protected abstract void StreamDownload();
+        protected abstract override void StreamDownload();
 
         public override void SetPosition(double position)
         {

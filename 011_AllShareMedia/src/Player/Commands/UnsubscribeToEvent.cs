@@ -1,5 +1,4 @@
 using System;
-using AllShare.Media.Service;
 using DLNA;
 using DLNA.Controller.Renderer;
 

@@ -13,6 +13,8 @@ namespace DLNA.Controller.Server
         /// <summary>
         /// 返回目录的直接子节点
         /// </summary>
-        BrowseDirectChildren
+        BrowseDirectChildren,
+
+        BROWSE_DIRECT_CHILDREN = BrowseDirectChildren
     }
 }
