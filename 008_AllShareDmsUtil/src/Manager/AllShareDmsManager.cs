@@ -448,8 +448,8 @@ namespace AllShareDmsUtil.Manager
                 {
                     this.configManager.EnlistAccessedClientInDMS(ip, userAgent, mac);
                     DmsEventMessage message = new DmsEventMessage();
-                    message.DestinationType = E_DestinationType.Agent;
-                    message.EventType = E_EventType.ClientAccessReceived;
+                    message.DestinationType = E_DestinationType.AllShareAgent;
+                    message.EventType = E_EventType.ClientAccess;
                     message.parameters.Add("IP", ip);
                     message.parameters.Add("UserAgent", userAgent);
                     message.parameters.Add("MAC", mac);
@@ -467,7 +467,7 @@ namespace AllShareDmsUtil.Manager
             try
             {
                 DmsEventMessage message = new DmsEventMessage();
-                message.DestinationType = E_DestinationType.Agent;
+                message.DestinationType = E_DestinationType.AllShareAgent;
                 message.EventType = E_EventType.ScanStarted;
                 message.parameters.Add("Message", s);
                 DmsEventAgent.Instance.AddMessage(message);
@@ -482,7 +482,7 @@ namespace AllShareDmsUtil.Manager
             try
             {
                 DmsEventMessage message = new DmsEventMessage();
-                message.DestinationType = E_DestinationType.Agent;
+                message.DestinationType = E_DestinationType.AllShareAgent;
                 message.EventType = E_EventType.ScanCompleted;
                 message.parameters.Add("Message", s);
                 DmsEventAgent.Instance.AddMessage(message);
@@ -496,7 +496,7 @@ namespace AllShareDmsUtil.Manager
             try
             {
                 DmsEventMessage message = new DmsEventMessage();
-                message.DestinationType = E_DestinationType.Agent;
+                message.DestinationType = E_DestinationType.AllShareAgent;
                 message.EventType = E_EventType.ScanCanceled;
                 message.parameters.Add("Message", s);
                 DmsEventAgent.Instance.AddMessage(message);
@@ -510,8 +510,8 @@ namespace AllShareDmsUtil.Manager
             try
             {
                 DmsEventMessage message = new DmsEventMessage();
-                message.DestinationType = E_DestinationType.Agent;
-                message.EventType = E_EventType.ScanProgress;
+                message.DestinationType = E_DestinationType.AllShareAgent;
+                message.EventType = E_EventType.ScanProgressChanged;
                 DmsEventAgent.Instance.AddMessage(message);
             }
             catch { }
@@ -528,7 +528,7 @@ namespace AllShareDmsUtil.Manager
                 AutoBackupStartedEvent message = new AutoBackupStartedEvent();
                 // Auto backup, download and system-off events are meant for the main UI. Client
                 // access and scan events go to the Agent destination.
-                message.DestinationType = E_DestinationType.MainUI;
+                message.DestinationType = E_DestinationType.AllShareMainUI;
                 message.IP = arg.IPAddress;
                 message.PORT = arg.PortNum;
                 message.ContentCount = arg.ContentCount;
@@ -550,7 +550,7 @@ namespace AllShareDmsUtil.Manager
             try
             {
                 AutoBackupCompletedEvent message = new AutoBackupCompletedEvent();
-                message.DestinationType = E_DestinationType.MainUI;
+                message.DestinationType = E_DestinationType.AllShareMainUI;
                 message.IP = arg.IPAddress;
                 message.PORT = arg.PortNum;
                 message.ContentCount = arg.ContentCount;
@@ -571,7 +571,7 @@ namespace AllShareDmsUtil.Manager
             try
             {
                 AutoBackupHttpPostEvent message = new AutoBackupHttpPostEvent();
-                message.DestinationType = E_DestinationType.MainUI;
+                message.DestinationType = E_DestinationType.AllShareMainUI;
                 message.Status = status;
                 message.FilePath = filePath;
                 message.ContentLength = contentLength;
@@ -586,7 +586,7 @@ namespace AllShareDmsUtil.Manager
             try
             {
                 AutoBackupCreateObjectEvent message = new AutoBackupCreateObjectEvent();
-                message.DestinationType = E_DestinationType.MainUI;
+                message.DestinationType = E_DestinationType.AllShareMainUI;
                 message.IP = ip;
                 message.Port = port;
                 message.FilePath = filePath;

@@ -96,7 +96,7 @@ namespace AllShareDmsUtil.Remote
 
         public AllShareAgentEventHandler()
         {
-            this.DestinationType = E_DestinationType.TrayApp;
+            this.DestinationType = E_DestinationType.AllShareAgent;
         }
 
 
@@ -166,7 +166,7 @@ namespace AllShareDmsUtil.Remote
                         {
                             // Missing keys leave the out value null rather than the empty-string
                             // default, because TryGetValue overwrites it.
-                            case E_EventType.ClientAccessed:
+                            case E_EventType.ClientAccess:
                                 // The as-cast yields null for a non-DmsEventMessage, and the next
                                 // line then throws; the catch below ends the whole drain.
                                 DmsEventMessage msgAccessed = obj as DmsEventMessage;
@@ -181,7 +181,7 @@ namespace AllShareDmsUtil.Remote
 
                                 break;
 
-                            case E_EventType.ScanProgress:
+                            case E_EventType.ScanProgressChanged:
                                 ((AllShareUIRemoteObject)this.TrayEventClient.msg).OnScanProgressChanged();
                                 break;
 
@@ -191,7 +191,7 @@ namespace AllShareDmsUtil.Remote
                                 ((AllShareUIRemoteObject)this.TrayEventClient.msg).OnBackupStarted((AutoBackupStartedEvent)obj);
                                 break;
 
-                            case E_EventType.AutoBackupComplete:
+                            case E_EventType.AutoBackupCompleted:
                                 ((AllShareUIRemoteObject)this.TrayEventClient.msg).OnBackupCompleted((AutoBackupCompletedEvent)obj);
                                 break;
 
@@ -199,7 +199,7 @@ namespace AllShareDmsUtil.Remote
                                 ((AllShareUIRemoteObject)this.TrayEventClient.msg).OnBackupCreateObject((AutoBackupCreateObjectEvent)obj);
                                 break;
 
-                            case E_EventType.AutoBackupProgress:
+                            case E_EventType.AutoBackupHttpPost:
                                 ((AllShareUIRemoteObject)this.TrayEventClient.msg).OnBackupProgressChanged((AutoBackupHttpPostEvent)obj);
                                 break;
 
@@ -270,7 +270,7 @@ namespace AllShareDmsUtil.Remote
 
         public AllShareMainUIEventHandler()
         {
-            this.DestinationType = E_DestinationType.UIApp;
+            this.DestinationType = E_DestinationType.AllShareMainUI;
         }
 
 
@@ -334,7 +334,7 @@ namespace AllShareDmsUtil.Remote
 
                         switch (obj.EventType)
                         {
-                            case E_EventType.ClientAccessed:
+                            case E_EventType.ClientAccess:
                                 DmsEventMessage msgAccessed = obj as DmsEventMessage;
                                 string ip = "";
                                 string userAgent = "";
@@ -347,13 +347,13 @@ namespace AllShareDmsUtil.Remote
 
                                 break;
 
-                            case E_EventType.ScanProgress:
+                            case E_EventType.ScanProgressChanged:
                                 ((AllShareUIRemoteObject)this.UIEventClient.msg).OnScanProgressChanged();
                                 break;
 
                             // The "Message" parameter is optional; if absent, null is passed to
                             // OnScanStarted.
-                            case E_EventType.ScanStart:
+                            case E_EventType.ScanStarted:
                                 // A scan event that is not a DmsEventMessage makes the as-cast
                                 // null and throws on the next line.
                                 DmsEventMessage msgStart = obj as DmsEventMessage;
@@ -362,14 +362,14 @@ namespace AllShareDmsUtil.Remote
                                 ((AllShareUIRemoteObject)this.UIEventClient.msg).OnScanStarted(smBegin);
                                 break;
 
-                            case E_EventType.ScanComplete:
+                            case E_EventType.ScanCompleted:
                                 DmsEventMessage msgComplete = obj as DmsEventMessage;
                                 string smComplete = "";
                                 msgComplete.parameters.TryGetValue("Message", out smComplete);
                                 ((AllShareUIRemoteObject)this.UIEventClient.msg).OnScanCompleted(smComplete);
                                 break;
 
-                            case E_EventType.ScanCancel:
+                            case E_EventType.ScanCanceled:
                                 DmsEventMessage msgCancel = obj as DmsEventMessage;
                                 string smCancel = "";
                                 msgCancel.parameters.TryGetValue("Message", out smCancel);
@@ -380,7 +380,7 @@ namespace AllShareDmsUtil.Remote
                                 ((AllShareUIRemoteObject)this.UIEventClient.msg).OnBackupStarted((AutoBackupStartedEvent)obj);
                                 break;
 
-                            case E_EventType.AutoBackupComplete:
+                            case E_EventType.AutoBackupCompleted:
                                 ((AllShareUIRemoteObject)this.UIEventClient.msg).OnBackupCompleted((AutoBackupCompletedEvent)obj);
                                 break;
 
@@ -388,7 +388,7 @@ namespace AllShareDmsUtil.Remote
                                 ((AllShareUIRemoteObject)this.UIEventClient.msg).OnBackupCreateObject((AutoBackupCreateObjectEvent)obj);
                                 break;
 
-                            case E_EventType.AutoBackupProgress:
+                            case E_EventType.AutoBackupHttpPost:
                                 ((AllShareUIRemoteObject)this.UIEventClient.msg).OnBackupProgressChanged((AutoBackupHttpPostEvent)obj);
                                 break;
 

@@ -1,5 +1,6 @@
 namespace AllShareRemote.RemoteObjects
 {
+    [System.Serializable]
     public class AutobackupStateInfo
     {
         public bool IsBusy { get; private set; }
