@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Collections.Generic;
-using AllShareCore.UI.Dialogs;
-using AllShareCore.UI.ViewUtil;
 
 
 namespace AllShareCore

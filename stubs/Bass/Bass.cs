@@ -309,7 +309,7 @@ namespace Un4seen.Bass
                 c.Position = c.Length;
                 syncs = new List<KeyValuePair<SYNCPROC, IntPtr>>(c.EndSyncs);
             }
-            foreach (var sync in syncs) sync.Key(sync.Value.ToInt32(), handle, 0, sync.Value);
+            foreach (var sync in syncs) sync.Key(1, handle, 0, sync.Value);
         }
 
         /// <summary>Seconds of audio in a WAV (from its header) or MP3 (size over the first frame's bitrate) file; 0 for any other data.</summary>

@@ -2,9 +2,9 @@
 // WaitForStatus and GetServices throw under Mono. It sits in the global namespace, so callers that write
 // `using System.ServiceProcess;` at file level get it without edits. A service is known by the ServiceInstaller
 // that a service exe beside this assembly declares ([RunInstaller(true)] installers); it runs under mono-service,
-// is Running while the pid in its mono-service lock file (/tmp/<exe>.lock, mono-service's default) is alive,
-// is started with `mono-service -l:<lock> -d:<dir> <exe>` and stopped by SIGTERM to that pid (mono-service then
-// calls OnStop).
+// is Running while the pid in its mono-service lock file <temp>/<exe>.lock is alive (with TMPDIR unset that is
+// /tmp/<exe>.lock, mono-service's default), is started with `mono-service -l:<lock> -d:<dir> <exe>` and is stopped
+// by SIGTERM to that pid (mono-service then calls OnStop).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -84,7 +84,7 @@ public class ServiceController : IDisposable
 
     private string LockFile
     {
-        get { return "/tmp/" + Path.GetFileName(exePath) + ".lock"; }
+        get { return Path.Combine(Path.GetTempPath(), Path.GetFileName(exePath) + ".lock"); }
     }
 
     /// <summary>The pid of the running service, 0 when stopped; throws like the framework for an unknown service.</summary>

@@ -116,9 +116,10 @@ namespace AllShareSlideShowService.Tests
             Assert.True(Within(5000, () => !Listening(RegistryManager.SlideShowIPAddress, 54011)));
         }
 
-        private static string Run(string file, string args)
+        private string Run(string file, string args)
         {
             ProcessStartInfo info = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardError = true, WorkingDirectory = Bin };
+            info.EnvironmentVariables["TMPDIR"] = folder; // a lock file of our own, apart from other runs of the service
             using (Process p = Process.Start(info))
             {
                 string err = p.StandardError.ReadToEnd();
@@ -132,7 +133,7 @@ namespace AllShareSlideShowService.Tests
         {
             Assert.Contains("AllShareSlideShowService.exe [-i/-u/-h]", Run("mono", "AllShareSlideShowService.exe -h"));
 
-            string lockFile = "/tmp/AllShareSlideShowService.exe.lock";
+            string lockFile = Path.Combine(folder, "AllShareSlideShowService.exe.lock");
             Run("mono-service", "-l:" + lockFile + " -d:" + Bin + " AllShareSlideShowService.exe");
             try
             {

@@ -90,10 +90,8 @@ namespace DLNA.Tests
                 Device discovered = null, leaved = null;
                 renderers.DeviceDiscovered += (s, e) => discovered = e.Device;
                 renderers.DeviceLeaved += (s, e) => leaved = e.Device;
-                // Only listening: no M-SEARCH goes out before the alive.
-                Assert.True(new DLNA.Common.SSDPListener().Start() || true);
                 renderers.Discover();
-                Wait(() => discovered);
+                Assert.NotNull(Wait(() => discovered));
                 discovered = null;
 
                 peers.Renderer.SendByeBye();
@@ -173,7 +171,7 @@ namespace DLNA.Tests
         }
 
         [Fact]
-        public void Upload_CreateObjectImportUri_TakesTheFileThroughMultiFileTransfer()
+        public void Upload_ToCreateObjectImportUri_AndServerToServer_ThroughMultiFileTransfer()
         {
             var media = Server().Browse("0", BrowseFlag.BrowseDirectChildren, "*", string.Empty)[0];
             var response = Server().CreateObject(media);
@@ -185,6 +183,10 @@ namespace DLNA.Tests
                 File.WriteAllBytes(file, peers.Server.Media);
                 new MultiFileTransfer().Transfer(new Uri(file), new Uri(response.ImportURI), 1);
                 Assert.Equal(peers.Server.Media, peers.Server.Uploads["new1"]);
+
+                // Server to server: the GET piped into the POST.
+                new MultiFileTransfer().Transfer(new Uri(peers.Server.BaseURL + "media/2"), new Uri(peers.Server.BaseURL + "upload/relay"), 2);
+                Assert.Equal(peers.Server.Media, Wait(() => { lock (peers.Server.Uploads) return peers.Server.Uploads.ContainsKey("relay") ? peers.Server.Uploads["relay"] : null; }));
             }
             finally
             {

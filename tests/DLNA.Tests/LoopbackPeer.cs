@@ -128,7 +128,7 @@ namespace DLNA.Tests
             if (path == "description.xml") reply = Description();
             else if (path.StartsWith("scpd/")) reply = Scpd(service);
             else if (path.StartsWith("control/")) reply = Control(service, Encoding.UTF8.GetString(body), response);
-            else if (path.StartsWith("media/")) { response.OutputStream.Write(Media, 0, Media.Length); }
+            else if (path.StartsWith("media/")) { response.ContentLength64 = Media.Length; response.OutputStream.Write(Media, 0, Media.Length); }
             else if (path.StartsWith("upload/")) { lock (Uploads) Uploads[service] = body; }
             else if (request.HttpMethod == "SUBSCRIBE")
             {

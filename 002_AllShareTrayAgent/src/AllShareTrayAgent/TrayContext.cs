@@ -126,6 +126,8 @@ namespace AllShareTrayAgent
 
             mComponents = new System.ComponentModel.Container();
             mContextMenuStrip = new System.Windows.Forms.ContextMenuStrip();
+            // The first control installs the context of the thread that runs the tray.
+            uiContext = SynchronizationContext.Current;
 
             // tray image
             CheckIcon = new Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream("AllShareTrayAgent.Images.AllShare_TrayCheckIcon.png"));
@@ -191,6 +193,15 @@ namespace AllShareTrayAgent
 			showContextMenuTimer.Interval = TIMER_INTERVAL;
             showContextMenuTimer.Tick += new System.EventHandler(this.doubleClickTimer);
             StartRemoteServer();
+        }
+
+        /// <summary>
+        /// Shows a balloon from any thread. Mono builds the balloon as a window of the calling
+        /// thread, which needs that thread's message loop, so it is shown on the tray's thread.
+        /// </summary>
+        public void ShowBalloonTip(int timeout, string tipTitle, string tipText, ToolTipIcon tipIcon)
+        {
+            uiContext.Post(delegate { mNotifyIcon.ShowBalloonTip(timeout, tipTitle, tipText, tipIcon); }, null);
         }
 
         public void StartRemoteServer()
@@ -438,7 +449,7 @@ namespace AllShareTrayAgent
                 // Blocks with no timeout until the service reaches Stopped.
                 dmsServcieCtroller.WaitForStatus(ServiceControllerStatus.Stopped);
 
-                this.mNotifyIcon.ShowBalloonTip(TIMER_INTERVAL, "Warning", serviceOff, ToolTipIcon.Warning);
+                this.ShowBalloonTip(TIMER_INTERVAL, "Warning", serviceOff, ToolTipIcon.Warning);
                 showOffService();
             }
         }
@@ -486,6 +497,7 @@ namespace AllShareTrayAgent
 
         private IContainer mComponents;
         public NotifyIcon mNotifyIcon;
+        private SynchronizationContext uiContext;
         private ContextMenuStrip mContextMenuStrip;
 		private ToolStripMenuItem StartServiceItem;
         private ToolStripMenuItem StopServiceItem;

@@ -6,27 +6,20 @@ using System.Threading;
 using System.Collections;
 using System.Xml.Serialization;
 using AllShareCore.Models.Event;
-using AllShareCore.Model;
 using System.Windows;
 using AllShareCore.Util.DBAccess;
-using Common.Model.Setting;
 using Common.Util;
 using AllShareCore.Util.MediaLisInfoProvider;
-using AllShareCore.Controllers;
 using System.Timers;
-using AllShareCore.Util.ContentsServerLog;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using DLNA;
 
 using System.Windows.Threading;
-using AllShareCore.Util.ThumbnailLoader;
 using AllShareCore.Util;
 
 using AllShareCore.Util.XMLDataConverter;
-using Common_Core.Controllers;
 
-using DLNA.ControlPoint;
 
 
 
@@ -34,7 +27,6 @@ using DLNA.ControlPoint;
 
 
 using DLNA.Controller.Server;
-using DLNA.DeviceInfo;
 
 namespace AllShareCore.Models
 {

@@ -1,8 +1,4 @@
-using AllShareUI.Commands;
 using AllShareCore.Models.Event;
-using Common.Log;
-using DLNA.MCP;
-using DLNA.FENLEVEL;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

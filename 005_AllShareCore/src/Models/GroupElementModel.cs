@@ -1,7 +1,6 @@
 using AllShare;
 using AllShareCore.Models;
 using AllShareCore.Models.Event;
-using AllShareCore.Models.QueryCondition;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media.Imaging;

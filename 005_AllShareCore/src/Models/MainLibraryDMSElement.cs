@@ -1,13 +1,10 @@
 using System;
 using System.Linq;
 using System.Windows.Media.Imaging;
-using AllShareUI.Commands;
 using AllShareCore.Models.Event;
 using AllShareCore.Models.ContentsAggregation;
 using AllShareCore.Util;
 using AllShareCore.Util.XMLDataConverter;
-using DLNA.FENLEVEL.DMSAgent.SEC.SQL;
-using DLNA.FENLEVEL;
 
 namespace AllShareCore.Models
 {

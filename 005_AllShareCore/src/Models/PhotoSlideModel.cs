@@ -5,8 +5,6 @@ using System.Linq;
 using Common.Util;
 
 using AllShareCore.Util;
-using AMS.Storage;
-using AllShareCore.Db;
 using SMP = AllShare.SMP;
 
 using AllShareCore.Models.Event;

@@ -5,19 +5,15 @@ using System.Linq;
 using Common.Util;
 
 using DLNA;
-using DLNA.Controller.Media;
 using DLNA.Media;
 
 using AllShare.Media;
-using AllShare.Media.Controls;
 using AllShare.Media.DirectShow.Controls;
 using AllShare.Media.Player;
-using AllShare.Media.Share;
 
 using AllShareCore.Util;
 using AllShareCore.Models.Event;
 using AllShareCore.Module;
-using AllShareCore.UIControl;
 
 using UI;
 using UI.Dialogs;

@@ -6,17 +6,12 @@ using System.ComponentModel;
 using System.Windows.Media.Imaging;
 
 using Common.Util;
-using CommonUtil;
-using CorpMessage;
 
 using DLNA;
 using DLNA.Controller;
-using DLNA.Util;
 
 
 using DBUtil;
-using AllShareCommon;
-using AllShareCommon.Util;
 
 using AllShareCore.Models.Event;
 

@@ -16,7 +16,6 @@ using Common.Resources;
 using Common;
 using AllShare;
 using AllShare.Media.Player;
-using AllShare.Media.Model;
 using AllShareCore.Util;
 using AllShareCore.Util.MediaLisInfoProvider;
 namespace AllShareCore.Models

@@ -9,9 +9,7 @@ using System.IO;
 
 using System.Windows.Media.Animation;
 
-using AllShareUI.Resources;
 
-using AllShareUI.HolizontalSlideControl;
 
 namespace AllShareCore.Util
 {

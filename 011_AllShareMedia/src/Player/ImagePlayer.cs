@@ -4,7 +4,6 @@ using System.IO;
 using System.Timers;
 using DLNA.Media;
 using AllShare.Media.Util;
-using DLNA.Policy;
 using DLNA;
 
 namespace AllShare.Media.Player

@@ -5,7 +5,6 @@ using System.IO;
 using System.Net;
 using DLNA.Media;
 using AllShare.Media.MediaUtils;
-using DLNA.Policy;
 using DLNA;
 
 namespace AllShare.Media.Player

@@ -3,7 +3,6 @@ using System.Threading;
 using System.Collections.Generic;
 using DLNA;
 using DLNA.Controller.Renderer;
-using DLNA.Controller.ContentDirectory;
 using DLNA.Media;
 using System.Timers;
 using AllShare.Media.Player.Commands;

@@ -4,7 +4,6 @@ using AllShare.Media.MediaUtils;
 using AllShare.Media.Util;
 using System.Threading;
 using DLNA.Media;
-using DLNA.Policy;
 using System.Windows;
 using System.Windows.Media.Animation;
 using DLNA;

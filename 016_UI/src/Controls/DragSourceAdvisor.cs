@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Diagnostics;
-using UI.Controls.Navigation;
 using System.Windows.Documents;
 using UI;
-using UI.ViewModel.Player;
-using UI.ViewModel;
 using UI.ViewUtil;
 using System.Windows.Media.Media3D;
 

@@ -1,6 +1,5 @@
 using System.Windows;
 using UI.ViewUtil;
-using AllShare;
 using System.Windows.Controls;
 
 namespace UI.Controls

@@ -11,6 +11,16 @@ using System.Windows.Interop;
 namespace UI.Controls
 {
     /// <summary>
+    /// Rotate90 means the working area is taller than it is wide, and Rotate0 covers every
+    /// other case.
+    /// </summary>
+    public enum ScreenRotationDirect
+    {
+        Rotate0,
+        Rotate90,
+    }
+
+    /// <summary>
     /// Resize Control
     /// </summary>
     public class ResizeControlBox : Grid
@@ -32,15 +42,6 @@ namespace UI.Controls
             NorthEast,
             SouthWest,
             SouthEast
-        }
-        /// <summary>
-        /// Rotate90 means the working area is taller than it is wide, and Rotate0 covers every
-        /// other case.
-        /// </summary>
-        private enum ScreenRotationDirect
-        {
-            Rotate0,
-            Rotate90,
         }
         #endregion
 

@@ -30,5 +30,11 @@ namespace DLNA.Media
         TextItem = Text,
         MediaServerObject = Container,
         NotDefined = Unknown,
+
+        // Spellings of the main program and its library database
+        FOLDER = Container,
+        IMAGE = Image,
+        VIDEO = Video,
+        AUDIO = Audio,
     }
 }

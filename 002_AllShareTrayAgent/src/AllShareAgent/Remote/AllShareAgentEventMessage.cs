@@ -75,10 +75,9 @@ namespace AllShareAgent.Remote
 
         private void OnBackupStartedThreadProc(Object arg)
         {
-            NotifyIcon mNotifyIcon = AllShareTrayAgent.TrayContext.Instance.mNotifyIcon;
             // Fixed literals rather than Res strings, so this text does not follow the configured
             // language.
-            mNotifyIcon.ShowBalloonTip(100, "AutoBackup", "AutoBackup이 시작되었습니다", ToolTipIcon.Info);
+            AllShareTrayAgent.TrayContext.Instance.ShowBalloonTip(100, "AutoBackup", "AutoBackup이 시작되었습니다", ToolTipIcon.Info);
         }
 
         public override void OnBackupCompleted(Message.AutoBackupCompletedEvent e)
@@ -92,8 +91,7 @@ namespace AllShareAgent.Remote
 
         private void OnBackupCompletedThreadProc(Object arg)
         {
-            NotifyIcon mNotifyIcon = AllShareTrayAgent.TrayContext.Instance.mNotifyIcon;
-            mNotifyIcon.ShowBalloonTip(100, "AutoBackup", "AutoBackup이 종료되었습니다.", ToolTipIcon.Info);
+            AllShareTrayAgent.TrayContext.Instance.ShowBalloonTip(100, "AutoBackup", "AutoBackup이 종료되었습니다.", ToolTipIcon.Info);
         }
 
         public override void OnBackupProgressChanged(Message.AutoBackupHttpPostEvent e)

@@ -4,10 +4,8 @@ using AllShareCore;
 using AllShareCore.Models;
 using AllShareCore.Models.Event;
 using AllShareCore.Models.Setting;
-using AllShareUI;
 using Common.Resources;
 using Common.Util;
-using Common.Model;
 using AllShareCore.Util;
 using AllShareRemote;
 

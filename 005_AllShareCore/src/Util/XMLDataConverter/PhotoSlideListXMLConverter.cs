@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Linq;
 using AllShareCore.Models;
-using AllShare.Core.Player.Model;
 using DLNA.Media;
 using Common.Util;
 using System.IO;

@@ -1,7 +1,6 @@
 using System;
 using AllShare.Media.Player.Commands;
 using DLNA;
-using DLNA.DLNATools;
 
 namespace AllShare.Media.Player.Commands
 {
