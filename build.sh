@@ -13,7 +13,10 @@ dotnet build AllShare.sln -nologo -v q -clp:ErrorsOnly || exit 1
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 tests=$(for p in tests/*/*.csproj; do n=$(basename "$p" .csproj); [ -f "bin/$n.dll" ] && echo "bin/$n.dll"; done)
 log=$(mktemp)
-./netns.sh mono "$runner" $tests -noshadow -noappdomain -nologo -parallel none 2>&1 | tee "$log"
+# each test assembly in a process of its own, bounded in time, so that one cannot hang or crash the others
+for t in $tests; do
+  timeout 600 ./netns.sh mono "$runner" "$t" -noshadow -noappdomain -nologo -parallel none 2>&1 | tee -a "$log"
+done
 # one summary line per test assembly: add them up
 set -- $(grep -oE 'Total: *[0-9]+, Errors: *[0-9]+, Failed: *[0-9]+, Skipped: *[0-9]+' "$log" |
   awk -F'[^0-9]+' '{t+=$2; e+=$3; f+=$4; s+=$5; n++} END {print n+0, t+0, e+0, f+0, s+0}')

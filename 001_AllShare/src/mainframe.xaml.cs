@@ -974,7 +974,7 @@ namespace AllShare
                 this.Close();
             }
             // Runs even when closing was cancelled.
-            PowerSavorManager.Prevent(PowerSaver.PreventType.KeepComputerAwake, ActionType.CloseAllShareWindow);
+            PowerSavorManager.Prevent(PowerSaver.PreventType.KeepComputerAwake, ActionType.ByClose);
         }
 
         /// <summary>
@@ -1029,7 +1029,7 @@ namespace AllShare
         {
             foreach (var item in AllShareCore.Models.ContentsMainModel.Instance.TransferList)
             {
-                if (item.TransferStatus == AllShareCore.Models.ETransferStatus.EInprogress)
+                if (item.TransferStatus == AllShareCore.Models.ETransferStatus.Transfering)
                 {
                     return true;
                 }
@@ -1406,8 +1406,8 @@ namespace AllShare
                             if (subMenuItem != null && subMenuItem.Tag != null && subMenuItem.Tag.ToString() == "Property")
                             {
                                 subMenuItem.IsEnabled = false;
-                                if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.ETransferList &&
-                                    AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.ETransferingList)
+                                if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.Transfer &&
+                                    AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.Backup)
                                 {
                                     SelectedCheckItemEnable(subMenuItem);
                                 }
@@ -1421,7 +1421,7 @@ namespace AllShare
                             }
                             else if (subMenuItem != null && subMenuItem.Tag != null && subMenuItem.Tag.ToString() == "AddShareFile")
                             {
-                                if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.CurrnetListType == EContentsListType.EMyPCSharedList)
+                                if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.CurrnetListType == EContentsListType.InMyPCShareShareFolder)
                                 {
                                     subMenuItem.IsEnabled = MainFrameViewModel.Instance.IsMyDMSRunnung ? true : false;
                                 }
@@ -1433,7 +1433,7 @@ namespace AllShare
                             else if (subMenuItem != null && subMenuItem.Tag != null && subMenuItem.Tag.ToString() == "ShareSave")
                             {
                                 subMenuItem.IsEnabled = false;
-                                if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.EMyPCSharedList)
+                                if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InMyPCShareShareFolder)
                                 {
                                     SelectedCheckItemEnable(subMenuItem);
                                 }
@@ -1441,7 +1441,7 @@ namespace AllShare
                             else if (subMenuItem != null && subMenuItem.Tag != null && subMenuItem.Tag.ToString() == "LocalSave")
                             {
                                 subMenuItem.IsEnabled = false;
-                                if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.EMyPCList)
+                                if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InDeviceList)
                                 {
                                     SelectedCheckItemEnable(subMenuItem);
                                 }
@@ -1451,12 +1451,12 @@ namespace AllShare
                                 if (subMenuItem != null && subMenuItem.Tag != null && (subMenuItem.Tag.ToString() == "Play" || subMenuItem.Tag.ToString() == "PlayMyPC"))
                                 {
                                     subMenuItem.IsEnabled = false;
-                                    if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.EMyPCList &&
-                                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.EMyPCSharedList &&
-                                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.EContents &&
-                                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.EMusic &&
-                                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.EPhoto &&
-                                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.EPlaylist)
+                                    if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.InDeviceList &&
+                                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.InMyPCShareShareFolder &&
+                                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.MainVideo &&
+                                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.MainAudio &&
+                                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.MainPhoto &&
+                                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.InPlayList)
                                     {
                                         continue;
                                     }
@@ -1466,7 +1466,7 @@ namespace AllShare
                                 else if (subMenuItem != null && subMenuItem.Tag != null && subMenuItem.Tag.ToString() == "Explorer")
                                 {
                                     subMenuItem.IsEnabled = false;
-                                    if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.EMyPCSharedList)
+                                    if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InMyPCShareShareFolder)
                                     {
                                         object mainFrame = uc_contentsMainView.FindName("ui_ucContentsList");
                                         if (mainFrame != null && mainFrame is System.Windows.Controls.UserControl)
@@ -1626,8 +1626,8 @@ namespace AllShare
 		            object mainFrame = uc_contentsMainView.FindName("ui_ucContentsList");
 		            if(mainFrame!=null && mainFrame is System.Windows.Controls.UserControl)
 		            {
-		                if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.ETransferList ||
-	                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.ETransferingList)
+		                if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.Transfer ||
+	                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.Backup)
 	                    {
 			                mainFrame = (mainFrame as System.Windows.Controls.UserControl).FindName("ui_ucTransferList");
 			                if(mainFrame!=null && mainFrame is AllShareContents.View.TransferList)
@@ -1962,8 +1962,8 @@ namespace AllShare
                 object mainFrame = uc_contentsMainView.FindName("ui_ucContentsList");
                 if (mainFrame != null)
                 {
-                    if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.ETransferList ||
-                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.ETransferingList)
+                    if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.Transfer ||
+                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.Backup)
                     {
                         mainFrame = (mainFrame as System.Windows.Controls.UserControl).FindName("ui_ucTransferList");
                         if (mainFrame != null && mainFrame is AllShareContents.View.TransferList)
@@ -2002,8 +2002,8 @@ namespace AllShare
                 object mainFrame = uc_contentsMainView.FindName("ui_ucContentsList");
                 if (mainFrame != null)
                 {
-                    if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.ETransferList ||
-                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.ETransferingList)
+                    if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.Transfer ||
+                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.Backup)
                     {
                         mainFrame = (mainFrame as System.Windows.Controls.UserControl).FindName("ui_ucTransferList");
                         if (mainFrame != null && mainFrame is AllShareContents.View.TransferList)
@@ -2050,8 +2050,8 @@ namespace AllShare
                 object mainFrame = uc_contentsMainView.FindName("ui_ucContentsList");
                 if (mainFrame != null)
                 {
-                    if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.ETransferList ||
-                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.ETransferingList)
+                    if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.Transfer ||
+                        AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.Backup)
                     {
                         mainFrame = (mainFrame as System.Windows.Controls.UserControl).FindName("ui_ucTransferList");
                         if (mainFrame != null && mainFrame is AllShareContents.View.TransferList)
@@ -2063,7 +2063,7 @@ namespace AllShare
                             }
                         }
                     }
-                    else if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.EPlaylist)
+                    else if (AllShareContents.ViewModel.ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InPlayList)
                     {
                         mainFrame = (mainFrame as System.Windows.Controls.UserControl).FindName("ui_ucMediaList");
                         if (mainFrame != null && mainFrame is AllShareContents.View.MediaList)

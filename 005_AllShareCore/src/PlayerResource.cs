@@ -1,6 +1,8 @@
 using System;
 using System.Windows;
 using System.Collections.Generic;
+using UI.Dialogs;
+using UI.ViewUtil;
 
 
 namespace AllShareCore
@@ -80,65 +82,65 @@ namespace AllShareCore
                             // This is the one message that omits the title, because it concerns
                             // the output device and not the item.
                             case AllShare.Media.Player.ErrorCode.NONE_SPEAKER:
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, Common.Resources.Res.ASH_Popup_PlayFailed_NoAvailableSoundDevice, POPUPOPTION.NONE, true, new DefaultPopupContent()).ShowDialog();   //"NONE_SPEAKER":"No sound output" 
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, Common.Resources.Res.ASH_Popup_PlayFailed_NoAvailableSoundDevice, POPUPOPTION.NONE, true, new DefaultPopupContent()).ShowDialog();   //"NONE_SPEAKER":"No sound output" 
                                 break;
                             // Both download-side failures share one message: title, then the
                             // cannot-download text, then the network hint, each on its own line.
                             case AllShare.Media.Player.ErrorCode.SETMEDIA_ERROR:
                             case AllShare.Media.Player.ErrorCode.DOWNLOAD_MEDIA_ERROR:
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_PlayFailed_CannotDownloadMedia + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS, POPUPOPTION.NONE, true, new DefaultPopupContent()).ShowDialog();
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_PlayFailed_CannotDownloadMedia + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS, POPUPOPTION.NONE, true, new DefaultPopupContent()).ShowDialog();
                                 break;
                             case AllShare.Media.Player.ErrorCode.DMR_PAUSE_ERROR:
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_PAUSE_ERROR + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS, POPUPOPTION.NONE, true, new DefaultPopupContent()).ShowDialog();
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_PAUSE_ERROR + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS, POPUPOPTION.NONE, true, new DefaultPopupContent()).ShowDialog();
                                 break;
                             case AllShare.Media.Player.ErrorCode.DMR_PLAY_ERROR:
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_PLAY_ERROR + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_PLAY_ERROR + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
                                 break;
                             case AllShare.Media.Player.ErrorCode.DMR_SEEK_ERROR:
                                 // Seek failure shows the bare message, with no title and no
                                 // network hint.
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_SEEK_ERROR, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_SEEK_ERROR, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
                                 break;
                             // DMR_PAUSE_FAILED shows the same play-error text as DMR_PLAY_ERROR,
                             // not the pause text.
                             case AllShare.Media.Player.ErrorCode.DMR_PAUSE_FAILED:
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_PLAY_ERROR + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_PLAY_ERROR + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
                                 break;
                             case AllShare.Media.Player.ErrorCode.DMR_SETMEDIA_ERROR:
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_SETMEDIA_ERROR + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_SETMEDIA_ERROR + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
                                 break;
                             case AllShare.Media.Player.ErrorCode.DMR_SET_CONTENT_TYPE_ERROR:
                                 //if mime is not allowed
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_NotAllowToPlay, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_NotAllowToPlay, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
                                 break;
                             case AllShare.Media.Player.ErrorCode.DMR_SETVOLUME_ERROR:
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_SETVOLUME_ERROR + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_SETVOLUME_ERROR + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
                                 break;
                             case AllShare.Media.Player.ErrorCode.DMR_STOP_ERROR:
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_STOP_ERROR + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_STOP_ERROR + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
                                 break;
                             case AllShare.Media.Player.ErrorCode.INVALID_MEDIA_INFO:
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_INVALID_MEDIA_INFO, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_INVALID_MEDIA_INFO, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
                                 break;
                             case AllShare.Media.Player.ErrorCode.INVALID_STATE:
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_INVALID_STATE, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_DMR_INVALID_STATE, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
                                 break;
                             case AllShare.Media.Player.ErrorCode.MEDIA_NOT_EXIST:
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_MEDIA_NOT_EXIST, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_RemotePlayFailed_MEDIA_NOT_EXIST, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
                                 break;
                             case AllShare.Media.Player.ErrorCode.MEDIA_NOT_READABLE:
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_CannotPlayRemoveFile, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_CannotPlayRemoveFile, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
                                 break;
                             // Both spellings of the unsupported-media code lead to the same
                             // unknown-format message.
                             case AllShare.Media.Player.ErrorCode.MEDIA_NOT_SUPPORTED:
                             case AllShare.Media.Player.ErrorCode.NOT_SUPPORTED_MEDIA:
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_CannotPlayUnknownFormat, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_CannotPlayUnknownFormat, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
                                 break;
                             // Only unmapped codes are logged, with the title and the code name, to
                             // help trace new codes.
                             default:
-                                new ModalWindowFrame(POPUPTYPE.OK, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_PlayFailed_UnknownProblem, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
+                                new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, title + "\n" + Common.Resources.Res.ASH_Popup_PlayFailed_UnknownProblem, POPUPOPTION.NONE, true,  new DefaultPopupContent()).ShowDialog();
                                 Common.Util.AllShareLogger.OutputDebugString("[Playback Error] " + title + ":" + code.ToString());
                                 break;
                                 

@@ -121,8 +121,13 @@ public class ServiceController : IDisposable
                     Assembly a = Assembly.LoadFrom(exe);
                     if (!Array.Exists(a.GetReferencedAssemblies(), r => r.Name == "System.Configuration.Install"))
                         continue;
-                    foreach (Type t in a.GetTypes())
+                    Type[] types;
+                    try { types = a.GetTypes(); }
+                    catch (ReflectionTypeLoadException e) { types = e.Types; } // types that need what is missing here
+                    foreach (Type t in types)
                     {
+                        if (t == null)
+                            continue;
                         RunInstallerAttribute run = (RunInstallerAttribute)Attribute.GetCustomAttribute(t, typeof(RunInstallerAttribute));
                         if (run == null || !run.RunInstaller || !typeof(Installer).IsAssignableFrom(t) || t.IsAbstract)
                             continue;

@@ -21,3 +21,13 @@ int OutputDebugStringW(const uint16_t *text)
     fputc('\n', stderr);
     return 0;
 }
+
+/* kernel32 SetThreadExecutionState: keeps the requested execution state and returns the previous one
+   (there is no sleep timer to hold off here). */
+uint32_t SetThreadExecutionState(uint32_t flags)
+{
+    static uint32_t state = 0x80000000u;
+    uint32_t previous = state;
+    state = flags;
+    return previous;
+}

@@ -43,9 +43,9 @@ namespace AllShare.CommandHandler
 
             switch (ContentsMainModel.Instance.CurrnetListType)
             {
-                case EContentsListType.PHOTO:
-                case EContentsListType.VIDEO:
-                case EContentsListType.MUSIC:
+                case EContentsListType.MainPhoto:
+                case EContentsListType.MainVideo:
+                case EContentsListType.MainAudio:
                     ContentsMainModel.Instance.CMD_LoadMainLiraryContents(ContentsMainModel.Instance.CurrnetListType);
 
                     // Iterates while holding the DMSList lock, so code that locks the same list
@@ -63,7 +63,7 @@ namespace AllShare.CommandHandler
                     }
                     break;
 
-                case EContentsListType.MyPC:
+                case EContentsListType.InMyPCShareShareFolder:
                     MyPCDMSElementModel myPCDMS = ContentsMainModel.Instance.MyPCDMSModel;
 
                     // Without a selected folder nothing is rescanned. A selected folder that still
@@ -73,16 +73,16 @@ namespace AllShare.CommandHandler
                     {
                         if (System.IO.Directory.Exists(myPCDMS.SelectedFolder.LocalFolderPath))
                         {
-                            MyDMSServiceHelper.Instance.ScanSharingFolder(myPCDMS.SelectedFolder.LocalFolderPath, EScanEventType.API_REFRESH_CONTENTS);
+                            MyDMSServiceHelper.Instance.ScanSharingFolder(myPCDMS.SelectedFolder.LocalFolderPath, EScanEventType.RefreshSelectedFolder);
                         }
                         else
                         {
-                            MyDMSServiceHelper.Instance.ScanAllFolders(EScanEventType.API_REFRESH_MYPC);
+                            MyDMSServiceHelper.Instance.ScanAllFolders(EScanEventType.RefreshAll_ByFolderUpdate);
                         }
                     }
                     break;
 
-                case EContentsListType.MyDevice:
+                case EContentsListType.InDeviceList:
                     DMSElementModel dm = ContentsMainModel.Instance.GetSelectedDevice();
                     if (dm != null)
                     {
@@ -134,7 +134,7 @@ namespace AllShare.CommandHandler
                 {
                     ContentsMainModel.Instance.TransferList.AddTransferItem(new DownloadElementModel(
                        media,
-                       ETransferType.SAVE_TO_MY_DEVIEC,
+                       ETransferType.FileTransfer,
                        media.FileLocation,
                        Common.Resources.Res.ASH_Common_MyComputer,
                        "udn:local",

@@ -177,8 +177,8 @@ namespace AllShare.CommandHandler
             var lpv = pcm.LocalPlayerValues;
             // The ratio is stored in LocalPlayerValues first and then passed to the player as its
             // integer enum value.
-            lpv.ScreenRatio = EScreenRatio.DEFAULT;
-            videoPlayer.SetScreenRatio((int)EScreenRatio.DEFAULT);
+            lpv.ScreenRatio = EScreenRatio.Default;
+            videoPlayer.SetScreenRatio((int)EScreenRatio.Default);
         }
 
         public void COMMAND_SetScreenRatioNormal(object sender, ExecutedRoutedEventArgs e)
@@ -196,8 +196,8 @@ namespace AllShare.CommandHandler
 
             var videoPlayer = pcm.CurrentMediaPlayer as VideoPlayer;
             var lpv = pcm.LocalPlayerValues;
-            lpv.ScreenRatio = EScreenRatio.NORMAL;
-            videoPlayer.SetScreenRatio((int)EScreenRatio.NORMAL);
+            lpv.ScreenRatio = EScreenRatio.Normal;
+            videoPlayer.SetScreenRatio((int)EScreenRatio.Normal);
         }
 
         public void COMMAND_SetScreenRatioWide(object sender, ExecutedRoutedEventArgs e)
@@ -215,8 +215,8 @@ namespace AllShare.CommandHandler
 
             var videoPlayer = pcm.CurrentMediaPlayer as VideoPlayer;
             var lpv = pcm.LocalPlayerValues;
-            lpv.ScreenRatio = EScreenRatio.WIDE;
-            videoPlayer.SetScreenRatio((int)EScreenRatio.WIDE);
+            lpv.ScreenRatio = EScreenRatio.Wide;
+            videoPlayer.SetScreenRatio((int)EScreenRatio.Wide);
         }
 
         #endregion === Player Option Menu Action : Screen Ratio Ajust ==

@@ -215,17 +215,17 @@ namespace AllShare.CommandHandler
 
             // Pressing cycles NONE, then ALL, then ONE, then back to NONE; any other value stays
             // unchanged.
-            if (model.RepeatMode == ERepeatMode.NONE)
+            if (model.RepeatMode == ERepeatMode.RepeatNone)
             {
-                model.RepeatMode = ERepeatMode.ALL;
+                model.RepeatMode = ERepeatMode.RepeatAll;
             }
-            else if (model.RepeatMode == ERepeatMode.ALL)
+            else if (model.RepeatMode == ERepeatMode.RepeatAll)
             {
-                model.RepeatMode = ERepeatMode.ONE;
+                model.RepeatMode = ERepeatMode.RepeatOne;
             }
-            else if (model.RepeatMode == ERepeatMode.ONE)
+            else if (model.RepeatMode == ERepeatMode.RepeatOne)
             {
-                model.RepeatMode = ERepeatMode.NONE;
+                model.RepeatMode = ERepeatMode.RepeatNone;
             }
         }
        

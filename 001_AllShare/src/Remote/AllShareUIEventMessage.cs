@@ -66,14 +66,14 @@ namespace AllShare.Remote
                 // run.
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (System.Action)(() =>
                 {
-                    // An AddOrRemoveFolderFinished scan leaves the progress state alone, so the UI
+                    // A RefreshSelectedFolder scan leaves the progress state alone, so the UI
                     // keeps showing the previous completed state.
-                    if (MyDMSServiceHelper.Instance.ScanEventType != EScanEventType.AddOrRemoveFolderFinished)
+                    if (MyDMSServiceHelper.Instance.ScanEventType != EScanEventType.RefreshSelectedFolder)
                     {
                         MyDMSServiceHelper.Instance.IsFileScanCompleted = false;
-                        // A public-folder selection scan shows no running count; every other scan
+                        // A folder-add scan (also the public-folder selection) shows no running count; every other scan
                         // type does, and the count always restarts from zero.
-                        if (MyDMSServiceHelper.Instance.ScanEventType == EScanEventType.SelectPublicFolderFinished)
+                        if (MyDMSServiceHelper.Instance.ScanEventType == EScanEventType.RefreshAll_ByFolderAdd)
                         {
                             MyDMSServiceHelper.Instance.HasScanProgressCount = false;
                         }
@@ -97,9 +97,9 @@ namespace AllShare.Remote
                     }
 
                     // The folder tree is emptied only for scans that rebuild it;
-                    // AddOrRemoveFolderFinished keeps the existing tree and refreshes it on
+                    // RefreshSelectedFolder keeps the existing tree and refreshes it on
                     // completion.
-                    if (MyDMSServiceHelper.Instance.ScanEventType != EScanEventType.AddOrRemoveFolderFinished)
+                    if (MyDMSServiceHelper.Instance.ScanEventType != EScanEventType.RefreshSelectedFolder)
                     {
                         try
                         {
@@ -111,7 +111,7 @@ namespace AllShare.Remote
                         {
                         }
 
-                        myPCDMS.DeviceBrowseStatus = EDeviceBrowseStatus.Success;
+                        myPCDMS.DeviceBrowseStatus = EDeviceBrowseStatus.COMPLETED;
                     }
                 }
             }
@@ -152,8 +152,8 @@ namespace AllShare.Remote
                 {
                     // The tree was not cleared at scan start, so only the folder currently on
                     // screen is refreshed, and only when the My PC folder list is showing.
-                    case EScanEventType.AddOrRemoveFolderFinished:
-                        if (ContentsMainModel.Instance.CurrnetListType == EContentsListType.MyPCDMSFolder)
+                    case EScanEventType.RefreshSelectedFolder:
+                        if (ContentsMainModel.Instance.CurrnetListType == EContentsListType.InMyPCShareShareFolder)
                         {
                             FolderElementModel folder = ContentsMainModel.Instance.MyPCDMSModel.SelectedFolder;
                             if (folder != null) folder.RefreshFolder();
@@ -161,10 +161,9 @@ namespace AllShare.Remote
 
                         break;
 
-                    case EScanEventType.AddFolderFinished:
-                    case EScanEventType.RemoveFolderFinished:
-                    case EScanEventType.SelectPublicFolderFinished:
-                    case EScanEventType.ResetMyMediaFinished:
+                    case EScanEventType.RefreshAll_ByFolderAdd:
+                    case EScanEventType.RefreshAll_ByFolderRemove:
+                    case EScanEventType.RefreshAll_ByFolderUpdate:
                         // These scan types cleared the tree at start, so it is rebuilt from the
                         // root here.
                         MyPCDMSElementModel myPCDMS = ContentsMainModel.Instance.MyPCDMSModel;
@@ -178,16 +177,16 @@ namespace AllShare.Remote
                             {
                             }
 
-                            myPCDMS.DeviceBrowseStatus = EDeviceBrowseStatus.Success;
+                            myPCDMS.DeviceBrowseStatus = EDeviceBrowseStatus.COMPLETED;
                             myPCDMS.BrowseRootPath();
                         }
 
                         break;
                 }
 
-                // After a public-folder selection or a folder add, the local media server is
+                // After a folder add (also the public-folder selection), the local media server is
                 // discovered again instead of being rebuilt below.
-                if (oldScanEventType == EScanEventType.SelectPublicFolderFinished || oldScanEventType == EScanEventType.AddFolderFinished)
+                if (oldScanEventType == EScanEventType.RefreshAll_ByFolderAdd)
                 {
                     MyDMSServiceHelper.Instance.DiscoveringMyDMS(true);
                 }
@@ -198,9 +197,9 @@ namespace AllShare.Remote
                 }));
 
                 ManagedDMSElement myDMS = ContentsMainModel.Instance.ManagedDMSListM.GetManagedLocalDMS();
-                // With no managed local server, or for the two event types that trigger
+                // With no managed local server, or for the folder-add scan that triggers
                 // rediscovery above, the library is marked as scanned without a rebuild.
-                if (myDMS == null || oldScanEventType == EScanEventType.SelectPublicFolderFinished || oldScanEventType == EScanEventType.AddFolderFinished)
+                if (myDMS == null || oldScanEventType == EScanEventType.RefreshAll_ByFolderAdd)
                 {
                     ContentsMainModel.Instance.ManagedDMSListM.MyDMSFolderScanned = true;
                     AllShareLogger.OutputDebugString("[LIBRARY BUILD ERROR] Can't start RebuildDMS");
@@ -210,9 +209,9 @@ namespace AllShare.Remote
                     ContentsMainModel.Instance.ManagedDMSListM.RebuildDMS(myDMS, myDMS.SystemUpdateID, false);
                 }
 
-                // Removed-folder checks are skipped for AddOrRemoveFolderFinished, matching the
+                // Removed-folder checks are skipped for RefreshSelectedFolder, matching the
                 // scan start, which also left that case alone.
-                if (oldScanEventType != EScanEventType.AddOrRemoveFolderFinished)
+                if (oldScanEventType != EScanEventType.RefreshSelectedFolder)
                 {
                     PlayerMainModel.Instance.SettingInfo.Share.CheckRemovedFolders();
                 }
@@ -486,11 +485,11 @@ namespace AllShare.Remote
                     // A non-zero ErrorCode is reported as BackupFinished and zero as BackupFail.
                     if (e.ErrorCode != 0)
                     {
-                        MyDMSServiceHelper.Instance.OnAutoBackupStateChanged(BottomStatusBarEventType.BackupFinished);
+                        MyDMSServiceHelper.Instance.OnAutoBackupStateChanged(BottomStatusBarEventType.OnAutoBackupCompleted);
                     }
                     else
                     {
-                        MyDMSServiceHelper.Instance.OnAutoBackupStateChanged(BottomStatusBarEventType.BackupFail);
+                        MyDMSServiceHelper.Instance.OnAutoBackupStateChanged(BottomStatusBarEventType.OnAutoBackupFailed);
                     }
 
                     AllShareLogger.OutputDebugString("<< AutoBackup Completed UI>>");
@@ -551,7 +550,7 @@ namespace AllShare.Remote
                             }
                         }
 
-                        MyDMSServiceHelper.Instance.OnAutoBackupStateChanged(BottomStatusBarEventType.BackupStarted, autobackupDeviceName);
+                        MyDMSServiceHelper.Instance.OnAutoBackupStateChanged(BottomStatusBarEventType.OnAutoBackupStarted, autobackupDeviceName);
                     }));
                 }
             }
@@ -604,13 +603,13 @@ namespace AllShare.Remote
                                     switch (e.Status)
                                     {
                                         case 0:// 전송 시작
-                                            backupModel.TransferStatus = ETransferStatus.Pending;
+                                            backupModel.TransferStatus = ETransferStatus.TransferReady;
                                             break;
                                         case 1:// 전송 중
                                             backupModel.OnProgressChanged(e.FilePath, e.ContentLength);
                                             break;
                                         case 2:// 전송 실패
-                                            backupModel.TransferStatus = ETransferStatus.Fail;
+                                            backupModel.TransferStatus = ETransferStatus.TransferFailed;
                                             break;
                                         case 3:// 전송 완료
                                             backupModel.OnCompleted();
@@ -618,7 +617,7 @@ namespace AllShare.Remote
                                         // The overall-finished status is handled only when the
                                         // event's path matches an entry in the list.
                                         case 4:// 전체 전송 완료
-                                            MyDMSServiceHelper.Instance.OnAutoBackupStateChanged(BottomStatusBarEventType.BackupFinished);
+                                            MyDMSServiceHelper.Instance.OnAutoBackupStateChanged(BottomStatusBarEventType.OnAutoBackupCompleted);
                                             ContentsMainModel.Instance.AutoBackupList.ResetPreviousList();
                                             break;
                                     }
@@ -764,7 +763,7 @@ namespace AllShare.Remote
                         {
                         }
 
-                        myPCDMS.DeviceBrowseStatus = EDeviceBrowseStatus.Success;
+                        myPCDMS.DeviceBrowseStatus = EDeviceBrowseStatus.COMPLETED;
                         myPCDMS.BrowseRootPath();
                     }
                 }

@@ -94,7 +94,7 @@ namespace AllShare.View
 
             // RemotePlay shows the second text block and keeps the main text on one line; all
             // other events hide it and allow wrapping.
-            if (args.NewValue as BottomStatusBarEventType? == BottomStatusBarEventType.RemotePlay)
+            if (args.NewValue as BottomStatusBarEventType? == BottomStatusBarEventType.OnRemotePlayRequest)
             {
                 popup.ui_textBlockContent_RemotePlay.Visibility = System.Windows.Visibility.Visible;
                 popup.ui_textBlockContent.TextWrapping = TextWrapping.NoWrap;

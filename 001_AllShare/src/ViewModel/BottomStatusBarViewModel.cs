@@ -31,7 +31,7 @@ namespace AllShare.ViewModel
         private BitmapSource deviceIcon = null;
 
         private EScreenMode screenMode = EScreenMode.Player;
-        private EContentsDepth currentDepth = EContentsDepth.First;
+        private EContentsDepth currentDepth = EContentsDepth.OneDepth;
 
 
         // 미디어 개수 추가용
@@ -194,7 +194,7 @@ namespace AllShare.ViewModel
 
         private void OnPlayerAdded(object sender, PlayerElementModel addedPlayer)
         {
-            EventType = BottomStatusBarEventType.Player_Added;
+            EventType = BottomStatusBarEventType.OnDeviceAdded;
             if (addedPlayer != null)
             {
                 RightContents = "[" + addedPlayer.FriendlyName + "] " + Common.Resources.Res.ASH_ButtomStatusBar_Connected;
@@ -210,7 +210,7 @@ namespace AllShare.ViewModel
 
         private void OnPlayerRemoved(object sender, PlayerElementModel removedPlayer)
         {
-            EventType = BottomStatusBarEventType.Player_Removed;
+            EventType = BottomStatusBarEventType.OnDeviceRemoved;
             if (removedPlayer != null)
             {
                 RightContents = "[" + removedPlayer.FriendlyName + "] " + Common.Resources.Res.ASH_ButtomStatusBar_Disconnected;
@@ -220,7 +220,7 @@ namespace AllShare.ViewModel
 
         private void OnDeviceAdded(object sender, DMSElementModel addedDevice)
         {
-            EventType = BottomStatusBarEventType.Player_Added;
+            EventType = BottomStatusBarEventType.OnDeviceAdded;
             if (addedDevice != null)
             {
                 RightContents = "[" + addedDevice.FriendlyName + "] " + Common.Resources.Res.ASH_ButtomStatusBar_Connected;
@@ -231,7 +231,7 @@ namespace AllShare.ViewModel
         }
         private void OnDeviceRemoved(object sender, DMSElementModel removedDevice)
         {
-            EventType = BottomStatusBarEventType.Player_Removed;
+            EventType = BottomStatusBarEventType.OnDeviceRemoved;
             if (removedDevice != null)
             {
                 RightContents = "[" + removedDevice.FriendlyName + "] " + Common.Resources.Res.ASH_ButtomStatusBar_Disconnected;
@@ -284,7 +284,7 @@ namespace AllShare.ViewModel
         #region PlayerList & PlayItems & Selected Item Events
         private void OnSelectedPlayerChanged(object sender, PlayerElementModel selectedPlayer)
         {
-            EventType = BottomStatusBarEventType.PlayList_Changed;
+            EventType = BottomStatusBarEventType.OnSelectedPlayerChanged;
 
             // Removing before adding keeps exactly one subscription per handler, so a player that
             // is selected again does not fire each handler twice.
@@ -302,7 +302,7 @@ namespace AllShare.ViewModel
 
         private void OnSelectionChanged(object sender)
         {
-            EventType = BottomStatusBarEventType.Item_Selected;
+            EventType = BottomStatusBarEventType.OnSelectionChanged;
             LeftContents = ((CurrentMediaInfoProvider)PlayerMainModel.Instance.MediaListInfoProvider).SetSelectedMediaListInfo();
         }
 
@@ -311,7 +311,7 @@ namespace AllShare.ViewModel
 
         private void OnPlayItemsAdded(object sender, MediaElementListModel addedPlayItems)
         {
-            EventType = BottomStatusBarEventType.Contents_Changed;
+            EventType = BottomStatusBarEventType.OnPlayItemsAdded;
             SetAddMediaCount(addedPlayItems);
 
             LeftContents = ((CurrentMediaInfoProvider)PlayerMainModel.Instance.MediaListInfoProvider).SetTotalMediaListInfo();
@@ -329,7 +329,7 @@ namespace AllShare.ViewModel
 
         private void OnPlayItemChanged(object sender, MediaElementModel item)
         {
-            EventType = BottomStatusBarEventType.PlayList_Changed;
+            EventType = BottomStatusBarEventType.OnSelectedPlayerChanged;
             LeftContents = ((CurrentMediaInfoProvider)PlayerMainModel.Instance.MediaListInfoProvider).SetTotalMediaListInfo();
         }
         

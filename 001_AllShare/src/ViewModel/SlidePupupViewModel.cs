@@ -112,7 +112,7 @@ namespace AllShare.ViewModel
             MyDMSServiceHelper.Instance.AutoBackupCompleted += new MyDMSServiceHelper.OnPropertyChanged(OnAutoBackupCompleted);
             MyDMSServiceHelper.Instance.AutoBackupFailed += new MyDMSServiceHelper.OnPropertyChanged(OnAutoBackupFailed);
             
-            EventType = BottomStatusBarEventType.StatusBarStateNONE;
+            EventType = BottomStatusBarEventType.None;
         }
 
         protected override void OnDispose()
@@ -130,7 +130,7 @@ namespace AllShare.ViewModel
             NotifyBoldContents = UserAgent;
             NotifyCommands = Res.ASH_SlidingPopup_AccessSetting;
             DeviceIcon = new BitmapImage(new Uri(AllShareConfigurationData.DMCIconUri));
-            EventType = BottomStatusBarEventType.StatusBarStateRemoteAccessPopup;
+            EventType = BottomStatusBarEventType.OnRemotePlayRequest;
         }
 
         void OnRemotePlayRequested(string IP, string UserAgent, string title)
@@ -147,32 +147,32 @@ namespace AllShare.ViewModel
             {
                 CurrentRemotePlayState = Res.ASH_Setting_Block;
             }
-            EventType = BottomStatusBarEventType.StatusBarStateRemoteAccessPopup;
+            EventType = BottomStatusBarEventType.OnRemotePlayRequest;
         }
 
         private void OnAutoBackupStarted(object sender, string deviceName)
         {
             StartSlidePopupTimer();
             NotifyBoldContents = deviceName + "\n" + Res.ASH_Popup_BackupStarted;
-            EventType = BottomStatusBarEventType.StatusBarStateAutoBackupStarted;
+            EventType = BottomStatusBarEventType.OnAutoBackupStarted;
         }
 
         private void OnAutoBackupCompleted(object sender, string deviceName)
         {
             StartSlidePopupTimer();
             NotifyBoldContents = deviceName + "\n" + Res.ASH_Popup_BackupCompleted;
-            EventType = BottomStatusBarEventType.StatusBarStateAutoBackupCompleted;
+            EventType = BottomStatusBarEventType.OnAutoBackupCompleted;
         }
 
         private void OnAutoBackupFailed(object sender, string deviceName)
         {
             StartSlidePopupTimer();
             NotifyBoldContents = deviceName + "\n" + Res.ASH_Popup_BackupCancel;
-            EventType = BottomStatusBarEventType.StatusBarStateAutoBackupCanceled;
+            EventType = BottomStatusBarEventType.OnAutoBackupFailed;
         }
         private void OnFileScanStateChanged(object sender, string propertyName)
         {
-            if(ContentsMainModel.Instance.CurrnetListType == EContentsListType.DownloadListType)
+            if(ContentsMainModel.Instance.CurrnetListType == EContentsListType.Transfer)
             {
                 return;
             }
@@ -181,7 +181,7 @@ namespace AllShare.ViewModel
                 StartSlidePopupTimer();
                 NotifyBoldContents = Res.ASH_Popup_UpdateShareContentsComplete;
                 
-                EventType = BottomStatusBarEventType.StatusBarStateFileScanStateChanged;
+                EventType = BottomStatusBarEventType.OnSharedFolderUpdated;
             }
         }
 
@@ -189,11 +189,11 @@ namespace AllShare.ViewModel
         {
             if (AllShareCore.Models.ContentsMainModel.Instance.IsUpdatedItems)
             {
-                if (ContentsMainModel.Instance.CurrnetListType == EContentsListType.VideoType ||
-                    ContentsMainModel.Instance.CurrnetListType == EContentsListType.MusicType ||
-                    ContentsMainModel.Instance.CurrnetListType == EContentsListType.PictureType)
+                if (ContentsMainModel.Instance.CurrnetListType == EContentsListType.MainVideo ||
+                    ContentsMainModel.Instance.CurrnetListType == EContentsListType.MainAudio ||
+                    ContentsMainModel.Instance.CurrnetListType == EContentsListType.MainPhoto)
                 {
-                    EventType = BottomStatusBarEventType.StatusBarStateLibraryRefreshCompleted;
+                    EventType = BottomStatusBarEventType.OnRefreshRequest;
                     NotifyBoldContents = Res.ASH_SlidingPopup_LibraryUpdated;
                     StartSlidePopupTimer();
                 }
@@ -217,7 +217,7 @@ namespace AllShare.ViewModel
         public void COMMAND_SlidingPopupClose()
         {
             StopSlidePopupTimer();
-            EventType = BottomStatusBarEventType.StatusBarStateNONE;
+            EventType = BottomStatusBarEventType.None;
         }
 
 
@@ -291,7 +291,7 @@ namespace AllShare.ViewModel
 
         private void slideTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            EventType = BottomStatusBarEventType.StatusBarStateNONE;
+            EventType = BottomStatusBarEventType.None;
             StopSlidePopupTimer();
         }
         #endregion

@@ -195,7 +195,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root, "DebugMode", value, RegistryValueKind.String);
+                Registry.SetValue(Root, "DebugMode", value.ToString(), RegistryValueKind.String);
             }
         }
 
@@ -215,7 +215,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root, "IsUsedMinSizeTest", value, RegistryValueKind.String);
+                Registry.SetValue(Root, "IsUsedMinSizeTest", value.ToString(), RegistryValueKind.String);
             }
         }
 
@@ -389,7 +389,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + SettingKey, "PrevShufflePlayIndex", value, RegistryValueKind.String);
+                Registry.SetValue(Root + SettingKey, "PrevShufflePlayIndex", value.ToString(), RegistryValueKind.String);
             }
         }
 
@@ -450,7 +450,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + SettingKey, "IsPlayContinously", value, RegistryValueKind.String);
+                Registry.SetValue(Root + SettingKey, "IsPlayContinously", value.ToString(), RegistryValueKind.String);
             }
         }
         public static bool UseScreenSavorOnPlaying
@@ -461,7 +461,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + SettingKey, "UseScreenSavorOnPlaying", value, RegistryValueKind.String);
+                Registry.SetValue(Root + SettingKey, "UseScreenSavorOnPlaying", value.ToString(), RegistryValueKind.String);
             }
         }
         public static bool IsAutoUpdateCheck
@@ -472,7 +472,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + SettingKey, "IsAutoUpdateCheck", value, RegistryValueKind.String);
+                Registry.SetValue(Root + SettingKey, "IsAutoUpdateCheck", value.ToString(), RegistryValueKind.String);
             }
         }
         // for auto wizard
@@ -486,7 +486,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + SettingKey, "IsExecuteWizardAutomatically ", value, RegistryValueKind.String);
+                Registry.SetValue(Root + SettingKey, "IsExecuteWizardAutomatically ", value.ToString(), RegistryValueKind.String);
             }
         }
 
@@ -498,7 +498,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + SettingKey, "IsPlayerScreenAnimationCheck", value, RegistryValueKind.String);
+                Registry.SetValue(Root + SettingKey, "IsPlayerScreenAnimationCheck", value.ToString(), RegistryValueKind.String);
             }
         }
 
@@ -510,7 +510,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + SettingKey, "IsSaveFolderShared", value, RegistryValueKind.String);
+                Registry.SetValue(Root + SettingKey, "IsSaveFolderShared", value.ToString(), RegistryValueKind.String);
             }
         }
 
@@ -556,7 +556,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + SettingKey, "IsDefalutAccessAllow", value, RegistryValueKind.String);
+                Registry.SetValue(Root + SettingKey, "IsDefalutAccessAllow", value.ToString(), RegistryValueKind.String);
             }
         }
 
@@ -568,7 +568,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + SettingKey, "IsAllowRemotePlay", value, RegistryValueKind.String);
+                Registry.SetValue(Root + SettingKey, "IsAllowRemotePlay", value.ToString(), RegistryValueKind.String);
             }
 
         }
@@ -581,7 +581,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + SettingKey, "IsAskPopupChecked", value, RegistryValueKind.String);
+                Registry.SetValue(Root + SettingKey, "IsAskPopupChecked", value.ToString(), RegistryValueKind.String);
             }
         }
         /// <summary>
@@ -612,7 +612,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + SettingKey, "IsShareMyContents", value, RegistryValueKind.String);
+                Registry.SetValue(Root + SettingKey, "IsShareMyContents", value.ToString(), RegistryValueKind.String);
                 
             }
         }
@@ -625,7 +625,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + SettingKey, "IsFirstAllShareExecution", value, RegistryValueKind.String);
+                Registry.SetValue(Root + SettingKey, "IsFirstAllShareExecution", value.ToString(), RegistryValueKind.String);
             }
         }
 
@@ -637,7 +637,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + SettingKey, "IsContentsMode", value, RegistryValueKind.String);
+                Registry.SetValue(Root + SettingKey, "IsContentsMode", value.ToString(), RegistryValueKind.String);
             }
         }
 
@@ -698,7 +698,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + SettingKey, "IsCheckedMoveToSelectedPlayer", value, RegistryValueKind.String);
+                Registry.SetValue(Root + SettingKey, "IsCheckedMoveToSelectedPlayer", value.ToString(), RegistryValueKind.String);
             }
         }
         public static string LastSelectedPath
@@ -841,7 +841,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + SettingKey, "IsMiniPlayerMode", value, RegistryValueKind.String);
+                Registry.SetValue(Root + SettingKey, "IsMiniPlayerMode", value.ToString(), RegistryValueKind.String);
             }
         }
         public static string DMR_UDN
@@ -875,7 +875,7 @@ namespace Common.Util
             }
             set
             {
-                Registry.SetValue(Root + DBKey, "IsRegInfo", value, RegistryValueKind.String);
+                Registry.SetValue(Root + DBKey, "IsRegInfo", value.ToString(), RegistryValueKind.String);
             }
         }
         public static string AggregationDBName

@@ -77,7 +77,7 @@ namespace AllShareContents.View
 
             ui_ucContentsList.ui_ucMediaList.AddContentsEvent += new MediaList.AddContentsDele(ui_ucMediaList_AddContentsEvent);
             // The popup always starts on the main list with no playlist.
-            ui_ucContentsList.ui_ucMediaList.ResetListView(EContentsListType.MAIN_LIST, EPlayListType.NONE);
+            ui_ucContentsList.ui_ucMediaList.ResetListView(EContentsListType.MainVideo, EPlayListType.DeviceLibrary);
 
             // Switches every sub-control out of contents-manager mode so that the popup behaves as
             // a picker only.
@@ -221,8 +221,8 @@ namespace AllShareContents.View
         {
             // Select-all is ignored on the transfer and backup lists. The list type is read from
             // the main view model's shared MediaListVM.
-            if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.TRANSFER_LIST
-                && ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.BACKUP_LIST
+            if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.Transfer
+                && ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.Backup
                 )
                 ui_ucContentsList.ui_ucMediaList.SelectAll(true);
         }

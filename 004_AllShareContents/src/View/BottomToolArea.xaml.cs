@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
+using AllShareContents.ViewModel;
 using AllShareContents.ViewModel.Popup;
 using AllShareCore.Commands;
 using Common.Resources;
@@ -50,7 +51,7 @@ namespace AllShareContents.View
             else
             {
                 ModalWindowFrame win = new ModalWindowFrame(
-                    POPUPTYPE.OK,
+                    POPUPTYPE.DEFAULT_POPUP,
                     Res.ASH_Popup_Notice,
                     String.Format(Res.ASH_Popup_NotSelectedFile_toSave),
                     POPUPOPTION.NONE,
@@ -153,7 +154,7 @@ namespace AllShareContents.View
                 }
 
                 ModalWindowFrame win = new ModalWindowFrame(
-                                    POPUPTYPE.OK,
+                                    POPUPTYPE.DEFAULT_POPUP,
                                     Res.ASH_Popup_Notice,
                                     strMessage,
                                      POPUPOPTION.NONE,

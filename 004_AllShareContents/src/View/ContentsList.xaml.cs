@@ -218,7 +218,7 @@ namespace AllShareContents.View
                 control.AddFolderEvent += new ControlFolderSharing.SelectFolderDelegate(controlFolder_AddFolderEvent);
                 // The popup is kept in a field, so the Confirm and No handlers can close it and
                 // clear it.
-                popup = new ModalWindowFrame(POPUPTYPE.SHARFOLDERSETTING, sharevm, pop);             
+                popup = new ModalWindowFrame(POPUPTYPE.SHARING_FOLDER_SETTING, sharevm, pop);             
                 popup.ShowDialog();
             }
         }
@@ -251,9 +251,9 @@ namespace AllShareContents.View
                     {
                         switch (cur)
                         {
-                            case EContentsListType.MY_PC:
-                            case EContentsListType.SHARE_PC:
-                            case EContentsListType.SHARE_FOLDER_FILELIST:
+                            case EContentsListType.MainVideo:
+                            case EContentsListType.MainPhoto:
+                            case EContentsListType.MainAudio:
                                 ContentsMainModel.Instance.CMD_LoadMainLiraryContents(cur);
                                 break;
                         }
@@ -486,9 +486,9 @@ namespace AllShareContents.View
                     EContentsListType eType = (EContentsListType)value[1];
                     switch (eType)
                     {
-                        case EContentsListType.MY_PC:
-                        case EContentsListType.SHARE_PC:
-                        case EContentsListType.SHARE_FOLDER_FILELIST:                        
+                        case EContentsListType.MainVideo:
+                        case EContentsListType.MainPhoto:
+                        case EContentsListType.MainAudio:
                             if (parameter == null)
                             {
                                 retValue = Visibility.Visible;
@@ -496,7 +496,7 @@ namespace AllShareContents.View
                             break;
                     }                    
 
-                    if (eType == EContentsListType.FOLDER_FILELIST
+                    if (eType == EContentsListType.InMyPCShareShareFolder
                         && parameter != null)
                     {
                         retValue = (Visibility)value[2];
@@ -548,7 +548,7 @@ namespace AllShareContents.View
 
                 switch (eType)
                 {
-                    case EContentsListType.SEARCH_PAGE:
+                    case EContentsListType.InMyPCShareShareFolder:
                         {
                             if (!(bool)value[3])
                             {
@@ -606,13 +606,12 @@ namespace AllShareContents.View
                 string retValue = "";
                 switch (currnetListType)
                 {
-                    case EContentsListType.MY_PC:
-                    case EContentsListType.SHARE_PC:
-                    case EContentsListType.SHARE_FOLDER_FILELIST:
+                    case EContentsListType.MainVideo:
+                    case EContentsListType.MainPhoto:
+                    case EContentsListType.MainAudio:
                         retValue = string.Format(Res.ASH_Content_NoLibraryContents, Res.ASH_Content_LibrarySetting);
                         break;
-                    case EContentsListType.SEARCH_PAGE:
-                    case EContentsListType.FOLDER_FILELIST:
+                    case EContentsListType.InMyPCShareShareFolder:
                         retValue = string.Format(Res.ASH_Content_NoLibraryContents, Res.ASH_Common_ShareFolderSetting);
                         break;
                 }
@@ -664,12 +663,12 @@ namespace AllShareContents.View
                     EContentsListType eType = (EContentsListType)value[1];
                     switch (eType)
                     {
-                        case EContentsListType.MY_PC:
-                        case EContentsListType.SHARE_PC:
-                        case EContentsListType.SHARE_FOLDER_FILELIST:
+                        case EContentsListType.MainVideo:
+                        case EContentsListType.MainPhoto:
+                        case EContentsListType.MainAudio:
                             retValue = new GridLength(23);
                             break;
-                        case EContentsListType.FOLDER_FILELIST:
+                        case EContentsListType.InMyPCShareShareFolder:
                             retValue = new GridLength(1, GridUnitType.Star);
                             break;
                     }

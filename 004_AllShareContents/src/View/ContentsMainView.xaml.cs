@@ -7,9 +7,6 @@ using AllShareContents.ViewModel;
 using UI.Controls;
 using System.Windows.Media.Animation;
 using UI.ViewUtil;
-using UI.Folders;
-using UI.ViewUtil.Command;
-using UI.Library;
 
 namespace AllShareContents.View
 {

@@ -9,7 +9,7 @@ using AllShareContents.ViewModel.ContentsListViewModels;
 namespace AllShareContents.View
 {
   /// <summary>
-  /// Orders media so the list's own media type comes first, then the others, then playlists, then
+  /// Orders media so the list's own media type comes first, then the others, then
   /// by title and size.
   /// </summary>
   public class CustomSort : System.Collections.IComparer
@@ -34,126 +34,102 @@ namespace AllShareContents.View
         MediaElementViewModel targetViewModel = (MediaElementViewModel)y;
 
         // MediaType SortIndex
-        if (this.type == MediaType.Image)
+        if (this.type == MediaType.IMAGE)
         {
-          // Image lists rank image 1, video 2, audio 3, playlist 4.
+          // Image lists rank image 1, video 2, audio 3.
           switch (sourceViewModel.MediaElementType)
           {
-            case MediaType.Image:
+            case MediaType.IMAGE:
               this.sourceSortIndex = 1;
               break;
 
-            case MediaType.Video:
+            case MediaType.VIDEO:
               this.sourceSortIndex = 2;
               break;
 
-            case MediaType.Audio:
+            case MediaType.AUDIO:
               this.sourceSortIndex = 3;
-              break;
-
-            case MediaType.PlayList:
-              this.sourceSortIndex = 4;
               break;
           }
 
           switch (targetViewModel.MediaElementType)
           {
-            case MediaType.Image:
+            case MediaType.IMAGE:
               this.targetSortIndex = 1;
               break;
 
-            case MediaType.Video:
+            case MediaType.VIDEO:
               this.targetSortIndex = 2;
               break;
 
-            case MediaType.Audio:
+            case MediaType.AUDIO:
               this.targetSortIndex = 3;
-              break;
-
-            case MediaType.PlayList:
-              this.targetSortIndex = 4;
               break;
           }
         }
-        else if (this.type == MediaType.Audio)
+        else if (this.type == MediaType.AUDIO)
         {
-          // Audio lists rank audio 1, image 2, video 3, playlist 4.
+          // Audio lists rank audio 1, image 2, video 3.
           switch (sourceViewModel.MediaElementType)
           {
-            case MediaType.Image:
+            case MediaType.IMAGE:
               this.sourceSortIndex = 2;
               break;
 
-            case MediaType.Video:
+            case MediaType.VIDEO:
               this.sourceSortIndex = 3;
               break;
 
-            case MediaType.Audio:
+            case MediaType.AUDIO:
               this.sourceSortIndex = 1;
-              break;
-
-            case MediaType.PlayList:
-              this.sourceSortIndex = 4;
               break;
           }
 
           switch (targetViewModel.MediaElementType)
           {
-            case MediaType.Image:
+            case MediaType.IMAGE:
               this.targetSortIndex = 2;
               break;
 
-            case MediaType.Video:
+            case MediaType.VIDEO:
               this.targetSortIndex = 3;
               break;
 
-            case MediaType.Audio:
+            case MediaType.AUDIO:
               this.targetSortIndex = 1;
-              break;
-
-            case MediaType.PlayList:
-              this.targetSortIndex = 4;
               break;
           }
         }
-        else if (this.type == MediaType.Video)
+        else if (this.type == MediaType.VIDEO)
         {
-          // Video lists rank video 1, audio 2, image 3, playlist 4.
+          // Video lists rank video 1, audio 2, image 3.
           switch (sourceViewModel.MediaElementType)
           {
-            case MediaType.Image:
+            case MediaType.IMAGE:
               this.sourceSortIndex = 3;
               break;
 
-            case MediaType.Video:
+            case MediaType.VIDEO:
               this.sourceSortIndex = 1;
               break;
 
-            case MediaType.Audio:
+            case MediaType.AUDIO:
               this.sourceSortIndex = 2;
-              break;
-
-            case MediaType.PlayList:
-              this.sourceSortIndex = 4;
               break;
           }
 
           switch (targetViewModel.MediaElementType)
           {
-            case MediaType.Image:
+            case MediaType.IMAGE:
               this.targetSortIndex = 3;
               break;
 
-            case MediaType.Video:
+            case MediaType.VIDEO:
               this.targetSortIndex = 1;
               break;
 
-            case MediaType.Audio:
+            case MediaType.AUDIO:
               this.targetSortIndex = 2;
-              break;
-
-            case MediaType.PlayList:
-              this.targetSortIndex = 4;
               break;
           }
         }

@@ -12,7 +12,6 @@ using System.Windows.Threading;
 using AllShareContents.ViewModel;
 using AllShareContents.ViewModel.Library;
 using AllShareCore.Commands;
-using AllShareCore.Manager.Contents;
 using AllShareCore.Models;
 using AllShareCore.Models.Transfer;
 using AllShareSetting.SettingViewModels;
@@ -21,8 +20,6 @@ using Common.Resources;
 using UI;
 using UI.Controls;
 using UI.Dialogs;
-using UI.ViewUploadContents;
-using UI.Utill;
 using UI.ViewUtil;
 
 namespace AllShareContents.View
@@ -361,7 +358,7 @@ namespace AllShareContents.View
             if (deviceVM != null)
             {
                 DeviceInfoPopupViewModel popup = new DeviceInfoPopupViewModel(deviceVM.GetModel.DeviceDetail);
-                ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.ASHDEVICEINFO, popup, new DeviceInfoPopup(), Res.ASH_Popup_DeviceInfo);
+                ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.DEVICE_INFO_POPUP, popup, new DeviceInfoPopup(), Res.ASH_Popup_DeviceInfo);
                 frame.ShowDialog();
             }
         }
@@ -440,7 +437,7 @@ namespace AllShareContents.View
                             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(delegate()
                             {
 
-                                ModalWindowFrame informFrame = new ModalWindowFrame(UI.ViewUtil.POPUPTYPE.NOTICEDEVICESEND,
+                                ModalWindowFrame informFrame = new ModalWindowFrame(UI.ViewUtil.POPUPTYPE.DEFAULT_POPUP,
                                        Common.Resources.Res.ASH_Popup_Notice,
                                        Common.Resources.Res.ASH_Popup_UploadFailed_NotSupport,
                                        UI.ViewUtil.POPUPOPTION.NONE,
@@ -464,7 +461,7 @@ namespace AllShareContents.View
                         {
                             ContentsMainModel.Instance.TransferList.AddTransferItem(new UploadElementModel(
                                                                                         mediaElement,
-                                                                                        ETransferType.UPLOAD,
+                                                                                        ETransferType.FileTransfer,
                                                                                         mediaElement.FileLocation,
                                                                                         dmsModel.FriendlyName, dmsModel.DeviceUDN));
                         }

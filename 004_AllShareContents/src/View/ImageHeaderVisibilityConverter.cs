@@ -31,7 +31,7 @@ namespace AllShareContents.View
                 }
                 else
                 {
-                    if ((bool)value[1] == false && (EContentsListType)value[2] == EContentsListType.Folder)
+                    if ((bool)value[1] == false && (EContentsListType)value[2] == EContentsListType.InDeviceList)
                     {
                         return Visibility.Collapsed;
                     }

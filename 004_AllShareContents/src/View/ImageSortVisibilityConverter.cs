@@ -32,9 +32,9 @@ namespace AllShareContents.View
                 else
                 {
                     if ((bool)value[0] && (
-                        (EContentsListType)value[1] == EContentsListType.Album ||
-                        (EContentsListType)value[1] == EContentsListType.Artist ||
-                        (EContentsListType)value[1] == EContentsListType.Genre))
+                        (EContentsListType)value[1] == EContentsListType.MainAudio ||
+                        (EContentsListType)value[1] == EContentsListType.MainAudio ||
+                        (EContentsListType)value[1] == EContentsListType.MainAudio))
                     {
                         return Visibility.Visible;
                     }

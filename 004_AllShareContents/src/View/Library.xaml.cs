@@ -5,10 +5,8 @@ using Common.Resources;
 
 using AllShareCore.Models;
 using AllShareCore.Models.Event;
-using AllShareCore.Util.Log;
 
 using UI.ViewUtil;
-using UIControl.AngleViewControl;
 
 using AllShareContents.ViewModel.ContentsListViewModels;
 using AllShareContents.ViewModel.Library;

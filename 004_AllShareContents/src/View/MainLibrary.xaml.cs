@@ -3,9 +3,6 @@ using System.Windows.Controls;
 
 using AllShareContents.ViewModel.Popup.MainLibraryDMS;
 
-using AllShareMedia;
-using AllShareMedia.View;
-using AllShareMedia.ViewModel;
 
 namespace AllShareContents.View
 {

@@ -13,9 +13,7 @@ using AllShareCore.Models;
 using AllShareContents.ViewModel;
 using AllShareContents.ViewModel.ContentsListViewModels;
 using AllShareContents.ViewModel.Popup;
-using AllShareContents.View.Content;
 using AllShareContents.View.Popup;
-using AllShareUI;
 using Common.Util;
 using UI.ViewUtil;
 using UI.Controls;
@@ -41,8 +39,8 @@ namespace AllShareContents.View
         {
             // Reordering by drop is allowed only when the current list is RecentList showing
             // MyPlaylist; any other list ignores drops on items.
-            if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.RecentList
-                || ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetPlayListType != EPlayListType.MyPlaylist)
+            if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType != EContentsListType.InPlayList
+                || ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetPlayListType != EPlayListType.UserAdded)
             {
                 return;
             }
@@ -143,7 +141,7 @@ namespace AllShareContents.View
         {
             DragDropNoticePopup popup = new DragDropNoticePopup();
 
-            ModalWindowFrame dragDropNoticePopup = new ModalWindowFrame(POPUPTYPE.DRAGDROPFILELIST, popup);
+            ModalWindowFrame dragDropNoticePopup = new ModalWindowFrame(POPUPTYPE.ADDFILE_NOTICE, popup);
             dragDropNoticePopup.ShowDialog();
 
             if (dragDropNoticePopup.ReturnPopupResult == MessageBoxResult.OK)   // Apply 버튼을 클릭한 경우
@@ -240,7 +238,7 @@ namespace AllShareContents.View
                         SetScroll();
                     }
                     ResetSort(ui_lvContentsList);
-                    if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.AllMovieByTitle)
+                    if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.MainVideo)
                     {
                         // In the second depth of AllMovieByTitle with no remembered header sort,
                         // Title ascending becomes the shown and remembered sort.
@@ -340,7 +338,7 @@ namespace AllShareContents.View
             if (SelectedValue == null || !(SelectedValue is MediaElementViewModel))
                 return;
 
-            if (MiniPlayerVM != null && MiniPlayerVM.PlayState == PlayerState.DESTROY)
+            if (MiniPlayerVM != null && MiniPlayerVM.PlayState == PlayerState.EJECTED)
                 return;
             MediaElementViewModel mediaElementVM = SelectedValue as MediaElementViewModel;
 
@@ -348,7 +346,7 @@ namespace AllShareContents.View
             // disconnected media only shows a notice.
             if (mediaElementVM.IsSharedMedia == false)
             {
-                ModalWindowFrame mmVC = new ModalWindowFrame(POPUPTYPE.DEFAULT, Res.ASH_Popup_Notice, Res.ASH_Popup_NoShareContents,
+                ModalWindowFrame mmVC = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_Notice, Res.ASH_Popup_NoShareContents,
                     POPUPOPTION.OK, new DefaultPopupContent());
                 mmVC.ShowDialog();
                 ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CMD_RemoveMediaElement.Execute(SelectedValue);
@@ -356,14 +354,14 @@ namespace AllShareContents.View
             }
             else if (mediaElementVM.IsPlayable == false)
             {
-                ModalWindowFrame mmVC = new ModalWindowFrame(POPUPTYPE.DEFAULT, Res.ASH_Popup_Notice, Res.ASH_Popup_CannotPlayUnknownFormat,
+                ModalWindowFrame mmVC = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_Notice, Res.ASH_Popup_CannotPlayUnknownFormat,
                     POPUPOPTION.OK, new DefaultPopupContent());
                 mmVC.ShowDialog();
                 return;
             }
             else if (mediaElementVM.IsConnected == false)
             {
-                ModalWindowFrame mmVC = new ModalWindowFrame(POPUPTYPE.DEFAULT, Res.ASH_Popup_Notice, Res.ASH_Popup_PlayFailed_CannotDownloadMedia
+                ModalWindowFrame mmVC = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_Notice, Res.ASH_Popup_PlayFailed_CannotDownloadMedia
                     + "\n" + Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS,
                     POPUPOPTION.OK, new DefaultPopupContent());
                 mmVC.ShowDialog();
@@ -388,7 +386,7 @@ namespace AllShareContents.View
 
                 MiniPlayerVM = new MiniPlayerPopupViewModel();
 
-                miniPlayerPopup = new ModalWindowFrame(POPUPTYPE.DEFAULTBUTTONLESS, MiniPlayerVM, new MiniPlayer(), Res.ASH_Content_Preview, leftPosition, topPosition, isFirst);
+                miniPlayerPopup = new ModalWindowFrame(POPUPTYPE.MINI_PLAYER, MiniPlayerVM, new MiniPlayer(), Res.ASH_Content_Preview, leftPosition, topPosition, isFirst);
                 miniPlayerPopup.closeBtnClicked += MiniPlayerVM.OnPlayerClosed;
                 MiniPlayerVM.SetPlayerWindow(miniPlayerPopup);
 
@@ -431,7 +429,7 @@ namespace AllShareContents.View
             if (SelectedValue == null || !(SelectedValue is MediaElementViewModel))
                 return;
 
-            if (MiniPlayerVM != null && MiniPlayerVM.PlayState == PlayerState.DESTROY)
+            if (MiniPlayerVM != null && MiniPlayerVM.PlayState == PlayerState.EJECTED)
                 return;
             MediaElementViewModel mediaElementVM = SelectedValue as MediaElementViewModel;
 
@@ -439,7 +437,7 @@ namespace AllShareContents.View
             // the window forward and resumes it if paused. Errors from a closed window are
             // ignored.
             if (MiniPlayerVM != null && MiniPlayerVM.CurrentMedia != null && MiniPlayerVM.CurrentMedia.ObjectID == mediaElementVM.ObjectID
-                && MiniPlayerVM.PlayState != PlayerState.ERROR && MiniPlayerVM.PlayState != PlayerState.COMPLETED)
+                && MiniPlayerVM.PlayState != PlayerState.STOPPED)
             {
                 try
                 {
@@ -454,7 +452,7 @@ namespace AllShareContents.View
 
             if (mediaElementVM.IsSharedMedia == false)
             {
-                ModalWindowFrame mmVC = new ModalWindowFrame(POPUPTYPE.DEFAULT, Res.ASH_Popup_Notice, Res.ASH_Popup_NoShareContents,
+                ModalWindowFrame mmVC = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_Notice, Res.ASH_Popup_NoShareContents,
                     POPUPOPTION.OK, new DefaultPopupContent());
                 mmVC.ShowDialog();
                 ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CMD_RemoveMediaElement.Execute(SelectedValue);
@@ -462,14 +460,14 @@ namespace AllShareContents.View
             }
             else if (mediaElementVM.IsPlayable == false)
             {
-                ModalWindowFrame mmVC = new ModalWindowFrame(POPUPTYPE.DEFAULT, Res.ASH_Popup_Notice, Res.ASH_Popup_CannotPlayUnknownFormat,
+                ModalWindowFrame mmVC = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_Notice, Res.ASH_Popup_CannotPlayUnknownFormat,
                     POPUPOPTION.OK, new DefaultPopupContent());
                 mmVC.ShowDialog();
                 return;
             }
             else if (mediaElementVM.IsConnected == false)
             {
-                ModalWindowFrame mmVC = new ModalWindowFrame(POPUPTYPE.DEFAULT, Res.ASH_Popup_Notice, Res.ASH_Popup_PlayFailed_CannotDownloadMedia
+                ModalWindowFrame mmVC = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_Notice, Res.ASH_Popup_PlayFailed_CannotDownloadMedia
                     + "\n" + Res.ASH_Popup_RemotePlayFailed_CHECK_NETWORT_STATUS,
                     POPUPOPTION.OK, new DefaultPopupContent());
                 mmVC.ShowDialog();
@@ -480,7 +478,7 @@ namespace AllShareContents.View
             // otherwise current playback is stopped unless it has already completed.
             if ((bool)Application.Current.MainWindow.GetValue(DependencyProperties.IsRunPlayerWindowProperty) == false)
                 OpenLocalPlayer();
-            else if(MiniPlayerVM.PlayState != PlayerState.COMPLETED)
+            else if(MiniPlayerVM.PlayState != PlayerState.STOPPED)
                 MiniPlayerVM.COMMAND_MiniPlayerStop();
 
             if (ui_lvDetailList.Items.Count > 0)
@@ -584,14 +582,10 @@ namespace AllShareContents.View
                     return;
                 }
                 EContentsListType type = ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType;
-                // MyPlaylist and TV lists never have a saved layout; both the save and the restore
-                // handlers skip them.
-                if (type == EContentsListType.MyPlaylist || type == EContentsListType.TV)
-                    return;
                 // Folder-like lists and RecentList store one layout per ID shown in
                 // ui_textBlockCurrentID; every other list type shares the single "Default" entry.
                 string id = "Default";
-                if (type == EContentsListType.MyContentsFolder || type == EContentsListType.SharedFolder || type == EContentsListType.RecentList)
+                if (type == EContentsListType.InMyPCShareShareFolder || type == EContentsListType.InPlayList)
                     id = ui_textBlockCurrentID.Text;
                 // Only an existing entry is updated; this handler never creates a new history key,
                 // and if SetContentsListView fails, the entry becomes null.
@@ -631,7 +625,7 @@ namespace AllShareContents.View
                 }
                 SetSortData(currentListView);
                 EContentsListType type = ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType;
-                if (type == EContentsListType.SharedFolder)
+                if (type == EContentsListType.InMyPCShareShareFolder)
                 {
                     if (!ui_toggleButtonCurrentDepth1.IsChecked.Value)
                     {
@@ -639,7 +633,7 @@ namespace AllShareContents.View
                     }
                     // SharedFolder is always saved as a first-depth ALLMEDIA layout, whatever the
                     // depth toggle shows.
-                    currentListView.Set(ui_toggleButtonCurrentListMode.IsChecked.Value, true, EGroupHeader.ALLMEDIA);
+                    currentListView.Set(ui_toggleButtonCurrentListMode.IsChecked.Value, true, EGroupHeader.All);
                 }
                 else
                 {
@@ -673,14 +667,12 @@ namespace AllShareContents.View
                 if (ContentsMainModel.Instance.IsContentsMode != IsContentsManager)
                     return;
                 EContentsListType type = ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType;
-                if (type == EContentsListType.MyPlaylist || type == EContentsListType.TV)
-                    return;
-                if (type == EContentsListType.RecentList)
+                if (type == EContentsListType.InPlayList)
                 {
                     ((ListCollectionView)CollectionViewSource.GetDefaultView(ui_lvContentsList.ItemsSource)).SortDescriptions.Clear();
                 }
                 string id = "Default";
-                if (type == EContentsListType.MyContentsFolder || type == EContentsListType.SharedFolder || type == EContentsListType.RecentList)
+                if (type == EContentsListType.InMyPCShareShareFolder || type == EContentsListType.InPlayList)
                     id = ui_textBlockCurrentID.Text;
                 // A missing type or ID falls back to ResetListView, so a list seen for the first
                 // time gets the default layout for its type and playlist type.
@@ -713,7 +705,7 @@ namespace AllShareContents.View
         {
             return new GridViewColumn { HeaderTemplate = headerTemplate, CellTemplate = cellTemplate, Header = header, HeaderStringFormat = propertyName };
         }
-        public GridViewColumnControl AddGridViewColumn(DataTemplate headerTemplate, AllShareContents.View.Content.CellTemplateType cellTemplate, string header, string propertyName, double Width, double MinWidth, double MaxWidth)
+        public GridViewColumnControl AddGridViewColumn(DataTemplate headerTemplate, CellTemplateType cellTemplate, string header, string propertyName, double Width, double MinWidth, double MaxWidth)
         {
             GridViewColumnControl column = AddGridViewColumn(headerTemplate, cellTemplate, header, propertyName, Width, MinWidth);
             // MaxWidth is applied only when it is non-negative and not below MinWidth; otherwise
@@ -731,37 +723,37 @@ namespace AllShareContents.View
             column.HeaderTemplate = headerTemplate;
             switch (cellTemplate)
             {
-                case AllShareContents.View.Content.CellTemplateType.FileType:
+                case CellTemplateType.FileType:
                     column.CellTemplate = this.Resources["ui_cellTemplateFileType"] as DataTemplate;
                     break;
-                case AllShareContents.View.Content.CellTemplateType.Title:
+                case CellTemplateType.Title:
                     column.CellTemplate = this.Resources["ui_cellTemplateTitle"] as DataTemplate;
                     break;
-                case AllShareContents.View.Content.CellTemplateType.Rating:
+                case CellTemplateType.Rating:
                     column.CellTemplate = this.Resources["ui_cellTemplateFavorite"] as DataTemplate;
                     break;
-                case AllShareContents.View.Content.CellTemplateType.CreatedDate:
+                case CellTemplateType.CreatedDate:
                     column.CellTemplate = this.Resources["ui_cellTemplateCreatedDate"] as DataTemplate;
                     break;
-                case AllShareContents.View.Content.CellTemplateType.Duration:
+                case CellTemplateType.Duration:
                     column.CellTemplate = this.Resources["ui_cellTemplatePlayingTime"] as DataTemplate;
                     break;
                 case CellTemplateType.FileSize:
                     column.CellTemplate = this.Resources["ui_cellTemplateFileSize"] as DataTemplate;
                     break;
-                case AllShareContents.View.Content.CellTemplateType.Selected:
+                case CellTemplateType.Selected:
                     column.CellTemplate = this.Resources["ui_cellTemplateCheck"] as DataTemplate;
                     break;
-                case AllShareContents.View.Content.CellTemplateType.Delete:
+                case CellTemplateType.Delete:
                     column.CellTemplate = this.Resources["ui_cellTemplateDeleteFromList"] as DataTemplate;
                     break;
-                case AllShareContents.View.Content.CellTemplateType.CommonLeft:
+                case CellTemplateType.CommonLeft:
                     column.CellTemplate = SetCellTemplate(propertyName, HorizontalAlignment.Left);
                     break;
-                case AllShareContents.View.Content.CellTemplateType.CommonCenter:
+                case CellTemplateType.CommonCenter:
                     column.CellTemplate = SetCellTemplate(propertyName, HorizontalAlignment.Center);
                     break;
-                case AllShareContents.View.Content.CellTemplateType.CommonRight:
+                case CellTemplateType.CommonRight:
                     column.CellTemplate = SetCellTemplate(propertyName, HorizontalAlignment.Right);
                     break;
 
@@ -775,7 +767,7 @@ namespace AllShareContents.View
 
         }
 
-        public GridViewColumnControl AddGridViewColumn(DataTemplate headerTemplate, AllShareContents.View.Content.CellTemplateType cellTemplate, string header, string propertyName, double Width, double MinWidth, string Tag)
+        public GridViewColumnControl AddGridViewColumn(DataTemplate headerTemplate, CellTemplateType cellTemplate, string header, string propertyName, double Width, double MinWidth, string Tag)
         {
             GridViewColumnControl column = AddGridViewColumn(headerTemplate, cellTemplate, header, propertyName, Width, MinWidth);
             ((GridViewColumnHeader)column.Header).Tag = Tag;

@@ -25,11 +25,11 @@ namespace AllShareContents.View
             {
                 ID = "Default",
                 ImageSize = 124,
-                GroupedHeader = EGroupHeader.None,
+                GroupedHeader = EGroupHeader.All,
                 IsTextMode = false,
                 IsFirstDepth = true,
-                Type = EContentsListType.Device,
-                SortMediaType = MediaType.Unknown,
+                Type = EContentsListType.InDeviceList,
+                SortMediaType = MediaType.UNKNOWN,
                 SortedHeaderBindingPath = "Title",
                 SortDirection = ListSortDirection.Ascending
             };
@@ -78,11 +78,11 @@ namespace AllShareContents.View
             {
                 ID = "Default",
                 ImageSize = 124,
-                GroupedHeader = EGroupHeader.None,
+                GroupedHeader = EGroupHeader.All,
                 IsTextMode = true,
                 IsFirstDepth = true,
-                Type = EContentsListType.DlnaInPlayListContent,
-                SortMediaType = MediaType.Unknown,
+                Type = EContentsListType.InPlayList,
+                SortMediaType = MediaType.UNKNOWN,
                 SortedHeaderBindingPath = "Title",
                 SortDirection = ListSortDirection.Ascending
             };
@@ -115,7 +115,7 @@ namespace AllShareContents.View
             // Most-played lists default to play count, highest first. Recently-played lists
             // default to last-played date, newest first. Both add that column and its menu entry
             // before the location column, so location stays near the end.
-            if (currentPlayType == EPlayListType.MostPlayed)
+            if (currentPlayType == EPlayListType.OftenPlayed)
             {
                 lv.SortedHeaderBindingPath = "PlayCount";
                 lv.SortDirection = ListSortDirection.Descending;
@@ -135,7 +135,7 @@ namespace AllShareContents.View
             lv.Columns.Add(locationColumn);
             // Only custom playlists get the delete column, placed last, after location. Their sort
             // path is set back to "Title", and the ascending default is kept.
-            if (currentPlayType == EPlayListType.CustomPlayList)
+            if (currentPlayType == EPlayListType.UserAdded)
             {
                 lv.SortedHeaderBindingPath = "Title";
                 lv.Columns.Add(exitColumn);
@@ -159,11 +159,11 @@ namespace AllShareContents.View
             {
                 ID = "Default",
                 ImageSize = 124,
-                GroupedHeader = EGroupHeader.None,
+                GroupedHeader = EGroupHeader.All,
                 IsTextMode = true,
                 IsFirstDepth = true,
-                Type = EContentsListType.DlnaAudio,
-                SortMediaType = MediaType.Unknown,
+                Type = EContentsListType.MainAudio,
+                SortMediaType = MediaType.UNKNOWN,
                 SortedHeaderBindingPath = "Title",
                 SortDirection = ListSortDirection.Ascending
             };
@@ -214,11 +214,11 @@ namespace AllShareContents.View
             {
                 ID = "Default",
                 ImageSize = 124,
-                GroupedHeader = EGroupHeader.None,
+                GroupedHeader = EGroupHeader.All,
                 IsTextMode = false,
                 IsFirstDepth = true,
-                Type = EContentsListType.DlnaVideo,
-                SortMediaType = MediaType.Unknown,
+                Type = EContentsListType.MainPhoto,
+                SortMediaType = MediaType.UNKNOWN,
                 SortedHeaderBindingPath = "Title",
                 SortDirection = ListSortDirection.Ascending
             };
@@ -260,11 +260,11 @@ namespace AllShareContents.View
             {
                 ID = "Default",
                 ImageSize = 124,
-                GroupedHeader = EGroupHeader.None,
+                GroupedHeader = EGroupHeader.All,
                 IsTextMode = false,
                 IsFirstDepth = true,
-                Type = EContentsListType.DlnaAV,
-                SortMediaType = MediaType.Unknown,
+                Type = EContentsListType.MainVideo,
+                SortMediaType = MediaType.UNKNOWN,
                 SortedHeaderBindingPath = "Title",
                 SortDirection = ListSortDirection.Ascending
             };
@@ -329,25 +329,25 @@ namespace AllShareContents.View
         /// </summary>
         public void ResetListView(EContentsListType currentType, EPlayListType currentPlayType)
         {
-            // Each list type is paired with its builder. DlnaVideo is built by InitGridViewOfPhoto
-            // and DlnaAV by InitGridViewOfVideo, matching the Type each builder assigns. Unlisted
+            // Each list type is paired with its builder. MainPhoto is built by InitGridViewOfPhoto
+            // and MainVideo by InitGridViewOfVideo, matching the Type each builder assigns. Unlisted
             // types leave the current view in place.
             switch (currentType)
             {
-                case EContentsListType.DlnaAV:
+                case EContentsListType.MainVideo:
                     SetListView(InitGridViewOfVideo());
                     break;
-                case EContentsListType.DlnaVideo:
+                case EContentsListType.MainPhoto:
                     SetListView(InitGridViewOfPhoto());
                     break;
-                case EContentsListType.DlnaAudio:
+                case EContentsListType.MainAudio:
                     SetListView(InitGridViewOfAudio(true));
                     break;
-                case EContentsListType.Device:
-                case EContentsListType.DeviceShortcut:
+                case EContentsListType.InDeviceList:
+                case EContentsListType.InMyPCShareShareFolder:
                     SetListView(InitGridViewOfDeviceList());
                     break;
-                case EContentsListType.DlnaInPlayListContent:
+                case EContentsListType.InPlayList:
                     SetListView(InitGridViewOfInPlayList(currentPlayType));
                     break;
             }
@@ -389,7 +389,7 @@ namespace AllShareContents.View
                     // Other types keep whatever the sort menu already held.
                     if (string.IsNullOrEmpty(currentListView.SortedHeaderBindingPath))
                     {
-                        if (currentListView.Type == EContentsListType.DlnaInPlayListContent)
+                        if (currentListView.Type == EContentsListType.InPlayList)
                         {
                             ui_ctrlSortMenu.SortColumn =  "None";
                         }
@@ -401,9 +401,8 @@ namespace AllShareContents.View
                         // Device, device shortcut and playlist lists can be in either text or
                         // thumbnail mode, so the sort path depends on the toggle. The other list
                         // types always restore through SetSavedSort.
-                        if (currentListView.Type == EContentsListType.Device ||
-                            currentListView.Type == EContentsListType.DeviceShortcut ||
-                            currentListView.Type == EContentsListType.DlnaInPlayListContent)
+                        if (currentListView.Type == EContentsListType.InDeviceList ||
+                            currentListView.Type == EContentsListType.InPlayList)
                         {
                             // Only a checked toggle (text mode) sorts through the grid column
                             // headers. An unchecked or null toggle means thumbnail mode, where

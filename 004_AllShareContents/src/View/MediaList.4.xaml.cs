@@ -8,15 +8,12 @@ using System.Windows.Data;
 using AllShareContents.ViewModel;
 using AllShareCore.Models;
 using AllShareCore.Commands;
-using AllShareUI.Models;
-using AllShareUI.View;
 
 using System.IO;
 using AllShare.Media;
 using System.ComponentModel;
 using AllShareContents.ViewModel.ContentsListViewModels;
 using AllShareCore;
-using AllShareCore.ViewModels;
 using UI.Controls;
 
 namespace AllShareContents.View
@@ -36,18 +33,17 @@ namespace AllShareContents.View
 
                 EContentsListType currentListType = ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType;
                 // 현재 리스트의 타입에 따른 리스트뷰 各 data contents list viemodel에 세팅
-                if (currentListType == EContentsListType.DPSDMP || currentListType == EContentsListType.DMPBrowse) return;
 
                 // Only the Origin, DLNABrowse and DPSPlayList lists keep a separate history entry
                 // for each shown ID. Every other list type shares the single "Default" entry.
                 string CurrentID = "Default";
-                if (currentListType == EContentsListType.Origin
-                    || currentListType == EContentsListType.DLNABrowse
-                    || currentListType == EContentsListType.DPSPlayList)
+                if (currentListType == EContentsListType.InMyPCShareShareFolder
+                    || currentListType == EContentsListType.InDeviceList
+                    || currentListType == EContentsListType.InPlayList)
                 {
                     CurrentID = ui_textBlockCurrentID.Text;
                 }
-                EGroupHeader SelectedGroupType = EGroupHeader.DATE;
+                EGroupHeader SelectedGroupType = EGroupHeader.Day;
                 // ContentsListHistory is keyed first by list type and then by ID. An entry is only
                 // added when the list has no history yet. An existing entry is never replaced
                 // here, so its saved group header keeps being used.
@@ -192,9 +188,9 @@ namespace AllShareContents.View
                 Object LoadData = null;
                 if (ContentsListHistory != null && ContentsListHistory.Count > 0 && ContentsListHistory.Keys.Contains(currentListType))
                 {
-                    if (currentListType != EContentsListType.Origin
-                     && currentListType != EContentsListType.DLNABrowse
-                     && currentListType != EContentsListType.DPSPlayList)
+                    if (currentListType != EContentsListType.InMyPCShareShareFolder
+                     && currentListType != EContentsListType.InDeviceList
+                     && currentListType != EContentsListType.InPlayList)
                     {
                         // This matches the save rule in ui_toggleButtonListReady_Unchecked: only
                         // Origin, DLNABrowse and DPSPlayList use their real ID as the key. Every
@@ -230,7 +226,7 @@ namespace AllShareContents.View
                             // In a DMPSearch list the sort is restored directly on the detail grid
                             // column. The other list types restore it through the sort menu, whose
                             // SortChanged handler then applies the sort.
-                            if (currentListType == EContentsListType.DMPSearch)
+                            if (currentListType == EContentsListType.MainAudio)
                             {
                                 if (!string.IsNullOrEmpty(ListHistory.SortedHeaderBindingPath))
                                 {
@@ -321,7 +317,7 @@ namespace AllShareContents.View
             {
                 ClearSort();
                 lastDirection = ListSortDirection.Ascending;
-                SortMediaType = MediaType.None;
+                SortMediaType = MediaType.UNKNOWN;
             }
 
           
@@ -362,17 +358,17 @@ namespace AllShareContents.View
         /// </summary>
         private void SetMediaTypeSort()
         {
-            if (SortMediaType == MediaType.None)
+            if (SortMediaType == MediaType.UNKNOWN)
             {
-                SortMediaType = MediaType.Image;
+                SortMediaType = MediaType.IMAGE;
             }
-            else if (SortMediaType == MediaType.Video)
+            else if (SortMediaType == MediaType.VIDEO)
             {
-                SortMediaType = MediaType.None;
+                SortMediaType = MediaType.UNKNOWN;
             }
-            else if (SortMediaType == MediaType.Image)
+            else if (SortMediaType == MediaType.IMAGE)
             {
-                SortMediaType = MediaType.Video;
+                SortMediaType = MediaType.VIDEO;
             }
         }
         private void GridViewColumnHeaderClickedHandler(object sender, RoutedEventArgs e)
@@ -430,9 +426,9 @@ namespace AllShareContents.View
                 // grid only while the list-mode toggle is checked.
                 if (SetSavedSort(Column, SortProperty, Direction, MediaType))
                 {
-                    if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.Origin
-                     || ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.DLNABrowse
-                     || ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.DPSPlayList)
+                    if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InMyPCShareShareFolder
+                     || ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InDeviceList
+                     || ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InPlayList)
                     {
                         if (ui_toggleButtonCurrentListMode.IsChecked.Value)
                         {
@@ -456,8 +452,8 @@ namespace AllShareContents.View
                 // A DPSPlayList of playlist type is sorted by the view model, not through the
                 // collection view. "Rating" and "MediaElementType" are mapped to the names that
                 // SortPlayList expects.
-                if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.DPSPlayList
-                 && ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetPlayListType == EPlayListType.Playlist)
+                if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InPlayList
+                 && ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetPlayListType == EPlayListType.UserAdded)
                 {
                     // This is cleared before the playlist is reordered, presumably so that
                     // reordering is not treated as a user change.
@@ -634,8 +630,8 @@ namespace AllShareContents.View
             dataView.SortDescriptions.Add(sdNone);
             // The list type is read from the text block, so the comparison depends on that text
             // matching the enum names exactly.
-            if (ui_textBlockListType.Text == EContentsListType.DLNABrowse.ToString() ||
-                ui_textBlockListType.Text == EContentsListType.Origin.ToString())
+            if (ui_textBlockListType.Text == EContentsListType.InDeviceList.ToString() ||
+                ui_textBlockListType.Text == EContentsListType.InMyPCShareShareFolder.ToString())
             {
                 SortDescription sd = new SortDescription("IsParentFolder", ListSortDirection.Descending);
                 dataView.SortDescriptions.Add(sd);
@@ -664,7 +660,7 @@ namespace AllShareContents.View
             // next type click starts again at Image.
             ClearSort();
             lastDirection = ListSortDirection.Ascending;
-            SortMediaType = MediaType.None;
+            SortMediaType = MediaType.UNKNOWN;
 
             ICollectionView dataView = CollectionViewSource.GetDefaultView(targetList.ItemsSource);
             if (dataView.SortDescriptions.Count > 0)
@@ -740,9 +736,9 @@ namespace AllShareContents.View
                 }
                 else
                 {
-                    if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.Origin
-                     || ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.DLNABrowse
-                     || ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.DPSPlayList)
+                    if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InMyPCShareShareFolder
+                     || ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InDeviceList
+                     || ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InPlayList)
                     {
                         if (!ui_toggleButtonCurrentListMode.IsChecked.Value
                         && ui_lvContentsList.View is GridView)
@@ -885,12 +881,12 @@ namespace AllShareContents.View
                 // its sort headers are refreshed.
                 switch (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType)
                 {
-                    case EContentsListType.DPSSearchWithCP: Item = InitGridViewOfVideo(); break;
-                    case EContentsListType.DPSSearchWithFolder: Item = InitGridViewOfPhoto(); break;
-                    case EContentsListType.DMPSearch: Item = InitGridViewOfAudio(true); break;
-                    case EContentsListType.Origin: Item = InitGridViewOfDeviceList(); break;
-                    case EContentsListType.DLNABrowse: Item = InitGridViewOfDeviceList(); break;
-                    case EContentsListType.DPSPlayList: Item = InitGridViewOfInPlayList(ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetPlayListType); break;
+                    case EContentsListType.MainVideo: Item = InitGridViewOfVideo(); break;
+                    case EContentsListType.MainPhoto: Item = InitGridViewOfPhoto(); break;
+                    case EContentsListType.MainAudio: Item = InitGridViewOfAudio(true); break;
+                    case EContentsListType.InMyPCShareShareFolder: Item = InitGridViewOfDeviceList(); break;
+                    case EContentsListType.InDeviceList: Item = InitGridViewOfDeviceList(); break;
+                    case EContentsListType.InPlayList: Item = InitGridViewOfInPlayList(ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetPlayListType); break;
                 }
                 if (Item != null)
                 {

@@ -1,12 +1,9 @@
-using AllShareCommon;
-using AllShareCommon.Logs;
 using AllShareContents.ViewModel;
 using AllShareContents.ViewModel.ContentsListViewModels;
 using AllShareContents.ViewModel.Library;
 using AllShareContents.ViewModel.Popup;
 using AllShareCore.Commands;
 using AllShareCore.Models;
-using AllShareMediaSDK;
 using AllShareSetting.FileInfoViewModels;
 using AllShareSetting.View.Dialog;
 using System;
@@ -19,11 +16,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using UI.Controls.Media;
 using UI.Dialogs;
-using UI.ViewModels;
-using UI.Windows.Media;
-using UI.Windows.Media.Factories;
 using UI.ViewUtil;
 using System.Collections.ObjectModel;
 
@@ -103,7 +96,7 @@ namespace AllShareContents.View
                     // list-mode toggle unchecked. The casts in the foreach loops rely on this. If
                     // the wrong branch runs, the cast throws and the catch at the end of the
                     // method abandons the rest of the menu update.
-                    if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetGroupHeader != EGroupHeader.NONE &&
+                    if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetGroupHeader != EGroupHeader.All &&
                         ui_toggleButtonCurrentDepth1.IsChecked.Value &&
                         ui_toggleButtonCurrentListMode.IsChecked.Value == false)
                     {
@@ -136,7 +129,7 @@ namespace AllShareContents.View
                                 bHaveMultiplay = bHaveMultiplay || item.CanPlay;
                                 bHaveServer = bHaveServer || item.IsConnected;
                                 bHaveEditable = bHaveEditable || item.IsEditable;
-                                MediaObjectType type = item.MediaElementType;
+                                AllShare.Media.MediaType type = item.MediaElementType;
                             }
                             // This is the same early exit as the group branch. The server flag is
                             // not part of the exit condition.
@@ -227,8 +220,8 @@ namespace AllShareContents.View
                                     // every other list it is both hidden and disabled.
                                     item.Visibility = Visibility.Collapsed;
                                     item.IsEnabled = false;
-                                    if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.PLAYLIST &&
-                                            ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetPlayListType == EPlayListType.NORMAL)
+                                    if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InPlayList &&
+                                            ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetPlayListType == EPlayListType.UserAdded)
                                     {
                                         item.Visibility = Visibility.Visible;
                                         item.IsEnabled = true;
@@ -243,8 +236,8 @@ namespace AllShareContents.View
                                    // Reordering is allowed only inside a normal playlist. Other
                                    // list types have no user-defined order.
                                    item.IsEnabled = false;
-                                    if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.PLAYLIST &&
-                                            ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetPlayListType == EPlayListType.NORMAL)
+                                    if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InPlayList &&
+                                            ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetPlayListType == EPlayListType.UserAdded)
                                     {
                                         item.IsEnabled = true;
 
@@ -337,7 +330,7 @@ namespace AllShareContents.View
                                         // If the current list is itself the only playlist, there
                                         // is no other target, because setMenuItemPlayList skips
                                         // the current playlist.
-                                        if(ContentsMainModel.Instance.CurrnetListType == EContentsListType.PLAYLIST &&
+                                        if(ContentsMainModel.Instance.CurrnetListType == EContentsListType.InPlayList &&
                                             playlist.Count == 1 )
                                         {
                                             IsUseAddToPlay = false;
@@ -458,7 +451,7 @@ namespace AllShareContents.View
             foreach (PlayListItemViewModel item in playList)
             {
                 //If current list type is PlayList, PlayList is not be displayed
-                if (AllShareCore.Models.ContentsMainModel.Instance.CurrnetListType == EContentsListType.PLAYLIST &&
+                if (AllShareCore.Models.ContentsMainModel.Instance.CurrnetListType == EContentsListType.InPlayList &&
                     ((this.DataContext as MediaListViewModel).CurrnetListID == item.PlayListID))
                 {
                     continue;
@@ -811,8 +804,8 @@ namespace AllShareContents.View
                 // types.
                 foreach (ObjectElementViewModel item in ui_lvDetailList.Items)
                 {
-                    if (item.ObjectType != MediaObjectType.MEDIA_TYPE_FOLDER &&
-                        item.ObjectType != MediaObjectType.MEDIA_TYPE_UNKNOWN)
+                    if (item.ObjectType != MediaObjectType.CONTAINER &&
+                        item.ObjectType != MediaObjectType.UNKNOWN)
                     {
                         medialist.Add(item.GetModel());
                     }
@@ -821,7 +814,7 @@ namespace AllShareContents.View
                 }
                 MultiFileInfoViewModel multiFileInfoViewModel = new MultiFileInfoViewModel(medialist);
 
-                modalWindowFrame = new ModalWindowFrame(POPUPTYPE.POPUP_MULTIINFO, multiFileInfoViewModel, new MultiFileInfoPopup());
+                modalWindowFrame = new ModalWindowFrame(POPUPTYPE.MULTI_FILE_INFO, multiFileInfoViewModel, new MultiFileInfoPopup());
                 if (modalWindowFrame == null)
                 {
                     return;
@@ -874,12 +867,12 @@ namespace AllShareContents.View
             if (medialist.Count > 1)
             {
                 MultiFileInfoViewModel multiFileInfoViewModel = new MultiFileInfoViewModel(medialist);
-                modalWindowFrame = new ModalWindowFrame(POPUPTYPE.POPUP_MULTIINFO, multiFileInfoViewModel, new MultiFileInfoPopup());
+                modalWindowFrame = new ModalWindowFrame(POPUPTYPE.MULTI_FILE_INFO, multiFileInfoViewModel, new MultiFileInfoPopup());
             }
             else if (medialist.Count == 1)
             {
                 FileInfoViewModel fileInfoViewModel = new FileInfoViewModel(medialist);
-                modalWindowFrame = new ModalWindowFrame(POPUPTYPE.POPUP_INFO, fileInfoViewModel, new FileInfoPopup());
+                modalWindowFrame = new ModalWindowFrame(POPUPTYPE.FILE_INFO, fileInfoViewModel, new FileInfoPopup());
             }
             if (modalWindowFrame == null)
             {
@@ -933,7 +926,7 @@ namespace AllShareContents.View
                         // The object type is read by reflection because the list can hold
                         // different element view models.
                         MediaObjectType type = (MediaObjectType)ReflectionHelper.GetPropertyValue(tmp, "ObjectType");
-                        if (type == MediaObjectType.MEDIA_TYPE_AUDIO || type == MediaObjectType.MEDIA_TYPE_VIDEO)
+                        if (type == MediaObjectType.MEDIA)
                         {
                             return false;
                         }

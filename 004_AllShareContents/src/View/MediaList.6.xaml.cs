@@ -1,6 +1,5 @@
 using AllShare;
 using AllShare.Media;
-using AllShareContents.Common;
 using AllShareContents.ViewModel;
 using System;
 using System.IO;
@@ -11,9 +10,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 using AllShareContents.ViewModel.ContentsListViewModels;
 using AllShareSetting;
-using ResourceResources = AllShareContents.Resources.ResourceResources;
-using ApplicationContext = AllShareContents.ApplicationContext;
-using AllShareUI.Common;
 using UI.Controls;
 using IOPath = System.IO.Path;
 using IOFile = System.IO.File;

@@ -22,14 +22,11 @@ using AllShare;
 using UI.Dialogs;
 using AllShareCore.Commands;
 using System.Collections.Specialized;
-using ViewModelBase = AllShareCore.ViewModel.ViewModelBase;
 using System.Windows.Threading;
 using UI.Controls;
 using UI.ViewUtil;
 
-using AllShareContents.ViewModel.Media;
 using System.Windows.Controls.Primitives;
-using DragDropCommon;
 
 namespace AllShareContents.View
 {
@@ -116,11 +113,10 @@ namespace AllShareContents.View
                 // GroupHeader_Checked).
                 if (changeValue == false)
                 {
-					if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.MyPC
-						|| ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.MyShare
-						|| ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.DeviceShare)
+					if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InMyPCShareShareFolder
+						|| ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InDeviceList)
 					{
-						if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetGroupHeader != EGroupHeader.None)
+						if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetGroupHeader != EGroupHeader.All)
 						{
 							ContentsMainViewModel.Instance.TopToolAreaVM.SearchText = "";
 						}
@@ -142,10 +138,10 @@ namespace AllShareContents.View
                 }
                 else
                 {
-                    if ((ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.DeviceShareFolder)
-                        || (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.MyPCFolder)
-                        || (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.PlayList
-                            && ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetPlayListType != EPlayListType.LocalPlay))
+                    if ((ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InDeviceList)
+                        || (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InMyPCShareShareFolder)
+                        || (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InPlayList
+                            && ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetPlayListType != EPlayListType.RecentlyPlayed))
                     {
                         // The image sort is reset in folder and non-local playlist views only when
                         // no grid column header has been clicked.
@@ -212,7 +208,6 @@ namespace AllShareContents.View
         #endregion
 
         #region Event Handler
-        internal delegate void AddContentsDele();
 
         /// <summary>
         /// Keeps iFileCount as the number of MediaElementViewModel entries in the list, ignoring
@@ -495,7 +490,7 @@ namespace AllShareContents.View
 					{
 						switch (viewModel.ObjectType)
 						{
-							case MediaObjectType.Container:
+							case MediaObjectType.CONTAINER:
 								ContainerElementViewModel containersVM = senderItem.DataContext as ContainerElementViewModel;
 								if (containersVM != null)
 								{
@@ -503,7 +498,7 @@ namespace AllShareContents.View
 								}
 								break;
 
-							case MediaObjectType.Item:
+							case MediaObjectType.MEDIA:
 
 								// Outside the contents manager, only data contexts whose type name
 								// contains "group" open here. Every other item goes to
@@ -520,7 +515,7 @@ namespace AllShareContents.View
 										{
 											if (!(senderItem.Content is MediaElementModel))
 											{
-												if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetGroupHeader != EGroupHeader.None)
+												if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetGroupHeader != EGroupHeader.All)
 												{
 													if (senderItem.DataContext is GroupElementViewModel)
 													{
@@ -556,7 +551,7 @@ namespace AllShareContents.View
 								{
 									if (!(senderItem.Content is MediaElementModel))
 									{
-										if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetGroupHeader != EGroupHeader.None)
+										if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetGroupHeader != EGroupHeader.All)
 										{
 											if (senderItem.DataContext is GroupElementViewModel)
 											{
@@ -592,7 +587,7 @@ namespace AllShareContents.View
             MediaListViewModel mediaListVM = this.DataContext as MediaListViewModel;
             if (mediaListVM != null)
             {
-                if (mediaListVM.CurrnetListType == EContentsListType.MyPCFolder)
+                if (mediaListVM.CurrnetListType == EContentsListType.InMyPCShareShareFolder)
                 {
                     if (ContentsMainModel.Instance.IsContentsMode)
                     {
@@ -604,7 +599,7 @@ namespace AllShareContents.View
                     }
 
                 }
-                else if (mediaListVM.CurrnetListType == EContentsListType.DeviceShareFolder)
+                else if (mediaListVM.CurrnetListType == EContentsListType.InDeviceList)
                 {
                     if (ContentsMainModel.Instance.IsContentsMode)
                     {
@@ -625,7 +620,7 @@ namespace AllShareContents.View
                         // match is found.
                         if (containerVM.IsParentContainer)       //상위폴더로 갔을때
                         {
-                            if (mediaListVM.CurrnetListType == EContentsListType.MyPCFolder)
+                            if (mediaListVM.CurrnetListType == EContentsListType.InMyPCShareShareFolder)
                             {
 
 
@@ -637,7 +632,7 @@ namespace AllShareContents.View
                                     }
                                 }
                             }
-                            else if (mediaListVM.CurrnetListType == EContentsListType.DeviceShareFolder)
+                            else if (mediaListVM.CurrnetListType == EContentsListType.InDeviceList)
                             {
                                 foreach (AllShareContents.ViewModel.Library.DeviceElementViewModel folderElementViewModel in tvTreeView.Items)
                                 {
@@ -816,7 +811,7 @@ namespace AllShareContents.View
 
                     if (searchBox != null)
                     {
-                        if (mediaListVM.CurrnetGroupHeader != EGroupHeader.None)
+                        if (mediaListVM.CurrnetGroupHeader != EGroupHeader.All)
                         {
                             searchBox.IsEnabled = false;
                         }

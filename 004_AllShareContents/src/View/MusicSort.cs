@@ -1,4 +1,3 @@
-using AllShareContents.Model.ContentClasses;
 using AllShareContents.ViewModel.ContentsListViewModels;
 using System;
 using System.Collections;

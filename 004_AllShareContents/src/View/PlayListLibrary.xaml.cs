@@ -11,15 +11,10 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Runtime.CompilerServices;
 using UI.Controls;
-using UI.Animation;
 using UI.ViewUtil;
-using AllShareCore.DA;
 using AllShareCore.Commands;
 using AllShareCore.Models;
-using AllShareCore.Utility.Logger;
-using AllShareMedia;
 using Common.Util;
-using AllShareCore.Define;
 using System.Windows.Media.Animation;
 using System.Collections.ObjectModel;
 
@@ -199,7 +194,7 @@ namespace AllShareContents.View
         private void PlayList_Loaded(object sender, RoutedEventArgs e)
         {
             this.Loaded -= PlayList_Loaded;
-            ui_listBoxPlayList.Items.CollectionChanged += new NotifyCollectionChangedEventHandler(ui_listBoxPlayList_CollectionChanged);
+            ((INotifyCollectionChanged)ui_listBoxPlayList.Items).CollectionChanged += new NotifyCollectionChangedEventHandler(ui_listBoxPlayList_CollectionChanged);
             
             // The ScrollViewer lives in the ListBox template, so it can only be found once the
             // template is applied, which is why this runs on Loaded rather than in the
@@ -237,7 +232,7 @@ namespace AllShareContents.View
             this.Unloaded -= PlayList_Unloaded;
             // Removing a new delegate instance works because delegates with the same target and
             // method compare equal.
-            ui_listBoxPlayList.Items.CollectionChanged -= new NotifyCollectionChangedEventHandler(ui_listBoxPlayList_CollectionChanged);
+            ((INotifyCollectionChanged)ui_listBoxPlayList.Items).CollectionChanged -= new NotifyCollectionChangedEventHandler(ui_listBoxPlayList_CollectionChanged);
             ScrollViewer sv = Helper.FindChild(this.ui_listBoxPlayList, typeof(ScrollViewer)) as ScrollViewer;
 
             if (sv != null)

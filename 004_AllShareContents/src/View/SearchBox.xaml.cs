@@ -272,12 +272,12 @@ namespace AllShareContents.View
             List<SearchItem> group_AlbumList = new List<SearchItem>();
             group_AlbumList.Add(searchItem_all);
 
-            SearchItemDic.Add(EContentsListType.MOVIE_LIST, photo_videoList);
-            SearchItemDic.Add(EContentsListType.MUSIC_LIST, musicList);
-            SearchItemDic.Add(EContentsListType.PHOTO_LIST, group_PhotoList);
-            SearchItemDic.Add(EContentsListType.GROUP_VIDEO_LIST, group_AlbumList);
-            SearchItemDic.Add(EContentsListType.GROUP_PHOTO_LIST, group_AlbumList);
-            SearchItemDic.Add(EContentsListType.GROUP_MUSIC_LIST, group_AlbumList);
+            SearchItemDic.Add(EContentsListType.MainVideo, photo_videoList);
+            SearchItemDic.Add(EContentsListType.MainAudio, musicList);
+            SearchItemDic.Add(EContentsListType.MainPhoto, group_PhotoList);
+            SearchItemDic.Add(EContentsListType.MainVideo, group_AlbumList);
+            SearchItemDic.Add(EContentsListType.MainPhoto, group_AlbumList);
+            SearchItemDic.Add(EContentsListType.MainAudio, group_AlbumList);
         }
 
         /// <summary>
@@ -295,7 +295,7 @@ namespace AllShareContents.View
             (dobj as SearchBox).SearchText = "";
 
             // 일반 리스트
-            if (currentListType == EContentsListType.MUSIC_LIST || currentListType == EContentsListType.PHOTO_LIST || currentListType == EContentsListType.MOVIE_LIST)
+            if (currentListType == EContentsListType.MainAudio || currentListType == EContentsListType.MainPhoto || currentListType == EContentsListType.MainVideo)
             {
                 foreach (SearchItem item in SearchItemDic[currentListType])
                 {
@@ -305,7 +305,7 @@ namespace AllShareContents.View
                 // SearchCondition.
                 comboBox.SelectedIndex = 0;
             }
-            else if(currentListType == EContentsListType.DEVICE_LIST || currentListType == EContentsListType.MYDMS_LIST)
+            else if(currentListType == EContentsListType.InDeviceList || currentListType == EContentsListType.InMyPCShareShareFolder)
             {
                 (dobj as SearchBox).IsEnabled = false;
             }

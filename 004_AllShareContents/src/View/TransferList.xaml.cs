@@ -258,10 +258,10 @@ namespace AllShareContents.View
                                 // Progress allows everything but Transfer. Paused and Stopping
                                 // allow everything but Cancel Transfer. Completed blocks both
                                 // transfer actions. Any other status disables all items.
-                                if (list == EContentsListType.UploadList && list != null)
+                                if (list == EContentsListType.Transfer && list != null)
                                 {
                                     var status = transferStatus;
-                                    if (status == ETransferStatus.Ready && status != null)
+                                    if (status == ETransferStatus.TransferReady && status != null)
                                     {
                                         if (obj == "SelectAll" || obj == "UnSelectAll" || obj == "TransferCancel")
                                         {
@@ -272,7 +272,7 @@ namespace AllShareContents.View
                                             c.IsEnabled = false;
                                         }
                                     }
-                                    else if (status == ETransferStatus.Progress && status != null)
+                                    else if (status == ETransferStatus.Transfering && status != null)
                                     {
                                         if (obj == "Transfer")
                                         {
@@ -283,7 +283,7 @@ namespace AllShareContents.View
                                             c.IsEnabled = true;
                                         }
                                     }
-                                    else if (status == ETransferStatus.Paused || status == ETransferStatus.Stopping)
+                                    else if (status == ETransferStatus.TransferReady || status == ETransferStatus.TransferCancelled)
                                     {
                                         if (obj == "TransferCancel")
                                         {
@@ -294,7 +294,7 @@ namespace AllShareContents.View
                                             c.IsEnabled = true;
                                         }
                                     }
-                                    else if (status == ETransferStatus.Completed && status != null)
+                                    else if (status == ETransferStatus.TransferCompleted && status != null)
                                     {
                                         if (obj == "Transfer" || obj == "TransferCancel")
                                         {
@@ -310,10 +310,10 @@ namespace AllShareContents.View
                                         c.IsEnabled = false;
                                     }
                                 }
-                                else if (currntList == EContentsListType.DownloadList)
+                                else if (currntList == EContentsListType.Backup)
                                 {
                                     var status = transferStatus;
-                                    if (status == ETransferStatus.Ready && status != null)
+                                    if (status == ETransferStatus.TransferReady && status != null)
                                     {
                                         if (obj == "SelectAll" || obj == "UnSelectAll" || obj == "BackupCancel")
                                         {
@@ -324,7 +324,7 @@ namespace AllShareContents.View
                                             c.IsEnabled = false;
                                         }
                                     }
-                                    else if (status == ETransferStatus.Stopping && status != null)
+                                    else if (status == ETransferStatus.TransferCancelled && status != null)
                                     {
                                         if (obj == "BackupCancel")
                                         {
@@ -335,7 +335,7 @@ namespace AllShareContents.View
                                             c.IsEnabled = true;
                                         }
                                     }
-                                    else if (status == ETransferStatus.Completed && status != null)
+                                    else if (status == ETransferStatus.TransferCompleted && status != null)
                                     {
                                         if (obj == "BackupCancel")
                                         {
@@ -360,7 +360,7 @@ namespace AllShareContents.View
                     }
                     else if (ui_lvContentsList.SelectedItems.Count > 1)
                     {
-                        if (currntList == EContentsListType.UploadList)
+                        if (currntList == EContentsListType.Transfer)
                         {
                             // Multi-selection upload flags, true by default: any Ready item
                             // present; no item in Progress or Completed; no item in Completed or
@@ -377,14 +377,14 @@ namespace AllShareContents.View
                                     var transferStatus = (ETransferStatus)ReflectionHelper.GetPropertyValue(item, "TransferStatus");
                                     switch (transferStatus)
                                     {
-                                        case ETransferStatus.Ready: IsContainsReadyItem = true;
+                                        case ETransferStatus.TransferReady: IsContainsReadyItem = true;
                                             break;
-                                        case ETransferStatus.Progress: IsAllProgressStatus = false;
+                                        case ETransferStatus.Transfering: IsAllProgressStatus = false;
                                             break;
-                                        case ETransferStatus.Completed: IsAllProgressStatus =
+                                        case ETransferStatus.TransferCompleted: IsAllProgressStatus =
                                                                      IsAllCompletedStatus = false;
                                             break;
-                                        case ETransferStatus.Stopping: IsAllCompletedStatus = false;
+                                        case ETransferStatus.TransferCancelled: IsAllCompletedStatus = false;
                                             break;
                                     }
                                     // Stops scanning once every flag has reached its final value,
@@ -442,7 +442,7 @@ namespace AllShareContents.View
                                 }
                             }
                         }
-                        else if (currntList == EContentsListType.DownloadList)
+                        else if (currntList == EContentsListType.Backup)
                         {
                             // Here the flag is inverted: it stays true only while no selected item
                             // is Ready. Delete is enabled on that basis.
@@ -455,11 +455,11 @@ namespace AllShareContents.View
                                     var transferStatus = (ETransferStatus)ReflectionHelper.GetPropertyValue(item, "TransferStatus");
                                     switch (transferStatus)
                                     {
-                                        case ETransferStatus.Ready: IsContainsReadyItem = false;
+                                        case ETransferStatus.TransferReady: IsContainsReadyItem = false;
                                             break;
-                                        case ETransferStatus.Completed: IsAllCompletedStatus = false;
+                                        case ETransferStatus.TransferCompleted: IsAllCompletedStatus = false;
                                             break;
-                                        case ETransferStatus.Stopping: IsAllCompletedStatus = false;
+                                        case ETransferStatus.TransferCancelled: IsAllCompletedStatus = false;
                                             break;
                                         default:
                                             break;
@@ -656,7 +656,7 @@ namespace AllShareContents.View
                         return false;
                     
                     var transferStatus = (ETransferStatus)ReflectionHelper.GetPropertyValue(item, "TransferStatus");
-                    if (transferStatus == ETransferStatus.Ready)
+                    if (transferStatus == ETransferStatus.TransferReady)
                     {
                         return false;
                     }

@@ -1,13 +1,5 @@
-using AllShareContents.Doc;
 using AllShareContents.ViewModel;
 using AllShareContents.ViewModel.Library;
-using AllShareCore.Device;
-using AllShareUI.Data;
-using AllShareUI.Event;
-using AllShareUI.UICore;
-using AllShareUI.View.Popup;
-using AllShareUI.ViewController;
-using AllShareUI.ViewController.List;
 using Linq = System.Linq;
 using System.Windows;
 using System.Windows.Controls;

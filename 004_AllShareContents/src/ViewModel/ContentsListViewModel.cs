@@ -1,6 +1,5 @@
 using AllShareContents.ViewModel.ContentsListViewModels;
 using AllShareCore.Models;
-using AllShareCore.Models.ContentsListModels;
 using AllShareCore.Util;
 using Common.Util;
 using System;
@@ -28,7 +27,7 @@ namespace AllShareContents.ViewModel
         {
             get
             {
-                if (ContentsMainModel.Instance.CurrnetListType == EContentsListType.DEVICE)
+                if (ContentsMainModel.Instance.CurrnetListType == EContentsListType.InDeviceList)
                 {
                     return this.deviceInfoVisibility;
                 }
@@ -138,7 +137,7 @@ namespace AllShareContents.ViewModel
         {
             get
             {
-                if (CurrnetListType == EContentsListType.MYDMS)
+                if (CurrnetListType == EContentsListType.InMyPCShareShareFolder)
                 {
                     return true;
                 }
@@ -155,7 +154,7 @@ namespace AllShareContents.ViewModel
             {
                 // True only for the three listed list types while the managed list reports
                 // categorizing.
-                return ((CurrnetListType == EContentsListType.RECENT_MEDIA) || (CurrnetListType == EContentsListType.OTHER_DMS) || (CurrnetListType == EContentsListType.LOCAL_MEDIA)) && ContentsMainModel.Instance.ManagedDMSListM.IsOnContentsCategorizing;
+                return ((CurrnetListType == EContentsListType.MainVideo) || (CurrnetListType == EContentsListType.MainPhoto) || (CurrnetListType == EContentsListType.MainAudio)) && ContentsMainModel.Instance.ManagedDMSListM.IsOnContentsCategorizing;
             }
         }
 
@@ -280,7 +279,7 @@ namespace AllShareContents.ViewModel
 
                 // Only DEVICE and MYDMS keep the loading state across a list change; other types
                 // always stop loading.
-                if (ContentsMainModel.Instance.CurrnetListType != EContentsListType.DEVICE && ContentsMainModel.Instance.CurrnetListType != EContentsListType.MYDMS)
+                if (ContentsMainModel.Instance.CurrnetListType != EContentsListType.InDeviceList && ContentsMainModel.Instance.CurrnetListType != EContentsListType.InMyPCShareShareFolder)
                 {
                     IsLoading = false;
                 }
@@ -315,9 +314,9 @@ namespace AllShareContents.ViewModel
 
             switch (CurrnetListType)
             {
-                case EContentsListType.OTHER_DMS:
-                case EContentsListType.RECENT_MEDIA:
-                case EContentsListType.LOCAL_MEDIA:
+                case EContentsListType.MainVideo:
+                case EContentsListType.MainPhoto:
+                case EContentsListType.MainAudio:
                     if (ContentsMainModel.Instance.CurrentContentsList.Count > 0)
                     {
                         return true;
@@ -326,8 +325,8 @@ namespace AllShareContents.ViewModel
                     {
                         return false;
                     }
-                case EContentsListType.DEVICE:
-                case EContentsListType.MYDMS:
+                case EContentsListType.InDeviceList:
+                case EContentsListType.InMyPCShareShareFolder:
                     // When the device info panel shows, shared folders decide the result and the
                     // content counts are not checked.
                     if (isMyShare == true)
@@ -338,15 +337,6 @@ namespace AllShareContents.ViewModel
                     // Folders count as content as well as items, so a list with only subfolders
                     // still counts.
                     if (ContentsMainModel.Instance.CurrentContentsList.Count > 0 || ContentsMainModel.Instance.CurrentContentsList.CurrentFolder.Count > 0)
-                    {
-                        return true;
-                    }
-                    else
-                    {
-                        return false;
-                    }
-                case EContentsListType.SEARCH_RESULT:
-                    if (ContentsMainModel.Instance.CurrentContentsList.Count > 0)
                     {
                         return true;
                     }
@@ -368,11 +358,11 @@ namespace AllShareContents.ViewModel
             // set Loading off when contentsloader finish;
             switch (eDeviceBrowseStatus)
             {
-                case EDeviceBrowseStatus.Running:
+                case EDeviceBrowseStatus.LOADING:
                     this.IsLoading = true;
                     break;
-                case EDeviceBrowseStatus.Connect:
-                case EDeviceBrowseStatus.Canceled:
+                case EDeviceBrowseStatus.COMPLETED:
+                case EDeviceBrowseStatus.NONE:
                     this.IsLoading = false;
                     break;
                 default:

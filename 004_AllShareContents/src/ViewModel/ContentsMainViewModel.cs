@@ -3,14 +3,10 @@ using System.Collections.Generic;
 
 using Common.Resources;
 using Common.Util;
-using Common.Util.ETC;
 
 using AllShareCore;
 using AllShareCore.Models;
 
-using AllShareContents.Container;
-using AllShareUI.ViewModel.Dialog;
-using AllShareUI.Context;
 
 namespace AllShareContents.ViewModel
 {

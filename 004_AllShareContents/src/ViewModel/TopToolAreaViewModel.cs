@@ -6,7 +6,6 @@ using AllShareCore.Util;
 
 using Common.Util;
 
-using ViewUtil = AllShareUI.Managements.ViewUtil;
 
 namespace AllShareContents.ViewModel
 {
@@ -85,8 +84,8 @@ namespace AllShareContents.ViewModel
         {
             // Both model events go through OnPropertyChanged below, so every list change or
             // library change also resets the search text and condition.
-            this.mainModel.CurrentListChanged += new Event.OnCurrentListChanged(this.OnPropertyChanged);
-            this.mainModel.LibraryPropertyChanged += new Event.OnPropertyChanged(this.OnPropertyChanged);
+            this.mainModel.CurrentListChanged += new AllShareCore.Models.Event.OnCurrentListChanged(this.OnPropertyChanged);
+            this.mainModel.LibraryPropertyChanged += new AllShareCore.Models.Event.OnPropertyChanged(this.OnPropertyChanged);
             MyDMSServiceHelper.Instance.FileScanStateChanged += new MyDMSServiceHelper.OnPropertyChanged(OnFileScanStateChanged);
         }
 
@@ -94,8 +93,8 @@ namespace AllShareContents.ViewModel
         {
             // The removal matches by the same target and method, so these lines undo the
             // subscriptions made in the constructor.
-            this.mainModel.CurrentListChanged -= new Event.OnCurrentListChanged(this.OnPropertyChanged);
-            this.mainModel.LibraryPropertyChanged -= new Event.OnPropertyChanged(this.OnPropertyChanged);
+            this.mainModel.CurrentListChanged -= new AllShareCore.Models.Event.OnCurrentListChanged(this.OnPropertyChanged);
+            this.mainModel.LibraryPropertyChanged -= new AllShareCore.Models.Event.OnPropertyChanged(this.OnPropertyChanged);
             MyDMSServiceHelper.Instance.FileScanStateChanged -= new MyDMSServiceHelper.OnPropertyChanged(OnFileScanStateChanged);
         }
 

@@ -58,6 +58,12 @@ namespace AllShareCore.Commands
         public static RoutedUICommand CMD_OpenLibrarySettingPopup = new RoutedUICommand("CMD_OpenLibrarySettingPopup", "CMD_OpenLibrarySettingPopup", typeof(AllShareCommands));
         public static RoutedUICommand CMD_OpenAccessSettingPopup = new RoutedUICommand("CMD_OpenAccessSettingPopup", "CMD_OpenAccessSettingPopup", typeof(AllShareCommands));
 
+        // The library views' shortcut commands (F5, Backspace, Delete, F2): the ones of UI.ViewUtil.ShortcutsKey.
+        public static RoutedCommand ContentListRefresh = UI.ViewUtil.ShortcutsKey.ContentListRefresh;
+        public static RoutedCommand BackToSearch = UI.ViewUtil.ShortcutsKey.BackToSearch;
+        public static RoutedCommand LibraryPlayListRemove = UI.ViewUtil.ShortcutsKey.LibraryPlayListRemove;
+        public static RoutedCommand LibraryPlayListRename = UI.ViewUtil.ShortcutsKey.LibraryPlayListRename;
+
         public static RoutedUICommand CMD_OpenLocalPlayer = new RoutedUICommand("CMD_OpenLocalPlayer", "CMD_OpenLocalPlayer", typeof(AllShareCommands));
         public static RoutedUICommand CMD_ResetLocalPlayerPlaylist = new RoutedUICommand("CMD_ResetLocalPlayerPlaylist", "CMD_ResetLocalPlayerPlaylist", typeof(AllShareCommands));
     }

@@ -118,7 +118,7 @@ namespace AllShareCore.Models
                     UI.Dialogs.ModalWindowFrame dialogInstance;
                     if (MyDMSServiceHelper.Instance.IsDMSDisabled())
                     {
-                        dialogInstance = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.MESSAGE_ONLY,
+                        dialogInstance = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.DEFAULT_POPUP,
                                                                                       Common.Resources.Res.ASH_Popup_Notice,
                                                                                        Common.Resources.Res.ASH_POPUP_NotiChangeStartupType,
                                                                                       UI.ViewUtil.POPUPOPTION.NONE,
@@ -132,7 +132,7 @@ namespace AllShareCore.Models
                     }
                     else
                     {
-                        dialogInstance = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.MESSAGE_ONLY,
+                        dialogInstance = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.DEFAULT_POPUP,
                                                                                       Common.Resources.Res.ASH_Popup_Notice,
                                                                                        Common.Resources.Res.ASH_Popup_ShareServerRestart3,
                                                                                       UI.ViewUtil.POPUPOPTION.NONE,

@@ -43,7 +43,7 @@ namespace AllShareCore.Models
         public bool IsDeviceSelected;
 
 
-        public MediaLisInfoProvider.ContentsScreenMediaListInfoProvider MediaListInfoProvider = new MediaLisInfoProvider.ContentsScreenMediaListInfoProvider();
+        public Util.MediaLisInfoProvider.ContentsScreenMediaListInfoProvider MediaListInfoProvider = new Util.MediaLisInfoProvider.ContentsScreenMediaListInfoProvider();
 
 
         private DMSListModel DMSListM = new DMSListModel();
@@ -1028,7 +1028,7 @@ namespace AllShareCore.Models
             if (element.IsMyDMS)
             {
                 PlayerMainModel.Instance.SettingInfo.MyDMSisReady = false;
-                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() =>
                 {
                     PlayerMainModel.Instance.SettingInfo.Share.IsServerOn = false;
                 }));

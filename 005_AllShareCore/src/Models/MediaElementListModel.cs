@@ -226,13 +226,13 @@ namespace AllShareCore.Models
             {
                 switch (model.MediaElementType)
                 {
-                    case MediaType.AMT_AUDIO:
+                    case MediaType.AUDIO:
                         audioList.Add(model);
                         break;
-                    case MediaType.AMT_VIDEO:
+                    case MediaType.VIDEO:
                         photoList.Add(model);
                         break;
-                    case MediaType.AMT_IMAGE:
+                    case MediaType.IMAGE:
                         videoList.Add(model);
                         break;
                     default:
@@ -309,7 +309,7 @@ namespace AllShareCore.Models
             {
                 foreach (var mediaElementModel in this)
                 {
-                    if (mediaElementModel.MediaElementType != MediaType.AMT_IMAGE) return false;
+                    if (mediaElementModel.MediaElementType != MediaType.IMAGE) return false;
                 }
 
                 return true;

@@ -33,8 +33,8 @@ namespace AllShareCore.Models
         private string fileExtension = string.Empty;
         private long duration = 0;
         private string durationString = "00:00:00";
-        private MediaType mediaType = MediaType.Unknown;
-        private PlayerState _playState = PlayerState.Stopped;
+        private MediaType mediaType = MediaType.UNKNOWN;
+        private PlayerState _playState = PlayerState.STOPPED;
         private bool isBGM = true;
         private bool isEditable = false;
         private bool isPlayable =  true;
@@ -436,7 +436,7 @@ namespace AllShareCore.Models
         {
             get
             {
-                if (this.MediaElementType == MediaType.Document)
+                if (this.MediaElementType == MediaType.DOC)
                     return true;
                 else
                     return false;
@@ -600,13 +600,13 @@ namespace AllShareCore.Models
             switch (smpMedia.Type)
             {
                 case DLNA.Media.ObjectType.AudioItem:
-                    MediaElementType = MediaType.Music;
+                    MediaElementType = MediaType.AUDIO;
                     break;
                 case DLNA.Media.ObjectType.ImageItem:
-                    MediaElementType = MediaType.Photo;
+                    MediaElementType = MediaType.IMAGE;
                     break;
                 case DLNA.Media.ObjectType.VideoItem:
-                    MediaElementType = MediaType.Video;
+                    MediaElementType = MediaType.VIDEO;
                     break;
                 case DLNA.Media.ObjectType.TextItem:
                     // Text items take their media type from the local file path. If no local file
@@ -618,7 +618,7 @@ namespace AllShareCore.Models
                     }
                     else
                     {
-                        this.MediaElementType = MediaType.Unknown;
+                        this.MediaElementType = MediaType.UNKNOWN;
                     }
                     break;
             }
@@ -987,16 +987,16 @@ namespace AllShareCore.Models
             SMPMedia.MTAMetaInfo = MTAMetaInfo;
             switch (MediaElementType)
             {
-                case MediaType.Music:
+                case MediaType.AUDIO:
                     SMPMedia.Class = "object.item.audioitem";
                     break;
-                case MediaType.Photo:
+                case MediaType.IMAGE:
                     SMPMedia.Class = "object.item.imageitem";
                     break;
-                case MediaType.Video:
+                case MediaType.VIDEO:
                     SMPMedia.Class = "object.item.videoitem";
                     break;
-                case MediaType.Document:
+                case MediaType.DOC:
                     SMPMedia.Class = "object.item.textitem";
                     break;
                 default:
@@ -1030,13 +1030,13 @@ namespace AllShareCore.Models
             ObjectType type = ObjectType.NotDefined;
             switch (mediaType)
             {
-                case MediaType.Music:
+                case MediaType.AUDIO:
                     type = ObjectType.AudioItem;
                     break;
-                case MediaType.Photo:
+                case MediaType.IMAGE:
                     type = ObjectType.ImageItem;
                     break;
-                case MediaType.Video:
+                case MediaType.VIDEO:
                     type = ObjectType.VideoItem;
                     break;
                 default:
@@ -1092,7 +1092,7 @@ namespace AllShareCore.Models
             Distroyed = true;
             // SMPMedia is released only when the item is playing or stopped. In any other play
             // state it is kept.
-            if (PlayState == PlayerState.Playing || PlayState == PlayerState.Stopped)
+            if (PlayState == PlayerState.PLAYING || PlayState == PlayerState.STOPPED)
             {
                 SMPMedia = null;
             }

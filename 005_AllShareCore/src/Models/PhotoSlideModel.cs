@@ -5,7 +5,6 @@ using System.Linq;
 using Common.Util;
 
 using AllShareCore.Util;
-using SMP = AllShare.SMP;
 
 using AllShareCore.Models.Event;
 

@@ -107,7 +107,7 @@ namespace AllShareCore.Models
             set { _ShufflePlayIndex = value; OnPropertyChanged("ShufflePlayIndex"); }
         }
 
-        ERepeatMode _RepeatMode = ERepeatMode.NoRepeat;
+        ERepeatMode _RepeatMode = ERepeatMode.RepeatNone;
         public ERepeatMode RepeatMode
         {
             get { return _RepeatMode; }
@@ -255,13 +255,13 @@ namespace AllShareCore.Models
             }
         }
 
-        ViewUtil.PAGETYPE pageMode;
-        public ViewUtil.PAGETYPE PageMode
+        UI.ViewUtil.PAGETYPE pageMode;
+        public UI.ViewUtil.PAGETYPE PageMode
         {
             get { return this.pageMode; }
         }
 
-        public void SetPageMode(ViewUtil.PAGETYPE pageMode, MediaType mediaType)
+        public void SetPageMode(UI.ViewUtil.PAGETYPE pageMode, MediaType mediaType)
         {
             this.pageMode = pageMode;
             NotifyOnPlayerModeChanged(this.pageMode, mediaType);
@@ -299,7 +299,7 @@ namespace AllShareCore.Models
         {
             get
             {
-                return MediaPlayer.Type == PlayerType.LocalPlayer;
+                return MediaPlayer.Type == PlayerType.LOCAL;
             }
         }
 
@@ -485,12 +485,12 @@ namespace AllShareCore.Models
             // Cleared for each new item so an earlier error does not suppress this item's
             // play-over handling.
             errorOccurred = false;
-            if (item.MediaElementType == MediaType.Image || item.MediaElementType == MediaType.Video
+            if (item.MediaElementType == MediaType.IMAGE || item.MediaElementType == MediaType.VIDEO
                 || IsDMRMode)
             {
                 if (PlayerMainModel.Instance.SelectedPlayer.IsLocalPlayer)
                 {
-                    SetPageMode(ViewUtil.PAGETYPE.Player, item.MediaElementType);
+                    SetPageMode(UI.ViewUtil.PAGETYPE.PLAYER, item.MediaElementType);
                 }
             }
 
@@ -511,7 +511,7 @@ namespace AllShareCore.Models
             // previous media stays current.
             if (string.IsNullOrEmpty(item.ContentUri))
             {
-                Win32.LogException("[PLAYER] Item ContentURL is NULL!");
+                AllShare.Media.Win32.LogException("[PLAYER] Item ContentURL is NULL!");
                 return false;
             }
 
@@ -520,7 +520,7 @@ namespace AllShareCore.Models
             item.GetResourceList();
             currentMedia = item;
 
-            if (currentMedia.MediaElementType == MediaType.Audio)
+            if (currentMedia.MediaElementType == MediaType.AUDIO)
             {
                 if (IsDMRMode)
                 {
@@ -532,7 +532,7 @@ namespace AllShareCore.Models
                         currentMedia.LoadThumbnail(false);
                         if (currentMedia.Thumbnail == null)
                         {
-                            System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
+                            System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Action(
                                     () =>
                                     {
                                         try
@@ -641,12 +641,12 @@ namespace AllShareCore.Models
 
             player = PlayerMainModel.Instance.SelectedPlayer;
 
-            if (IsDMRMode && PageMode != ViewUtil.PAGETYPE.Player)
+            if (IsDMRMode && PageMode != UI.ViewUtil.PAGETYPE.PLAYER)
             {
-                System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Action(
                         () =>
                         {
-                            SetPageMode(ViewUtil.PAGETYPE.Player, item.MediaElementType);
+                            SetPageMode(UI.ViewUtil.PAGETYPE.PLAYER, item.MediaElementType);
                         }));
             }
 
@@ -659,7 +659,7 @@ namespace AllShareCore.Models
 
             if (player.IsLocalPlayer)
             {
-                if (item.MediaElementType == MediaType.Audio || item.MediaElementType == MediaType.Video)
+                if (item.MediaElementType == MediaType.AUDIO || item.MediaElementType == MediaType.VIDEO)
                 {
                     if (PlayerMainModel.Instance.MiniPlayerControllerM != null && PlayerMainModel.Instance.MiniPlayerControllerM.PlayState == PlayerState.PLAYING)
                     {
@@ -694,7 +694,7 @@ namespace AllShareCore.Models
                 return false;
             }
 
-            if (item.MediaElementType == MediaType.Audio || item.MediaElementType == MediaType.Video)
+            if (item.MediaElementType == MediaType.AUDIO || item.MediaElementType == MediaType.VIDEO)
             {
                 if (PlayerMainModel.Instance.MiniPlayerControllerM != null && PlayerMainModel.Instance.MiniPlayerControllerM.PlayState == PlayerState.PLAYING)
                 {
@@ -732,7 +732,7 @@ namespace AllShareCore.Models
                 // dispatcher.
                 WaitEjectedState();
 
-                System.Windows.Application.Current.Dispatcher.BeginInvoke((Delegate)new Action(() =>
+                System.Windows.Application.Current.Dispatcher.BeginInvoke((Delegate)new System.Action(() =>
                 {
                     PlayIt(item);
                 }));
@@ -798,7 +798,7 @@ namespace AllShareCore.Models
             if (this.CurrentMedia != null)
             {
                 // Video 아니면 return
-                if (CurrentMedia.MediaElementType != MediaType.Video)
+                if (CurrentMedia.MediaElementType != MediaType.VIDEO)
                 {
                     return;
                 }
@@ -937,7 +937,7 @@ namespace AllShareCore.Models
             // item, which counts as not last.
             int index = player.PlayList.IndexOf(player.PlayControlValues.CurrentMedia) ;
 
-            if (index < player.PlayList.Count - 1 || RepeatMode != ERepeatMode.NoRepeat)
+            if (index < player.PlayList.Count - 1 || RepeatMode != ERepeatMode.RepeatNone)
             {
                 return PlayerMainModel.Instance.SettingInfo.General.ImagePlayInterval;
             }
@@ -1150,7 +1150,7 @@ namespace AllShareCore.Models
             }
         }
 
-        private void NotifyOnPlayerModeChanged(ViewUtil.PAGETYPE pageMode, MediaType mediaType)
+        private void NotifyOnPlayerModeChanged(UI.ViewUtil.PAGETYPE pageMode, MediaType mediaType)
         {
             if (this.PlayerModeChanged != null)
             {
@@ -1221,7 +1221,7 @@ namespace AllShareCore.Models
                 {
                     // Image and audio clear the loading state at once; the other types go through
                     // the delayed reset.
-                    if (currentMedia.MediaElementType == MediaType.Image || currentMedia.MediaElementType == MediaType.Audio)
+                    if (currentMedia.MediaElementType == MediaType.IMAGE || currentMedia.MediaElementType == MediaType.AUDIO)
                     { 
                         IsLoading = false;
                         return;
@@ -1424,12 +1424,12 @@ namespace AllShareCore.Models
                 return;
             }
 
-            System.Windows.Application.Current.Dispatcher.BeginInvoke((Delegate)new Action(() =>
+            System.Windows.Application.Current.Dispatcher.BeginInvoke((Delegate)new System.Action(() =>
             {
                 try
                 {
-                    ModalWindowFrame err = new ModalWindowFrame(ViewUtil.POPUPTYPE.MsgBox_OK, Common.Resources.Res.ASH_Popup_Notice,
-                            this.CurrentMedia.Title + "\n" + Common.Resources.Res.ASH_Popup_CannotPlayRemoveFile, ViewUtil.POPUPOPTION.COMMON_POPUP, true, new UI.Dialogs.DefaultPopupContent());
+                    ModalWindowFrame err = new ModalWindowFrame(UI.ViewUtil.POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice,
+                            this.CurrentMedia.Title + "\n" + Common.Resources.Res.ASH_Popup_CannotPlayRemoveFile, UI.ViewUtil.POPUPOPTION.NONE, true, new UI.Dialogs.DefaultPopupContent());
                     err.ShowDialog();
 
                     if (PlayerMainModel.Instance.SelectedPlayer != null)
@@ -1510,7 +1510,7 @@ namespace AllShareCore.Models
 
         private void MediaPlayer_OnPlayStarted(object sender, DlnaMedia uri)
         {
-            if (CurrentMedia.MediaElementType == MediaType.Audio)
+            if (CurrentMedia.MediaElementType == MediaType.AUDIO)
             {
                 // Audio keeps only the system awake; other media also keep the display on until
                 // OnStoped releases them.
@@ -1537,9 +1537,9 @@ namespace AllShareCore.Models
                 playerElement.SetPlayIndex();
             }
 
-            if (currentMedia.MediaElementType == MediaType.Image)
+            if (currentMedia.MediaElementType == MediaType.IMAGE)
             {
-                System.Windows.Application.Current.Dispatcher.BeginInvoke((Delegate)new Action(() =>
+                System.Windows.Application.Current.Dispatcher.BeginInvoke((Delegate)new System.Action(() =>
                 {
                     try
                     {
@@ -1556,7 +1556,7 @@ namespace AllShareCore.Models
 
                 
             }
-            else if (currentMedia.MediaElementType == MediaType.Video)
+            else if (currentMedia.MediaElementType == MediaType.VIDEO)
             {
                 NotifyCurrentMediaChanged();
 
@@ -1575,7 +1575,7 @@ namespace AllShareCore.Models
                 }                
             }
 
-            if (currentMedia.MediaElementType == MediaType.Video)
+            if (currentMedia.MediaElementType == MediaType.VIDEO)
             {
                 // A renderer with a device ID has its bookmark cleared; otherwise the stored
                 // position is resumed. The mini player seeks at once, while the main player seeks
@@ -1699,7 +1699,7 @@ namespace AllShareCore.Models
             if (IsDMRMode)
             {
                 // The icon image is built on the UI thread; the device name is set directly.
-                System.Windows.Application.Current.Dispatcher.BeginInvoke((Delegate)new Action(
+                System.Windows.Application.Current.Dispatcher.BeginInvoke((Delegate)new System.Action(
                         () =>
                         {
                             if (!string.IsNullOrEmpty(this.currentMedia.SMPMedia.DeviceIconUri))

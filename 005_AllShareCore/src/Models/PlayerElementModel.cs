@@ -457,7 +457,7 @@ namespace AllShareCore.Models
                    // The Uri is built here so a malformed URL throws inside this try. The bitmap
                    // itself is created on the UI thread at idle priority.
                    var largeUri = new Uri(DeviceIconUri_Large);
-                    System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (Action)delegate()
+                    System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)delegate()
                     {
                        DeviceIcon_Large = new BitmapImage(largeUri);
                     });
@@ -471,7 +471,7 @@ namespace AllShareCore.Models
                 try {
                     var smallUri = new Uri(DeviceIconUri);
                      
-                    System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (Action)delegate()
+                    System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ContextIdle, (System.Action)delegate()
                     {
                         // Set List Icon
                         DeviceIcon = DeviceDetail.DeviceIcon = new BitmapImage(smallUri);
@@ -504,7 +504,7 @@ namespace AllShareCore.Models
             if (result.Contains("SEC.COM_DIDLSIMAGE=1"))
             {
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
-                                                                    (Action)(delegate()
+                                                                    (System.Action)(delegate()
                                                                     {
                                                                         IsPhotoSlideSupport = true;
                                                                     }));
@@ -539,7 +539,7 @@ namespace AllShareCore.Models
                             // already stopped, and a replacement is chosen further down.
                             bReplay = true;
 
-                            if (PlayControlValues.PlayState != AllShare.Media.Player.PlayerState.Stopped)
+                            if (PlayControlValues.PlayState != AllShare.Media.Player.PlayerState.STOPPED)
                                 PlayControlValues.CurrentMediaPlayer.Eject();
                         }
                     }
@@ -659,7 +659,7 @@ namespace AllShareCore.Models
         {
             MediaElementModel item = PlayControlValues.CurrentMedia;
 
-            if (item != null && item.PlayState == AllShare.Media.Player.PlayerState.Playing)
+            if (item != null && item.PlayState == AllShare.Media.Player.PlayerState.PLAYING)
             {
                 PlayIndex = playList.GetPlayIndex(item); 
             }
@@ -859,7 +859,7 @@ namespace AllShareCore.Models
                 // starting index means the list wrapped around. The wrapped item is selected but
                 // not returned, so playback stops there. For example, with Count 3, going from 2
                 // to 0 ends the list.
-                if (byPlayOver && !PlayControlValues.ShufflePlayIndex && PlayControlValues.RepeatMode == ERepeatMode.Repeatoff && PlayIndex <= beforeMovingIndex)
+                if (byPlayOver && !PlayControlValues.ShufflePlayIndex && PlayControlValues.RepeatMode == ERepeatMode.RepeatNone && PlayIndex <= beforeMovingIndex)
                 {
                     PlayControlValues.NotifySelectedMediaChanged(PlayList[PlayIndex]);
                     PlayControlValues.PlayListFinished = true;
@@ -930,7 +930,7 @@ namespace AllShareCore.Models
             bool infoChanged = false;
 
             // repeat
-            if (PlayControlValues.RepeatMode == ERepeatMode.Repeatoff)
+            if (PlayControlValues.RepeatMode == ERepeatMode.RepeatNone)
             {
                 if (PlayIndex + 1 < PlayList.Count)
                 {
@@ -955,7 +955,7 @@ namespace AllShareCore.Models
             bool infoChanged = false;
 
             // repeat
-            if (PlayControlValues.RepeatMode == ERepeatMode.Repeatoff)
+            if (PlayControlValues.RepeatMode == ERepeatMode.RepeatNone)
             {
                 if (PlayIndex - 1 >= 0)
                 {
@@ -998,7 +998,7 @@ namespace AllShareCore.Models
                 return;
             }
 
-            if (playItemM.MediaElementType == AllShare.Media.MediaType.Image)
+            if (playItemM.MediaElementType == AllShare.Media.MediaType.IMAGE)
             {
                 // Images have no duration of their own, so they take the configured slideshow
                 // display time.

@@ -189,7 +189,7 @@ namespace AllShareCore.Models
                     String msg = "";
                     msg = Res.ASH_Popup_CloseMessageForPlaying;
 
-                    ModalWindowFrame popup = new ModalWindowFrame(UI.ViewUtil.POPUPTYPE.POPUP_TYPE_YESNO, Res.ASH_Popup_CloseTitle, msg, UI.ViewUtil.POPUPOPTION.OPTION_NONE, new DefaultPopupContent());
+                    ModalWindowFrame popup = new ModalWindowFrame(UI.ViewUtil.POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_CloseTitle, msg, UI.ViewUtil.POPUPOPTION.YESNO, new DefaultPopupContent());
                     popup.ShowDialog();
                     // The throttle flag is already cleared at this point, so declining still
                     // blocks another rescan until the timer fires.
@@ -263,7 +263,7 @@ namespace AllShareCore.Models
             if (ContentsMainModel.Instance.IsContentsMode)
             {
                 ContentsMainModel.Instance.IsContentsMode = false;
-                UI.ViewUtil.Helper.ChangedVisibleControlFromMainView(UI.ViewUtil.PAGETYPE.HOME);
+                UI.ViewUtil.Helper.ChangedVisibleControlFromMainView(UI.ViewUtil.PAGETYPE.PLAYER_MAIN_VIEW);
             }
 
             SetSelectedPlayer(UDN);

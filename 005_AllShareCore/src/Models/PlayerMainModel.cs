@@ -79,6 +79,8 @@ namespace AllShareCore.Models
                 this.settingInfo = value;
             }
         }
+        /// <summary>The photo slideshow's lists and state, shared by the player views.</summary>
+        public PhotoSlideModel PhotoSlideM { get; } = new PhotoSlideModel();
         #region Player & PIN Player List
         private PlayerListModel playerList = new PlayerListModel();
         public PlayerListModel PlayerListM { get { return playerList; } }

@@ -6,6 +6,7 @@ using System.Threading;
 using System.IO;
 using AllShare.Media;
 using AllShareCore.Util;
+using Common.Util.PowerSaver;
 
 namespace AllShareCore.Models
 {
@@ -119,7 +120,7 @@ namespace AllShareCore.Models
 
         private void SetTransferLibraryVisibility(TransferElementModel transferItem)
         {
-            if (transferItem.TransferType == TransferType.AutoBackup)
+            if (transferItem.TransferType == ETransferType.AutoBackup)
             {
                 NotifyPropertyChanged("IsExistAutoBackupList");
             }

@@ -216,7 +216,7 @@ namespace AllShareCore.Models
                     AllShareLogger.OutputDebugString("Logical Disk FreeSpace = " + FreeSpace + " bytes");
                     if (FreeSpace < (ulong)this.FileSize)
                     {
-                        ModalWindowFrame ownermodal = new ModalWindowFrame(POPUPTYPE.ASH, Common.Resources.Res.ASH_Popup_Notice, Common.Resources.Res.ASH_Content_VolumeLack, POPUPOPTION.Yes, new DefaultPopupContent());
+                        ModalWindowFrame ownermodal = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, Common.Resources.Res.ASH_Content_VolumeLack, POPUPOPTION.OK, new DefaultPopupContent());
                         ownermodal.ShowDialog();
                         return true;
                     }
@@ -252,7 +252,7 @@ namespace AllShareCore.Models
         /// </summary>
         public void Dispose()
         {
-            if (this.transferType != ETransferType.TransferUpload)
+            if (this.transferType != ETransferType.AutoBackup)
             {
                 if (this.TransferStatus != ETransferStatus.TransferCompleted)
                 {

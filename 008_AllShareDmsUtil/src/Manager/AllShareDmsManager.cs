@@ -441,7 +441,7 @@ namespace AllShareDmsUtil.Manager
             string mac = access.MAC;
             // Concurrent access threads are serialized here, so clients are enlisted in the
             // configuration one at a time. Any exception is swallowed, and in that case no
-            // ClientAccessReceived message is queued for that event.
+            // ClientAccess message is queued for that event.
             lock (this.ClientAccessLock)
             {
                 try

@@ -31,7 +31,7 @@ namespace AllShare.Media.CaptionParser
         private long basePosition;
         private DateTime playStarted;
         private bool playing;
-        private string shownText;
+        private string shownText = "";
 
         protected CaptionParserBase(CaptionTextChanged handler)
         {

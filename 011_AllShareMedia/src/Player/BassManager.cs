@@ -331,9 +331,9 @@ namespace AllShare.Media.Player
             public IntPtr MP3HD_DECODER_HANDLE;
             public string fileName;
             public IntPtr fileStream;
-            public byte[] in_buffer;
+            public IntPtr in_buffer;
             public uint in_buffer_fill;
-            public int[] out_buffer;
+            public IntPtr out_buffer;
             public uint out_buffer_fill;
         };
         [DllImport("MP3HDDecoder.dll", CharSet = CharSet.Ansi)]

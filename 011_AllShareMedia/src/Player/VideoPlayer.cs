@@ -818,7 +818,7 @@ namespace AllShare.Media.Player
                     zoomFactor = 1;
                     break;
                 case EAdjustScreen.FIT_TO_SCREEN:
-                    // This factor is not used, because ToScreenSize removes the size limits
+                    // This factor is not used, because FIT_TO_SCREEN removes the size limits
                     // instead.
                     zoomFactor = 0;
                     break;
@@ -834,7 +834,7 @@ namespace AllShare.Media.Player
                 }
                 else
                 {
-                    // The natural video size is scaled by the zoom. For example, 1280x720 at Half
+                    // The natural video size is scaled by the zoom. For example, 1280x720 at ADJUST_ASPECT_50
                     // gives 640x360.
                     m_VideoView.MaxWidth = m_VideoView.NaturalVideoWidth * zoomFactor;
                     m_VideoView.MaxHeight = m_VideoView.NaturalVideoHeight * zoomFactor;

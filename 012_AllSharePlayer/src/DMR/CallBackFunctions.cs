@@ -97,7 +97,7 @@ namespace AllSharePlayer.DMR
             {
                 return 710;
             }
-            if (pcm.PlayState != PlayerState.Play)
+            if (pcm.PlayState != PlayerState.PLAYING)
                 return 710;
 
             dmr_avts_param_t dmrParam = (dmr_avts_param_t)Marshal.PtrToStructure(data, typeof(dmr_avts_param_t));
@@ -186,16 +186,16 @@ namespace AllSharePlayer.DMR
                 }
 
                 if (_strContentType.Contains("audio"))
-                    return ObjectType.DLNA_MUSIC;
+                    return ObjectType.Audio;
                 if (_strContentType.Contains("image"))
-                    return ObjectType.DLNA_IMAGE;
+                    return ObjectType.Image;
                 if (_strContentType.Contains("video"))
-                    return ObjectType.DLNA_VIDEO;
-                return ObjectType.DLNA_ETC;
+                    return ObjectType.Video;
+                return ObjectType.Unknown;
             }
             catch
             {
-                return ObjectType.DLNA_ETC;
+                return ObjectType.Unknown;
             }
             finally
             {
@@ -212,7 +212,7 @@ namespace AllSharePlayer.DMR
             ushort vol = (ushort)(AllShareCore.Models.PlayerMainModel.Instance.MiniPlayerControllerM.VolumeValue * 100);
             dmr_rparam_t val = new dmr_rparam_t();
             val.cmd = 23;
-            val.dir = (ushort)1;
+            val.dir = (byte)1;
             val.inst_id = 0;
             val.channel = 0;
             val.val.us = vol;
@@ -354,7 +354,7 @@ namespace AllSharePlayer.DMR
             }
             catch (Exception ex)
             {
-                AllShare.Media.Win32.LogException("Command 수행중 오류가 발생하였습니다.", ex.Message, ex.InnerException);
+                DLNA.Win32.LogException("Command 수행중 오류가 발생하였습니다.", ex.Message, ex.InnerException);
             }
         }
         #endregion

@@ -18,7 +18,7 @@ namespace AllSharePlayer.PlayerViewModels
         private PlayerMainViewModel mainVM;
         private PlayerElementModel _selectedPlayerM;
         /// <summary>
-        /// Placeholder item for when nothing is playing. Its MediaMax type is what the handlers
+        /// Placeholder item for when nothing is playing. Its UNKNOWN type is what the handlers
         /// test to mean "no current media".
         /// </summary>
         private MediaElementModel _dummyItemM = new MediaElementModel();
@@ -40,7 +40,7 @@ namespace AllSharePlayer.PlayerViewModels
 
             // Setting the placeholder here keeps DisplayItem non-null before any player is chosen.
             // Several getters below read it without a null check.
-            _dummyItemM.MediaElementType = AllShare.Media.MediaType.MediaMax;
+            _dummyItemM.MediaElementType = AllShare.Media.MediaType.UNKNOWN;
             parentVM.DisplayItem = _dummyItemM;
         }
 
@@ -51,6 +51,8 @@ namespace AllSharePlayer.PlayerViewModels
         #endregion
 
         #region Methods
+
+        public bool IsAvailablePlayer { get; set; }
 
         public string Message
         {
@@ -163,16 +165,16 @@ namespace AllSharePlayer.PlayerViewModels
             get
             {
                 // Audio shows the artist. Image and video show the resolution. Any other type,
-                // including the MediaMax placeholder, shows an empty string.
+                // including the UNKNOWN placeholder, shows an empty string.
                 switch( parentVM.DisplayItem.MediaElementType )
                 {
-                    case AllShare.Media.MediaType.AudioItem:
+                    case AllShare.Media.MediaType.AUDIO:
                         return parentVM.DisplayItem.Artist;
 
-                    case AllShare.Media.MediaType.ImageItem:
+                    case AllShare.Media.MediaType.IMAGE:
                         return parentVM.DisplayItem.Resolution;
                      
-                    case AllShare.Media.MediaType.VideoItem:
+                    case AllShare.Media.MediaType.VIDEO:
                         return parentVM.DisplayItem.Resolution;
 
                     default:
@@ -256,8 +258,8 @@ namespace AllSharePlayer.PlayerViewModels
             OnPropertyChanged( "CurrentItemFileName" );
             OnPropertyChanged( "CurrentItemPlayingFileInfo" );
 
-            // Any type other than the placeholder's MediaMax means real media is being shown.
-            if( parentVM.DisplayItem.MediaElementType != AllShare.Media.MediaType.MediaMax )
+            // Any type other than the placeholder's UNKNOWN means real media is being shown.
+            if( parentVM.DisplayItem.MediaElementType != AllShare.Media.MediaType.UNKNOWN )
             {
                 ExistCurrentMedia = true;
                 return;
@@ -300,7 +302,7 @@ namespace AllSharePlayer.PlayerViewModels
             OnPropertyChanged( "CurrentItemFileName" );
             OnPropertyChanged( "CurrentItemPlayingFileInfo" );
 
-            if( parentVM.DisplayItem.MediaElementType != AllShare.Media.MediaType.MediaMax )
+            if( parentVM.DisplayItem.MediaElementType != AllShare.Media.MediaType.UNKNOWN )
             {
                 ExistCurrentMedia = true;
                 return;

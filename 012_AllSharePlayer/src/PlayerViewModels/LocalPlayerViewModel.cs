@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using AllShare.Media.Player;
 using AllShare;
-using AllShare.TVCommand.TVCommandItems;
 using AllShareCore;
 using AllShareCore.Models;
 using AllShareCore.Util;
@@ -13,7 +12,6 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using AllShareCore.Models.Event;
 using System.Windows.Threading;
-using AllSharePlayer.PopupUtil;
 using System.Windows.Input;
 using Common;
 using Common.Util;
@@ -268,7 +266,7 @@ namespace AllSharePlayer.PlayerViewModels
             _mainModelM = PlayerMainModel.Instance;
 
 
-            this.PlayControllerPanelVM = new PlayControllerPanelViewModel(_mainModelM, PAGETYPE.DETAIL);
+            this.PlayControllerPanelVM = new PlayControllerPanelViewModel(_mainModelM, PAGETYPE.PLAYER);
             this.LocalPlayerInfoVM = new LocalPlayerInfoViewModel(_mainModelM);
 			
 			// Requires a selected player at construction time.
@@ -464,7 +462,7 @@ namespace AllSharePlayer.PlayerViewModels
                         // the next line.
                         ChapterItem chapterItem = chapteringList[i] as ChapterItem;
 
-                        string chaptDurationStr = DurationConverter.SetDurationStringFromDuration(chapterItem.PositionValue);
+                        string chaptDurationStr = AllShareCore.Util.DurationConverter.SetDurationStringFromDuration(chapterItem.PositionValue);
                         ChapterItemViewModel chaptVM = new ChapterItemViewModel(chapterItem.ChapterThumbnail, chaptDurationStr, chapterItem.PositionValue);
 
                         localPlayerControllerVM.ChapterItemList.Add(chaptVM);

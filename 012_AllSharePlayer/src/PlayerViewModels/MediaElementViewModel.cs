@@ -47,7 +47,7 @@ namespace AllSharePlayer.PlayerViewModels
         { 
             // Only this proxy checks for a null model, so PlayState reads Undefined after
             // OnDispose has cleared the reference.
-            get { return _playItemM != null ? _playItemM.PlayState : PlayerState.Undefined; }                
+            get { return _playItemM != null ? _playItemM.PlayState : PlayerState.EJECTED; }                
             set
             {
                 if(value == _playItemM.PlayState)

@@ -51,10 +51,10 @@ namespace AllSharePlayer.PlayerViewModels
 
             foreach (MediaElementModel me in medias)
             {
-                if (me.MediaElementType == AllShare.Media.MediaType.Music && me.IsBGM)
-                    PlayerMainModel.Instance.PhotoSlideMgr.AddToBGM(me);
-                if (me.MediaElementType == AllShare.Media.MediaType.Photo)
-                    PlayerMainModel.Instance.PhotoSlideMgr.AddToPhotoList(me);
+                if (me.MediaElementType == AllShare.Media.MediaType.AUDIO && me.IsBGM)
+                    PlayerMainModel.Instance.PhotoSlideM.AddPlayItemToBGM(me);
+                if (me.MediaElementType == AllShare.Media.MediaType.IMAGE)
+                    PlayerMainModel.Instance.PhotoSlideM.AddPlayItemToPhotoSlide(me);
             }
             PhotoCount = PhotoList.Count;
         }
@@ -72,7 +72,7 @@ namespace AllSharePlayer.PlayerViewModels
         private void OnPlayItemAdded(object sender, MediaElementModel playItem)
         {
             MediaElementViewModel viewPlayItem = new MediaElementViewModel(playItem);
-            if (playItem.MediaElementType == AllShare.Media.MediaType.Music)
+            if (playItem.MediaElementType == AllShare.Media.MediaType.AUDIO)
             {
                 // Locking the collection object only guards against other code that locks the same
                 // instance; ObservableCollection itself takes no lock.
@@ -81,7 +81,7 @@ namespace AllSharePlayer.PlayerViewModels
                     MusicList.Add(viewPlayItem);
                 }
             }
-            if (playItem.MediaElementType == AllShare.Media.MediaType.Photo)
+            if (playItem.MediaElementType == AllShare.Media.MediaType.IMAGE)
             {
                 lock (PhotoList)
                 {

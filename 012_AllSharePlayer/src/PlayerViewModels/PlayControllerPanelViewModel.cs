@@ -1,8 +1,8 @@
 using System;
 using AllShareCore.Models;
 using AllShareCore.Models.Event;
-using AllSharePlayer.Common.Util;
-using AllSharePlayer.UI.ViewUtil;
+using Common.Util;
+using UI.ViewUtil;
 using System.Windows;
 
 namespace AllSharePlayer.PlayerViewModels
@@ -325,7 +325,7 @@ namespace AllSharePlayer.PlayerViewModels
             }
 
             //변경가능한 모드가 아니면 현재 VM의 뷰에서 바인딩을 소스를 변경하지 않는다.(이벤트)
-            if ((PageTypeForCurrentVM != pageMode) && pageMode != PAGETYPE.CONTENTS)
+            if ((PageTypeForCurrentVM != pageMode) && pageMode != PAGETYPE.CONTENTSMANAGER)
             {
                 return;
             }
@@ -357,35 +357,35 @@ namespace AllSharePlayer.PlayerViewModels
                             pMainViewPanel.Visibility = System.Windows.Visibility.Collapsed;
 
 
-                        if (mediaType == AllShare.Media.MediaType.Image)
+                        if (mediaType == AllShare.Media.MediaType.IMAGE)
                         {
                             PlayerMainViewModel.Instance.LocalPlayerVM.ImageVisibility = System.Windows.Visibility.Visible;
                             PlayerMainViewModel.Instance.LocalPlayerVM.VideoVisibility = System.Windows.Visibility.Hidden;
                         }
-                        else if (mediaType == AllShare.Media.MediaType.Video)
+                        else if (mediaType == AllShare.Media.MediaType.VIDEO)
                         {
                             PlayerMainViewModel.Instance.LocalPlayerVM.ImageVisibility = System.Windows.Visibility.Hidden;
                             PlayerMainViewModel.Instance.LocalPlayerVM.VideoVisibility = System.Windows.Visibility.Visible;
                         }
-                        else if (mediaType == AllShare.Media.MediaType.Audio)
+                        else if (mediaType == AllShare.Media.MediaType.AUDIO)
                         {
                             PlayerMainViewModel.Instance.LocalPlayerVM.ImageVisibility = System.Windows.Visibility.Visible;
                             PlayerMainViewModel.Instance.LocalPlayerVM.VideoVisibility = System.Windows.Visibility.Hidden;
                         }
                     }
-                    else if (pageMode == PAGETYPE.MAIN)
+                    else if (pageMode == PAGETYPE.PLAYER_MAIN_VIEW)
                     {
-                        if (mediaType == AllShare.Media.MediaType.Audio)
+                        if (mediaType == AllShare.Media.MediaType.AUDIO)
                         {
                             PlayerMainViewModel.Instance.LocalPlayerVM.ImageVisibility = System.Windows.Visibility.Visible;
                             PlayerMainViewModel.Instance.LocalPlayerVM.VideoVisibility = System.Windows.Visibility.Collapsed;
                         }
-                        AllSharePlayer.UI.ViewUtil.Helper.ChangedVisibleControlFromMainView(PAGETYPE.MAIN);
+                        UI.ViewUtil.Helper.ChangedVisibleControlFromMainView(PAGETYPE.PLAYER_MAIN_VIEW);
                     }
-                    else if (pageMode == PAGETYPE.CONTENTS)
+                    else if (pageMode == PAGETYPE.CONTENTSMANAGER)
                     {
                         ContentsMainModel.Instance.IsContentsMode = true;
-                        AllSharePlayer.UI.ViewUtil.Helper.ChangedVisibleControlFromMainView(PAGETYPE.CONTENTS);
+                        UI.ViewUtil.Helper.ChangedVisibleControlFromMainView(PAGETYPE.CONTENTSMANAGER);
                     }
 
                 }

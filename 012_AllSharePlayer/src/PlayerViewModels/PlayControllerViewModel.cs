@@ -4,12 +4,8 @@ using AllShareCore.Commands;
 using AllShareCore.Models;
 using AllShareCore.Models.Event;
 using AllSharePlayer.PlayerViewModels.Controller;
-using AllSharePlayer.DMR.Attribute;
-using AllSharePlayer.DMR.Event;
-using AllSharePlayer.UI.Dialogs;
-using AllSharePlayer.UI.ViewModel.PopupVM;
-using AllSharePlayer.UI.ViewUtil;
-using Common.Logger;
+using UI.Dialogs;
+using UI.ViewUtil;
 using Common.Util;
 using AllShareSetting.View.Popup;
 using System.Windows.Input;
@@ -41,7 +37,7 @@ namespace AllSharePlayer.PlayerViewModels
                 PlayerElementModel selectedPlayer = PlayerMainModel.Instance.SelectedPlayer;
                 if (selectedPlayer != null)
                 {
-                    if (selectedPlayer.PlayControlValues.PlayState == PlayerState.Buffering)
+                    if (selectedPlayer.PlayControlValues.PlayState == PlayerState.BUFFERING)
                     {
                         return false;
                     }
@@ -188,7 +184,7 @@ namespace AllSharePlayer.PlayerViewModels
         private void COMMAND_SlideShowStart()
         {
             PhotoSlideShowViewModel viewModel = new PhotoSlideShowViewModel();
-            ModalWindowFrame modalWindow = new ModalWindowFrame(POPUPTYPE.PHOTO_SLIDESHOW_SETTING,
+            ModalWindowFrame modalWindow = new ModalWindowFrame(POPUPTYPE.PHOTO_SLIDE,
                                     viewModel, new PhotoSlideSettingPopup());
             modalWindow.ShowDialog();
         }

@@ -10,14 +10,12 @@ using System.Windows.Input;
 
 using Common.Util;
 using AllShare;
-using AllShare.Implements;
 using AllShare.Media.Player;
 using AllShareCore;
 using AllShareCore.Models;
 using AllShareCore.Models.Setting;
 using AllShareCore.Models.Event;
 using UI;
-using UI.Implements;
 
 
 namespace AllSharePlayer.PlayerViewModels
@@ -66,6 +64,20 @@ namespace AllSharePlayer.PlayerViewModels
             get 
             {
                 return isItemsAdded; 
+            }
+        }
+
+        private bool isAvailablePlayer = false;
+        public bool IsAvailablePlayer
+        {
+            get { return isAvailablePlayer; }
+            set
+            {
+                if (isAvailablePlayer != value)
+                {
+                    isAvailablePlayer = value;
+                    OnPropertyChanged("IsAvailablePlayer");
+                }
             }
         }
 
@@ -512,8 +524,8 @@ namespace AllSharePlayer.PlayerViewModels
             // A different item in any state other than Ready or Stopped is stopped first. The same
             // item, or a player that is Ready or Stopped, goes straight to Play.
             if ((_SelectedPlayerM.PlayControlValues.CurrentMedia != itemM)
-                && (_SelectedPlayerM.PlayControlValues.PlayState != PlayerState.Ready)
-                && (_SelectedPlayerM.PlayControlValues.PlayState != PlayerState.Stopped))
+                && (_SelectedPlayerM.PlayControlValues.PlayState != PlayerState.INJECTED)
+                && (_SelectedPlayerM.PlayControlValues.PlayState != PlayerState.STOPPED))
             {
                 _SelectedPlayerM.PlayControlValues.Stop();
             }
@@ -546,8 +558,8 @@ namespace AllSharePlayer.PlayerViewModels
                 if (selectedMedia == null || !selectedMedia.CanPlay)
                     return;
                 if ((_SelectedPlayerM.PlayControlValues.CurrentMedia != selectedMedia)
-                    && (_SelectedPlayerM.PlayControlValues.PlayState != PlayerState.Ready)
-                    && (_SelectedPlayerM.PlayControlValues.PlayState != PlayerState.Stopped))
+                    && (_SelectedPlayerM.PlayControlValues.PlayState != PlayerState.INJECTED)
+                    && (_SelectedPlayerM.PlayControlValues.PlayState != PlayerState.STOPPED))
                 {
                     _SelectedPlayerM.PlayControlValues.Stop();
                 }

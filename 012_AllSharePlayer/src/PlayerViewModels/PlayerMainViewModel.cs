@@ -60,6 +60,35 @@ namespace AllSharePlayer.PlayerViewModels
             }
         }
 
+        //AvailableWhenMoreThanOnePlayer
+        private bool isAvailablePlayer = false;
+        public bool IsAvailablePlayer
+        {
+            get
+            {
+                return this.isAvailablePlayer;
+            }
+        }
+
+        /// <summary>
+        /// Recomputes the flag from the player count; one or zero players means false. It then
+        /// pushes the value into four child view models, which keep their own copies.
+        /// </summary>
+        public void SetIsAvailablePlayer()
+        {
+            if (PlayerMainModel.Instance.PlayerListM.Count > 1)
+                this.isAvailablePlayer = true;
+            else
+                this.isAvailablePlayer = false;
+
+            // The four child view models must already exist, so this cannot run before the
+            // constructor finishes.
+            this.PlayerBottomToolAreaVM.IsAvailablePlayer = this.isAvailablePlayer;
+            this.PlayListVM.IsAvailablePlayer = this.isAvailablePlayer;
+            this.LocalPlayerVM.LocalPlayerInfoVM.IsAvailablePlayer = this.isAvailablePlayer;
+            this.PlayControllerVM.CurrentPlayItemInfoVM.IsAvailablePlayer = this.isAvailablePlayer;
+        }
+
         public DeviceListViewModel DeviceListrVM
         {
             set { deviceListrVM = value; OnPropertyChanged("DeviceListrVM"); }

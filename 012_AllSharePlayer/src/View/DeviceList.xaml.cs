@@ -6,11 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using AllShareCore.Models.Device;
-using UIControls.Model.Device;
-using DlnaDmrCtrl;
 using AllShareCore.Models;
-using AllSharePlayer.PlayerViews;
 using AllSharePlayer.PlayerViewModels;
 using UI.ViewUtil;
 

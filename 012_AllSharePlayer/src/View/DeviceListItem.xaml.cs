@@ -7,7 +7,7 @@ using AllSharePlayer.PlayerViewModels;
 using AllSharePlayer;
 using Common;
 using System.ComponentModel;
-using AllSharePlayer.UI.ViewUtil;
+using UI.ViewUtil;
 
 namespace AllSharePlayer.View
 {

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using AllSharePlayer.PlayerViewModels;
 using AllShareCore.Models;
-using AllShareCore.ViewModels;
 using UI.ViewUtil;
 using Common;
 using Common.Resources;
@@ -76,7 +75,7 @@ namespace AllSharePlayer.View
         {
             AllShareSetting.SettingViewModels.DeviceInfoPopupViewModel popupVM = new AllShareSetting.SettingViewModels.DeviceInfoPopupViewModel(PlayerMainViewModel.Instance.PlayControllerVM.CurrentDeviceInfoVM.GetModel.DeviceDetail);
 
-            UI.Dialogs.ModalWindowFrame mb = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.DEVICEINFO_POPUP, popupVM, new AllShareSetting.View.Dialog.DeviceInfoPopup(), Res.ASH_Popup_DeviceInfo);
+            UI.Dialogs.ModalWindowFrame mb = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.DEVICE_INFO_POPUP, popupVM, new AllShareSetting.View.Dialog.DeviceInfoPopup(), Res.ASH_Popup_DeviceInfo);
             mb.ShowDialog();
         }
 

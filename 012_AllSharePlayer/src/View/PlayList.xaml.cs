@@ -11,7 +11,6 @@ using System.Windows.Markup;
 using System.ComponentModel;
 using System.Windows.Data;
 
-using AllShareCommon;
 using AllShareCore.Commands;
 using AllSharePlayer.PlayerViewModels;
 using AllSharePlayer.PlayerViewModels.Popup;
@@ -342,8 +341,8 @@ namespace AllSharePlayer.View
 
             if (selectedItemsModel.Count > 0)
             {
-                if ((PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.PlayState == AllShare.Media.Player.PlayerState.Paused) ||
-                    (PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.PlayState == AllShare.Media.Player.PlayerState.Playing))
+                if ((PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.PlayState == AllShare.Media.Player.PlayerState.PAUSED) ||
+                    (PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.PlayState == AllShare.Media.Player.PlayerState.PLAYING))
                 {
                     if (selectedFirstItemModel == null)
                     {
@@ -554,7 +553,7 @@ namespace AllSharePlayer.View
             {
                 AllShare.Media.Player.PlayerState playerState = (AllShare.Media.Player.PlayerState)ReflectionHelper.GetPropertyValue(ui_ListViewPlayList.Items[ui_ListViewPlayList.Items.Count - 1], "PlayState");
 
-                if (playerState == AllShare.Media.Player.PlayerState.Stopped)
+                if (playerState == AllShare.Media.Player.PlayerState.STOPPED)
                 {
                     this.ui_ListViewPlayList.SelectedItems.Add(ui_ListViewPlayList.Items[ui_ListViewPlayList.Items.Count - 1]);
                     SelectedPlayer = false;
@@ -709,7 +708,7 @@ namespace AllSharePlayer.View
 
                         // Pause replaces Play only when the item is Stopped, playable and
                         // editable; otherwise Play is shown.
-                        if (playingState == AllShare.Media.Player.PlayerState.Stopped &&
+                        if (playingState == AllShare.Media.Player.PlayerState.STOPPED &&
                             canPlay == true && isEditable == true)
                         {
                             if (path == "Play")
@@ -1174,12 +1173,12 @@ namespace AllSharePlayer.View
                 if (ui_ListViewPlayList.SelectedItems.Count > 1)
                 {
                     MultiFileInfoViewModel multiFileInfo = new MultiFileInfoViewModel(items);
-                    popup = new ModalWindowFrame(POPUPTYPE.MultiFileInfoItem, multiFileInfo, new MultiFileInfoPopup());
+                    popup = new ModalWindowFrame(POPUPTYPE.MULTI_FILE_INFO, multiFileInfo, new MultiFileInfoPopup());
                 }
                 else if (ui_ListViewPlayList.SelectedItems.Count == 1)
                 {
                     FileInfoViewModel fileInfo = new FileInfoViewModel(items);
-                    popup = new ModalWindowFrame(POPUPTYPE.FileInfoItem, fileInfo, new FileInfoPopup());
+                    popup = new ModalWindowFrame(POPUPTYPE.FILE_INFO, fileInfo, new FileInfoPopup());
                 }
 
                 if (popup == null)

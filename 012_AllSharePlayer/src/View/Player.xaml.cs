@@ -253,12 +253,12 @@ namespace AllSharePlayer.View
                 return;
             }
 
-            if (SelectedItem.MediaElementType == MediaType.IMG)
+            if (SelectedItem.MediaElementType == MediaType.IMAGE)
             {                
                 this.SetImageFitToScreen();
                 this.CheckImageMap();
             }
-            else if (SelectedItem.MediaElementType == MediaType.VID)
+            else if (SelectedItem.MediaElementType == MediaType.VIDEO)
             {             
                 AllShareCommandBindings.Instance.cb_CMD_FitToScreenSize.Command.Execute(null);
             }
@@ -321,8 +321,8 @@ namespace AllSharePlayer.View
                 return;
             }
 
-            if (SelectedItem.MediaElementType == MediaType.IMG ||
-                SelectedItem.MediaElementType == MediaType.VID)
+            if (SelectedItem.MediaElementType == MediaType.IMAGE ||
+                SelectedItem.MediaElementType == MediaType.VIDEO)
             {                               
                 
                 if (CurrentRate == 0)
@@ -533,7 +533,7 @@ namespace AllSharePlayer.View
             {
                 ui_buttonFullScreen.IsChecked = false;
             }
-            PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.SetPageMode(PAGETYPE.AllShare, MediaType.NONE);
+            PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.SetPageMode(PAGETYPE.PLAYER_MAIN_VIEW, MediaType.UNKNOWN);
         }
 
         #region ScreenRatio        
@@ -608,7 +608,7 @@ namespace AllSharePlayer.View
             InfoList.Add(PlayerMainViewModel.Instance.LocalPlayerVM.CurrentMedia);
 
             FileInfoViewModel vm = new FileInfoViewModel(InfoList);
-            ModalWindowFrame dlg = new ModalWindowFrame(POPUPTYPE.FileInfo, vm, new FileInfoPopup());
+            ModalWindowFrame dlg = new ModalWindowFrame(POPUPTYPE.FILE_INFO, vm, new FileInfoPopup());
             dlg.ShowDialog();
             vm.Dispose();
         }
@@ -834,7 +834,7 @@ namespace AllSharePlayer.View
                     break;
                 case "PlayerBoldFont":
                     // Subtitle shortcuts act only while a video is current.
-                    if (vm.CurrentItemMediaType == MediaType.VID)
+                    if (vm.CurrentItemMediaType == MediaType.VIDEO)
                     {
                         // The check state is toggled by hand because a shortcut does not click the
                         // menu item. The Click handler is then reused to apply the weight.
@@ -843,31 +843,31 @@ namespace AllSharePlayer.View
                     }
                     break;
                 case "PlayerLargerFont":
-                    if (vm.CurrentItemMediaType == MediaType.VID)
+                    if (vm.CurrentItemMediaType == MediaType.VIDEO)
                     {
                         this.ui_menuitemFontLarger.Command.Execute(null);
                     }
                     break;
                 case "PlayerSmallerFont":
-                    if (vm.CurrentItemMediaType == MediaType.VID)
+                    if (vm.CurrentItemMediaType == MediaType.VIDEO)
                     {
                         this.ui_menuitemFontSmaller.Command.Execute(null);
                     }
                     break;
                 case "PlayerSyncFaster":
-                    if (vm.CurrentItemMediaType == MediaType.VID)
+                    if (vm.CurrentItemMediaType == MediaType.VIDEO)
                     {
                         this.ui_menuitemSyncFaster.Command.Execute(null);
                     }
                     break;
                 case "PlayerSyncSlower":
-                    if (vm.CurrentItemMediaType == MediaType.VID)
+                    if (vm.CurrentItemMediaType == MediaType.VIDEO)
                     {
                         this.ui_menuitemSyncSlower.Command.Execute(null);
                     }
                     break;
                 case "PlayerSyncDefault":
-                    if (vm.CurrentItemMediaType == MediaType.VID)
+                    if (vm.CurrentItemMediaType == MediaType.VIDEO)
                     {
                         this.ui_menuitemSyncDefault.Command.Execute(null);
                     }
@@ -947,7 +947,7 @@ namespace AllSharePlayer.View
             {
                 return;
             }
-            if (SelectedItem.MediaElementType == MediaType.VID)
+            if (SelectedItem.MediaElementType == MediaType.VIDEO)
             {
                 if (CurrentRate == 0)
                 {
@@ -962,7 +962,7 @@ namespace AllSharePlayer.View
                     AllShareCommandBindings.Instance.cb_CMD_AdjustScreenToNormalSize.Command.Execute(null);
                 }
             }
-            else if (SelectedItem.MediaElementType == MediaType.IMG)
+            else if (SelectedItem.MediaElementType == MediaType.IMAGE)
             {
                 if (CurrentRate == 0)
                 {
@@ -1458,11 +1458,11 @@ namespace AllSharePlayer.View
                 return;
             }
 
-            if (SelectedItem.MediaElementType == MediaType.IMG)
+            if (SelectedItem.MediaElementType == MediaType.IMAGE)
             {
                 this.SetScreenSize();
             }
-            else if (SelectedItem.MediaElementType == MediaType.AUD)
+            else if (SelectedItem.MediaElementType == MediaType.AUDIO)
             {
                 this.SetImageFitToScreen();
                 // Cover art is limited to its native size. Without art, the 250x250 limit applies
@@ -1478,7 +1478,7 @@ namespace AllSharePlayer.View
                     ui_imageElement.MaxHeight = 250;
                 }
             }
-            else if (SelectedItem.MediaElementType == MediaType.VID)
+            else if (SelectedItem.MediaElementType == MediaType.VIDEO)
             {
                 this.SetScreenSize();
             }

@@ -3,8 +3,8 @@ using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
 using AllShareCore.Commands;
-using AllSharePlayer.UI.Controls;
-using AllSharePlayer.UI.ViewUtil;
+using UI.Controls;
+using UI.ViewUtil;
 
 namespace AllSharePlayer.View
 {

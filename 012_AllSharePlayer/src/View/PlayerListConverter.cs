@@ -28,11 +28,11 @@ namespace AllSharePlayer.View
                 AllShare.Media.MediaType type = (AllShare.Media.MediaType)value;
                 switch (type)
                 {
-                    case AllShare.Media.MediaType.Music:
+                    case AllShare.Media.MediaType.AUDIO:
                         return new System.Windows.Media.Imaging.BitmapImage(new Uri("/AllShareUI;Component/Images/Icons/iconFileTypeMusic.png", UriKind.RelativeOrAbsolute));
-                    case AllShare.Media.MediaType.Video:
+                    case AllShare.Media.MediaType.VIDEO:
                         return new System.Windows.Media.Imaging.BitmapImage(new Uri("/AllShareUI;Component/Images/Icons/iconFileTypeVideo.png", UriKind.RelativeOrAbsolute));
-                    case AllShare.Media.MediaType.Photo:
+                    case AllShare.Media.MediaType.IMAGE:
                         return new System.Windows.Media.Imaging.BitmapImage(new Uri("/AllShareUI;Component/Images/Icons/iconFileTypePhoto.png", UriKind.RelativeOrAbsolute));
                     default:
                         return new System.Windows.Media.Imaging.BitmapImage(new Uri("/AllShareUI;Component/Images/Icons/iconFileTypePhoto.png", UriKind.RelativeOrAbsolute));
@@ -135,8 +135,8 @@ namespace AllSharePlayer.View
 
                 // Chapters stay hidden during playback or pause and show in every other state,
                 // such as Stopped.
-                if ((AllShare.Media.Player.PlayerState)value[1] == AllShare.Media.Player.PlayerState.Playing ||
-                    (AllShare.Media.Player.PlayerState)value[1] == AllShare.Media.Player.PlayerState.Paused)
+                if ((AllShare.Media.Player.PlayerState)value[1] == AllShare.Media.Player.PlayerState.PLAYING ||
+                    (AllShare.Media.Player.PlayerState)value[1] == AllShare.Media.Player.PlayerState.PAUSED)
                 {
                     return System.Windows.Visibility.Collapsed;
                 }
@@ -189,7 +189,7 @@ namespace AllSharePlayer.View
                         }
 
                         // Video and Photo without album art return null, so no image is shown.
-                        if ((AllShare.Media.MediaType)value[1] == AllShare.Media.MediaType.Music)
+                        if ((AllShare.Media.MediaType)value[1] == AllShare.Media.MediaType.AUDIO)
                         {
                             return new System.Windows.Media.Imaging.BitmapImage(new Uri("/AllSharePlayer;component/Images/imgLocalPlayerAlbumArtDefault.png", UriKind.RelativeOrAbsolute));
                         }
@@ -276,9 +276,7 @@ namespace AllSharePlayer.View
                     // change them together.
                     if ((Boolean)value[2])
                     {
-                        if (playstate == AllShare.Media.Player.PlayerState.Ok ||
-                            playstate == AllShare.Media.Player.PlayerState.Stopped ||
-                            playstate == AllShare.Media.Player.PlayerState.Cancelled)
+                        if (playstate == AllShare.Media.Player.PlayerState.STOPPED)
                         {
                             return true;
                         }
@@ -287,8 +285,8 @@ namespace AllSharePlayer.View
                         // can quit a running item.
                         if (parameter != null && parameter.ToString().Equals("Exit"))
                         {
-                            if (playstate == AllShare.Media.Player.PlayerState.Playing ||
-                                playstate == AllShare.Media.Player.PlayerState.Paused)
+                            if (playstate == AllShare.Media.Player.PlayerState.PLAYING ||
+                                playstate == AllShare.Media.Player.PlayerState.PAUSED)
                             {
                                 return true;
                             }
@@ -298,17 +296,15 @@ namespace AllSharePlayer.View
                     }
                     else if ((Boolean)value[1])
                     {
-                        if (playstate == AllShare.Media.Player.PlayerState.Ok ||
-                            playstate == AllShare.Media.Player.PlayerState.Stopped ||
-                            playstate == AllShare.Media.Player.PlayerState.Cancelled)
+                        if (playstate == AllShare.Media.Player.PlayerState.STOPPED)
                         {
                             return true;
                         }
 
                         if (parameter != null && parameter.ToString().Equals("Exit"))
                         {
-                            if (playstate == AllShare.Media.Player.PlayerState.Playing ||
-                                playstate == AllShare.Media.Player.PlayerState.Paused)
+                            if (playstate == AllShare.Media.Player.PlayerState.PLAYING ||
+                                playstate == AllShare.Media.Player.PlayerState.PAUSED)
                             {
                                 return true;
                             }
@@ -320,8 +316,8 @@ namespace AllSharePlayer.View
                     {
                         // With neither mouse flag set the rule inverts: disabled while playing or
                         // paused, enabled in every other state.
-                        if (playstate == AllShare.Media.Player.PlayerState.Playing ||
-                            playstate == AllShare.Media.Player.PlayerState.Paused)
+                        if (playstate == AllShare.Media.Player.PlayerState.PLAYING ||
+                            playstate == AllShare.Media.Player.PlayerState.PAUSED)
                         {
                             return false;
                         }
@@ -370,10 +366,7 @@ namespace AllSharePlayer.View
                 AllShare.Media.Player.PlayerState playstate = (AllShare.Media.Player.PlayerState)value[1];
 
                 if (!OnSlideShow &&
-                    (playstate == AllShare.Media.Player.PlayerState.Error ||
-                     playstate == AllShare.Media.Player.PlayerState.Finished ||
-                     playstate == AllShare.Media.Player.PlayerState.Ok ||
-                     playstate == AllShare.Media.Player.PlayerState.Cancelled))
+                    playstate == AllShare.Media.Player.PlayerState.STOPPED)
                 {
                     return System.Windows.Visibility.Visible;
                 }

@@ -8,11 +8,11 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using AllSharePlayer.PlayerViewModels;
-using AllSharePlayer.UI.Controls;
+using UI.Controls;
 using AllSharePlayer.View;
 using AllShareCore.Models;
 using AllShareCore.Commands;
-using AllSharePlayer.UI.ViewUtil;
+using UI.ViewUtil;
 
 namespace AllSharePlayer.View
 {
@@ -25,6 +25,10 @@ namespace AllSharePlayer.View
         /// Static, read by the handlers below to pick the no-animation path; only set to true here.
         /// </summary>
         public static bool IsLanguageArab = false;
+
+        /// <summary>Device list steps, bound in PlayerMainView.xaml and handled by name in CommandBinding_Executed.</summary>
+        public static readonly RoutedCommand DeviceListPrev = new RoutedCommand("DeviceListPrev", typeof(PlayerMainView));
+        public static readonly RoutedCommand DeviceListNext = new RoutedCommand("DeviceListNext", typeof(PlayerMainView));
 
         #endregion
 
@@ -384,7 +388,7 @@ namespace AllSharePlayer.View
                 case "PlayControllerStop":
                     // Stop may run while loading but is skipped once the player is already
                     // stopped.
-                    if (vm.ExistPlayListItems && !vm.CurrentItemOnSlideShow && vm.PlayState != AllShare.Media.Player.PlayerState.Stop)
+                    if (vm.ExistPlayListItems && !vm.CurrentItemOnSlideShow && vm.PlayState != AllShare.Media.Player.PlayerState.STOPPED)
                     {
                         uc_PlayController.ui_buttonStop.Command.Execute(null);
                     }

@@ -1,5 +1,6 @@
 using System;
 using AllShareCore.Models;
+using Event = AllShareCore.Models.Event;
 using DLNA;
 using AllShareCore.Util;
 using Common.Util;
@@ -398,7 +399,7 @@ namespace AllShareSetting.SettingViewModels
             // BitmapImage is a WPF object with thread affinity, so it is built on the application
             // dispatcher; BeginInvoke queues the work and returns without waiting.
             System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
-                (Action)(() =>
+                (System.Action)(() =>
                 {                    
                         selectedPlayerElement.DeviceIcon = new System.Windows.Media.Imaging.BitmapImage(new Uri(selectedIcon));
                         selectedPlayerElement.DeviceIcon_Large = new System.Windows.Media.Imaging.BitmapImage(new Uri(selectedPlayerElement.DeviceIconUri_Large));

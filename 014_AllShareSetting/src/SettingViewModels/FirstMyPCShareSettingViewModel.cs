@@ -77,7 +77,7 @@ namespace AllShareSetting.SettingViewModels {
 		/// </summary>
 		public void COMMAND_GetKiesMediaFolders()
 		{
-			ModalWindowFrame popup = new ModalWindowFrame(UI.ViewUtil.POPUPTYPE.POPUPTYPE_KIESDEFAULTFOLDER, new ShowKiesDefaultFolderPopupViewModel(), new ShowKiesDefaultFolderPopup());
+			ModalWindowFrame popup = new ModalWindowFrame(UI.ViewUtil.POPUPTYPE.KIES_MEDIA_FOLDER, new ShowKiesDefaultFolderPopupViewModel(), new ShowKiesDefaultFolderPopup());
 			popup.ShowDialog();
 		}
 		#endregion Command

@@ -1,4 +1,5 @@
 using AllShareCore.Models;
+using Event = AllShareCore.Models.Event;
 using AllShareCore.Util;
 using Common.Util;
 using System;

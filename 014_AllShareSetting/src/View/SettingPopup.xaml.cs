@@ -30,13 +30,13 @@ namespace AllShareSetting.View
         public SettingPopup(bool goToRemoteTab)
         {
             InitializeComponent();
+            ui_tabControlSetting.SelectionChanged += ui_tabControlSetting_SelectionChanged;
             ui_radioButtonSettingTabSelector5.IsChecked = true;
             this.Loaded += SettingPopup_Loaded;
             ui_buttonConfirm.Click += new RoutedEventHandler(ui_buttonConfirm_Click);
             ui_buttonNo.Click += new RoutedEventHandler(ui_buttonCancel_Click);
             this.CommandBindings.Add(AllShareCommandBindings.Instance.cb_CMD_RefreshDMRList);
             this.CommandBindings.Add(AllShareCommandBindings.Instance.cb_CMD_RefreshDMSList);
-            ui_tabControlSetting.SelectionChanged += ui_tabControlSetting_SelectionChanged;
         }
 
         /// <summary>
@@ -46,6 +46,7 @@ namespace AllShareSetting.View
         public SettingPopup()
         {
             InitializeComponent();
+            ui_tabControlSetting.SelectionChanged += ui_tabControlSetting_SelectionChanged;
             ui_radioButtonSettingTabSelector2.IsChecked = true;
             this.Loaded += SettingPopup_Loaded;
             this.Unloaded += SettingPopup_Unloaded;
@@ -53,7 +54,6 @@ namespace AllShareSetting.View
             ui_buttonNo.Click += new RoutedEventHandler(ui_buttonCancel_Click);
             this.CommandBindings.Add(AllShareCommandBindings.Instance.cb_CMD_RefreshDMRList);
             this.CommandBindings.Add(AllShareCommandBindings.Instance.cb_CMD_RefreshDMSList);
-            ui_tabControlSetting.SelectionChanged += ui_tabControlSetting_SelectionChanged;
         }
 
         private void SettingPopup_Loaded(object sender, RoutedEventArgs e)
@@ -232,9 +232,9 @@ namespace AllShareSetting.View
                 EContentsListType currentType = ContentsMainModel.Instance.CurrnetListType;
                 if (ContentsMainModel.Instance.IsContentsMode)
                 {
-                    if (currentType == EContentsListType.ETypeAllShare
-                        || currentType == EContentsListType.ETypeMobile
-                        || currentType == EContentsListType.ETypePC)
+                    if (currentType == EContentsListType.MainVideo
+                        || currentType == EContentsListType.MainPhoto
+                        || currentType == EContentsListType.MainAudio)
                     {
                         ContentsMainModel.Instance.CMD_LoadMainLiraryContents(currentType);
                     }

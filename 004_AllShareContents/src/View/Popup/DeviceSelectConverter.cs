@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;
-using AllShareSetting.ViewModel;
 
 namespace AllShareContents.View.Popup
 {
@@ -31,13 +30,13 @@ namespace AllShareContents.View.Popup
 
                 switch (type)
                 {
-                    case MediaType.Music:
+                    case MediaType.AUDIO:
                         return new BitmapImage(new Uri("/AllShareUI;Component/Images/Icons/iconFileTypeMusic.png", UriKind.RelativeOrAbsolute));
 
-                    case MediaType.Video:
+                    case MediaType.VIDEO:
                         return new BitmapImage(new Uri("/AllShareUI;Component/Images/Icons/iconFileTypeVideo.png", UriKind.RelativeOrAbsolute));
 
-                    case MediaType.Photo:
+                    case MediaType.IMAGE:
                         return new BitmapImage(new Uri("/AllShareUI;Component/Images/Icons/iconFileTypePhoto.png", UriKind.RelativeOrAbsolute));
                 }
 
@@ -147,7 +146,7 @@ namespace AllShareContents.View.Popup
                 }
 
                 PlayerState State = (PlayerState)value[1];
-                if ((State == PlayerState.Pause) || (State == PlayerState.Stopping))
+                if ((State == PlayerState.PAUSED) || (State == PlayerState.STOPPED))
                 {
                     return Visibility.Collapsed;
                 }
@@ -190,7 +189,7 @@ namespace AllShareContents.View.Popup
                     {
                         if (value[1] is MediaType)
                         {
-                            if ((MediaType)value[1] == MediaType.Music)
+                            if ((MediaType)value[1] == MediaType.AUDIO)
                             {
                                 return new BitmapImage(new Uri("/AllSharePlayer;component/Images/imgLocalPlayerAlbumArtDefault.png", UriKind.RelativeOrAbsolute));
                             }
@@ -271,8 +270,8 @@ namespace AllShareContents.View.Popup
                     //플레이 관련 이벤트를 모두 제거하는 상황.
                     if ((bool)value[2])
                     {
-                        if ((playerState == PlayerState.Buffering) || (playerState == PlayerState.Execute)
-                            || (playerState == PlayerState.Preparing))
+                        if ((playerState == PlayerState.BUFFERING) || (playerState == PlayerState.PLAYING)
+                            || (playerState == PlayerState.TRANSITIONING))
                         {
                             return true;
                         }
@@ -280,7 +279,7 @@ namespace AllShareContents.View.Popup
                         // Gif 보기 상태 종료하려는 상황에 대한 조건 추가
                         if (parameter != null && parameter.ToString().Equals("Exit"))
                         {
-                            if ((playerState == PlayerState.Pause) || (playerState == PlayerState.Stopping))
+                            if ((playerState == PlayerState.PAUSED) || (playerState == PlayerState.STOPPED))
                             {
                                 return true;
                             }
@@ -292,8 +291,8 @@ namespace AllShareContents.View.Popup
                     //플레이 관련 이벤트를 모두 제거하는 상황.
                     if ((bool)value[1])
                     {
-                        if ((playerState == PlayerState.Buffering) || (playerState == PlayerState.Execute)
-                            || (playerState == PlayerState.Preparing))
+                        if ((playerState == PlayerState.BUFFERING) || (playerState == PlayerState.PLAYING)
+                            || (playerState == PlayerState.TRANSITIONING))
                         {
                             return true;
                         }
@@ -301,7 +300,7 @@ namespace AllShareContents.View.Popup
                         // Gif 보기 상태 종료하려는 상황에 대한 조건 추가
                         if (parameter != null && parameter.ToString().Equals("Exit"))
                         {
-                            if ((playerState == PlayerState.Pause) || (playerState == PlayerState.Stopping))
+                            if ((playerState == PlayerState.PAUSED) || (playerState == PlayerState.STOPPED))
                             {
                                 return true;
                             }
@@ -312,7 +311,7 @@ namespace AllShareContents.View.Popup
 
                     //플레이 관련 이벤트를 모두 제거하는 상황이 아니라면,
                     //Stop가능한 상황
-                    if ((playerState == PlayerState.Pause) || (playerState == PlayerState.Stopping))
+                    if ((playerState == PlayerState.PAUSED) || (playerState == PlayerState.STOPPED))
                     {
                         return false;
                     }
@@ -379,10 +378,10 @@ namespace AllShareContents.View.Popup
                    
                 // Device info shows only in active playback states. Pause, Stopping and Preparing
                 // hide it.
-                if (playerState == AllShare.Media.Player.PlayerState.Playing
-                    || playerState == AllShare.Media.Player.PlayerState.Seeking
-                    || playerState == AllShare.Media.Player.PlayerState.Execute
-                    || playerState == AllShare.Media.Player.PlayerState.Buffering)
+                if (playerState == AllShare.Media.Player.PlayerState.PLAYING
+                    || playerState == AllShare.Media.Player.PlayerState.SEEKING
+                    || playerState == AllShare.Media.Player.PlayerState.PLAYING
+                    || playerState == AllShare.Media.Player.PlayerState.BUFFERING)
                 {
                     return Visibility.Visible;
                 }
@@ -511,7 +510,7 @@ namespace AllShareContents.View.Popup
                     //플레이 관련 이벤트를 모두 제거하는 상황.
                     if ((bool)value[1])
                     {
-                        if ((playerState == PlayerState.Execute) || (playerState == PlayerState.Preparing))
+                        if ((playerState == PlayerState.PLAYING) || (playerState == PlayerState.TRANSITIONING))
                         {
                             return true;
                         }
@@ -521,8 +520,8 @@ namespace AllShareContents.View.Popup
 
                     //플레이 관련 이벤트를 모두 제거하는 상황이 아니라면,
                     //Stop가능한 상황
-                    if ((playerState == PlayerState.Pause)
-                        || (playerState == PlayerState.Stopping))
+                    if ((playerState == PlayerState.PAUSED)
+                        || (playerState == PlayerState.STOPPED))
                     {
                         return false;
                     }

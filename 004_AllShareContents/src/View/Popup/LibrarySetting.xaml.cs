@@ -71,13 +71,13 @@ namespace AllShareContents.View.Popup
                 ContentsMainModel.Instance.IsUpdatedItems = false;
                 switch (ContentsMainModel.Instance.CurrnetListType)
                 {
-                    case EContentsListType.Video:
+                    case EContentsListType.MainVideo:
                         ContentsMainViewModel.Instance.LibraryVM.MainLibraryVM.COMMAND_LoadVideoLibrary();
                         break;
-                    case EContentsListType.Photo:
+                    case EContentsListType.MainPhoto:
                         ContentsMainViewModel.Instance.LibraryVM.MainLibraryVM.COMMAND_LoadPhotoLibrary();
                         break;
-                    case EContentsListType.Audio:
+                    case EContentsListType.MainAudio:
                         ContentsMainViewModel.Instance.LibraryVM.MainLibraryVM.COMMAND_LoadAudioLibrary();
                         break;
                 }

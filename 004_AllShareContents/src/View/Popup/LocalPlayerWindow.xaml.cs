@@ -11,6 +11,7 @@ using Common.Resources;
 using UI.Controls;
 using UI.ViewUtil;
 using AllShareContents.ViewModel.Popup;
+using AllSharePlayer.View;
 using System.Windows.Interop;
 using System.Runtime.InteropServices;
 using System.Diagnostics;

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using AllShareContents.ViewModel.Popup;
 using UI;
 using UI.Dialogs;
-using UI.Util;
 using UI.Controls;
 using AllShare;
 using System.Windows.Threading;
@@ -54,7 +53,7 @@ namespace AllShareContents.View.Popup
             {
                 // Stop is sent only when playback is still active; a stopped or completed player
                 // needs no second stop.
-                if (viewModel.PlayState != AllShare.Media.Player.PlayerState.Stopped && viewModel.PlayState != AllShare.Media.Player.PlayerState.PlayCompleted)
+                if (viewModel.PlayState != AllShare.Media.Player.PlayerState.STOPPED)
                 {
                     viewModel.COMMAND_MiniPlayerStop();
                 }

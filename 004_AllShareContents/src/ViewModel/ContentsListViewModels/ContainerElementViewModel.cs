@@ -73,7 +73,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 
         public override MediaObjectType ObjectType
         {
-            get { return MediaObjectType.Object; }
+            get { return MediaObjectType.UNKNOWN; }
         }
 
         /// <summary>

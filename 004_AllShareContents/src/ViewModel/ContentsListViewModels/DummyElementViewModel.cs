@@ -15,7 +15,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
         public override string ObjectID          { get { return string.Empty; } }
         public override string Title             { get { return string.Empty; } }
         public override string DeviceUDN         { get { return string.Empty; } }
-        public override MediaObjectType ObjectType { get { return MediaObjectType.Dummy; } }
+        public override MediaObjectType ObjectType { get { return MediaObjectType.DUMMY; } }
         public override bool IsParentFolder { get { return false; } }
 
         #endregion

@@ -34,7 +34,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
         {
             get
             {
-                return MediaType.NONE;
+                return MediaType.UNKNOWN;
             }
         }
 
@@ -223,7 +223,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
         public GroupElementViewModel(GroupElementModel _playItemM)
         {
             this._groupElementM = _playItemM;
-            this._groupElementM.PropertyChanged += new Event.OnPropertyChanged(OnPropertyChanged);
+            this._groupElementM.PropertyChanged += new AllShareCore.Models.Event.OnPropertyChanged(OnPropertyChanged);
         }
 
         protected override void OnDispose()
@@ -232,7 +232,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
             // so the getters fall back to their defaults after dispose.
             if (this._groupElementM != null)
             {
-                this._groupElementM.PropertyChanged -= new Event.OnPropertyChanged(OnPropertyChanged);
+                this._groupElementM.PropertyChanged -= new AllShareCore.Models.Event.OnPropertyChanged(OnPropertyChanged);
                 this._groupElementM.Dispose();
             }
 

@@ -42,7 +42,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
             {
                 // A local path exists only in the MyContents list. Every other list type, and a
                 // missing model, gives an empty string.
-                if (ContentsMainModel.Instance.CurrnetListType == EContentsListType.MyContents)
+                if (ContentsMainModel.Instance.CurrnetListType == EContentsListType.InMyPCShareShareFolder)
                 {
                     if (_playItemM != null)
                     {
@@ -113,7 +113,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
             get 
             {
                 if (_playItemM == null)
-                    return MediaType.None;
+                    return MediaType.UNKNOWN;
 
                 return _playItemM.MediaElementType;
             }
@@ -147,7 +147,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
         /// </summary>
         public override MediaObjectType ObjectType
         {
-            get { return MediaObjectType.PlayItem; }
+            get { return MediaObjectType.MEDIA; }
         }
 
         public override string ObjectID
@@ -544,7 +544,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
             get
             {
                 if (_playItemM == null)
-                    return PlayerState.Stop;
+                    return PlayerState.STOPPED;
 
                 return _playItemM.PlayState;
             }

@@ -10,12 +10,8 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 
-using Common.Enum;
-using Common.Global;
 using Common.Util;
-using Common.DB;
 
-using AllShareCore.Device.DeviceCoreConnection;
 using AllShareCore.Models;
 using AllShareCore.Models.Event;
 using AllShareContents.ViewModel.ContentsListViewModels.Helper;
@@ -160,7 +156,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 				}
 				else
 				{
-					return EPlayListType.Unknown;
+					return EPlayListType.DeviceLibrary;
 				}
 			}
 		}
@@ -307,13 +303,13 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 			{
 				switch (item.ObjectType)
 				{
-					case MediaObjectType.Container:
+					case MediaObjectType.CONTAINER:
 						(item as ContainerElementViewModel).Dispose();
 						break;
-					case MediaObjectType.Media:
+					case MediaObjectType.MEDIA:
 						(item as MediaElementViewModel).Dispose();
 						break;
-					case MediaObjectType.Dummy:
+					case MediaObjectType.DUMMY:
 						(item as DummyElementViewModel).Dispose();
 						break;
 					default:
@@ -337,13 +333,13 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 					{
 						switch (item.ObjectType)
 						{
-							case MediaObjectType.Container:
+							case MediaObjectType.CONTAINER:
 								(item as ContainerElementViewModel).Dispose();
 								break;
-							case MediaObjectType.Media:
+							case MediaObjectType.MEDIA:
 								(item as MediaElementViewModel).Dispose();
 								break;
-							case MediaObjectType.Dummy:
+							case MediaObjectType.DUMMY:
 								(item as DummyElementViewModel).Dispose();
 								break;
 							default:
@@ -353,14 +349,13 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 					ContentsList.Clear();
 
 					// Container : 공유목록에서만 생성
-					if (ContentsMainModel.Instance.CurrnetListType == EContentsListType.MyPCSharedFolder
-						|| ContentsMainModel.Instance.CurrnetListType == EContentsListType.MyPC)
+					if (ContentsMainModel.Instance.CurrnetListType == EContentsListType.InMyPCShareShareFolder)
 					{
 						if (currentContentsList.CurrentFolder.Count > 0)
 						{
 							foreach (var item in currentContentsList.CurrentFolder)
 							{
-								if (item.MediaFolderType == EFolderType.Backward)
+								if (item.MediaFolderType == EFolderType.ParentContainer)
 								{
 									if (item.ParentFolderModel != null)
 									{
@@ -389,7 +384,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 					}
 
 					// 내 PC의 공유된 폴더
-					if (ContentsMainModel.Instance.CurrnetListType == EContentsListType.MyPCSharedFolder
+					if (ContentsMainModel.Instance.CurrnetListType == EContentsListType.InMyPCShareShareFolder
 						&& ContentsMainModel.Instance.IsContentsMode
 						&& !ContentsMainViewModel.Instance.LibraryVM.MyPCShareFolderLibraryVM.IsOnSharedFolderLoading)
 					{
@@ -478,50 +473,50 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 			{
 				case EGroupHeader.Album:
 					{
-						result = list.OrderBy<MediaElementViewModel, String>(d => d.Album.ToLower()).GroupBy(e => new { e.Album }, (clg) =>
-						new GroupElementModel() { GroupingName = clg.Key.Album, ContentCount = clg.Count(), GroupType = EGroupType.AlbumArtist });
+						result = list.OrderBy<MediaElementViewModel, String>(d => d.Album.ToLower()).GroupBy(e => new { e.Album }).Select((clg) =>
+						new GroupElementModel() { GroupingName = clg.Key.Album, ContentCount = clg.Count(), GroupType = EGroupType.Others });
 					}
 					break;
 
 				case EGroupHeader.Artist:
 					{
-						result = list.OrderBy<MediaElementViewModel, String>(d => d.Artist.ToLower()).GroupBy(e => new { e.Artist }, (clg) =>
-						new GroupElementModel() { GroupingName = clg.Key.Artist, ContentCount = clg.Count(), GroupType = EGroupType.AlbumArtist });
+						result = list.OrderBy<MediaElementViewModel, String>(d => d.Artist.ToLower()).GroupBy(e => new { e.Artist }).Select((clg) =>
+						new GroupElementModel() { GroupingName = clg.Key.Artist, ContentCount = clg.Count(), GroupType = EGroupType.Others });
 					}
 					break;
 
 				case EGroupHeader.Day:
 					{
-						result = list.OrderBy<MediaElementViewModel, String>(d => d.Day.ToLower()).GroupBy(e => new { e.Day }, (clg) =>
-						new GroupElementModel() { GroupingName = clg.Key.Day, ContentCount = clg.Count(), GroupType = EGroupType.AlbumArtist });
+						result = list.OrderBy<MediaElementViewModel, String>(d => d.Day.ToLower()).GroupBy(e => new { e.Day }).Select((clg) =>
+						new GroupElementModel() { GroupingName = clg.Key.Day, ContentCount = clg.Count(), GroupType = EGroupType.Others });
 					}
 					break;
 
 				case EGroupHeader.Genre:
 					{
-						result = list.OrderBy<MediaElementViewModel, String>(d => d.Genre.ToLower()).GroupBy(e => new { e.Genre }, (clg) =>
+						result = list.OrderBy<MediaElementViewModel, String>(d => d.Genre.ToLower()).GroupBy(e => new { e.Genre }).Select((clg) =>
 						new GroupElementModel() { GroupingName = clg.Key.Genre, ContentCount = clg.Count(), GroupType = EGroupType.Genre });
 					}
 					break;
 
-				case EGroupHeader.LocationPath:
+				case EGroupHeader.Location:
 					{
-						result = list.OrderBy<MediaElementViewModel, String>(d => d.FileLocation.ToLower()).GroupBy(e => new { e.FileLocation }, (clg) =>
-						new GroupElementModel() { GroupingName = clg.Key.FileLocation, ContentCount = clg.Count(), GroupType = EGroupType.LocationPath });
+						result = list.OrderBy<MediaElementViewModel, String>(d => d.FileLocation.ToLower()).GroupBy(e => new { e.FileLocation }).Select((clg) =>
+						new GroupElementModel() { GroupingName = clg.Key.FileLocation, ContentCount = clg.Count(), GroupType = EGroupType.FileLocation });
 					}
 					break;
 
 				case EGroupHeader.Month:
 					{
-						result = list.OrderBy<MediaElementViewModel, String>(d => d.Month.ToLower()).GroupBy(e => new { e.Month }, (clg) =>
-						new GroupElementModel() { GroupingName = clg.Key.Month, ContentCount = clg.Count(), GroupType = EGroupType.AlbumArtist });
+						result = list.OrderBy<MediaElementViewModel, String>(d => d.Month.ToLower()).GroupBy(e => new { e.Month }).Select((clg) =>
+						new GroupElementModel() { GroupingName = clg.Key.Month, ContentCount = clg.Count(), GroupType = EGroupType.Others });
 					}
 					break;
 
 				case EGroupHeader.Year:
 					{
-						result = list.OrderBy<MediaElementViewModel, String>(d => d.Year.ToLower()).GroupBy(e => new { e.Year }, (clg) =>
-						new GroupElementModel() { GroupingName = clg.Key.Year, ContentCount = clg.Count(), GroupType = EGroupType.AlbumArtist });
+						result = list.OrderBy<MediaElementViewModel, String>(d => d.Year.ToLower()).GroupBy(e => new { e.Year }).Select((clg) =>
+						new GroupElementModel() { GroupingName = clg.Key.Year, ContentCount = clg.Count(), GroupType = EGroupType.Others });
 					}
 					break;
 
@@ -542,7 +537,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 
 			foreach (ObjectElementViewModel item in ContentsList)
 			{
-				if (item.ObjectType == MediaObjectType.Media)
+				if (item.ObjectType == MediaObjectType.MEDIA)
 					dest.Add(item as MediaElementViewModel);
 			}
 			return dest;
@@ -587,7 +582,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 		private void GetRepresentThumbnail(GroupElementModel groupElement, IEnumerable<MediaElementModel> mediaList, String deviceUDN)
 		{
 			// NAS >> 장비 아이콘으로 대체
-			if(groupElement.GroupType == EGroupType.LocationPath)
+			if(groupElement.GroupType == EGroupType.FileLocation)
 			{
 				DMSElementModel ddm = ContentsMainModel.Instance.GetDMSElementByUDN(deviceUDN);
 				if(ddm != null)
@@ -650,7 +645,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 					}
 					break;
 
-				case EGroupHeader.LocationPath:
+				case EGroupHeader.Location:
 					{
 						dest = (from d in list where d.FileLocation == ge.GroupingName select d.GetModel());
 					}
@@ -860,8 +855,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 
 			if (removeContents.Count > 0)
 			{
-                if (ContentsMainModel.Instance.CurrnetListType == EContentsListType.MyPC
-                    || ContentsMainModel.Instance.CurrnetListType == EContentsListType.MyPCSharedFolder)
+                if (ContentsMainModel.Instance.CurrnetListType == EContentsListType.InMyPCShareShareFolder)
 				{
 					MyPCDMSElementModel pc = ContentsMainModel.Instance.MyPCDMSModel;
 					if (pc != null && pc.SelectedFolder != null)
@@ -912,7 +906,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 			// 선택한 항목들 제거
 			foreach (ObjectElementViewModel item in SelectedItems)
 			{
-				if(item.ObjectType == MediaObjectType.Media)
+				if(item.ObjectType == MediaObjectType.MEDIA)
 				{
 					selectedPlayList.MediaList.Remove((item as MediaElementViewModel).GetModel());
 					mainVM.CurrentContentsList.Remove(item.GetModel());
@@ -935,7 +929,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 			ArrayList selectedList = new ArrayList();
 			foreach (ObjectElementViewModel item in selectedItems)
 			{
-				if (item.ObjectType == MediaObjectType.Media)
+				if (item.ObjectType == MediaObjectType.MEDIA)
 				{
 					MediaElementModel mdm = (item as MediaElementViewModel).GetModel();
 					selectedList.Add(mdm);
@@ -1016,15 +1010,14 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 			searchHelper.SearchText = searchText;
 			searchHelper.SearchCondition = searchCondition;
 
-			if (_currnetListType == EContentsListType.MyPC
-				|| _currnetListType == EContentsListType.MyPCSharedFolder
-				|| _currnetListType == EContentsListType.MyFavorites)
+			if (_currnetListType == EContentsListType.InMyPCShareShareFolder
+				|| _currnetListType == EContentsListType.InPlayList)
 			{
 				searchHelper.SearchContentsByTitle(ContentsList, _contentsList);
 			}
-			else if (_currnetListType == EContentsListType.MyPicture
-				|| _currnetListType == EContentsListType.MyVideo
-				|| _currnetListType == EContentsListType.MyMusic)
+			else if (_currnetListType == EContentsListType.MainPhoto
+				|| _currnetListType == EContentsListType.MainVideo
+				|| _currnetListType == EContentsListType.MainAudio)
 			{
 				searchHelper.SearchContentsByCondition(ContentsList, _contentsList);
 			}
@@ -1033,7 +1026,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 
 			switch (_currentDepth)
 			{
-				case EContentsDepth.Unkown:
+				case EContentsDepth.None:
 					if (ContentsList.Count <= 0)
 						NoSearchResult = true;
 					break;

@@ -286,7 +286,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 
             foreach (TransferElementViewModel transferElementViewModel in arrayList)
             {
-                if (transferElementViewModel.TransferStatus != ETransferStatus.INPROGRESS)
+                if (transferElementViewModel.TransferStatus != ETransferStatus.Transfering)
                 {
                     // Removal goes through the model; the view model list is updated later by the
                     // TransferElementRemoved handler.

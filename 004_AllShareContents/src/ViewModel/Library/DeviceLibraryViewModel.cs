@@ -4,13 +4,11 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
-using AllShareContents.ViewModel.Player;
 using AllShareCore;
 using AllShareCore.Models;
 using AllShareCore.Models.Event;
 using System.Windows.Threading;
 using System.Collections.Generic;
-using AllShare.Library;
 using Common.Util;
 
 #endregion
@@ -318,7 +316,7 @@ namespace AllShareContents.ViewModel.Library
             if (null == item)
                 return;
 
-            if (item.ItemType == EContentsListType.DEVICE)
+            if (item.ItemType == TreeViewItemType.DEVICE)
             {
                 // The ItemType check alone does not guarantee the type, so the cast is still
                 // checked.
@@ -326,14 +324,14 @@ namespace AllShareContents.ViewModel.Library
                 if (null == deviceVM)
                     return;
 
-                contentsMainM.PlayListM.SelectedPlayListItem = contentsMainM.PlayListM.GetPlayListItemtByID(deviceVM.DeviceUDN, EContentsListType.PLAYLIST);                
+                contentsMainM.PlayListM.SelectedPlayListItem = contentsMainM.PlayListM.GetPlayListItemtByID(deviceVM.DeviceUDN, EContentsListType.InPlayList);                
             }
             else
             {
                 FolderElementViewModel folderVM = obj as FolderElementViewModel;
                 if (null != folderVM)
                 {
-                    contentsMainM.PlayListM.SelectedPlayListItem = contentsMainM.PlayListM.GetPlayListItemtByID(folderVM.GetModel.DeviceUDN, EContentsListType.PLAYLIST);
+                    contentsMainM.PlayListM.SelectedPlayListItem = contentsMainM.PlayListM.GetPlayListItemtByID(folderVM.GetModel.DeviceUDN, EContentsListType.InPlayList);
                     // GetPlayListItemtByID can return null when no playlist entry matches the
                     // folder's device, and then no folder is set.
                     if (null != contentsMainM.PlayListM.SelectedPlayListItem)
@@ -396,7 +394,7 @@ namespace AllShareContents.ViewModel.Library
             ContentsMainModel.Instance.AbortLoadThumbnailThread();
             ContentsMainModel.Instance.LockClearWithThumbnail();
             ContentsMainModel.Instance.RefreshContents(true);
-            ContentsMainModel.Instance.SetCurrentContents(EContentsListType.PLAYLIST);
+            ContentsMainModel.Instance.SetCurrentContents(EContentsListType.InPlayList);
         }
 
         #endregion

@@ -124,8 +124,6 @@ namespace AllShareContents.ViewModel.Library
                             break;
                         foreach (FolderElementModel fm in e.NewItems)
                         {
-                            // HD folders never get a tree node.
-                            if (fm.MediaFolderType == EFolderType.HD) continue;
 
                             // New nodes are built without a parent, unlike the constructors that
                             // take one.

@@ -86,7 +86,7 @@ namespace AllShareContents.ViewModel.Library
         {
             // Each library command differs only in the list type passed to the model; the command
             // parameter is ignored.
-            ContentsMainModel.Instance.CMD_LoadMainLiraryContents(EContentsListType.VIDEO);
+            ContentsMainModel.Instance.CMD_LoadMainLiraryContents(EContentsListType.MainVideo);
         }
         #endregion
 
@@ -107,7 +107,7 @@ namespace AllShareContents.ViewModel.Library
 
         public void COMMAND_LoadPhotoLibrary()
         {
-            ContentsMainModel.Instance.CMD_LoadMainLiraryContents(EContentsListType.PHOTO);
+            ContentsMainModel.Instance.CMD_LoadMainLiraryContents(EContentsListType.MainPhoto);
         }
         #endregion
 
@@ -128,7 +128,7 @@ namespace AllShareContents.ViewModel.Library
 
         public void COMMAND_LoadAudioLibrary()
         {
-            ContentsMainModel.Instance.CMD_LoadMainLiraryContents(EContentsListType.MUSIC);
+            ContentsMainModel.Instance.CMD_LoadMainLiraryContents(EContentsListType.MainAudio);
         }        
         #endregion
 

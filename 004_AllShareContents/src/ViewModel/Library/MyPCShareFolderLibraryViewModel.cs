@@ -13,7 +13,6 @@ using Common.Resources;
 using AllShareCore.Models;
 using AllShareCore.Util;
 using AllShareCore.Models.Event;
-using AllShareCore.Util.Log;
 
 using Common.Util;
 
@@ -217,7 +216,7 @@ namespace AllShareContents.ViewModel.Library
                                 return;
 
                             //업데이트후 리스트를 보여주던 디바이스를 보여준다 #10058 <이슈사항.1>
-                            if (ContentsMainModel.Instance.CurrnetListType != EContentsListType.SharedFolderList)
+                            if (ContentsMainModel.Instance.CurrnetListType != EContentsListType.InMyPCShareShareFolder)
                                 return;
                             
                             // Falls back only once every model child has a view model, so the
@@ -290,7 +289,7 @@ namespace AllShareContents.ViewModel.Library
                 // Finds the playlist entry by the folder's device UDN and records which folder is
                 // selected on it; nothing is recorded when no entry matches.
                 cont.PlayListM.SelectedPlayListItem = cont.PlayListM.GetPlayListItemtByID
-                            (folder.GetModel.DeviceUDN, EContentsListType.SharedFolderList);
+                            (folder.GetModel.DeviceUDN, EContentsListType.InMyPCShareShareFolder);
 
                 if (cont.PlayListM.SelectedPlayListItem != null)
                     cont.PlayListM.SelectedPlayListItem.SelectedFolder = folder.GetModel.FolderID;
@@ -406,7 +405,7 @@ namespace AllShareContents.ViewModel.Library
             ContentsMainModel.Instance.RefreshContents(true);
 
             //scan
-            ContentsMainModel.Instance.SetCurrentContents(EContentsListType.SharedFolderList);
+            ContentsMainModel.Instance.SetCurrentContents(EContentsListType.InMyPCShareShareFolder);
         }
 
         //------------------------------------------------------------//
@@ -442,10 +441,10 @@ namespace AllShareContents.ViewModel.Library
                     if (item.Equals(folderPath))
                     {
                         ModalWindowFrame popup = new ModalWindowFrame(
-                                   POPUPTYPE.OK,
+                                   POPUPTYPE.DEFAULT_POPUP,
                                    Res.ASH_Popup_Notice,
                                    Res.ASH_Popup_FolderAlreadyExisted,
-                                   POPUPOPTION.BTN_OK,
+                                   POPUPOPTION.OK,
                                    new DefaultPopupContent());
                         popup.ShowDialog();
 
@@ -463,10 +462,10 @@ namespace AllShareContents.ViewModel.Library
                     else if (folderPath.Contains(item + @"\"))
                     {
                         ModalWindowFrame popup = new ModalWindowFrame(
-                                   POPUPTYPE.OK,
+                                   POPUPTYPE.DEFAULT_POPUP,
                                    Res.ASH_Popup_Notice,
                                    Res.ASH_Popup_FolderAlreadyExisted,
-                                   POPUPOPTION.BTN_OK,
+                                   POPUPOPTION.OK,
                                    new DefaultPopupContent());
                         popup.ShowDialog();
 
@@ -479,10 +478,10 @@ namespace AllShareContents.ViewModel.Library
                 if (is_contained)
                 {
                     ModalWindowFrame popup = new ModalWindowFrame(
-                                POPUPTYPE.OK,
+                                POPUPTYPE.DEFAULT_POPUP,
                                 Res.ASH_Popup_Notice,
                                 Res.ASH_Popup_ReplaceToParentFolder,
-                                POPUPOPTION.BTN_OK,
+                                POPUPOPTION.OK,
                                 new DefaultPopupContent());
                     popup.ShowDialog();
                 }
@@ -581,10 +580,10 @@ namespace AllShareContents.ViewModel.Library
                 {
                     //부모폴더로 대체되었다는 팝업창 표시.
                     ModalWindowFrame popup = new ModalWindowFrame(
-                                POPUPTYPE.OK,
+                                POPUPTYPE.DEFAULT_POPUP,
                                 Res.ASH_Popup_Notice,
                                 Res.ASH_Popup_ReplaceToParentFolder,
-                                POPUPOPTION.BTN_OK,
+                                POPUPOPTION.OK,
                                 new DefaultPopupContent());
                     popup.ShowDialog();   
                 }
@@ -594,10 +593,10 @@ namespace AllShareContents.ViewModel.Library
                     {
                         //중복된 폴더가 추가 되었다는 팝업창 표시.
                         ModalWindowFrame popup = new ModalWindowFrame(
-                                    POPUPTYPE.OK,
+                                    POPUPTYPE.DEFAULT_POPUP,
                                     Res.ASH_Popup_Notice,
                                     Res.ASH_Popup_FolderAlreadyExisted,
-                                    POPUPOPTION.BTN_OK,
+                                    POPUPOPTION.OK,
                                     new DefaultPopupContent());
                         popup.ShowDialog();   
                     }
@@ -606,10 +605,10 @@ namespace AllShareContents.ViewModel.Library
                     {
                         //중복된 폴더가 추가 되었다는 팝업창 표시.
                         ModalWindowFrame popup = new ModalWindowFrame(
-                                    POPUPTYPE.OK,
+                                    POPUPTYPE.DEFAULT_POPUP,
                                     Res.ASH_Popup_Notice,
                                     Res.ASH_Popup_FolderAlreadyExisted,
-                                    POPUPOPTION.BTN_OK,
+                                    POPUPOPTION.OK,
                                     new DefaultPopupContent());
                         popup.ShowDialog();   
                     }

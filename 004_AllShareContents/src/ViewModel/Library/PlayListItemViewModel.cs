@@ -1,4 +1,3 @@
-using AllShareCore.DA;
 using AllShareCore.Models;
 using Common.Util;
 

@@ -1,6 +1,5 @@
 using Common.Resources;
 using Common.Util;
-using Common.Util.ETC;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +10,6 @@ using System.Windows.Threading;
 using AllShareCore.Models;
 using AllShareCore.Models.Event;
 using AllShareCore.Models.Transfer;
-using AllShareUI.Context;
 using AllShareCore.Util.DBAccess;
 
 namespace AllShareContents.ViewModel.Library
@@ -145,31 +143,31 @@ namespace AllShareContents.ViewModel.Library
 			MediaElementListModel mediaItem = null;
 			switch (item.PlayListType)
 			{
-				case EPlayListType.USER_CREATED:
+				case EPlayListType.UserAdded:
 					ContentsMainModel.Instance.LoadSelectedPlayList();
 					ContentsListViewModel contentListVM = ContentsMainViewModel.Instance.ContentListVM;
-					ContentsMainModel.Instance.SetCurrentContents(EContentsListType.PLAY_LIST);
+					ContentsMainModel.Instance.SetCurrentContents(EContentsListType.InPlayList);
 					break;
 
-				case EPlayListType.FREQUENTLY_PLAYED:
+				case EPlayListType.OftenPlayed:
 
 					mediaItem = contentsLoader.LoadOftenPlayedContents();
 					if (mediaItem != null)
 					{
 						ContentsMainModel.Instance.LoadMainLiraryContents(mediaItem);
 					}
-					ContentsMainModel.Instance.SetCurrentContents(EContentsListType.PLAY_LIST);
+					ContentsMainModel.Instance.SetCurrentContents(EContentsListType.InPlayList);
 					break;
 
-				case EPlayListType.RECENTLY_PLAYED:
+				case EPlayListType.RecentlyPlayed:
 					mediaItem = contentsLoader.LoadRecentlyPlayedContents();
 					if (mediaItem != null)
 					{
 						ContentsMainModel.Instance.LoadMainLiraryContents(mediaItem);
 					}
-					ContentsMainModel.Instance.SetCurrentContents(EContentsListType.PLAY_LIST);
+					ContentsMainModel.Instance.SetCurrentContents(EContentsListType.InPlayList);
 					break;
-				case EPlayListType.SHARED:
+				case EPlayListType.DeviceLibrary:
 					break;
 			}
 		}
@@ -241,7 +239,7 @@ namespace AllShareContents.ViewModel.Library
 			String UDN = "user_playlist_" + DateTime.Now.ToFileTimeUtc() + "_" + generatedPlayListID;
 			int newPlayListID = GetNewPlayListID();
 			String playListName = string.Format(Res.ASH_Content_PlayList_NewPlayList, newPlayListID);
-			PlayListItemModel item = new PlayListItemModel(UDN, EPlayListType.USER_CREATED, playListName);
+			PlayListItemModel item = new PlayListItemModel(UDN, EPlayListType.UserAdded, playListName);
 			ContentsMainModel.Instance.PlayListM.AddPlayListItem(item);
 			generatedPlayListID++;
 		}
@@ -340,7 +338,7 @@ namespace AllShareContents.ViewModel.Library
 
 			PlayListModel playListModel = ContentsMainModel.Instance.PlayListM;
 
-			PlayListItemModel itemToChange = playListModel.GetPlayListItemtByID(item.PlayListID, EContentsListType.PLAY_LIST);
+			PlayListItemModel itemToChange = playListModel.GetPlayListItemtByID(item.PlayListID, EContentsListType.InPlayList);
 
 			if (itemToChange == null)
 			{
@@ -383,7 +381,7 @@ namespace AllShareContents.ViewModel.Library
 				return;
 			}
 
-			PlayListItemModel itemToChange = ContentsMainModel.Instance.PlayListM.GetPlayListItemtByID(item.PlayListID, EContentsListType.PLAY_LIST);
+			PlayListItemModel itemToChange = ContentsMainModel.Instance.PlayListM.GetPlayListItemtByID(item.PlayListID, EContentsListType.InPlayList);
 
 			if (itemToChange == null)
 			{
@@ -392,7 +390,7 @@ namespace AllShareContents.ViewModel.Library
 			UploadElementModel newUploadElement;
 			foreach( MediaElementModel element in itemToChange.MediaList )
 			{
-				newUploadElement = new UploadElementModel(element, ETransferType.FILE_UPLOAD, element.FileLocation, dmsElement.FriendlyName, dmsElement.DeviceUDN);
+				newUploadElement = new UploadElementModel(element, ETransferType.FileTransfer, element.FileLocation, dmsElement.FriendlyName, dmsElement.DeviceUDN);
 				ContentsMainModel.Instance.TransferList.AddTransferItem(newUploadElement);
 			}
 		}

@@ -1,6 +1,5 @@
 using AllShareCore.Models;
 using AllShareCore.Models.Event;
-using AllShareCore.Models.LocalFile;
 using Common.Util;
 using System;
 using System.Windows.Input;
@@ -67,9 +66,9 @@ namespace AllShareContents.ViewModel.Library
                 int count = 0;
                 foreach (TransferElementModel item in ContentsMainModel.Instance.TransferList)
                 {
-                    if (item.TransferStatus != ETransferStatus.COMPLETE
-                        && item.TransferStatus != ETransferStatus.CANCELLED
-                        && item.TransferStatus != ETransferStatus.FAILED)
+                    if (item.TransferStatus != ETransferStatus.TransferCompleted
+                        && item.TransferStatus != ETransferStatus.TransferCancelled
+                        && item.TransferStatus != ETransferStatus.TransferFailed)
                     {
                         count++;
                     }
@@ -85,9 +84,9 @@ namespace AllShareContents.ViewModel.Library
                 int count = 0;
                 foreach (TransferElementModel item in ContentsMainModel.Instance.AutoBackupList)
                 {
-                    if (item.TransferStatus != ETransferStatus.COMPLETE
-                        && item.TransferStatus != ETransferStatus.CANCELLED
-                        && item.TransferStatus != ETransferStatus.FAILED)
+                    if (item.TransferStatus != ETransferStatus.TransferCompleted
+                        && item.TransferStatus != ETransferStatus.TransferCancelled
+                        && item.TransferStatus != ETransferStatus.TransferFailed)
                     {
                         count++;
                     }
@@ -157,7 +156,7 @@ namespace AllShareContents.ViewModel.Library
             // The list is loaded before it is made current, so the switch shows the loaded
             // content.
             ContentsMainModel.Instance.LoadTransferList();
-            ContentsMainModel.Instance.SetCurrentContents(EContentsListType.TRANSFER_LIST);
+            ContentsMainModel.Instance.SetCurrentContents(EContentsListType.Transfer);
 
         }
 
@@ -167,7 +166,7 @@ namespace AllShareContents.ViewModel.Library
         public void COMMAND_LoadBackupList()
         {
             ContentsMainModel.Instance.LoadAutoBackupList();
-            ContentsMainModel.Instance.SetCurrentContents(EContentsListType.BACKUP_LIST);
+            ContentsMainModel.Instance.SetCurrentContents(EContentsListType.Backup);
         }
 
         #endregion Command

@@ -1,4 +1,3 @@
-using AllShareCore.Models.ContentsListModels.MediaLibraryCategoryModels;
 
 namespace AllShareContents.ViewModel.Library
 {

@@ -7,11 +7,8 @@ using AllShareContents.View;
 
 using AllShareCore.Models;
 using AllShareCore.Util;
-using AllShareCore.Managements;
 
-using Common.ASLog;
 using Common.Util;
-using ViewUtil = AllShareUI.Managements.ViewUtil;
 
 using AllShareContents.ViewModel.Popup.LocalPlayer;
 using System.Windows.Controls;
@@ -208,8 +205,8 @@ namespace AllShareContents.ViewModel.Library
 
             this.dmsDevice = dmsDevice;
             this.dmsDevice.Folders.CollectionChanged += Folders_CollectionChanged;
-            dmsDevice.PropertyChanged += new Event.OnPropertyChanged(OnPropertyChanged);
-            dmsDevice.DeviceRefreshPropertyChanged += new Event.OnPropertyChanged(OnPropertyChanged);
+            dmsDevice.PropertyChanged += new AllShareCore.Models.Event.OnPropertyChanged(OnPropertyChanged);
+            dmsDevice.DeviceRefreshPropertyChanged += new AllShareCore.Models.Event.OnPropertyChanged(OnPropertyChanged);
 
         }
 
@@ -220,8 +217,8 @@ namespace AllShareContents.ViewModel.Library
             if (this.dmsDevice != null)
             {
                 this.dmsDevice.Folders.CollectionChanged -= Folders_CollectionChanged;
-                dmsDevice.PropertyChanged -= new Event.OnPropertyChanged(OnPropertyChanged);
-                dmsDevice.DeviceRefreshPropertyChanged -= new Event.OnPropertyChanged(OnPropertyChanged);
+                dmsDevice.PropertyChanged -= new AllShareCore.Models.Event.OnPropertyChanged(OnPropertyChanged);
+                dmsDevice.DeviceRefreshPropertyChanged -= new AllShareCore.Models.Event.OnPropertyChanged(OnPropertyChanged);
                 
             }
         }

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.ObjectModel;
 using AllShareCore.Models;
-using AllShareCore.Models.Items;
 using Common.Util;
 using System.Windows.Input;
-using AllShareCore.Models.Device.ServiceProviders;
 using AllShare.Media.Player;
-using AllShareCore.Models.Services.PcPlayer;
 
 
 namespace AllShareContents.ViewModel.Popup

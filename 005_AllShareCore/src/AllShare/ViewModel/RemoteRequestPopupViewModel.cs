@@ -38,7 +38,7 @@ namespace AllShare.ViewModel
             
             // Clears any earlier request from the same name and IP, so a device that asks again is
             // treated as new.
-            PlayerMainModel.Instance.SettingInfo.Remote.RemoveFromPrevRemoteDeviceList(Model.FriendlyName, Model.IPAddr);
+            PlayerMainModel.Instance.SettingInfo.Remote.RemoveFromPrevRemoteDeviceList(Model.MACAddr);
 
             // This handler must be removed in OnDispose. Without that, the setting model keeps
             // this popup alive after it closes.
@@ -65,8 +65,8 @@ namespace AllShare.ViewModel
         /// </summary>
         public bool IsServerRunning()
         {
-            if (DmsServiceManager.Instance.getServiceStatus() == ServiceControllerStatus.Running &&
-                PlayerMainModel.Instance.IsFileScanCompleted) //IsFileScanCompleted : DB에 File이 추가되는 중
+            if (MyDMSServiceHelper.Instance.IsDMSServiceRunning() &&
+                MyDMSServiceHelper.Instance.IsFileScanCompleted) //IsFileScanCompleted : DB에 File이 추가되는 중
             {
                 return true;
             }

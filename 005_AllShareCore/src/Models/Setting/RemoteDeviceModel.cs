@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Media.Imaging;
+using Common.Util;
 using AllShareCore.Models.Event;
 
 namespace AllShareCore.Models.Setting
@@ -25,6 +27,12 @@ namespace AllShareCore.Models.Setting
         public string UserAgent { get; set; }
         public string DeviceUDN { get; set; }
         public bool IsNew { get; set; }
+
+        /// <summary>The controller icon that device lists show for every remote device.</summary>
+        public BitmapSource DeviceIcon
+        {
+            get { return new BitmapImage(new Uri(AllShareConfigurationData.DMCIconUri)); }
+        }
 
         /// <summary>The allow state before the last change; the server is told only when they differ.</summary>
         public bool PrevIsAllow { get; private set; }

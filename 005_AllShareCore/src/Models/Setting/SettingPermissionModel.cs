@@ -128,6 +128,21 @@ namespace AllShareCore.Models.Setting
             }
         }
 
+        /// <summary>The two flags above as one choice: play always, ask first, or never play.</summary>
+        public WhenPlayRequestedToAllShare AllowPlay
+        {
+            get
+            {
+                if (!isAllowRemotePlay) return WhenPlayRequestedToAllShare.NeverPlay;
+                return isAskSlidePopupChecked ? WhenPlayRequestedToAllShare.AskMe : WhenPlayRequestedToAllShare.PlayAlways;
+            }
+            set
+            {
+                isAskSlidePopupChecked = value == WhenPlayRequestedToAllShare.AskMe;
+                IsAllowRemotePlay = value != WhenPlayRequestedToAllShare.NeverPlay;
+            }
+        }
+
         public ArrayList RemoteDeviceList
         {
             get { return remoteDeviceList; }

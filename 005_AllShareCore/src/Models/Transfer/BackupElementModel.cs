@@ -22,7 +22,7 @@ namespace AllShareCore.Models.Transfer
         /// </summary>
         public BackupElementModel(ETransferType transferType,string updateItemID, string title, string sourceLocation, string upnpClass)
         {
-            if (transferType == ETransferType.TransferUpload)
+            if (transferType == ETransferType.AutoBackup)
             {
                 this.SourceLocation = sourceLocation;
                 this.DestinationLocation = Res.ASH_Common_MyComputer;
@@ -42,7 +42,7 @@ namespace AllShareCore.Models.Transfer
         {
             string lowerCaseStr = className.ToLower();
 
-            if (lowerCaseStr.Contains("object.item.audioitem")) return AllShare.Media.MediaType.MUSIC;
+            if (lowerCaseStr.Contains("object.item.audioitem")) return AllShare.Media.MediaType.AUDIO;
             if (lowerCaseStr.Contains("object.item.imageitem")) return AllShare.Media.MediaType.IMAGE;
             if (lowerCaseStr.Contains("object.item.videoitem")) return AllShare.Media.MediaType.VIDEO;
 

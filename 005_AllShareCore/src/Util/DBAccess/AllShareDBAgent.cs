@@ -235,7 +235,8 @@ namespace AllShareCore.Util.DBAccess
         }
 
         /// <summary>
-        /// Maps Audio to 1, Photo to 2 and Video to 3. Every other type maps to 5.
+        /// Maps to the DB's numbers (Database.Object.MediaType): image 1, video 2, audio 3. Every
+        /// other type maps to 5.
         /// </summary>
         public static int ConvertToDBMediaType(AllShare.Media.MediaType type)
         {
@@ -244,15 +245,15 @@ namespace AllShareCore.Util.DBAccess
             AllShare.Media.MediaType mtype = type;
             switch (mtype)
             {
-                case AllShare.Media.MediaType.Audio:
+                case AllShare.Media.MediaType.IMAGE:
                     mediaType = 1;
                     break;
 
-                case AllShare.Media.MediaType.Photo:
+                case AllShare.Media.MediaType.VIDEO:
                     mediaType = 2;
                     break;
 
-                case AllShare.Media.MediaType.Video:
+                case AllShare.Media.MediaType.AUDIO:
                     mediaType = 3;
                     break;
 

@@ -344,15 +344,15 @@ namespace AllShareCore.Util.DBAccess
             switch (((DLNA.Media.ObjectType)type))
             {
                 case DLNA.Media.ObjectType.IMAGE:
-                    return AllShare.Media.MediaType.Image;
+                    return AllShare.Media.MediaType.IMAGE;
 
                 case DLNA.Media.ObjectType.VIDEO:
-                    return AllShare.Media.MediaType.Video;
+                    return AllShare.Media.MediaType.VIDEO;
 
                 case DLNA.Media.ObjectType.AUDIO:
-                    return AllShare.Media.MediaType.Audio;
+                    return AllShare.Media.MediaType.AUDIO;
             }
-            return AllShare.Media.MediaType.Unknown;
+            return AllShare.Media.MediaType.UNKNOWN;
         }
 
         /// <summary>

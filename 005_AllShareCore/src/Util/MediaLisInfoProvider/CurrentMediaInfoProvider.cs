@@ -70,7 +70,7 @@ namespace AllShareCore.Util.MediaLisInfoProvider
                     totalDurationTimeLong += item.Duration;
                     totalFileSizeLong += item.FileSize;
 
-                    if (item.MediaElementType != AllShare.Media.MediaType.Photo)
+                    if (item.MediaElementType != AllShare.Media.MediaType.IMAGE)
                     {
                         isOnlyPhotoCount = false;
                     }
@@ -133,7 +133,7 @@ namespace AllShareCore.Util.MediaLisInfoProvider
                     // This condition is always false, because an empty selection has already
                     // returned; so only selected or group items decide whether the list is photo
                     // only.
-                    if (selectedItems.Count == 0 && item.MediaElementType != AllShare.Media.MediaType.Photo)
+                    if (selectedItems.Count == 0 && item.MediaElementType != AllShare.Media.MediaType.IMAGE)
                     {
                         isOnlyPhotoCount = false;
                     }
@@ -143,7 +143,7 @@ namespace AllShareCore.Util.MediaLisInfoProvider
                 {
                     selectedDurationTimeLong += item.Duration;
                     selectedFileSizeLong += item.FileSize;
-                    if (item.MediaElementType != AllShare.Media.MediaType.Photo)
+                    if (item.MediaElementType != AllShare.Media.MediaType.IMAGE)
                     {
                         isOnlyPhotoCount = false;
                     }
@@ -200,7 +200,7 @@ namespace AllShareCore.Util.MediaLisInfoProvider
                     {
                         selectedGrpDurationTimeLong += item.Duration;
                         selectedGrpFileSizeLong += item.FileSize;
-                        if (item.MediaElementType != AllShare.Media.MediaType.Photo)
+                        if (item.MediaElementType != AllShare.Media.MediaType.IMAGE)
                         {
                             isOnlyPhotoCount = false;
                         }

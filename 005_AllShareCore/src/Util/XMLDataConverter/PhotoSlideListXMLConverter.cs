@@ -88,7 +88,7 @@ namespace AllShareCore.Util.XMLDataConverter
             try
             {
                 // Only photos are written; every item is given the imageItem class further down.
-                if (media.MediaElementType != AllShare.Media.MediaType.Photo)
+                if (media.MediaElementType != AllShare.Media.MediaType.IMAGE)
                     return null;
 	       
 #pragma warning disable 612

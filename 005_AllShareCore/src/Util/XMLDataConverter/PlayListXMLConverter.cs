@@ -61,7 +61,7 @@ namespace AllShareCore.Util.XMLDataConverter
         }
 
         /// <summary>
-        /// Only PINBOARD playlists are registered and cached. For any other type, or when parsing
+        /// Only user-added playlists are registered and cached. For any other type, or when parsing
         /// fails, the result is null.
         /// </summary>
         private PlayListItemModel LoadPlayListItem( XElement xPlayListItem )
@@ -77,7 +77,7 @@ namespace AllShareCore.Util.XMLDataConverter
                     EPlayListType playListType = ( EPlayListType ) int. Parse( TryGetValue( xPlayListItem.Element( "PlayListType" ) ) );
                     string playListName = TryGetValue( xPlayListItem.Element( "PlayListName" ) );
 
-                    if ( playListType == EPlayListType.PINBOARD )
+                    if ( playListType == EPlayListType.UserAdded )
                     {
                         PlayListItemModel playListItem = new PlayListItemModel( PlayListID, playListType, playListName );
 
@@ -238,7 +238,7 @@ namespace AllShareCore.Util.XMLDataConverter
                 PlayListModel playListModel = ContentsMainModel.Instance.PlayListM;
                 foreach ( PlayListItemModel pl in playListModel.PlayListMap.Values )
                 {
-                    if ( pl.PlayListType == EPlayListType.PINBOARD )
+                    if ( pl.PlayListType == EPlayListType.UserAdded )
                     {
                         // AddPlayListItem replaces the cached tree with an empty one, so the media
                         // items added next do not pile up on top of those from an earlier save.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using AllShare.SMP;
+using DLNA.Media;
 using AllShareCore.Models;
 using System.Runtime;
 using AllShare.Media;
@@ -15,8 +15,8 @@ namespace AllSharePlayer.DMR.Behavior
     /// </summary>
     public class DmrSetAvtUriMsgExe : IDmrMsgExe
     {
-        private List<AllShare.SMP.SMPMedia> MediaList = new List<AllShare.SMP.SMPMedia>();
-        public DmrSetAvtUriMsgExe(List<AllShare.SMP.SMPMedia> list)
+        private List<DlnaMedia> MediaList = new List<DlnaMedia>();
+        public DmrSetAvtUriMsgExe(List<DlnaMedia> list)
         {
             MediaList = list;
         }
@@ -31,17 +31,17 @@ namespace AllSharePlayer.DMR.Behavior
             return 0;
         }
 
-        public static List<SMPMedia> ExtractMediaInfo(IntPtr meta)
+        public static List<DlnaMedia> ExtractMediaInfo(IntPtr meta)
         {
             string xml = UnicodeToUTF8(meta);
             // Empty text comes from a null pointer or metadata without a closing DIDL-Lite tag;
             // both give an empty list instead of a parse.
             if (string.IsNullOrEmpty(xml))
     	    {
-                return new List<SMPMedia>();
+                return new List<DlnaMedia>();
             }
-            List<SMPMedia> parseList =
-                AllShare.SMP.Parser.MediaServer.ParseBrowseResponse(FixXMLString(xml), string.Empty);
+            List<DlnaMedia> parseList =
+                DLNA.SOAP.BrowseParse.ResponseParse(FixXMLString(xml), string.Empty);
             return parseList;
         }
 
@@ -66,28 +66,28 @@ namespace AllSharePlayer.DMR.Behavior
         {
             if (string.IsNullOrEmpty(mime))
             {
-                return MediaType.Etc;
+                return MediaType.UNKNOWN;
             }
 
-            MediaType type = MediaType.Etc;
+            MediaType type = MediaType.UNKNOWN;
             // Only the major type counts: "video/mp4" gives Video, "text/plain" gives Etc.
             string major = mime.Split('/')[0];
 
             if (major == "audio")
             {
-                type = MediaType.Audio;
+                type = MediaType.AUDIO;
             }
             else if (major == "video")
             {
-                type = MediaType.Video;
+                type = MediaType.VIDEO;
             }
             else if (major == "image")
             {
-                type = MediaType.Image;
+                type = MediaType.IMAGE;
             }
             else
             {
-                type = MediaType.Etc;
+                type = MediaType.UNKNOWN;
             }
 
             return type;
@@ -119,7 +119,7 @@ namespace AllSharePlayer.DMR.Behavior
                 }
             }
 
-            AllShare.SMP.Win32.OutputDebugString("[DMR] SetAVTransportURI 실패 - 받은 XML 데이타가" +
+            Common.Util.AllShareLogger.OutputDebugString("[DMR] SetAVTransportURI 실패 - 받은 XML 데이타가" +
                 " </DIDL-Lite> 로 끝나지 않습니다.");
             return string.Empty;
         }

@@ -33,7 +33,7 @@ namespace AllSharePlayer.DMR.Behavior
             }
             catch (Exception ex)
             {
-                Win32.LogException(" DmrMessage Execute 수행중 오류가 발생하였습니다.", ex.Message, ex.InnerException);
+                DLNA.Win32.LogException(" DmrMessage Execute 수행중 오류가 발생하였습니다.", ex.Message, ex.InnerException);
                 return 0;
             }
         }

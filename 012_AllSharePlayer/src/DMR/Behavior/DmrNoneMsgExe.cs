@@ -1,4 +1,3 @@
-using AllShare.Descriptor;
 
 namespace AllSharePlayer.DMR.Behavior
 {

@@ -46,7 +46,7 @@ namespace AllSharePlayer.DMR.Behavior
                         AllShareCore.Models.MediaElementModel media = new AllShareCore.Models.MediaElementModel(item, string.Empty);
                         media.LoadThumbnail(true);
 
-                        if (pcm.PlayState == PlayerState.Pause && media.SMPMedia.GetHashCode() == pcm.CurrentMedia.SMPMedia.GetHashCode())
+                        if (pcm.PlayState == PlayerState.PAUSED && media.SMPMedia.GetHashCode() == pcm.CurrentMedia.SMPMedia.GetHashCode())
                         {
                             pcm.Play(media);
                             return 0;

@@ -9,7 +9,7 @@ namespace AllSharePlayer.DMR.Behavior
     /// </summary>
     public class DmrSetPlayModeMsgExe : IDmrMsgExe
     {
-        public DmrSetPlayModeMsgExe(DLNADmrStack.dmr_avts_param_t data)
+        public DmrSetPlayModeMsgExe(AllShare.DLNADmrStack.dmr_avts_param_t data)
         {
 
         }

@@ -1,8 +1,5 @@
-using AllShare.Descriptor;
 using AllShare.Media.Player;
-using AllShare.Service;
 using AllShareCore.Models;
-using Common.Logger;
 using Common.Util;
 
 namespace AllSharePlayer.DMR.Behavior
@@ -34,7 +31,7 @@ namespace AllSharePlayer.DMR.Behavior
 
             // A stop for an already stopped player counts as success, so a repeated remote stop
             // does not call Stop again.
-            if (playControlModel.PlayState == PlayerState.Stopped)
+            if (playControlModel.PlayState == PlayerState.STOPPED)
                 return 0;
 
             if (playControlModel.Stop())

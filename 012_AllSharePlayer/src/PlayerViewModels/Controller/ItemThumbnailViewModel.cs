@@ -1,12 +1,9 @@
 using System;
 using AllShare;
-using AllShare.TVCommand;
-using AllShare.TVCommand.TVCommandItems;
 using AllShareCore;
 using AllShareCore.Models;
 using AllShareCore.Models.Event;
 using Common.Util;
-using Common.DataControl;
 using UI.ViewUtil;
 using AllShareCore.Util;
 using System.Windows.Media.Imaging;
@@ -155,7 +152,7 @@ namespace AllSharePlayer.PlayerViewModels.Controller
             {
                 // Only the local player switches to detail page mode; remote players still get the
                 // thumbnail below.
-                currentPlayer.PlayControlValues.SetPageMode(PAGETYPE.DETAIL, parentVM.DisplayItem.MediaElementType);
+                currentPlayer.PlayControlValues.SetPageMode(PAGETYPE.PLAYER, parentVM.DisplayItem.MediaElementType);
             }
 
             // Deferred to the dispatcher so the visibility swap and thumbnail run after the

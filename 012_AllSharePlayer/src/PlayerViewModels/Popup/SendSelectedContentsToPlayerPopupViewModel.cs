@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using AllShareCore.Models;
-using AllSharePlayer.UI.Popup;
 using Common.Util;
 
 namespace AllSharePlayer.PlayerViewModels.Popup

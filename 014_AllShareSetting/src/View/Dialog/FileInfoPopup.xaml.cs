@@ -65,7 +65,7 @@ namespace AllShareSetting.View.Dialog
                 // Explorer is not opened.
                 if (!System.IO.File.Exists(strFilePath))
                 {
-                    UI.Dialogs.ModalWindowFrame modalWindowFrame = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.NOTICE, Common.Resources.Res.ASH_Popup_Notice, Common.Resources.Res.ASH_Popup_RemotePlayFailed_MEDIA_NOT_EXIST, UI.ViewUtil.POPUPOPTION.NONE, new UI.Dialogs.DefaultPopupContent());
+                    UI.Dialogs.ModalWindowFrame modalWindowFrame = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.DEFAULT_POPUP, Common.Resources.Res.ASH_Popup_Notice, Common.Resources.Res.ASH_Popup_RemotePlayFailed_MEDIA_NOT_EXIST, UI.ViewUtil.POPUPOPTION.NONE, new UI.Dialogs.DefaultPopupContent());
                     modalWindowFrame.ShowDialog();
                     return;
                 }

@@ -109,7 +109,7 @@ namespace AllShareSetting.View.Dialog
             AllShareCore.Models.PlayerMainModel.Instance.SettingInfo.Share.IsFirstAllShareExecution = false;
             AllShareCore.Models.ContentsMainModel.Instance.IsContentsMode = true;
 
-            Helper.ChangedVisibleControlFromMainView(PAGETYPE.PAGE_TOP);
+            Helper.ChangedVisibleControlFromMainView(PAGETYPE.CONTENTSMANAGER);
         }
 
 

@@ -15,7 +15,6 @@ using UI.ViewUtil;
 using System.Windows.Interop;
 
 
-using DevConControls;
 using Common.Util;
 using AllShareSetting.SettingViewModels;
 
@@ -127,7 +126,7 @@ namespace AllShareSetting.View.Page
                 sb.Append("\n");
                 sb.Append(Res.ASH_Popup_DeleteSharedFolder3);
 
-                ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.OK, Res.ASH_Common_Confirm, sb.ToString(), POPUPOPTION.OKCANCEL,
+                ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Common_Confirm, sb.ToString(), POPUPOPTION.OKCANCEL,
                 new DefaultPopupContent());
                 frame.ShowDialog();
                 if (frame.ReturnPopupResult != MessageBoxResult.OK)
@@ -245,7 +244,7 @@ namespace AllShareSetting.View.Page
             // Creating this view model also creates the default folder if it is missing.
             ShowKiesDefaultFolderPopupViewModel viewModel = new ShowKiesDefaultFolderPopupViewModel();
 
-            ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.SHOWKIESDEFAULTFOLDER, viewModel,
+            ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.KIES_MEDIA_FOLDER, viewModel,
                 new ShowKiesDefaultFolderPopup());
             frame.ShowDialog();
         }
@@ -265,7 +264,7 @@ namespace AllShareSetting.View.Page
                 // drive types get a notice and the choice is dropped.
                 if (drive.DriveType != DriveType.Fixed && drive.DriveType != DriveType.Removable)
                 {
-                    ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.OK, Res.ASH_Popup_Notice, Res.ASH_POPUP_NotiCannotSelectAsSharedFolder, POPUPOPTION.NONE,
+                    ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_Notice, Res.ASH_POPUP_NotiCannotSelectAsSharedFolder, POPUPOPTION.NONE,
                        new DefaultPopupContent());
                     frame.ShowDialog();
                     return;
@@ -296,7 +295,7 @@ namespace AllShareSetting.View.Page
                 DriveInfo drive = new DriveInfo(saveFolder);
                 if (drive.DriveType != DriveType.Fixed && drive.DriveType != DriveType.Removable)
                 {
-                    ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.OK, Res.ASH_Popup_Notice, Res.ASH_POPUP_NotiCannotSelectAsSharedFolder, POPUPOPTION.NONE,
+                    ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_Notice, Res.ASH_POPUP_NotiCannotSelectAsSharedFolder, POPUPOPTION.NONE,
                        new DefaultPopupContent());
                     frame.ShowDialog();
                     return;
@@ -323,7 +322,7 @@ namespace AllShareSetting.View.Page
                 DriveInfo drive = new DriveInfo(saveFolder);
                 if (drive.DriveType != DriveType.Fixed && drive.DriveType != DriveType.Removable)
                 {
-                    ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.OK, Res.ASH_Popup_Notice, Res.ASH_POPUP_NotiCannotSelectAsSharedFolder, POPUPOPTION.NONE,
+                    ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_Notice, Res.ASH_POPUP_NotiCannotSelectAsSharedFolder, POPUPOPTION.NONE,
                         new DefaultPopupContent());
                     frame.ShowDialog();
                     return;

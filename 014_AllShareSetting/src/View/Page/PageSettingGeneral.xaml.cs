@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using UI.Controls;
 using AllShareCore.Util;
-using DevConControls;
 using System.Windows.Interop;
 using UI.ViewUtil;
 using AllShareSetting.SettingViewModels;

@@ -1,4 +1,4 @@
-using UIControl = AllShare.UI;
+using UIControl = UI;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -27,7 +27,7 @@ namespace AllShareSetting.View.Page
                 return;
 
             DeviceInfoPopupViewModel viewModel = new DeviceInfoPopupViewModel(element.GetModel.DeviceDetail);
-            UIControl.Dialogs.ModalWindowFrame popup = new UIControl.Dialogs.ModalWindowFrame(UIControl.ViewUtil.POPUPTYPE.DEVICEINFOPOPUP, viewModel, new Dialog.DeviceInfoPopup(), Common.Resources.Res.ASH_Popup_DeviceInfo);
+            UIControl.Dialogs.ModalWindowFrame popup = new UIControl.Dialogs.ModalWindowFrame(UIControl.ViewUtil.POPUPTYPE.DEVICE_INFO_POPUP, viewModel, new Dialog.DeviceInfoPopup(), Common.Resources.Res.ASH_Popup_DeviceInfo);
             // ShowDialog blocks until the popup closes.
             popup.ShowDialog();
         }

@@ -153,7 +153,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels.Helper
                     }
                     // Artist, Album and Genre are searched only for Music items. For other media
                     // types, a match on those fields is ignored.
-                    if (element.MediaElementType == AllShare.Media.MediaType.Music)
+                    if (element.MediaElementType == AllShare.Media.MediaType.AUDIO)
                     {
                         if (!string.IsNullOrEmpty(element.Artist))
                         {
@@ -216,7 +216,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels.Helper
                        {
                            conditionList.Add(element.RecordedDate.ToString("yyyy-MM-dd"));
                        }
-                       if (element.MediaElementType == AllShare.Media.MediaType.Music)
+                       if (element.MediaElementType == AllShare.Media.MediaType.AUDIO)
                        {
                            if (!string.IsNullOrEmpty(element.Artist))
                            {

@@ -1,4 +1,3 @@
-using Common.Resource;
 using Common.Util;
 using System;
 using System.Windows.Media.Imaging;

@@ -1,9 +1,7 @@
 using System.Collections.ObjectModel;
 
 using AllShareCore.Models;
-using AllShareCore.UI.ViewModel;
 
-using AllShareUI.Managements;
 
 using Common.Util;
 
@@ -93,7 +91,7 @@ namespace AllShareContents.ViewModel.Popup.LocalPlayer
             }
 
             // Playback is toggled off before the local player is stopped.
-            if (ContentsMainViewModel.Instance.LocalPlayerPopupVM.PlayState == AllShare.Media.Player.PlayerState.PLAY)
+            if (ContentsMainViewModel.Instance.LocalPlayerPopupVM.PlayState == AllShare.Media.Player.PlayerState.PLAYING)
             {
                 ContentsMainViewModel.Instance.LocalPlayerPopupVM.COMMAND_MiniPlayerPlayPause();
             }
@@ -142,7 +140,7 @@ namespace AllShareContents.ViewModel.Popup.LocalPlayer
                 {
                     if (PlayerMainModel.Instance.SelectedPlayer.IsLocalPlayer)
                     {
-                        PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.SetPageMode(ViewUtil.PAGETYPE.NORMAL_PLAYER, AllShare.Media.MediaType.NONE);
+                        PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.SetPageMode(UI.ViewUtil.PAGETYPE.PLAYER_MAIN_VIEW, AllShare.Media.MediaType.UNKNOWN);
                     }
 
                     // The target player gets a clone, not the media object the local player still
