@@ -172,7 +172,7 @@ namespace AllShare
         {
             foreach (PlayerElementModel player in PlayerMainModel.Instance.PlayerListM)
             {
-                if (player.PlayControlValues.PlayState == Media.Player.PlayerState.Playing)
+                if (player.PlayControlValues.PlayState == Media.Player.PlayerState.PLAYING)
                 {
                     return true;
                 }
@@ -185,7 +185,7 @@ namespace AllShare
         {
             foreach (PlayerElementModel player in PlayerMainModel.Instance.PlayerListM)
             {
-                if (player.PlayControlValues.PlayState == Media.Player.PlayerState.Playing)
+                if (player.PlayControlValues.PlayState == Media.Player.PlayerState.PLAYING)
                 {
                     player.PlayControlValues.Stop();
                 }

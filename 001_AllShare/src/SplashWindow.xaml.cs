@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using AllShareCore.Manager;
 using AllShareCore.Models;
 
 namespace AllShare

@@ -241,7 +241,7 @@ namespace AllShare
             // The flag suppresses the scroll-position restore in the Contents radio button handler
             // while the first page switch runs.
             _isFirstButtonCheck = true;
-            Helper.ChangedVisibleControlFromMainView(PAGETYPE.ContentsMain);
+            Helper.ChangedVisibleControlFromMainView(PAGETYPE.CONTENTSMANAGER);
             _isFirstButtonCheck = false;
 
             // First run: inaccessible folders are removed from a temporary copy of the share
@@ -612,7 +612,7 @@ namespace AllShare
                 // second one until it closes.
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    ModalWindowFrame myPopupWindow = new ModalWindowFrame(POPUPTYPE.NetworkCheckPopup, adaptors, new NetworkCheckPopup());
+                    ModalWindowFrame myPopupWindow = new ModalWindowFrame(POPUPTYPE.NETWORK_DISCONNECT, adaptors, new NetworkCheckPopup());
                     myPopupWindow.Closed += new EventHandler(HasNoEnabledAdaptorMsgBox_Closed);
                     this.isOpenNetworkCheckPopup = true;
                     myPopupWindow.ShowDialog();
@@ -907,7 +907,7 @@ namespace AllShare
             if (IsOnTransfer())
             {
                 text = Res.ASH_Popup_CloseMessageForSending;
-                ModalWindowFrame myPopupWindow = new ModalWindowFrame(POPUPTYPE.TwoButtons, Res.ASH_Popup_CloseTitle, text, POPUPOPTION.BLANKNOTSHOWN, true, Res.ASH_Popup_CloseAfterSend, new DefaultPopupContent());
+                ModalWindowFrame myPopupWindow = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_CloseTitle, text, POPUPOPTION.YESNO, true, Res.ASH_Popup_CloseAfterSend, new DefaultPopupContent());
                 myPopupWindow.ShowDialog();
 
                 if (myPopupWindow.ReturnPopupResult == MessageBoxResult.Yes)
@@ -934,7 +934,7 @@ namespace AllShare
             if (IsOnPlaying())
             {
                 text = Res.ASH_Popup_CloseMessageForPlaying;
-                ModalWindowFrame myPopupWindow = new ModalWindowFrame(POPUPTYPE.TwoButtons, Res.ASH_Popup_CloseTitle, text, POPUPOPTION.BLANKNOTSHOWN, new DefaultPopupContent());
+                ModalWindowFrame myPopupWindow = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_CloseTitle, text, POPUPOPTION.YESNO, new DefaultPopupContent());
                 myPopupWindow.ShowDialog();
                 if (myPopupWindow.ReturnPopupResult != MessageBoxResult.Yes)
                 {
@@ -950,7 +950,7 @@ namespace AllShare
             if (IsOnBuilding())
             {
                 text = Res.ASH_Content_CloseLibrary;
-                ModalWindowFrame myPopupWindow = new ModalWindowFrame(POPUPTYPE.TwoButtons, Res.ASH_Popup_CloseTitle, text, POPUPOPTION.BLANKNOTSHOWN, new DefaultPopupContent());
+                ModalWindowFrame myPopupWindow = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_CloseTitle, text, POPUPOPTION.YESNO, new DefaultPopupContent());
                 myPopupWindow.ShowDialog();
                 if (myPopupWindow.ReturnPopupResult != MessageBoxResult.Yes)
                 {
@@ -974,7 +974,7 @@ namespace AllShare
                 this.Close();
             }
             // Runs even when closing was cancelled.
-            PowerSavorManager.Prevent(PowerSaver.PreventType.KeepComputerAwake, ActionType.ByClose);
+            PowerSavorManager.Prevent(Common.Util.PowerSaver.PreventType.KeepComputerAwake, ActionType.ByClose);
         }
 
         /// <summary>
@@ -987,7 +987,7 @@ namespace AllShare
             if (playerM != null)
             {
                 //play_state
-                if (playerM.PlayState == Media.Player.PlayerState.PLAY)
+                if (playerM.PlayState == Media.Player.PlayerState.PLAYING)
                 {
                     return true;
                 }
@@ -995,7 +995,7 @@ namespace AllShare
 
             foreach(var render in AllShareCore.Models.PlayerMainModel.Instance.PlayerListM)
             {
-                if (render.PlayControlValues.PlayState == Media.Player.PlayerState.PLAY)
+                if (render.PlayControlValues.PlayState == Media.Player.PlayerState.PLAYING)
                 {
                     return true;
                 }
@@ -1010,7 +1010,7 @@ namespace AllShare
             if (playerM != null)
             {
                 //play_state
-                if (playerM.PlayState == Media.Player.PlayerState.PLAY)
+                if (playerM.PlayState == Media.Player.PlayerState.PLAYING)
                 {
                     playerM.Stop();// play_state stop
                 }
@@ -1018,7 +1018,7 @@ namespace AllShare
 
             foreach (var render in AllShareCore.Models.PlayerMainModel.Instance.PlayerListM)
             {
-                if (render.PlayControlValues.PlayState == Media.Player.PlayerState.PLAY)
+                if (render.PlayControlValues.PlayState == Media.Player.PlayerState.PLAYING)
                 {
                     render.PlayControlValues.Stop();
                 }
@@ -1857,7 +1857,7 @@ namespace AllShare
 					if (uc_playerMainView.Visibility == Visibility.Visible)
 					{
 					    AllShareCore.Models.ContentsMainModel.Instance.IsContentsMode = true;
-						Helper.ChangedVisibleControlFromMainView(PAGETYPE.ContentsMain);
+						Helper.ChangedVisibleControlFromMainView(PAGETYPE.CONTENTSMANAGER);
 					}
 				}
 			}
@@ -2091,7 +2091,7 @@ namespace AllShare
 
         private static void ShowNetworkStatusPopup()
         {
-            ModalWindowFrame myPopupWindow = new ModalWindowFrame(POPUPTYPE.NetworkInfoPopup, NetworkManager.GetAdaptors(), new NetworkInfoPopup());
+            ModalWindowFrame myPopupWindow = new ModalWindowFrame(POPUPTYPE.NETWORK_INFOMATION, NetworkManager.GetAdaptors(), new NetworkInfoPopup());
             myPopupWindow.ShowDialog();
         }
 
@@ -2115,7 +2115,7 @@ namespace AllShare
 
             var step1_StartView = new AllShare.View.DeviceConnectionWizard(step1VM, step4VM, step5VM);
 
-            var dialog = new ModalWindowFrame(POPUPTYPE.DeviceConnectionWizard, null, step1_StartView);
+            var dialog = new ModalWindowFrame(POPUPTYPE.DEVICE_CONN_WIZARD, null, step1_StartView);
             dialog.Tag = "AllShare.View.DeviceConnectionWizard";
             dialog.ShowDialog();
 
@@ -2163,7 +2163,7 @@ namespace AllShare
                 }
             }
 
-            ModalWindowFrame myPopupWindow = new ModalWindowFrame(POPUPTYPE.Setting, popup);
+            ModalWindowFrame myPopupWindow = new ModalWindowFrame(POPUPTYPE.SETTING, popup);
 
 
             myPopupWindow.ShowDialog();
@@ -2206,7 +2206,7 @@ namespace AllShare
         /// <param name="e">The event arguments.</param>
         private void ui_menuItemProgramInfo_Click(object sender, RoutedEventArgs e)
         {
-            ModalWindowFrame myPopupWindow = new ModalWindowFrame(POPUPTYPE.ProgramInfo, new ProgramInfoPopup());
+            ModalWindowFrame myPopupWindow = new ModalWindowFrame(POPUPTYPE.PROGRAM_INFO, new ProgramInfoPopup());
             myPopupWindow.ShowDialog();
             var returnValue = myPopupWindow.ReturnPopupResult;
         }
@@ -2261,7 +2261,7 @@ namespace AllShare
             if (subMenuItem.Tag.ToString() == "ViewPlayScreen")
             {
                 AllShareCore.Models.ContentsMainModel.Instance.IsContentsMode = false;
-                Helper.ChangedVisibleControlFromMainView(PAGETYPE.PlayerMain);
+                Helper.ChangedVisibleControlFromMainView(PAGETYPE.PLAYER_MAIN_VIEW);
 				AllShareContents.View.MediaList mediaList = Helper.FindChild(uc_contentsMainView, typeof(AllShareContents.View.MediaList)) as AllShareContents.View.MediaList;
                 if (mediaList != null)
                 {
@@ -2271,7 +2271,7 @@ namespace AllShare
             else if (subMenuItem.Tag.ToString() == "ViewContentsScreen")
             {
 				AllShareCore.Models.ContentsMainModel.Instance.IsContentsMode = true;
-                Helper.ChangedVisibleControlFromMainView(PAGETYPE.ContentsMain);
+                Helper.ChangedVisibleControlFromMainView(PAGETYPE.CONTENTSMANAGER);
 				AllShareContents.View.MediaList mediaList = Helper.FindChild(uc_contentsMainView, typeof(AllShareContents.View.MediaList)) as AllShareContents.View.MediaList;
                 if (mediaList != null)
                 {
@@ -2317,7 +2317,7 @@ namespace AllShare
                 if (player.PlayControlValues != null)
                 {
                     var state = player.PlayControlValues.PlayState;
-                    if (state == Media.Player.PlayerState.BUFFERING || state == Media.Player.PlayerState.PAUSE || state == Media.Player.PlayerState.PLAY)
+                    if (state == Media.Player.PlayerState.BUFFERING || state == Media.Player.PlayerState.PAUSED || state == Media.Player.PlayerState.PLAYING)
                     {
                         return true;
                     }
@@ -2413,7 +2413,7 @@ namespace AllShare
         private void ui_RadioButtonContentsManager_Checked(object sender, RoutedEventArgs e)
         {
             AllShareCore.Models.ContentsMainModel.Instance.IsContentsMode = true;
-            Helper.ChangedVisibleControlFromMainView(PAGETYPE.ContentsMain);
+            Helper.ChangedVisibleControlFromMainView(PAGETYPE.CONTENTSMANAGER);
 		    AllShareContents.View.MediaList mediaList = Helper.FindChild(uc_contentsMainView, typeof(AllShareContents.View.MediaList)) as AllShareContents.View.MediaList;
             // Scroll and selection are restored only on user switches, not on the startup switch.
             if (mediaList != null && !_isFirstButtonCheck)
@@ -2427,7 +2427,7 @@ namespace AllShare
         private void ui_RadioButtonPlayerMainView_Checked(object sender, RoutedEventArgs e)
         {            
             AllShareCore.Models.ContentsMainModel.Instance.IsContentsMode = false;
-            Helper.ChangedVisibleControlFromMainView(PAGETYPE.PlayerMain);  
+            Helper.ChangedVisibleControlFromMainView(PAGETYPE.PLAYER_MAIN_VIEW);  
           
             // Refreshes the selected renderer's playlist when moving to the player screen.
             if (AllShareCore.Models.PlayerMainModel.Instance.SelectedPlayer != null)

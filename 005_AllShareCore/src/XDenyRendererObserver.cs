@@ -39,6 +39,7 @@ namespace AllShareCore
                             if (matchIP.Groups["ip"].Value == ip.ToString())
                             {
                                 PreviewOnDeviceLeaved(matchUDN.Groups["udn"].Value);
+                                return;
                             }
                         }
                     }
@@ -50,6 +51,7 @@ namespace AllShareCore
                         if (macAddressList.Contains(matchMAC.Groups["mac"].Value))
                         {
                             PreviewOnDeviceLeaved(matchUDN.Groups["udn"].Value);
+                            return;
                         }
                     }
 

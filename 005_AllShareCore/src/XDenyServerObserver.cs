@@ -38,10 +38,9 @@ namespace AllShareCore
                         // have the same format and case as the local list entries.
                         if (macs.Contains(macDeny.Groups["mac"].Value))
                         {
-                            // The device is only reported as leaving here; the DeviceList check
-                            // below can still start a new description fetch for the same UDN if it
-                            // was not in the list.
+                            // A device that denies this PC leaves the list and is not fetched again.
                             base.PreviewOnDeviceLeaved(usn.Groups["udn"].Value);
+                            return;
                         }
                     }
 

@@ -1,27 +1,10 @@
 using System.Windows;
 using System.Windows.Input;
 using System.Security.Principal;
-using AllShareCommon;
 using AllShareCore;
 using AllShareCore.Commands;
-using AllShareCore.Contents;
-using AllShareCore.Device;
-using AllShareCore.DMS.ContentsView;
-using AllShareCore.InformationPopup;
 using AllShareCore.Models;
-using AllShareCore.Models.PlayerViewMenu;
 using AllShareCore.Models.Setting;
-using AllShareCore.DMR;
-using AllShareCore.Player;
-using AllShareCore.Player.Messages;
-using AllShareCore.Utils;
-using AllShareDLNADmrStack.PlaylistPlayer;
-using AllShareMedia;
-using AllShareUI;
-using AllShareUI.Event;
-using AllShareUI.Extension;
-using AllShareUI.Utility;
-using AllShareSetting.ViewModel;
 
 namespace AllShare.CommandHandler
 {

@@ -11,11 +11,9 @@ using AllShareCore.Commands;
 using AllShareCore.Models;
 using AllShareCore.Models.Transfer;
 using AllShareCore.Util;
-using AllShareMedia.Captions;
 using AllShareRemote;
-using AllShareRemote.Server.Request;
-using AllShareRemote.Server.Response;
 using AllShareRemote.Util;
+using Common.Util;
 using AllShareContents.ViewModel.Popup;
 using AllShareContents.View.Popup;
 
@@ -33,7 +31,7 @@ namespace AllShare.CommandHandler
 
         public void Command_RefreshDMSList(object sender, ExecutedRoutedEventArgs e)
         {
-            ContentsMainModel.Instance.RefreshDmsList();
+            ContentsMainModel.Instance.RefreshDmsList(false);
         }
 
         public void Command_RefreshContentsList(object sender, ExecutedRoutedEventArgs e)
@@ -109,7 +107,7 @@ namespace AllShare.CommandHandler
         public void Command_AddContentsToPlayer(object sender, ExecutedRoutedEventArgs e)
         {
             AddContentsPopupViewModel vm = new AddContentsPopupViewModel();
-            UI.Dialogs.ModalWindowFrame frame = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.ADD_CONTENTS_TO_PLAYER, 
+            UI.Dialogs.ModalWindowFrame frame = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.ADDPLAYLIST, 
                                                                                 vm, new AllShareContents.View.AddContentsPopup()) 
                                                                                 {IsResize = true};
 
@@ -162,7 +160,7 @@ namespace AllShare.CommandHandler
         {
             SendToDevicePopupViewModel vm = new SendToDevicePopupViewModel();
             
-            UI.Dialogs.ModalWindowFrame modal = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.SEND_TO_DEVICE, vm,
+            UI.Dialogs.ModalWindowFrame modal = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.SEND_TODEVICE, vm,
                 new UI.Dialogs.SelectSendingDevicePopup(Common.Resources.Res.ASH_Popup_SelectSendDevice));
 
             modal.ShowDialog();
@@ -239,7 +237,7 @@ namespace AllShare.CommandHandler
             
             SendContentsToPlayerPopupViewModel vm = new SendContentsToPlayerPopupViewModel();
             UI.Dialogs.ModalWindowFrame frame
-                = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.SEND_CONTENTS_TO_PLAYER, vm,
+                = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.SEND_CONTENTS_TOPLAYERSCREEN, vm,
                     new UI.Dialogs.SelectSendingDevicePopup(Common.Resources.Res.ASH_Popup_SelectPlayListDevice, isLocalContents));
 
             frame.ShowDialog();

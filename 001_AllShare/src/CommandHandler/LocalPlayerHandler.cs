@@ -7,8 +7,6 @@ using AllShare.Media.Player;
 using AllShareCore;
 using AllShareCore.Commands;
 using AllShareCore.Models;
-using AllShareMedia.Captions;
-using AllSharePlayer.PlayerViews;
 using Common.Util;
 using AllSharePlayer.PlayerViewModels;
 namespace AllShare.CommandHandler
@@ -30,7 +28,7 @@ namespace AllShare.CommandHandler
             {
                 pcm = PlayerMainModel.Instance.SelectedPlayer.PlayControlValues;
 
-                if (pcm.CurrentMedia != null && pcm.CurrentMedia.MediaElementType != Media.MediaType.PHOTO)
+                if (pcm.CurrentMedia != null && pcm.CurrentMedia.MediaElementType != Media.MediaType.IMAGE)
                 {
                     // Steps MediaPositionByTime forward by 5 units each time the command runs.
                     pcm.MediaPositionByTime += 5;
@@ -46,7 +44,7 @@ namespace AllShare.CommandHandler
             {
                 pcm = PlayerMainModel.Instance.SelectedPlayer.PlayControlValues;
 
-                if (pcm.CurrentMedia != null && pcm.CurrentMedia.MediaElementType != Media.MediaType.PHOTO)
+                if (pcm.CurrentMedia != null && pcm.CurrentMedia.MediaElementType != Media.MediaType.IMAGE)
                 {
                     // Steps back by 5 units; any limit at the start of the media is left to
                     // MediaPositionByTime.
@@ -379,26 +377,24 @@ namespace AllShare.CommandHandler
             MediaElementModel media = pcm.CurrentMedia;
 
             // With no current media there is nothing to stop; only the page mode is switched,
-            // using DMS as the media type.
+            // with no media type.
             if (media == null)
             {
                 if (pcm.PrevIsContentsMode)
                 {
-                    pcm.SetPageMode(UI.ViewUtil.PAGETYPE.CONTENTS, media: Media.MediaType.DMS);
+                    pcm.SetPageMode(UI.ViewUtil.PAGETYPE.CONTENTSMANAGER, Media.MediaType.UNKNOWN);
                 }
                 else
                 {
-                    pcm.SetPageMode(UI.ViewUtil.PAGETYPE.PLAYER, media: Media.MediaType.DMS);
+                    pcm.SetPageMode(UI.ViewUtil.PAGETYPE.PLAYER, Media.MediaType.UNKNOWN);
                 }
             }
             else
             {
-                pcm.SetPageMode(UI.ViewUtil.PAGETYPE.PLAYER, media: media.MediaElementType);
+                pcm.SetPageMode(UI.ViewUtil.PAGETYPE.PLAYER, media.MediaElementType);
 
-                // Short-circuit order: DMR media is stopped only when the controller is in DMR
-                // mode, and Stop is called only when that test passes. A false result from Stop
-                // shows the controller's error with the media title.
-                if ((media.MediaElementType != Media.MediaType.DMR || pcm.IsDMRMode) && pcm.Stop() != true)
+                // A false result from Stop shows the controller's error with the media title.
+                if (pcm.Stop() != true)
                 {
                     PlayerErrors.DisplayErrorPopup(pcm.Error, media.Title);
                 }
@@ -416,7 +412,7 @@ namespace AllShare.CommandHandler
             // with the CONTENTS page.
             if (pcm.PrevIsContentsMode)
             {
-                pcm.SetPageMode(UI.ViewUtil.PAGETYPE.CONTENTS, media: Media.MediaType.DMS);
+                pcm.SetPageMode(UI.ViewUtil.PAGETYPE.CONTENTSMANAGER, Media.MediaType.UNKNOWN);
             }
         }
 

@@ -16,7 +16,6 @@ using AllShareCore.Models;
 
 using AllShareCore.Util;
 
-using Common.Storage;
 using System.Security.Principal;
 
 using System.Management;
@@ -37,7 +36,7 @@ namespace AllShare.CommandHandler
         {
             PlayerElementModel player = PlayerMainModel.Instance.SelectedPlayer;
 
-            if (player.PlayControlValues.PlayState == AllShare.Media.Player.PlayerState.PLAY)
+            if (player.PlayControlValues.PlayState == AllShare.Media.Player.PlayerState.PLAYING)
             {
                 if (!(player.PlayControlValues.Pause()))
                 {

@@ -3,7 +3,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using AllShareCore.Models;
-using AllShareCore.Strings;
 using AllShareCore.Util;
 using AllSharePlayer.PlayerViewModels;
 using AllSharePlayer.PlayerViewModels.Popup;
@@ -12,7 +11,6 @@ using UI.Dialogs;
 using UI.ViewUtil;
 using Common.Resources;
 using AllShare.Media.Player;
-using AllShare.Remote.Player;
 using AllShare.Remote;
 using AllShare.Media;
 
@@ -23,14 +21,14 @@ namespace AllShare.CommandHandler
         public void COMMAND_SendAllContentsToPlayer(object sender, ExecutedRoutedEventArgs e)
         {
             SendAllContentsToPlayerPopupViewModel vm = new SendAllContentsToPlayerPopupViewModel();
-            ModalWindowFrame popup = new ModalWindowFrame(POPUPTYPE.POPUPTYPE_SEND_ALL_TO_PLAYER, vm, new SelectSendingDevicePopup(Res.ASH_Popup_SelectDeviceAllItem));
+            ModalWindowFrame popup = new ModalWindowFrame(POPUPTYPE.SEND_ALLCONTENTS_TOPLAYER, vm, new SelectSendingDevicePopup(Res.ASH_Popup_SelectDeviceAllItem));
             popup.ShowDialog();
         }
 
         public void COMMAND_SendSelectedContentsToPlayer(object sender, ExecutedRoutedEventArgs e)
         {
             SendSelectedContentsToPlayerPopupViewModel vm = new SendSelectedContentsToPlayerPopupViewModel();
-            ModalWindowFrame popup = new ModalWindowFrame(POPUPTYPE.POPUPTYPE_SEND_SELECTED_TO_PLAYER, vm, new SelectSendingDevicePopup(Res.ASH_Popup_SelectDeviceSelectItem));
+            ModalWindowFrame popup = new ModalWindowFrame(POPUPTYPE.SEND_SELECTCONTENTS_TOPLAYER, vm, new SelectSendingDevicePopup(Res.ASH_Popup_SelectDeviceSelectItem));
             popup.ShowDialog();
         }
 
@@ -43,21 +41,21 @@ namespace AllShare.CommandHandler
             }
 
             bool resume = false;
-            if (PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.PlayState == PlayerState.STATE_PLAYING)
+            if (PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.PlayState == PlayerState.PLAYING)
             {
                 resume = true;
                 PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.Pause();
             }
 
             PlayCurrentMediaOnTargetPlayerPopupViewModel vm = new PlayCurrentMediaOnTargetPlayerPopupViewModel(currentMediaElement);
-            ModalWindowFrame popup = new ModalWindowFrame(POPUPTYPE.POPUPTYPE_PLAY_CURRENT_ON_PLAYER, vm, new SelectSendingDevicePopup());
+            ModalWindowFrame popup = new ModalWindowFrame(POPUPTYPE.SELECT_SENDING_DEVICE, vm, new SelectSendingDevicePopup());
             popup.ShowDialog();
 
             vm.Dispose();
 
             if (popup.ReturnPopupResult == MessageBoxResult.Cancel)
             {
-                if (resume && PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.PlayState == PlayerState.STATE_PAUSED)
+                if (resume && PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.PlayState == PlayerState.PAUSED)
                 {
                     PlayerMainModel.Instance.LocalPlayerM.PlayControlValues.Play(currentMediaElement);
                 }
@@ -67,7 +65,7 @@ namespace AllShare.CommandHandler
                 DeviceItem targetPlayer = vm.TargetPlayer;
                 if (targetPlayer == null)
                 {
-                    if (resume && PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.PlayState == PlayerState.STATE_PAUSED)
+                    if (resume && PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.PlayState == PlayerState.PAUSED)
                     {
                         PlayerMainModel.Instance.LocalPlayerM.PlayControlValues.Play(currentMediaElement);
                     }
@@ -107,7 +105,7 @@ namespace AllShare.CommandHandler
             MediaElementModel currentMediaElement = AllSharePlayer.PlayerViewModels.PlayerMainViewModel.Instance.PlayControllerVM.DisplayItem;
             try
             {
-                while (playerCon.PlayState != PlayerState.STATE_STOPPED)
+                while (playerCon.PlayState != PlayerState.STOPPED)
                 {
                     Thread.Sleep(500);
                 }
@@ -117,7 +115,7 @@ namespace AllShare.CommandHandler
 
                 if (PlayerMainModel.Instance.SelectedPlayer.IsLocalPlayer)
                 {
-                    PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.SetPageMode(PAGETYPE.PAGETYPE_NONE, MediaType.MEDIATYPE_IMAGE);
+                    PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.SetPageMode(PAGETYPE.PLAYER_MAIN_VIEW, MediaType.IMAGE);
                 }
 
                 MediaElementModel mei = currentMediaElement.Clone();

@@ -87,7 +87,7 @@ namespace AllShare.LiveUpdate
                     Application.Current.Dispatcher.BeginInvoke((Action)delegate
                     {
                         string msg = Res.ASH_Update_Latest + "\n" + Res.ASH_Common_Version + ": " + LocalVersion + "\n" + Res.ASH_Popup_UpdateDate + ": " + UpdateDate;
-                        ModalWindowFrame popup = new ModalWindowFrame(POPUPTYPE.POPUP_COMMON_REMOVE, Res.ASH_Common_Update, msg, POPUPOPTION.BUTTON_OK, new DefaultPopupContent());
+                        ModalWindowFrame popup = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Common_Update, msg, POPUPOPTION.OK, new DefaultPopupContent());
                         popup.ShowDialog();
                     });
                 }
@@ -195,7 +195,7 @@ namespace AllShare.LiveUpdate
                 Application.Current.Dispatcher.BeginInvoke((Action)delegate
                 {
                     string msg = string.Format(Res.ASH_Popup_ConfirmLatestUpdate2, ServerVersion);
-                    ModalWindowFrame modalFrame = new ModalWindowFrame(POPUPTYPE.POPUP_COMMON_REMOVE, Res.ASH_Common_Update, msg, POPUPOPTION.BUTTON_OK_CANCEL, true, new DefaultPopupContent());
+                    ModalWindowFrame modalFrame = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Common_Update, msg, POPUPOPTION.YESNO, true, new DefaultPopupContent());
                     modalFrame.ShowDialog();
                     if (modalFrame.ReturnPopupResult == MessageBoxResult.Yes)
                     {
@@ -203,7 +203,7 @@ namespace AllShare.LiveUpdate
                         {
                             ViewModel.AllShareDownloaderViewModel downloadVM = new ViewModel.AllShareDownloaderViewModel(GetServerVersion());
 
-                            ModalWindowFrame popup = new ModalWindowFrame(POPUPTYPE.POPUPTYPE_DOWNLOAD, downloadVM, new View.AllShareDownloader());
+                            ModalWindowFrame popup = new ModalWindowFrame(POPUPTYPE.ALLSHARE_DOWNLOAD, downloadVM, new View.AllShareDownloader());
                             popup.ShowDialog();
                             if (popup.ReturnPopupResult == MessageBoxResult.Cancel)
                             {
@@ -224,7 +224,7 @@ namespace AllShare.LiveUpdate
                     Application.Current.Dispatcher.BeginInvoke((Action)delegate
                     {
                         string msg = Res.ASH_Update_Latest + "\n" + Res.ASH_Common_Version + ": " + LocalVersion + "\n" + Res.ASH_Popup_UpdateDate + ": " + UpdateDate;
-                        ModalWindowFrame popup = new ModalWindowFrame(POPUPTYPE.POPUP_COMMON_REMOVE, Res.ASH_Common_Update, msg, POPUPOPTION.BUTTON_OK, new DefaultPopupContent());
+                        ModalWindowFrame popup = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Common_Update, msg, POPUPOPTION.OK, new DefaultPopupContent());
                         popup.ShowDialog();
                     });
                 }

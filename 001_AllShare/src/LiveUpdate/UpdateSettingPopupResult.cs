@@ -1,15 +1,12 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using AllShareCommon.Phase;
 
 using AllShare.XML;
 using AllShareCore.Models;
 
-using Common.Storage;
 using AllShareSetting;
 
-using AllShareCommon;
 
 namespace AllShare.LiveUpdate
 {

@@ -1,7 +1,7 @@
 namespace AllShare.Remote
 {
-    using AllShare.UI.Dialogs;
-    using AllShare.UI.ViewUtil;
+    using UI.Dialogs;
+    using UI.ViewUtil;
     using AllShare.ViewModel;
     using AllShareContents.View.Popup;
     using AllShareCore.Models;
@@ -196,7 +196,7 @@ namespace AllShare.Remote
                     MyDMSServiceHelper.Instance.IsFileScanCompleted = true;
                 }));
 
-                ManagedDMSElement myDMS = ContentsMainModel.Instance.ManagedDMSListM.GetManagedLocalDMS();
+                MainLibraryDMSElement myDMS = ContentsMainModel.Instance.ManagedDMSListM.GetManagedLocalDMS();
                 // With no managed local server, or for the folder-add scan that triggers
                 // rediscovery above, the library is marked as scanned without a rebuild.
                 if (myDMS == null || oldScanEventType == EScanEventType.RefreshAll_ByFolderAdd)
@@ -395,7 +395,7 @@ namespace AllShare.Remote
                 }
 
                 AllShareLogger.OutputDebugString("#### OpenAccessSettingPopup" + remoteDevice.FriendlyName + ", " + remoteDevice.IPAddr);
-                ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.NoticePopup_SharingSetting, new SharingSettingNoticePopupViewModel(remoteDevice), new SharingSettingNoticePopup());
+                ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.SHARING_SETTING_NOTICE, new SharingSettingNoticePopupViewModel(remoteDevice), new SharingSettingNoticePopup());
                 // ShowDialog blocks until the user closes the prompt; only then is the key
                 // removed, so a repeated access during that time does not open a second prompt.
                 frame.ShowDialog();

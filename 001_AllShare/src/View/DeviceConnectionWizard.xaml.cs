@@ -79,7 +79,7 @@ namespace AllShare.View
                     popupContent.UseDefaultCheckBox = false;
                     popupContent.Width = 400;
 
-                    ModalWindowFrame popup = new ModalWindowFrame(ViewUtil.POPUPTYPE.NOTIFY, Res.ASH_Common_Information, Res.ASH_Popup_DeviceNotConnectedNetwork, ViewUtil.POPUPOPTION.OK, popupContent);
+                    ModalWindowFrame popup = new ModalWindowFrame(UI.ViewUtil.POPUPTYPE.DEFAULT_POPUP, Res.ASH_Common_Information, Res.ASH_Popup_DeviceNotConnectedNetwork, UI.ViewUtil.POPUPOPTION.OK, popupContent);
 
                     if (popup.ShowDialog().HasValue)
                     {                        
@@ -114,7 +114,7 @@ namespace AllShare.View
                 popupContent.UseDefaultCheckBox = false;
                 popupContent.Width = 400;
 
-                ModalWindowFrame popup = new ModalWindowFrame(ViewUtil.POPUPTYPE.NOTIFY, Res.ASH_Common_Information, Res.ASH_Popup_DeviceNotConnectedNetwork, ViewUtil.POPUPOPTION.OK, popupContent);
+                ModalWindowFrame popup = new ModalWindowFrame(UI.ViewUtil.POPUPTYPE.DEFAULT_POPUP, Res.ASH_Common_Information, Res.ASH_Popup_DeviceNotConnectedNetwork, UI.ViewUtil.POPUPOPTION.OK, popupContent);
 
                 if (popup.ShowDialog().HasValue)
                 {                    
@@ -230,9 +230,9 @@ namespace AllShare.View
 
             string description = Res.ASH_Popup_CloseWizard;
 
-            ModalWindowFrame popup = new ModalWindowFrame(ViewUtil.POPUPTYPE.NOTIFY, Res.ASH_Popup_CloseTitle, description, ViewUtil.POPUPOPTION.OK_CANCEL, true, msg, popupContent);
+            ModalWindowFrame popup = new ModalWindowFrame(UI.ViewUtil.POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_CloseTitle, description, UI.ViewUtil.POPUPOPTION.OKCANCEL, true, msg, popupContent);
 
-            Window parentWindow = ViewUtil.Helper.FindByParentType(this, typeof(Window)) as Window;
+            Window parentWindow = UI.ViewUtil.Helper.FindByParentType(this, typeof(Window)) as Window;
 
             if (parentWindow != null)
             {

@@ -6,21 +6,15 @@ using System.Windows.Media.Effects;
 using System.Windows.Shell;
 
 using Common;
-using Common.Command;
-using Common.Data;
 using Common.Resources;
-using Common.Storage;
-using Common.Utill;
 
 using AllShare;
 using AllShare.Media;
 using AllShare.Media.Player;
 using AllShare.XML;
 
-using AllShareCore.Models.Device;
 using AllShareCore;
 using AllShareCore.Models;
-using AllShareCore.PopupControl;
 using AllShareCore.Util;
 using AllShareCore.Models.Event;
 

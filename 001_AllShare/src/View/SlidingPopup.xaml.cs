@@ -118,7 +118,7 @@ namespace AllShare.View
         private void OnSettingShare_Click(object sender, RoutedEventArgs e)
         {
             // Opens the share settings modally; the call blocks until the dialog closes.
-            UI.Dialogs.ModalWindowFrame modalWindow = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.BOTTOMSTATUSBAR, new SettingPopup(true));
+            UI.Dialogs.ModalWindowFrame modalWindow = new UI.Dialogs.ModalWindowFrame(UI.ViewUtil.POPUPTYPE.SETTING, new SettingPopup(true));
             modalWindow.ShowDialog();
         }
     }

@@ -7,10 +7,8 @@ using System.ComponentModel;
 using System.Threading;
 using AllShare.Media.Util;
 using AllShareCore.Models;
-using AllShareCore.Models.Remote;
 
 
-using AllShare.Player;
 
 using AllShare.Media.Player;
 
@@ -187,7 +185,7 @@ namespace AllShare.ViewModel
                 {
                     foreach (PlayerElementModel model in PlayerMainModel.Instance.PlayerListM)
                     {
-                        if (model.PlayControlValues.PlayState == PlayerState.PLAY)
+                        if (model.PlayControlValues.PlayState == PlayerState.PLAYING)
                         {
                             model.PlayControlValues.Stop();
                         }
@@ -213,7 +211,7 @@ namespace AllShare.ViewModel
         {
             foreach (PlayerElementModel model in PlayerMainModel.Instance.PlayerListM)
             {
-                if (model.PlayControlValues.PlayState == PlayerState.PLAY)
+                if (model.PlayControlValues.PlayState == PlayerState.PLAYING)
                 {
                     return true;
                 }

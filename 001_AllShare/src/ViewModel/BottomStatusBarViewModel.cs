@@ -9,6 +9,7 @@ using Common.Util;
 
 
 using AllShareCore.Models;
+using AllShareCore.Models.Event;
 using AllShareCore.Util.MediaLisInfoProvider;
 
 using AllShareCore;
@@ -348,13 +349,13 @@ namespace AllShare.ViewModel
             {
                 switch (_MediaElement.MediaElementType)
                 {
-                    case AllShare.Media.MediaType.Audio:
+                    case AllShare.Media.MediaType.AUDIO:
                         audioCount++;
                         break;
-                    case AllShare.Media.MediaType.Photo:
+                    case AllShare.Media.MediaType.IMAGE:
                         photoCount++;
                         break;
-                    case AllShare.Media.MediaType.Video:
+                    case AllShare.Media.MediaType.VIDEO:
                         videoCount++;
                         break;
                 }

@@ -1,9 +1,6 @@
 using AllShare.Media;
 using AllShareCore.Models.Event;
-using Common.Data;
-using Common.Storage;
 using Common.Resources;
-using Common.Log;
 using AllShareCore.Util;
 
 

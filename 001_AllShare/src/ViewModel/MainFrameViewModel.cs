@@ -7,14 +7,9 @@ using AllShareCore.Models;
 using AllShareCore.Util;
 
 using AllShare;
-using AllShare.Resource;
-using AllShare.Loader;
-using AllShare.Reasoner;
 using AllShare.View;
 using AllSharePlayer.PlayerViewModels;
 using AllShareContents.ViewModel;
-using AllShareCore.Manager;
-using AllShareSetting.Model;
 
 using UI;
 using UI.ViewUtil;

@@ -251,7 +251,7 @@ namespace AllShare.ViewModel
 
         public void COMMAND_SettingPopupOpen()
         {
-            ModalWindowFrame popup = new ModalWindowFrame(POPUPTYPE.POPUPTYPE_SETTING, new SettingPopup(true));
+            ModalWindowFrame popup = new ModalWindowFrame(POPUPTYPE.SETTING, new SettingPopup(true));
             popup.ShowDialog();
         }
         #endregion

@@ -1,5 +1,4 @@
 using System;
-using Common.Log;
 using Common.Resources;
 
 namespace AllShare.XML

@@ -11,6 +11,8 @@ using AllShareContents.ViewModel;
 using AllShareContents.ViewModel.ContentsListViewModels;
 using AllShareCore.Models;
 using AllShareCore.Util.XMLDataConverter;
+using UI.Controls;
+using UI.ViewUtil;
 
 namespace AllShareContents.View
 {
@@ -189,6 +191,38 @@ namespace AllShareContents.View
             movedIndex = -1;
             deletedIndex = -1;
             indexList = null;
+        }
+        #endregion
+
+        #region Screen switch
+        /// <summary>
+        /// Called when the main window leaves the contents screen: keeps the indexes of the
+        /// selected items of the visible list and its scroll offset.
+        /// </summary>
+        public void SaveScrollSelectItemInfo()
+        {
+            ListView list = ui_toggleButtonCurrentDepth1.IsChecked == true ? (ListView)ui_lvContentsList : ui_lvDetailList;
+            selectItemsIndex.Clear();
+            foreach (object item in list.SelectedItems)
+            {
+                int index = list.Items.IndexOf(item);
+                if (index >= 0)
+                    selectItemsIndex.Add(index);
+            }
+            ScrollViewer scrollViewer = Helper.FindChild(list, typeof(EventScrollViewer)) as ScrollViewer;
+            _scrollVeticalOffset = scrollViewer != null ? scrollViewer.VerticalOffset : 0;
+        }
+
+        /// <summary>
+        /// Called when the main window comes back to the contents screen: scrolls back; the next
+        /// list-ready pass reselects the kept indexes (IsChangedView).
+        /// </summary>
+        public void SetScrollSelectItemInfo()
+        {
+            ListView list = ui_toggleButtonCurrentDepth1.IsChecked == true ? (ListView)ui_lvContentsList : ui_lvDetailList;
+            ScrollViewer scrollViewer = Helper.FindChild(list, typeof(EventScrollViewer)) as ScrollViewer;
+            if (scrollViewer != null)
+                scrollViewer.ScrollToVerticalOffset(_scrollVeticalOffset);
         }
         #endregion
 

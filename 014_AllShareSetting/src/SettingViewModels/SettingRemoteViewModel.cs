@@ -7,14 +7,14 @@ using System.Windows.Input;
 namespace AllShareSetting.SettingViewModels
 {
     /// <summary>
-    /// Wraps SettingRemoteModel for the remote-device page; edits go straight to the model, and
+    /// Wraps SettingPermissionModel for the remote-device page; edits go straight to the model, and
     /// RemoteDeviceList mirrors the model's list through its events.
     /// </summary>
     public class SettingRemoteViewModel : ViewModelBase
     {
-        private SettingRemoteModel settingM;
+        private SettingPermissionModel settingM;
 
-        public SettingRemoteModel SettingRemoteTemp
+        public SettingPermissionModel SettingRemoteTemp
         {
             get { return settingM; }
         }
@@ -70,7 +70,7 @@ namespace AllShareSetting.SettingViewModels
 
         }
 
-        public SettingRemoteViewModel(SettingRemoteModel settingRemoteModelTemp)
+        public SettingRemoteViewModel(SettingPermissionModel settingRemoteModelTemp)
         {
             settingM = settingRemoteModelTemp;
             // Runs before the event handlers are attached, so the refresh does not also raise add

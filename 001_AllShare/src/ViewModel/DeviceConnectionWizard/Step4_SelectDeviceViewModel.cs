@@ -6,14 +6,11 @@ using System.Windows;
 using System.Windows.Input;
 
 using Common.Util;
-using Common.Win32;
 using AllShare;
 using AllShareCore.Util;
-using AllShareCore.Manager;
 using AllShareCore.Models;
 using AllShareCore.Models.Event;
 using AllShareCore.Models.Setting;
-using AllShareUI.Core;
 using AllShareRemote;
 
 namespace AllShare.ViewModel.DeviceConnectionWizard

@@ -2,10 +2,8 @@ using System;
 using System.Windows.Input;
 
 using Common.Util;
-using Common.Win32;
 using AllShare;
 using AllShareCore.Util;
-using AllShareCore.Manager;
 using AllShareCore.Models;
 using AllShareCore.Models.Setting;
 

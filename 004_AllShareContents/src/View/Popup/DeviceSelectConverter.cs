@@ -380,7 +380,6 @@ namespace AllShareContents.View.Popup
                 // hide it.
                 if (playerState == AllShare.Media.Player.PlayerState.PLAYING
                     || playerState == AllShare.Media.Player.PlayerState.SEEKING
-                    || playerState == AllShare.Media.Player.PlayerState.PLAYING
                     || playerState == AllShare.Media.Player.PlayerState.BUFFERING)
                 {
                     return Visibility.Visible;
