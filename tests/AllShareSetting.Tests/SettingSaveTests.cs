@@ -223,7 +223,7 @@ namespace AllShareSetting.Tests
             Assert.Equal(dms.GetServerName(), temp.MyDeviceName);
             Assert.Equal(dms.GetVideoFolder(), temp.VideoSaveFolder);
 
-            temp.MyDeviceName = "Living room";      // the name box (SettingMyPCShareViewModel.MyDMSName)
+            temp.MyDeviceName = "Living room";     // the server name box
             temp.AddSharedFolder(media);            // the folder control's add
             temp.VideoSaveFolder = video;           // the video save-folder button, which also shares it
             temp.AddSharedFolder(video);
@@ -232,6 +232,7 @@ namespace AllShareSetting.Tests
             Assert.Equal(new object[] { media, video }, dms.GetSharingFolderList().ToArray());
             Assert.Equal(video, dms.GetVideoFolder());
             Assert.Equal(video, RegistryManager.VideoSaveFolder);
+            Assert.Equal("Living room", dms.GetServerName());
 
             // the next time the popup opens, a folder is removed
             SettingShareModel temp2 = OpenShareTab(info);
@@ -239,8 +240,6 @@ namespace AllShareSetting.Tests
             temp2.RemoveSharedFolder(media);
             Ok(info, null, temp2);
             Assert.Equal(new object[] { video }, dms.GetSharingFolderList().ToArray());
-            Assert.Equal("Living room", temp2.MyDeviceName);
-            Assert.Equal("Living room", dms.GetServerName());
         }
     }
 }

@@ -100,7 +100,7 @@ namespace AllShareCore.Models.Setting
             set
             {
                 myDeviceName = value;
-                OnPropertyChanged("MyDeviceName");
+                Changed("MyDeviceName");
             }
         }
 
@@ -300,6 +300,10 @@ namespace AllShareCore.Models.Setting
             MyDMSServiceHelper.Instance.SetVideoFolder(videoSaveFolder);
             MyDMSServiceHelper.Instance.SetImageFolder(photoSaveFolder);
             MyDMSServiceHelper.Instance.SetAudioFolder(audioSaveFolder);
+            if (!string.IsNullOrEmpty(myDeviceName) && myDeviceName != GetServerName())
+            {
+                SetServerName(myDeviceName);
+            }
             UpdateSharedFolder();
         }
 
