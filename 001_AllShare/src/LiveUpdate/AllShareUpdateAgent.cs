@@ -49,8 +49,7 @@ namespace AllShare.LiveUpdate
                     ServerURL = @"http://www.vendor.example/global/allshare/pcsw/download/AllShareLiveUpdateVersionTest.xml";
                 }
 
-                filepath = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)
-                                + @"\Samsung\AllShare\" + @"AllShareLiveUpdateVersion.xml";
+                filepath = AllShareConfigurationData.GetAllShareDataPath() + @"\AllShareLiveUpdateVersion.xml";
                 wclient = new LiveUpdateWebClient();
 
                 wclient.DownloadFileCompleted += wclient_DownloadFileCompleted;

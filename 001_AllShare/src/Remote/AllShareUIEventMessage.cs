@@ -482,8 +482,9 @@ namespace AllShare.Remote
                     // 오토백업 복원소스 세팅.
                     ContentsMainModel.Instance.AutoBackupList.ResetPreviousList();
 
-                    // A non-zero ErrorCode is reported as BackupFinished and zero as BackupFail.
-                    if (e.ErrorCode != 0)
+                    // ErrorCode 0 (what the media server sends for a finished backup) is reported as
+                    // completed, any other code as failed.
+                    if (e.ErrorCode == 0)
                     {
                         MyDMSServiceHelper.Instance.OnAutoBackupStateChanged(BottomStatusBarEventType.OnAutoBackupCompleted);
                     }

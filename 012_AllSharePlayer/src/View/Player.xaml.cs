@@ -168,6 +168,29 @@ namespace AllSharePlayer.View
         #endregion
 
         #region FullScreen
+        /// <summary>
+        /// The window that hosts this player when it runs in the contents screen's local player
+        /// window (004's LocalPlayerWindow sets it on load).
+        /// </summary>
+        public Window localPalyerWindow { get; set; }
+
+        /// <summary>
+        /// Called by the hosting window when one of its functions (e.g. "PlayerFullScreen") is
+        /// used: starts the same info reveal as a mouse move over the player.
+        /// </summary>
+        public void ShowFunctionInfo(string functionName)
+        {
+            if (IsShowInfo && !IsShowingInfo)
+            {
+                IsShowingInfo = true;
+                if (storyboardHideInfo != null && storyboardShowInfo != null)
+                {
+                    storyboardHideInfo.Stop();
+                    storyboardShowInfo.Begin();
+                }
+            }
+        }
+
         public void ChangeScreen(bool IsFullScreen)
         {
             if (IsFullScreen)
@@ -1007,7 +1030,7 @@ namespace AllSharePlayer.View
         /// The flag ensures the resize handler is attached at most once and detached only when
         /// attached.
         /// </summary>
-        private void SetSizeChangedEvent(bool IsEnabled)
+        public void SetSizeChangedEvent(bool IsEnabled)
         {
             if (IsEnabled && !this.IsEnabledSizeChanged)
             {
