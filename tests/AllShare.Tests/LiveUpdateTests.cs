@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -42,14 +43,24 @@ namespace AllShare.Tests
             File.Delete(VersionFile);
         }
 
-        /// <summary>Holds the completions posted to it, to be run by the test.</summary>
+        /// <summary>
+        /// Runs what the download posts to it on the thread pool, but keeps the completion, whose
+        /// handler Mono cannot compile, and tells when it has been posted.
+        /// </summary>
         class PostedCompletions : SynchronizationContext
         {
-            public readonly AutoResetEvent Posted = new AutoResetEvent(false);
+            public readonly ManualResetEvent Completed = new ManualResetEvent(false);
+            public AsyncCompletedEventArgs Result;
 
             public override void Post(SendOrPostCallback d, object state)
             {
-                Posted.Set();
+                if (state is AsyncCompletedEventArgs) Result = (AsyncCompletedEventArgs)state;
+                else ThreadPool.QueueUserWorkItem(s => d(s), state);
+            }
+
+            public override void OperationCompleted()
+            {
+                Completed.Set();
             }
         }
 
@@ -86,7 +97,8 @@ namespace AllShare.Tests
                 SynchronizationContext.SetSynchronizationContext(old);
             }
             string head = ServeOne();
-            Assert.True(context.Posted.WaitOne(30000));
+            Assert.True(context.Completed.WaitOne(30000));
+            Assert.Null(context.Result.Error);
             Assert.Equal(Xml, File.ReadAllText(VersionFile));
             return head;
         }

@@ -6,8 +6,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Contexts;
+using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using System.Web;
 using System.Xml.Linq;
@@ -27,58 +28,72 @@ namespace AllShare.Tests
     /// (MainFrame.StartRemoteServer) registers it as AllShare.UIRemoteAgent from port 41010 on and
     /// writes the port it got to the port file, where the service reads it. Every handler of
     /// AllShareUIEventMessage calls System.Windows.Application (PresentationFramework) and the
-    /// models it updates hold PresentationCore fields, so under Mono the handler itself cannot be
-    /// compiled: the event is seen arriving where it asks Mono for a WPF assembly.
+    /// models it updates hold PresentationCore fields, so under Mono the handler cannot be compiled
+    /// and the call returns that error to the service: the test sees the call arrive at the
+    /// endpoint through a remoting dynamic sink.
     /// </summary>
     public class MediaServerEventTests : IDisposable
     {
+        /// <summary>Records the calls that this process serves over remoting, by object URI and method.</summary>
+        class ServedCalls : IDynamicProperty, IContributeDynamicSink, IDynamicMessageSink
+        {
+            public readonly List<string> Calls = new List<string>();
+
+            public string Name { get { return "AllShare.Tests.ServedCalls"; } }
+
+            public IDynamicMessageSink GetDynamicSink() { return this; }
+
+            public void ProcessMessageStart(IMessage msg, bool clientSide, bool async)
+            {
+                IMethodCallMessage call = msg as IMethodCallMessage;
+                if (!clientSide && call != null)
+                    lock (Calls) { Calls.Add(call.Uri + " " + call.MethodName); Monitor.PulseAll(Calls); }
+            }
+
+            public void ProcessMessageFinish(IMessage msg, bool clientSide, bool async) { }
+
+            public bool WaitFor(string call, int seconds)
+            {
+                DateTime deadline = DateTime.Now.AddSeconds(seconds);
+                lock (Calls)
+                {
+                    while (!Calls.Contains(call))
+                    {
+                        if (DateTime.Now > deadline) return false;
+                        Monitor.Wait(Calls, 200);
+                    }
+                    return true;
+                }
+            }
+        }
+
         static readonly string Bin = Path.GetDirectoryName(typeof(MediaServerEventTests).Assembly.Location);
         static readonly string PortFile = AllShareConfigurationData.RemoteServerPortPath + "UIRAPort";
 
         readonly string root = Path.Combine(Path.GetTempPath(), "allshare-test-" + Guid.NewGuid().ToString("N"));
         readonly byte[] savedPortFile = File.Exists(PortFile) ? File.ReadAllBytes(PortFile) : null;
         readonly object savedPort = Registry.GetValue(RemoteClient.DmsRoot, "DMSRemoteAgentPortNumber", null);
-        readonly List<string> wpfRequests = new List<string>();
+        readonly ServedCalls served = new ServedCalls();
         bool dmsStarted;
 
         public MediaServerEventTests()
         {
             Directory.CreateDirectory(root);
-            AppDomain.CurrentDomain.AssemblyResolve += RecordAssemblyRequest;
+            Context.RegisterDynamicProperty(served, null, null);
         }
 
         public void Dispose()
         {
-            AppDomain.CurrentDomain.AssemblyResolve -= RecordAssemblyRequest;
-            if (dmsStarted) MyDMSServiceHelper.Instance.StopService(30000);
+            Context.UnregisterDynamicProperty(served.Name, null, null);
+            // closed before the service stops: a scan canceled by the stop would start a handler thread
+            // that Mono cannot compile, and that would end this process
             foreach (IChannel channel in ChannelServices.RegisteredChannels)
                 if (channel.ChannelName == "UIRemoteAgent") ChannelServices.UnregisterChannel(channel);
+            if (dmsStarted) MyDMSServiceHelper.Instance.StopService(30000);
             if (savedPortFile != null) File.WriteAllBytes(PortFile, savedPortFile);
             else File.Delete(PortFile);
             if (savedPort != null) Registry.SetValue(RemoteClient.DmsRoot, "DMSRemoteAgentPortNumber", savedPort);
             try { Directory.Delete(root, true); } catch (Exception) { }
-        }
-
-        /// <summary>Keeps the stack of each request for a WPF assembly, which Mono lacks.</summary>
-        Assembly RecordAssemblyRequest(object sender, ResolveEventArgs args)
-        {
-            if (args.Name.StartsWith("Presentation"))
-                lock (wpfRequests) { wpfRequests.Add(args.Name + "\n" + Environment.StackTrace); Monitor.PulseAll(wpfRequests); }
-            return null;
-        }
-
-        string WaitForWpfRequestFrom(string frame)
-        {
-            DateTime deadline = DateTime.Now.AddSeconds(30);
-            lock (wpfRequests)
-            {
-                while (true)
-                {
-                    string hit = wpfRequests.FirstOrDefault(r => r.Contains(frame));
-                    if (hit != null || DateTime.Now > deadline) return hit;
-                    Monitor.Wait(wpfRequests, 200);
-                }
-            }
         }
 
         /// <summary>
@@ -146,15 +161,19 @@ namespace AllShare.Tests
 
                 StartDms();
                 string folder = Directory.CreateDirectory(Path.Combine(root, "media")).FullName;
-                File.WriteAllText(Path.Combine(folder, "song.mp3"), "");
                 Assert.True(MyDMSServiceHelper.Instance.AddSharingFolder(folder));
                 // the contents screen's refresh of the folder on screen (ContentsViewCommandHandler)
                 Assert.True(MyDMSServiceHelper.Instance.ScanSharingFolder(folder, EScanEventType.RefreshSelectedFolder));
-
-                string arrived = WaitForWpfRequestFrom("AllShare.Remote.AllShareUIEventMessage.OnScanCompleted");
-                lock (wpfRequests) foreach (string r in wpfRequests) Console.WriteLine("DEBUGREQ " + r.Substring(0, Math.Min(r.Length, 900)));
-                Assert.NotNull(arrived);
-                Assert.Contains("System.Runtime.Remoting", arrived);
+                Assert.True(served.WaitFor("/AllShare.UIRemoteAgent OnScanStarted", 30));
+                // each call that fails here ends the service's delivery thread and leaves the rest queued
+                // until the next event starts it again: so the refresh is repeated until the completion arrives
+                bool completed = false;
+                for (int i = 0; i < 30 && !completed; i++)
+                {
+                    Assert.True(MyDMSServiceHelper.Instance.ScanSharingFolder(folder, EScanEventType.RefreshSelectedFolder));
+                    completed = served.WaitFor("/AllShare.UIRemoteAgent OnScanCompleted", 1);
+                }
+                Assert.True(completed);
             }
             finally
             {
