@@ -12,7 +12,7 @@ namespace Un4seen.Bass
     public enum BASSError
     {
         BASS_OK = 0, BASS_ERROR_FILEOPEN = 2, BASS_ERROR_HANDLE = 5, BASS_ERROR_POSITION = 7, BASS_ERROR_INIT = 8,
-        BASS_ERROR_ALREADY = 14, BASS_ERROR_NOPLAY = 24, BASS_ERROR_FILEFORM = 41, BASS_ERROR_UNKNOWN = -1
+        BASS_ERROR_ALREADY = 14, BASS_ERROR_NOPLAY = 24, BASS_ERROR_FILEFORM = 41
     }
 
     [Flags] public enum BASSFlag { BASS_DEFAULT = 0 }
@@ -43,8 +43,6 @@ namespace Un4seen.Bass
 
     public class BASS_INFO
     {
-        public int freq = 44100;
-        public int speakers = 2;
     }
 
     public static class BassNet

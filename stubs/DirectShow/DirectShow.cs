@@ -15,7 +15,7 @@ namespace AllShare.Media.DirectShow.MediaPlayers
 {
     public enum PinDirection { Input, Output }
     public enum VideoRendererType { VideoMixingRenderer9, EnhancedVideoRenderer }
-    public enum EventCode { Complete = 0x01, ErrorAbort = 0x03, StErrStopped = 0x06, BufferingData = 0x11, OleEvent = 0x18 }
+    public enum EventCode { Complete = 0x01, StErrStopped = 0x06, BufferingData = 0x11, OleEvent = 0x18 }
     [Flags] public enum AMSeekingSeekingFlags { NoPositioning = 0, AbsolutePositioning = 1 }
 
     public static class FilterCategory

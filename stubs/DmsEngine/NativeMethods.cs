@@ -4,7 +4,7 @@
 // points they call. It scans the shared folders for the ExtList.xml extensions and raises the scan and
 // access events through the observer's GCHandle, keeps the scanned files as the content directory,
 // writes the device description with a UDN it keeps at <InstallPath>\xml\DMS\DeviceDescription.xml and
-// records alive/byebye/deny announcements (it sends nothing). It never powers the machine off.
+// logs alive/byebye/deny announcements (it sends nothing). It never powers the machine off.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,8 +56,6 @@ namespace AllShareDMSWrap
         static readonly List<string> folders = new List<string>();
         static readonly List<ContentItem> items = new List<ContentItem>();
         static readonly Queue<string> scanQueue = new Queue<string>();
-        /// <summary>Announcements made, in order: "alive", "byebye", "deny:&lt;mac&gt;".</summary>
-        internal static readonly List<string> Announcements = new List<string>();
         static List<string> extensions = new List<string>();
         static Thread scanner;
         static volatile bool cancelScan;
@@ -67,7 +65,6 @@ namespace AllShareDMSWrap
         static string descriptionPath;
         static string udn;
         static string friendlyName;
-        internal static bool SystemOffCanceled;
         static ContentDirectoryPresenter* itemRepository;
 
         [DllImport("kernel32", EntryPoint = "OutputDebugStringW")]
@@ -262,22 +259,15 @@ namespace AllShareDMSWrap
             }
         }
 
-        internal static List<ContentItem> ContentDirectoryPresenter_getItems()
-        {
-            lock (engineLock) return new List<ContentItem>(items);
-        }
-
-        /// <summary>0x66 announces the server alive, 0x65 says byebye; both are recorded, not sent.</summary>
+        /// <summary>0x66 announces the server alive, 0x65 says byebye; both are logged, not sent.</summary>
         internal static void ContentDirectoryPresenter_sendAlive(ContentDirectoryPresenter* repository, int type, int p1, int p2)
         {
             string what = type == 0x66 ? "alive" : "byebye";
-            lock (engineLock) Announcements.Add(what);
             Log("[DMS engine] ssdp " + what);
         }
 
         internal static void ClientAccessManager_sendDeny(string mac)
         {
-            lock (engineLock) Announcements.Add("deny:" + mac);
             Log("[DMS engine] deny " + mac);
         }
 
@@ -293,12 +283,9 @@ namespace AllShareDMSWrap
             return agent.GetAccessRight(mac);
         }
 
-        static readonly List<string> icons = new List<string>();
-        static string[] uploadFolders = new string[3];
-
         internal static void SetIcon(string path)
         {
-            lock (engineLock) icons.Add(path);
+            Log("[DMS engine] icon " + path);
         }
 
         /// <summary>Takes the audio, video and image upload folders, making any that is missing; 0 when one cannot be made.</summary>
@@ -310,13 +297,11 @@ namespace AllShareDMSWrap
                     if (!string.IsNullOrEmpty(folder)) Directory.CreateDirectory(folder);
             }
             catch (Exception) { return 0; }
-            lock (engineLock) uploadFolders = new[] { audio, video, image };
             return 1;
         }
 
         internal static void Autobackup_cancelSystemOff()
         {
-            SystemOffCanceled = true;
             Log("[DMS engine] system off canceled");
         }
 

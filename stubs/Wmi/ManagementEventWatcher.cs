@@ -1,17 +1,14 @@
 // Stand-in for WMI (System.Management) event watching, compiled into AllShareDmsUtil (008): under Mono
 // ManagementEventWatcher.Start throws NotImplementedException, which stopped the service start. It keeps
-// the query and the handlers; no power-management events arrive on these machines, so none is raised.
+// the handlers; no power-management events arrive on these machines, so none is raised.
 using System.Collections.Generic;
 
 namespace System.Management
 {
     internal class WqlEventQuery
     {
-        public string EventClassName;
-
         public WqlEventQuery(string eventClassName)
         {
-            EventClassName = eventClassName;
         }
     }
 
@@ -44,23 +41,18 @@ namespace System.Management
 
     internal class ManagementEventWatcher
     {
-        public WqlEventQuery Query;
-        public bool IsStarted;
         public event EventArrivedEventHandler EventArrived;
 
         public ManagementEventWatcher(WqlEventQuery query)
         {
-            Query = query;
         }
 
         public void Start()
         {
-            IsStarted = true;
         }
 
         public void Stop()
         {
-            IsStarted = false;
         }
     }
 }

@@ -5,8 +5,7 @@
 #include <stdint.h>
 #include <string.h>
 
-static uint32_t bass_config[0x20000];
-void BASS_SetConfig(uint32_t option, uint32_t value) { if (option < 0x20000) bass_config[option] = value; }
+void BASS_SetConfig(uint32_t option, uint32_t value) { }
 
 static int32_t dnse_alg[7];
 void DNSe_SetAlg(const int32_t *flags) { memcpy(dnse_alg, flags, sizeof dnse_alg); }

@@ -1,6 +1,6 @@
 /* Stand-in for the native DLNA renderer stack libpin3_dll.dll (006 AllShareDLNADmrStack, DmrAPIWrapper):
-   the dmr_* exports the wrapper calls. It keeps the engine state, the registered callbacks and the last
-   transport/rendering values it was told; dmr_stub_fire hands a command to the registered callback the
+   the dmr_* exports the wrapper calls. It keeps the registered callbacks, the transport state and the
+   metadata it was told; dmr_stub_fire hands a command to the registered callback the
    way the stack does when a controller sends an action, and dmr_stub_tstate reads the reported state.
    Built by build.sh, mapped by stubs/dllmap.config. */
 #include <stdint.h>
@@ -11,8 +11,8 @@ typedef int32_t (*dmr_callback)(void *param);
 
 enum { D_CB_END = 45 };
 static dmr_callback callbacks[D_CB_END];
-static int started, tstate = -1, rstatus, position, duration;
-static char current_uri[256], current_meta[1024];
+static int tstate = -1;
+static char current_meta[1024];
 static const uint16_t udn[] = { 'u','u','i','d',':','0','0','0','0','0','0','0','0','-','0','0','0','0','-',
     '0','0','0','0','-','0','0','0','0','-','0','0','0','0','0','0','0','0','0','0','0','1', 0 };
 
@@ -21,10 +21,10 @@ static char *dup_str(const char *s) { char *r = malloc(strlen(s) + 1); strcpy(r,
 int dmr_init(void *rs, const char *proto, const uint16_t *model, const uint16_t *number, const uint16_t *u,
              const uint16_t *device) { tstate = 6; return 0; }
 int dmr_init_log(const char *file) { return 0; }
-int dmr_terminate(void) { memset(callbacks, 0, sizeof callbacks); started = 0; return 0; }
+int dmr_terminate(void) { memset(callbacks, 0, sizeof callbacks); return 0; }
 int dmr_set_protocol(const char *proto) { return 0; }
-int dmr_start(void) { started = 1; return 0; }
-int dmr_stop(void) { started = 0; return 0; }
+int dmr_start(void) { return 0; }
+int dmr_stop(void) { return 0; }
 
 int dmr_register_callback(int type, dmr_callback func)
 {
@@ -35,16 +35,14 @@ int dmr_register_callback(int type, dmr_callback func)
 
 int dmr_update_rcs_value(void *rp) { return 0; }
 int dmr_update_avts_tstate(uint32_t inst, int ts) { tstate = ts; return 0; }
-int dmr_update_avts_rstatus(uint32_t inst, int rs) { rstatus = rs; return 0; }
+int dmr_update_avts_rstatus(uint32_t inst, int rs) { return 0; }
 
 void dmr_update_avts_mediainfo(uint32_t inst, int32_t pos, int32_t dur, const char *uri, const char *meta, uint32_t track)
 {
-    position = pos; duration = dur;
-    strncpy(current_uri, uri ? uri : "", sizeof current_uri - 1);
     strncpy(current_meta, meta ? meta : "", sizeof current_meta - 1);
 }
 
-void dmr_update_avts_position(uint32_t inst, int32_t pos) { position = pos; }
+void dmr_update_avts_position(uint32_t inst, int32_t pos) { }
 void dmr_change_friendlyname(const uint16_t *name) { }
 void dmr_update_dvs_frame(int32_t aw, int32_t ah, int32_t dw, int32_t dh, uint32_t bpp, const uint8_t *data) { }
 int dmr_update_dvs_dvstate(uint32_t inst, int ds) { return 0; }

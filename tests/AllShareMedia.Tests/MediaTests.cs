@@ -108,6 +108,10 @@ namespace AllShareMedia.Tests
             srt.GetPosition(out current, out stop);
             Assert.Equal(52000000, current);
             Assert.Equal(50000000, stop);
+
+            // timed text may be named .txt as well as .ttxt
+            Write("talk.txt", "<TextStream><TextSample sampleTime=\"00:00:01.000\" text=\"Hi\"/></TextStream>");
+            Assert.True(CaptionParserFactory.CreateCaptionParser(Path.Combine(dir, "talk.mp4"), null).IsSubtitleFile());
         }
 
         [Fact]
@@ -363,8 +367,8 @@ namespace AllShareMedia.Tests
                     Assert.True(Wait(() => player.State == PlayerState.PLAYING));
                     Assert.Equal(Path.Combine(dir, "photo.jpg"), media.Tag);
                     Assert.Equal(server.Media, File.ReadAllBytes(Path.Combine(dir, "photo.jpg")));
-                    Assert.True(Wait(() => overed == 1, 3000));
-                    Assert.Equal(PlayerState.STOPPED, player.State);
+                    // the end and the stopped state both come from the slide timer
+                    Assert.True(Wait(() => overed == 1 && player.State == PlayerState.STOPPED, 3000));
                 }
                 finally
                 {

@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
-using System.Threading;
-using System.Xml.Linq;
 using AllShareCore.Models.Setting;
 using AllShareCore.Remote;
 using AllShareCore.Util;
@@ -25,7 +21,6 @@ namespace AllShareSetting.Tests
     /// </summary>
     public class SettingSaveTests : IDisposable
     {
-        static readonly string Bin = Path.GetDirectoryName(typeof(SettingSaveTests).Assembly.Location);
         static readonly string SettingKey = RegistryManager.Root + RegistryManager.SettingKey;
         static readonly string[] SettingValues =
         {
@@ -126,68 +121,17 @@ namespace AllShareSetting.Tests
             Assert.False(page.IsChanged);
         }
 
-        string Run(string file, string args)
-        {
-            ProcessStartInfo info = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Bin };
-            using (Process p = Process.Start(info))
-            {
-                p.ErrorDataReceived += (s, e) => { };
-                p.BeginErrorReadLine();
-                string output = p.StandardOutput.ReadToEnd();
-                Assert.True(p.WaitForExit(60000));
-                return output;
-            }
-        }
-
         /// <summary>
-        /// Starts the media server service as the main program does (MyDMSServiceHelper.StartService,
-        /// through the ServiceController stand-in and mono-service), installed under the test folder with a
-        /// machine registry of its own, and tells this process the port it published.
+        /// Starts the media server service as the main program does (MainJobs.Tests' TestDms) and connects to
+        /// the remote object it published.
         /// </summary>
         AllShareDmsMessage StartDms()
         {
-            string registry = Path.Combine(root, "registry");
-            string install = Path.Combine(root, "AllShareDMS");
-            Directory.CreateDirectory(install);
-            File.Copy(Path.Combine(Bin, "ExtList.xml"), Path.Combine(install, "ExtList.xml"));
-            File.Copy(Path.Combine(Bin, "AllShareDmsConfiguration.xml"), Path.Combine(install, "AllShareDmsConfiguration.xml"));
-
-            // this process keeps the machine registry it already reads; the service's children get their own
-            string oldRegistry = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
-            try
-            {
-                Run("mono", "AllShareDMS.exe -install -path:" + root);
-                dmsStarted = true;
-                Assert.True(MyDMSServiceHelper.Instance.StartService(60000));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", oldRegistry);
-            }
-
-            string values = Path.Combine(registry, "LocalMachine", "software", "quavilor", "allshare", "dms", "values.xml");
-            string description = Path.Combine(install, "xml", "DMS", "DeviceDescription.xml");
-            DateTime deadline = DateTime.Now.AddSeconds(60);
-            while (DateTime.Now < deadline)
-            {
-                string port = null;
-                try
-                {
-                    XElement value = XElement.Load(values).Elements("value").FirstOrDefault(v => (string)v.Attribute("name") == "DMSRemoteAgentPortNumber");
-                    if (value != null) port = value.Value;
-                }
-                catch (Exception) { }
-                // the port is published once the remote server is up, the description once DmsStart ran
-                if (port != null && File.Exists(description))
-                {
-                    Registry.SetValue(RemoteClient.DmsRoot, "DMSRemoteAgentPortNumber", port, RegistryValueKind.String);
-                    try { ChannelServices.RegisterChannel(new TcpChannel(), false); } catch (Exception) { }
-                    return (AllShareDmsMessage)Activator.GetObject(typeof(AllShareDmsMessage), "tcp://localhost:" + port + "/AllShare.DMSRemoteAgent");
-                }
-                Thread.Sleep(200);
-            }
-            throw new TimeoutException("the media server did not start");
+            dmsStarted = true;
+            MainJobs.Tests.TestDms.Start(root, null);
+            try { ChannelServices.RegisterChannel(new TcpChannel(), false); } catch (Exception) { }
+            return (AllShareDmsMessage)Activator.GetObject(typeof(AllShareDmsMessage),
+                "tcp://localhost:" + Registry.GetValue(RemoteClient.DmsRoot, "DMSRemoteAgentPortNumber", null) + "/AllShare.DMSRemoteAgent");
         }
 
         /// <summary>

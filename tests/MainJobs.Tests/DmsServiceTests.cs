@@ -22,7 +22,6 @@ namespace MainJobs.Tests
     /// </summary>
     public class DmsServiceTests : IDisposable
     {
-        static readonly string Bin = Path.GetDirectoryName(typeof(DmsServiceTests).Assembly.Location);
         readonly string root = Path.Combine(Path.GetTempPath(), "mainjobs-dms-" + Guid.NewGuid().ToString("N"));
         readonly object oldPort = Registry.GetValue(RemoteClient.DmsRoot, "DMSRemoteAgentPortNumber", null);
         readonly object oldInstall = Registry.GetValue(RemoteClient.DmsRoot, "InstallPath", null);
@@ -42,18 +41,6 @@ namespace MainJobs.Tests
                 if (key != null) key.DeleteValue(name, false);
         }
 
-        /// <summary>A value the service wrote to its own machine registry (null until it has).</summary>
-        string ServiceRegistryValue(string name)
-        {
-            try
-            {
-                XElement value = XElement.Load(Path.Combine(root, "registry", "LocalMachine", "software", "quavilor", "allshare", "dms", "values.xml"))
-                    .Elements("value").FirstOrDefault(v => (string)v.Attribute("name") == name);
-                return value == null ? null : value.Value;
-            }
-            catch (Exception) { return null; }
-        }
-
         static bool Wait(Func<bool> condition)
         {
             for (int i = 0; i < 150 && !condition(); i++) Thread.Sleep(200);
@@ -62,32 +49,17 @@ namespace MainJobs.Tests
 
         void StartDms()
         {
-            string install = Directory.CreateDirectory(Path.Combine(root, "AllShareDMS")).FullName;
-            File.Copy(Path.Combine(Bin, "ExtList.xml"), Path.Combine(install, "ExtList.xml"));
-            File.Copy(Path.Combine(Bin, "AllShareDmsConfiguration.xml"), Path.Combine(install, "AllShareDmsConfiguration.xml"));
             // where -install puts it, before MyDMSServiceHelper reads the UDN from its device description
             Registry.SetValue(RemoteClient.DmsRoot, "InstallPath", root + @"\AllShareDMS", RegistryValueKind.String);
-            string oldRegistry = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(root, "registry"));
-            try
+            TestDms.Start(root, install =>
             {
-                using (Process p = Process.Start(new ProcessStartInfo("mono", "AllShareDMS.exe -install -path:" + root) { UseShellExecute = false, WorkingDirectory = Bin }))
-                    Assert.True(p.WaitForExit(60000));
                 // a TV that reached the server before, denied
                 string config = Path.Combine(install, "AllShareDmsConfiguration.xml");
                 XDocument configuration = XDocument.Load(config);
                 configuration.Root.Element("DeviceList").Add(new XElement("Device", new XAttribute("IP", "10.77.0.5"), new XAttribute("UserAgent", "TV/1.0"),
                     new XAttribute("MAC", "aa-aa-aa-aa-aa-01"), new XAttribute("Accessible", "False")));
                 configuration.Save(config);
-                Assert.True(MyDMSServiceHelper.Instance.StartService(60000));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", oldRegistry);
-            }
-            string description = Path.Combine(install, "xml", "DMS", "DeviceDescription.xml");
-            Assert.True(Wait(() => ServiceRegistryValue("DMSRemoteAgentPortNumber") != null && File.Exists(description)), "the media server did not start");
-            Registry.SetValue(RemoteClient.DmsRoot, "DMSRemoteAgentPortNumber", ServiceRegistryValue("DMSRemoteAgentPortNumber"), RegistryValueKind.String);
+            });
         }
 
         [Fact]

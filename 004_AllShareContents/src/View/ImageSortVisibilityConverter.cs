@@ -7,7 +7,7 @@ namespace AllShareContents.View
 {
     /// <summary>
     /// Values: [0] bool, [1] list type. Sorting is shown when [0] is false, and when it is true
-    /// only in Album, Artist or Genre lists.
+    /// only in the audio list (whose groups are album, artist and genre).
     /// </summary>
     public class ImageSortVisibilityConverter : IMultiValueConverter
     {
@@ -31,10 +31,7 @@ namespace AllShareContents.View
                 }
                 else
                 {
-                    if ((bool)value[0] && (
-                        (EContentsListType)value[1] == EContentsListType.MainAudio ||
-                        (EContentsListType)value[1] == EContentsListType.MainAudio ||
-                        (EContentsListType)value[1] == EContentsListType.MainAudio))
+                    if ((bool)value[0] && (EContentsListType)value[1] == EContentsListType.MainAudio)
                     {
                         return Visibility.Visible;
                     }

@@ -34,7 +34,7 @@ namespace AllShareContents.View
                 EContentsListType currentListType = ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType;
                 // 현재 리스트의 타입에 따른 리스트뷰 各 data contents list viemodel에 세팅
 
-                // Only the Origin, DLNABrowse and DPSPlayList lists keep a separate history entry
+                // Only the My PC folder, device and playlist lists keep a separate history entry
                 // for each shown ID. Every other list type shares the single "Default" entry.
                 string CurrentID = "Default";
                 if (currentListType == EContentsListType.InMyPCShareShareFolder
@@ -193,7 +193,7 @@ namespace AllShareContents.View
                      && currentListType != EContentsListType.InPlayList)
                     {
                         // This matches the save rule in ui_toggleButtonListReady_Unchecked: only
-                        // Origin, DLNABrowse and DPSPlayList use their real ID as the key. Every
+                        // the My PC folder, device and playlist lists use their real ID as the key. Every
                         // other list type reads the "Default" entry.
                         CurrentID = "Default";
                     }
@@ -223,7 +223,7 @@ namespace AllShareContents.View
                             && !string.IsNullOrEmpty(ContentsListHistory[currentListType][CurrentID].SortedHeaderBindingPath))
                         {
                             ContentsListView ListHistory = ContentsListHistory[currentListType][CurrentID];
-                            // In a DMPSearch list the sort is restored directly on the detail grid
+                            // In the audio list the sort is restored directly on the detail grid
                             // column. The other list types restore it through the sort menu, whose
                             // SortChanged handler then applies the sort.
                             if (currentListType == EContentsListType.MainAudio)
@@ -449,7 +449,7 @@ namespace AllShareContents.View
         {
             try
             {
-                // A DPSPlayList of playlist type is sorted by the view model, not through the
+                // A user playlist is sorted by the view model, not through the
                 // collection view. "Rating" and "MediaElementType" are mapped to the names that
                 // SortPlayList expects.
                 if (ContentsMainViewModel.Instance.ContentListVM.MediaListVM.CurrnetListType == EContentsListType.InPlayList

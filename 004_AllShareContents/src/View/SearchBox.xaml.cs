@@ -268,16 +268,17 @@ namespace AllShareContents.View
             group_PhotoList.Add(searchItem_Title);
             group_PhotoList.Add(searchItem_RecordedDate);
 
-            // All three group list types share this one list, which holds only "All".
+            // The list types of SetComboBox's last branch (playlist, transfer, backup) share this
+            // one list, which holds only "All".
             List<SearchItem> group_AlbumList = new List<SearchItem>();
             group_AlbumList.Add(searchItem_all);
 
             SearchItemDic.Add(EContentsListType.MainVideo, photo_videoList);
             SearchItemDic.Add(EContentsListType.MainAudio, musicList);
             SearchItemDic.Add(EContentsListType.MainPhoto, group_PhotoList);
-            SearchItemDic.Add(EContentsListType.MainVideo, group_AlbumList);
-            SearchItemDic.Add(EContentsListType.MainPhoto, group_AlbumList);
-            SearchItemDic.Add(EContentsListType.MainAudio, group_AlbumList);
+            SearchItemDic.Add(EContentsListType.InPlayList, group_AlbumList);
+            SearchItemDic.Add(EContentsListType.Transfer, group_AlbumList);
+            SearchItemDic.Add(EContentsListType.Backup, group_AlbumList);
         }
 
         /// <summary>

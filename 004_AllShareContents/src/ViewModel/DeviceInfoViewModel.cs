@@ -21,7 +21,6 @@ namespace AllShareContents.ViewModel
             ContentsMainModel.Instance.DMSList.SelectedDMSChanged -= OnSelectedDMSChanged;
         }
 
-        public string DeviceName { get { return detail == null ? null : detail.DeviceName; } }
         public string IPAddress { get { return detail == null ? null : detail.IPAddress; } }
         public string Manufacturer { get { return detail == null ? null : detail.Manufacturer; } }
         public string ManufacturerWebsite { get { return detail == null ? null : detail.ManufacturerWebsite; } }
@@ -31,7 +30,6 @@ namespace AllShareContents.ViewModel
         private void OnSelectedDMSChanged(object sender, DMSElementModel dmsDevice)
         {
             detail = dmsDevice == null ? null : dmsDevice.DeviceDetail;
-            OnPropertyChanged("DeviceName");
             OnPropertyChanged("IPAddress");
             OnPropertyChanged("Manufacturer");
             OnPropertyChanged("ManufacturerWebsite");

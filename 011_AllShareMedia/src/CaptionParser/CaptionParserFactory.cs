@@ -46,7 +46,7 @@ namespace AllShare.Media.CaptionParser
             }
             else if (File.Exists(imsc1File) || File.Exists(imsc1FileExt))
             {
-                return new TtxtCaptionParser(imsc1File, handler);
+                return new TtxtCaptionParser(File.Exists(imsc1File) ? imsc1File : imsc1FileExt, handler);
             }
             else
             {

@@ -216,8 +216,8 @@ namespace AllShare.Media.Player
                     UpdateState(result["CurrentTransportState"].Value);
                     break;
                 case RendererCommand.GetPositionInfo:
-                    duration = RendererCommandQueue.ToSeconds(result["TrackDuration"].Value);
-                    playingTime = RendererCommandQueue.ToSeconds(result["RelTime"].Value);
+                    duration = DLNA.SOAP.Util.DurationToInt(result["TrackDuration"].Value);
+                    playingTime = DLNA.SOAP.Util.DurationToInt(result["RelTime"].Value);
                     if (duration > 0)
                     {
                         Position = (double)playingTime / duration;

@@ -26,26 +26,16 @@ namespace UI.ViewUtil
         }
 
         /// <summary>
-        /// Closes each open ModalWindowFrame whose content is of the type named by tag (its full
-        /// name, for example "AllShare.View.DeviceConnectionWizard").
+        /// Closes each open ModalWindowFrame whose Tag its opener set to tag (for example
+        /// "AllShare.View.DeviceConnectionWizard").
         /// </summary>
         public static void Close(string tag)
         {
             foreach (Window window in Application.Current.Windows)
             {
-                ModalWindowFrame frame = window as ModalWindowFrame;
-                if (frame == null)
+                if (window is ModalWindowFrame && tag.Equals(window.Tag))
                 {
-                    continue;
-                }
-
-                foreach (UIElement child in frame.ui_panelContent.Children)
-                {
-                    if (child.GetType().FullName == tag)
-                    {
-                        frame.Close();
-                        break;
-                    }
+                    window.Close();
                 }
             }
         }

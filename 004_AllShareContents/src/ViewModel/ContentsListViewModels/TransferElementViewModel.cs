@@ -41,17 +41,8 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
             }
         }
 
-        public string Title { get { return _transferElementM.Title; } }
-        public ETransferType TransferType { get { return _transferElementM.TransferType; } }
         public ETransferStatus TransferStatus { get { return _transferElementM.TransferStatus; } }
         public string LocalFilePath { get { return _transferElementM.LocalFilePath; } }
-        public string SourceLocation { get { return _transferElementM.SourceLocation; } }
-        public string DestinationLocation { get { return _transferElementM.DestinationLocation; } }
-        public long FileSize { get { return _transferElementM.FileSize; } }
-        public long TransferredSize { get { return _transferElementM.TransferredSize; } }
-        public int TransferProgress { get { return _transferElementM.TransferProgress; } }
-        public bool IsConnected { get { return _transferElementM.IsConnected; } }
-        public bool IsNotEnoughSpace { get { return _transferElementM.IsNotEnoughSpace; } }
 
         private void OnModelPropertyChanged(object sender, string propertyName)
         {

@@ -25,7 +25,6 @@ namespace AllShareContents.ViewModel.Popup
         private Window playerWindow;
         private bool isPlaying;
         private bool isSliderDragStarted;
-        private RelayCommand cmd_MiniPlayerStop;
         private RelayCommand cmd_MiniPlayerPlayPause;
         private RelayCommand cmd_MiniPlayerPlayNext;
         private RelayCommand cmd_MiniPlayerPlayPrev;
@@ -164,11 +163,6 @@ namespace AllShareContents.ViewModel.Popup
         #endregion
 
         #region Commands
-        public ICommand CMD_MiniPlayerStop
-        {
-            get { return cmd_MiniPlayerStop ?? (cmd_MiniPlayerStop = new RelayCommand(param => COMMAND_MiniPlayerStop())); }
-        }
-
         public void COMMAND_MiniPlayerStop()
         {
             _playerControllerM.Stop();

@@ -10,19 +10,14 @@ namespace AllShare.Media.CaptionParser.SmiParser
     class SmiCaptionParser : CaptionParserBase
     {
         private readonly SmiSyncList syncs = new SmiSyncList();
-        public SmiHeader Header { get; private set; }
-        public string LanguageClass { get; private set; }
 
         public SmiCaptionParser(string fileName, CaptionTextChanged handler)
             : base(handler)
         {
             string text = ReadCaptionFile(fileName);
             int body = text.IndexOf("<BODY", StringComparison.OrdinalIgnoreCase);
-            Header = SmiHeader.Parse(body < 0 ? text : text.Substring(0, body));
-            if (Header.LanguageClasses.Count > 0)
-            {
-                LanguageClass = Header.LanguageClasses[0].ClassName;
-            }
+            SmiHeader header = SmiHeader.Parse(body < 0 ? text : text.Substring(0, body));
+            string firstClass = header.LanguageClasses.Count > 0 ? header.LanguageClasses[0].ClassName : null;
 
             Regex sync = new Regex(@"<\s*SYNC\s+[^>]*?Start\s*=\s*""?(?<start>\d+)""?[^>]*>(?<body>.*?)(?=<\s*SYNC\b|<\s*/\s*BODY|$)",
                 RegexOptions.IgnoreCase | RegexOptions.Singleline);
@@ -30,8 +25,8 @@ namespace AllShare.Media.CaptionParser.SmiParser
             {
                 SmiParagraphTag paragraph = ParseParagraph(match.Groups["body"].Value);
                 string languageClass = paragraph == null ? null : paragraph.Value;
-                if (LanguageClass != null && languageClass != null &&
-                    !languageClass.Equals(LanguageClass, StringComparison.OrdinalIgnoreCase))
+                if (firstClass != null && languageClass != null &&
+                    !languageClass.Equals(firstClass, StringComparison.OrdinalIgnoreCase))
                 {
                     continue;
                 }

@@ -103,18 +103,5 @@ namespace AllShare.Media.Player.Commands
                 default: return ErrorCode.UNKNOWN;
             }
         }
-
-        /// <summary>Seconds of an "H:MM:SS[.fff]" time, or 0 when it is not one.</summary>
-        public static long ToSeconds(string time)
-        {
-            string[] parts = (time ?? string.Empty).Split(':');
-            if (parts.Length != 3) return 0;
-            int h, m;
-            double s;
-            if (!int.TryParse(parts[0], out h) || !int.TryParse(parts[1], out m) ||
-                !double.TryParse(parts[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out s))
-                return 0;
-            return h * 3600L + m * 60L + (long)s;
-        }
     }
 }
