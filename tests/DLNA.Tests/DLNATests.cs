@@ -12,18 +12,6 @@ using Xunit;
 
 namespace DLNA.Tests
 {
-    public class PeersFixture : IDisposable
-    {
-        public readonly LoopbackPeer Server = new LoopbackPeer(false);
-        public readonly LoopbackPeer Renderer = new LoopbackPeer(true);
-
-        public void Dispose()
-        {
-            Server.Dispose();
-            Renderer.Dispose();
-        }
-    }
-
     /// <summary>
     /// The library's jobs against the loopback peers; run inside ./netns.sh.
     /// </summary>

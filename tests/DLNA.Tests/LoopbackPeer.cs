@@ -243,4 +243,17 @@ namespace DLNA.Tests
             ssdp.Close();
         }
     }
+
+    /// <summary>A media server and a renderer on loopback, shared by the tests of one class.</summary>
+    public class PeersFixture : IDisposable
+    {
+        public readonly LoopbackPeer Server = new LoopbackPeer(false);
+        public readonly LoopbackPeer Renderer = new LoopbackPeer(true);
+
+        public void Dispose()
+        {
+            Server.Dispose();
+            Renderer.Dispose();
+        }
+    }
 }

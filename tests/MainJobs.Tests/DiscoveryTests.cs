@@ -13,18 +13,6 @@ using Xunit;
 
 namespace MainJobs.Tests
 {
-    public class PeersFixture : IDisposable
-    {
-        public readonly LoopbackPeer Server = new LoopbackPeer(false);
-        public readonly LoopbackPeer Renderer = new LoopbackPeer(true);
-
-        public void Dispose()
-        {
-            Server.Dispose();
-            Renderer.Dispose();
-        }
-    }
-
     /// <summary>
     /// M2 and M5: the observers that ContentsMainModel and PlayerMainModel create (with the user agent
     /// they give) find the loopback peers; run inside ./netns.sh. The models that list what they find
