@@ -4,7 +4,8 @@
 // that a service exe beside this assembly declares ([RunInstaller(true)] installers); it runs under mono-service,
 // is Running while the pid in its mono-service lock file <temp>/<exe>.lock is alive (with TMPDIR unset that is
 // /tmp/<exe>.lock, mono-service's default), is started with `mono-service -l:<lock> -d:<dir> <exe>` and is stopped
-// by SIGTERM to that pid (mono-service then calls OnStop).
+// by SIGTERM to that pid (mono-service then calls OnStop). A lock whose pid has ended is removed, as Windows keeps
+// no state of a stopped service.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -97,13 +98,22 @@ public class ServiceController : IDisposable
         {
             if (!int.TryParse(File.ReadAllText(LockFile).Trim(), out pid))
                 return 0;
-            string stat = File.ReadAllText("/proc/" + pid + "/stat");
-            return stat.Substring(stat.LastIndexOf(')') + 2, 1) == "Z" ? 0 : pid;
         }
         catch (IOException)
         {
             return 0;
         }
+        try
+        {
+            string stat = File.ReadAllText("/proc/" + pid + "/stat");
+            if (stat.Substring(stat.LastIndexOf(')') + 2, 1) != "Z")
+                return pid;
+        }
+        catch (IOException)
+        {
+        }
+        File.Delete(LockFile); // the service has ended: its lock goes with it, or mono-service would not start it again
+        return 0;
     }
 
     private static Dictionary<string, string> Services()

@@ -87,9 +87,10 @@ namespace AllShareCore.Module
         }
 
         /// <summary>
-        /// Restarts the service when no slideshow address is stored or the stored one differs from
-        /// this machine's address, so the service serves on the current address; otherwise a start
-        /// is requested. 0x2710 is a 10000 wait passed to the service manager.
+        /// Restarts the service when no slideshow address is stored, the stored one differs from
+        /// this machine's address or the slide list folder changed, so the service serves on the
+        /// current address and folder; otherwise a start is requested. 0x2710 is a 10000 wait passed
+        /// to the service manager.
         /// </summary>
         private void InitPhotoSlideServer()
         {
@@ -105,6 +106,14 @@ namespace AllShareCore.Module
                 {
                     flag = true;
                 }
+                // The service serves the folder in SlideShowTempFolder, read when it starts: it is
+                // pointed at the folder this program writes the lists to, and restarted on a change.
+                string photoSlideFolder = AllShareConfigurationData.PhotoSlideFilePath;
+                if (!photoSlideFolder.Equals(RegistryManager.SlideShowTempFolder))
+                {
+                    flag = true;
+                }
+                RegistryManager.SlideShowTempFolder = photoSlideFolder;
                 if (flag && (this.photoslideServiceManager.getServiceStatus() == ServiceControllerStatus.Running))
                 {
                     this.photoslideServiceManager.restartService(0x2710);

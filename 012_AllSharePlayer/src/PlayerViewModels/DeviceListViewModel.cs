@@ -112,6 +112,13 @@ namespace AllSharePlayer.PlayerViewModels
         
         private void OnPlayerListRefreshed(object sender)
         {
+            // A refresh may come from discovery's threads too; the list is bound to the UI, so it is
+            // rebuilt on the dispatcher's thread.
+            if (!Application.Current.Dispatcher.CheckAccess())
+            {
+                Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => OnPlayerListRefreshed(sender)));
+                return;
+            }
             mainVM.SetIsAvailablePlayer();
 
             lock (dmr_LIST)
@@ -158,16 +165,23 @@ namespace AllSharePlayer.PlayerViewModels
             // Entries added one at a time are flagged IsPlayerAdded. Entries rebuilt by a full
             // refresh are not.
             playerElementVM.IsPlayerAdded = true;
-            lock (dmr_LIST)
-            {
-
-                dmr_LIST.Add(playerElementVM);
-
-                if (DeviceAddedEvent != null)
+            // Discovery raises this on the DLNA layer's threads, and the list is bound to the UI, so
+            // the change is posted to the dispatcher.
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal,
+                new Action(delegate
                 {
-                    DeviceAddedEvent(null, element);
-                }
-            }
+                    lock (dmr_LIST)
+                    {
+
+                        dmr_LIST.Add(playerElementVM);
+
+                        if (DeviceAddedEvent != null)
+                        {
+                            DeviceAddedEvent(null, element);
+                        }
+                    }
+                })
+            );
         }
 
         private void OnPlayerRemovedToModel(object sender, PlayerElementModel element)

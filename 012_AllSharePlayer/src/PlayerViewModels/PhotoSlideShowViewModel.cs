@@ -44,6 +44,9 @@ namespace AllSharePlayer.PlayerViewModels
         {
             AllShareCore.Models.PlayerMainModel.Instance.PhotoSlideM.PlayItemAdded += OnPlayItemAdded;
             AllShareCore.Models.PlayerMainModel.Instance.PhotoSlideM.OnRefreshPlayList += OnRefreshPlayList;
+            // The popup collects the selected player's photos and music anew each time it opens.
+            PlayerMainModel.Instance.PhotoSlideM.PhotoSlideList.Clear();
+            PlayerMainModel.Instance.PhotoSlideM.BGMList.Clear();
 
             // Only the selected player's current playlist is read; its BGM music and photos go to
             // the slide manager, and later additions come through OnPlayItemAdded.
@@ -120,9 +123,13 @@ namespace AllSharePlayer.PlayerViewModels
             get { return cmd_StartSlideShow ?? (cmd_StartSlideShow = new RelayCommand( param => COMMAND_StartSlideShow() )); }
         }
 
+        /// <summary>
+        /// Starts the slideshow of the collected photos on the selected player.
+        /// </summary>
         public void COMMAND_StartSlideShow()
         {
-
+            PlayerElementModel player = PlayerMainModel.Instance.SelectedPlayer;
+            player.PlayControlValues.PhotoSlideMgr.StartPhotoSlide(player.DeviceUDN, PlayerMainModel.Instance.PhotoSlideM.PhotoSlideList);
         }
 
 

@@ -138,6 +138,7 @@ namespace AllSharePlayer.PlayerViewModels
             _playerControllerM.OnMediaLoading += new OnPropertyChanged(OnMediaLoading);
             _playerControllerM.PhotoSlideMgr.SlideShowPropertyChanged -= new OnPropertyChanged(OnSlideShowPropertyChanged);
             _playerControllerM.PhotoSlideMgr.SlideShowPropertyChanged += new OnPropertyChanged(OnSlideShowPropertyChanged);
+            PlayerMainModel.Instance.PhotoSlideM.OnSlideShow = _playerControllerM.PhotoSlideMgr.OnSlideShow;
         }
 
         /// <summary>
@@ -159,6 +160,8 @@ namespace AllSharePlayer.PlayerViewModels
                     // The slideshow setting is off while a slideshow runs and back on when it
                     // stops. This goes through the setter, so it applies to the selected player.
                     IsEnabledPhotoSlide = !_playerControllerM.PhotoSlideMgr.OnSlideShow;
+                    // The views read the slideshow state from PhotoSlideM.
+                    PlayerMainModel.Instance.PhotoSlideM.OnSlideShow = _playerControllerM.PhotoSlideMgr.OnSlideShow;
                 }
             }
         }
@@ -179,7 +182,8 @@ namespace AllSharePlayer.PlayerViewModels
         }
 
         /// <summary>
-        /// Opens the slideshow settings as a modal dialog; ShowDialog blocks until it closes.
+        /// Opens the slideshow settings as a modal dialog; ShowDialog blocks until it closes, and
+        /// its start button (OK) starts the slideshow.
         /// </summary>
         private void COMMAND_SlideShowStart()
         {
@@ -187,6 +191,11 @@ namespace AllSharePlayer.PlayerViewModels
             ModalWindowFrame modalWindow = new ModalWindowFrame(POPUPTYPE.PHOTO_SLIDE,
                                     viewModel, new PhotoSlideSettingPopup());
             modalWindow.ShowDialog();
+            if (modalWindow.ReturnPopupResult == System.Windows.MessageBoxResult.OK)
+            {
+                viewModel.COMMAND_StartSlideShow();
+            }
+            viewModel.Dispose();
         }
         #endregion
     }

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 using System.Runtime.CompilerServices;
 using System.Windows.Media.Animation;
 using AllSharePlayer.PlayerViewModels;
@@ -151,6 +153,53 @@ namespace AllSharePlayer.View
             
             PlayerMainViewModel.Instance.DeviceListrVM.DevicePrevReflashEvent += new DeviceListViewModel.DeviceAddedRemoveDelegate(DeviceListrVM_DevicePrevReflashEvent);
             PlayerMainViewModel.Instance.DeviceListrVM.DeviceReflashEvent += new DeviceListViewModel.DeviceAddedRemoveDelegate(DeviceListrVM_DeviceReflashEvent);
+
+            PlayerMainViewModel.Instance.DeviceListrVM.DMR_LIST.CollectionChanged += new NotifyCollectionChangedEventHandler(DMR_LIST_CollectionChanged);
+        }
+
+        /// <summary>
+        /// Mirrors DMR_LIST into the ListBox by hand. Only the first item of each Add or Remove is
+        /// applied, and Reset empties the list.
+        /// </summary>
+        void DMR_LIST_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            try
+            {
+                if (e.Action == NotifyCollectionChangedAction.Add)
+                {
+                    // When exactly one device is in the source after an Add, stale ListBox entries
+                    // are dropped first so the two stay in step.
+                    if (PlayerMainViewModel.Instance.DeviceListrVM.DMR_LIST.Count == 1)
+                    {
+                        ui_listboxDeviceThumbnail.Items.Clear();
+                    }
+
+                    if (e.NewItems == null || e.NewItems[0] == null)
+                        return;
+                    PlayerElementViewModel obj = e.NewItems[0] as PlayerElementViewModel;
+                    if (obj == null)
+                        return;
+
+                    ui_listboxDeviceThumbnail.Items.Add(obj);
+                }
+                else if (e.Action == NotifyCollectionChangedAction.Remove)
+                {
+                    if (e.OldItems == null || e.OldItems[0] == null)
+                        return;
+                    PlayerElementViewModel obj = e.OldItems[0] as PlayerElementViewModel;
+                    if (obj == null)
+                        return;
+
+                    ui_listboxDeviceThumbnail.Items.Remove(obj);
+                }
+                else if (e.Action == NotifyCollectionChangedAction.Reset)
+                {
+                    ui_listboxDeviceThumbnail.Items.Clear();
+                }
+            }
+            catch (Exception err)
+            {
+            }
         }
 
         /// <summary>
@@ -589,6 +638,14 @@ namespace AllSharePlayer.View
             tbIP.Text = (sp.DataContext as PlayerElementViewModel).GetModel.IPAddress.ToString();
             sp.Children.Add(tbName);
             sp.Children.Add(tbIP);
+        }
+
+        private void ui_listboxDeviceThumbnail_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            // Left and Right are swallowed so the keyboard cannot change the selection and start a
+            // selector move.
+            if (e.Key == Key.Left || e.Key == Key.Right)
+                e.Handled = true;
         }
         #endregion
     }

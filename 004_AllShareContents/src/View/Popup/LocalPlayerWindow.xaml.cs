@@ -166,6 +166,8 @@ namespace AllShareContents.View.Popup
             this.uc_player.Loaded -= new RoutedEventHandler(uc_player_Loaded);
             //이 windows interface Window로 접근하면 uc_player에서 playerwindow를 통해 windows함수를 호출할수없음
             this.uc_player.localPalyerWindow = this;
+            // The window plays on its view model's controller, which shows video in this player's element.
+            (this.uc_player.DataContext as MiniPlayerPopupViewModel).VideoPlayerView = this.uc_player.ui_VideoView;
 
             PresentationSource source = PresentationSource.FromVisual(this);
             // M11 and M22 are the DPI scale factors, e.g. 1.25 at 120 DPI, used to turn WPF units

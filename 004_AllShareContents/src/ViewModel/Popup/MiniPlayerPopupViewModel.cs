@@ -15,7 +15,8 @@ namespace AllShareContents.ViewModel.Popup
     /// <summary>
     /// View model of the contents screen's preview player (the mini player popup) and of the local
     /// player window. It owns the local player controller that PlayerMainModel.MiniPlayerControllerM
-    /// names, plays items of the list it was given and passes the controller's notices on.
+    /// (and, out of mini player mode, the local player element) names, plays items of the list it
+    /// was given and passes the controller's notices on.
     /// </summary>
     public class MiniPlayerPopupViewModel : ViewModelBase
     {
@@ -35,6 +36,10 @@ namespace AllShareContents.ViewModel.Popup
             _playerControllerM = new PlayerControllerModel(true);
             _playerControllerM.IsMiniPlayer = true;
             PlayerMainModel.Instance.MiniPlayerControllerM = _playerControllerM;
+            // Out of mini player mode this PC plays in this player, so this PC's renderer steps that
+            // act on the local player (pause, seek, mute) reach the controller that plays.
+            if (!RegistryManager.IsMiniPlayerMode && PlayerMainModel.Instance.LocalPlayerM != null)
+                PlayerMainModel.Instance.LocalPlayerM.PlayControlValues = _playerControllerM;
             _playerControllerM.PropertyChanged += OnControllerPropertyChanged;
             _localPlayerInfoVM = new LocalPlayerInfoViewModel(_playerControllerM);
         }
