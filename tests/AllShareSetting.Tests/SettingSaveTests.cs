@@ -135,14 +135,18 @@ namespace AllShareSetting.Tests
         }
 
         /// <summary>
-        /// What the share tab's view model (SettingMyPCShareViewModel.Initialize, SettingFolderViewModel)
-        /// reads into the copy when the tab opens. The view model itself also looks up this PC's address,
+        /// What the popup (SettingPopup.ui_tabControlSetting_SelectionChanged, which points the live settings
+        /// at the tab's copy) and the share tab's view model (SettingMyPCShareViewModel.Initialize,
+        /// SettingFolderViewModel) do when the tab opens. The view model itself also looks up this PC's address,
         /// and NetworkManager does that through ContentsMainModel and DMSElementModel, whose WPF fields
         /// Mono cannot load; so the test takes the same steps on the model.
         /// </summary>
         static SettingShareModel OpenShareTab(SettingInformation info)
         {
             SettingShareModel temp = (SettingShareModel)info.Share.Clone();
+            temp.IsChanged = false;
+            info.Share = temp;
+            temp.FocusedFolderName = string.Empty;
             temp.MyDeviceName = temp.GetServerName();
             temp.RefreshSharedFolderList();
             if (temp.IsServerRunning())
@@ -184,6 +188,33 @@ namespace AllShareSetting.Tests
             temp2.RemoveSharedFolder(media);
             Ok(info, null, temp2);
             Assert.Equal(new object[] { video }, dms.GetSharingFolderList().ToArray());
+        }
+
+        [Fact]
+        public void TwoFoldersAddedInOneVisitOfTheFolderTabAreBothSharedOnOk()
+        {
+            AllShareDmsMessage dms = StartDms();
+            SettingInformation info = new SettingInformation();
+            SettingShareModel temp = OpenShareTab(info);
+            string first = Directory.CreateDirectory(Path.Combine(root, "first")).FullName;
+            string second = Directory.CreateDirectory(Path.Combine(root, "second")).FullName;
+
+            temp.UpdateReplacableFolder(first);     // the folder control's add (PageSettingFolder)
+            temp.UpdateReplacableFolder(second);
+            Ok(info, null, temp);
+            Assert.Equal(new object[] { first, second }, dms.GetSharingFolderList().ToArray());
+        }
+
+        [Fact]
+        public void OpeningTheShareTabWithoutAChangeLeavesTheServersSaveFolders()
+        {
+            AllShareDmsMessage dms = StartDms();
+            string[] before = { dms.GetVideoFolder(), dms.GetImageFolder(), dms.GetAudioFolder() };
+            RegistryManager.VideoSaveFolder = RegistryManager.PhotoSaveFolder = RegistryManager.AudioSaveFolder = root;
+            SettingInformation info = new SettingInformation();
+
+            OpenShareTab(info);
+            Assert.Equal(before, new[] { dms.GetVideoFolder(), dms.GetImageFolder(), dms.GetAudioFolder() });
         }
     }
 }

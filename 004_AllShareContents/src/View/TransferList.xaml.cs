@@ -255,7 +255,7 @@ namespace AllShareContents.View
                                 var obj = (c as MenuItem).Tag.ToString();
                                 var list = currntList;
                                 // Upload rules: Ready allows only selection and Cancel Transfer.
-                                // Progress allows everything but Transfer. Paused and Stopping
+                                // Progress allows everything but Transfer. Failed and Cancelled
                                 // allow everything but Cancel Transfer. Completed blocks both
                                 // transfer actions. Any other status disables all items.
                                 if (list == EContentsListType.Transfer && list != null)
@@ -283,7 +283,7 @@ namespace AllShareContents.View
                                             c.IsEnabled = true;
                                         }
                                     }
-                                    else if (status == ETransferStatus.TransferReady || status == ETransferStatus.TransferCancelled)
+                                    else if (status == ETransferStatus.TransferFailed || status == ETransferStatus.TransferCancelled)
                                     {
                                         if (obj == "TransferCancel")
                                         {

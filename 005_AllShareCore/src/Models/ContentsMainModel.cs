@@ -554,6 +554,8 @@ namespace AllShareCore.Models
         #region Init
         public void Initialize()
         {
+            playListM.AddPlayListItem(new PlayListItemModel(EPlayListType.OftenPlayed.ToString(), EPlayListType.OftenPlayed, Common.Resources.Res.ASH_Content_PlayList_MostlyPlayed));
+            playListM.AddPlayListItem(new PlayListItemModel(EPlayListType.RecentlyPlayed.ToString(), EPlayListType.RecentlyPlayed, Common.Resources.Res.ASH_Content_PlayList_RecentlyPlayed));
             PlayListXMLConverter converter = new PlayListXMLConverter();
             converter.LoadPlayList();
         }

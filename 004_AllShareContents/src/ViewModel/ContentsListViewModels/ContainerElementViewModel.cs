@@ -73,7 +73,7 @@ namespace AllShareContents.ViewModel.ContentsListViewModels
 
         public override MediaObjectType ObjectType
         {
-            get { return MediaObjectType.UNKNOWN; }
+            get { return MediaObjectType.CONTAINER; }
         }
 
         /// <summary>

@@ -11,8 +11,8 @@ namespace AllShareCore.Models.Setting
 {
     /// <summary>
     /// All settings of the main program (PlayerMainModel.SettingInfo). An edited copy of a section
-    /// is accepted by assigning it here, which saves it; StartScan then rescans the shared folders
-    /// when they changed.
+    /// is accepted by assigning it here, which saves it when it changed; StartScan then rescans
+    /// the shared folders when they changed.
     /// </summary>
     public class SettingInformation
     {
@@ -42,7 +42,7 @@ namespace AllShareCore.Models.Setting
             set
             {
                 general = value;
-                general.Save();
+                if (general.IsChanged) general.Save();
                 foreach (string name in generalProperties)
                 {
                     NotifySettingPropertyChanged(name);
@@ -56,7 +56,7 @@ namespace AllShareCore.Models.Setting
             set
             {
                 share = value;
-                share.Save();
+                if (share.IsChanged) share.Save();
                 NotifySettingPropertyChanged("Share");
             }
         }
@@ -67,10 +67,13 @@ namespace AllShareCore.Models.Setting
             set
             {
                 remote = value;
-                RegistryManager.IsAllowRemotePlay = remote.IsAllowRemotePlay;
-                RegistryManager.IsAskPopupChecked = remote.IsAskSlidePopupChecked;
-                RegistryManager.IsDefalutAccessAllow = remote.IsDefalutAccessAllow;
-                remote.UpdateRemoteDevice();
+                if (remote.IsChanged)
+                {
+                    RegistryManager.IsAllowRemotePlay = remote.IsAllowRemotePlay;
+                    RegistryManager.IsAskPopupChecked = remote.IsAskSlidePopupChecked;
+                    RegistryManager.IsDefalutAccessAllow = remote.IsDefalutAccessAllow;
+                    remote.UpdateRemoteDevice();
+                }
                 NotifySettingPropertyChanged("Remote");
             }
         }

@@ -205,7 +205,6 @@ namespace AllShareCore.Models.Setting
                 RemoveSharedFolder(FocusedFolderName);
             }
             AddSharedFolder(path);
-            FocusedFolderName = path;
         }
 
         /// <summary>Reads the shared folders from the media server.</summary>
