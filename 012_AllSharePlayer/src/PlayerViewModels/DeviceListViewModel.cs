@@ -159,29 +159,29 @@ namespace AllSharePlayer.PlayerViewModels
         }
         private void OnPlayerAddedToModel(object sender, PlayerElementModel element)
         {
+            // Discovery raises this on the DLNA layer's threads, and the list is bound to the UI, so
+            // the change is made on the dispatcher's thread.
+            if (!Application.Current.Dispatcher.CheckAccess())
+            {
+                Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => OnPlayerAddedToModel(sender, element)));
+                return;
+            }
             mainVM.SetIsAvailablePlayer();
 
             PlayerElementViewModel playerElementVM = new PlayerElementViewModel(element);
             // Entries added one at a time are flagged IsPlayerAdded. Entries rebuilt by a full
             // refresh are not.
             playerElementVM.IsPlayerAdded = true;
-            // Discovery raises this on the DLNA layer's threads, and the list is bound to the UI, so
-            // the change is posted to the dispatcher.
-            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal,
-                new Action(delegate
+            lock (dmr_LIST)
+            {
+
+                dmr_LIST.Add(playerElementVM);
+
+                if (DeviceAddedEvent != null)
                 {
-                    lock (dmr_LIST)
-                    {
-
-                        dmr_LIST.Add(playerElementVM);
-
-                        if (DeviceAddedEvent != null)
-                        {
-                            DeviceAddedEvent(null, element);
-                        }
-                    }
-                })
-            );
+                    DeviceAddedEvent(null, element);
+                }
+            }
         }
 
         private void OnPlayerRemovedToModel(object sender, PlayerElementModel element)
