@@ -135,7 +135,7 @@ namespace AllShare
             }
             catch
             {
-                ;
+                return false;
             }
 
             // When the mutex is held but no other window-owning process is found, every other
@@ -148,6 +148,7 @@ namespace AllShare
                     if (processData.Id != Process.GetCurrentProcess().Id)
                     {
                         processData.Kill();
+                        processData.WaitForExit();
                     }
                 }
             }
@@ -156,9 +157,17 @@ namespace AllShare
             // The new mutex is kept in a field so it is not collected, and ownership lasts for the
             // life of the process.
             _newmutex = new Mutex(false, mutexID);
-            _newmutex.WaitOne(0, false);
+            bool owned;
+            try
+            {
+                owned = _newmutex.WaitOne(0, false);
+            }
+            catch (AbandonedMutexException)
+            {
+                owned = true;
+            }
 
-            return true;
+            return owned;
         }
 
         private Mutex _newmutex;
