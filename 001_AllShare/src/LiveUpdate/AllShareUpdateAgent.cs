@@ -64,13 +64,20 @@ namespace AllShare.LiveUpdate
             if (e.Error == null)
             {
                 XElement xml;
+                string major;
+                string minor;
                 XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
-                using (XmlReader reader = XmlReader.Create(filepath, settings))
-                {
-                    xml = XElement.Load(reader);
+                try {
+                    using (XmlReader reader = XmlReader.Create(filepath, settings))
+                    {
+                        xml = XElement.Load(reader);
+                    }
+                    major = xml.Element("AllShareVersion").Element("major").Value;
+                    minor = xml.Element("AllShareVersion").Element("minor").Value;
+                } catch (Exception ex) {
+                    AllShareLogger.OutputDebugString(ex.ToString());
+                    return;
                 }
-                string major = xml.Element("AllShareVersion").Element("major").Value;
-                string minor = xml.Element("AllShareVersion").Element("minor").Value;
                 try {
                     UpdateDate = xml.Element("UpdateDate").Value;
                 } catch {}
