@@ -93,6 +93,8 @@ namespace AllShare.View
                 timer.Interval = TimeSpan.FromSeconds(0.5);
                 timer.Tick += new EventHandler(timer_Tick);
                 timer.Start();
+                this.Loaded += delegate { timer.Start(); };
+                this.Unloaded += delegate { timer.Stop(); };
             }            
         }
 
