@@ -124,7 +124,8 @@ namespace AllShare.ViewModel.DeviceConnectionWizard
                 OnPropertyChanged("IsNextEnable");
             }));
 
-            StopDiscovery();
+            if (isConnected)
+                StopDiscovery();
             return;         
         }
 
