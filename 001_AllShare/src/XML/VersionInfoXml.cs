@@ -49,7 +49,8 @@ namespace AllShare.XML
                 urlByRegion = (string)el.Element("Url");
             }
 
-            VERSION_RESULT result = CheckVersion(version, versionByRegion);//서버버전 2개끼리비교후 결과
+            VERSION_RESULT result;
+            try { result = CheckVersion(version, versionByRegion); } catch { result = VERSION_RESULT.FAIL; }//서버버전 2개끼리비교후 결과
 
             if (result == VERSION_RESULT.EQUALS) //2개 버전 같음 : common참조
             {
@@ -139,7 +140,8 @@ namespace AllShare.XML
                 }
                 else
                 {
-                    int compare = build1.CompareTo(build2);
+                    int b1, b2;
+                    int compare = int.TryParse(build1.Substring(1), out b1) && int.TryParse(build2.Substring(1), out b2) ? b1.CompareTo(b2) : build1.CompareTo(build2);
                     if (compare == 0)
                     {
                         return VERSION_RESULT.EQUALS;
