@@ -265,7 +265,7 @@ namespace AllShare
                         && AllShareCore.Util.MyDMSServiceHelper.Instance.IsRemoteClientConnected())
                     {
                         ArrayList settingFolderList = settingMyPCShareViewModel.SettingShareTemp.ShareFolderList;
-                        foreach (var shareFolder in settingFolderList)
+                        foreach (var shareFolder in new ArrayList(settingFolderList))
                         {
                             string folderPath = shareFolder as string;
                             if (string.IsNullOrEmpty(folderPath))
