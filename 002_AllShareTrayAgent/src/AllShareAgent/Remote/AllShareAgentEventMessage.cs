@@ -12,6 +12,9 @@ namespace AllShareAgent.Remote
     /// </summary>
     public class AllShareAgentEventMessage : AllShareUIRemoteObject
     {
+        // 1 once the 'started' balloon has been shown for the current backup, 0 after completion.
+        private int mStartedBalloonShown;
+
         #region event
 
         #region pair of event handler.
@@ -66,6 +69,7 @@ namespace AllShareAgent.Remote
         public override void OnBackupStarted(Message.AutoBackupStartedEvent e)
         {
             Win32.OutputDebugString("AutoBackup OnBackupStarted");
+            Interlocked.Exchange(ref mStartedBalloonShown, 1);
             // A new background thread per event lets the remote call return without waiting on the
             // balloon, and it does not keep the process alive.
             Thread messageThread = new Thread(OnBackupStartedThreadProc);
@@ -83,6 +87,7 @@ namespace AllShareAgent.Remote
         public override void OnBackupCompleted(Message.AutoBackupCompletedEvent e)
         {
             Win32.OutputDebugString("AutoBackup Completed");
+            Interlocked.Exchange(ref mStartedBalloonShown, 0);
    
             Thread messageThread = new Thread(OnBackupCompletedThreadProc);
             messageThread.IsBackground = true;
@@ -98,9 +103,12 @@ namespace AllShareAgent.Remote
         {
             try
             {
-                Thread messageThread = new Thread(OnBackupStartedThreadProc);
-                messageThread.IsBackground = true;
-                messageThread.Start(e);
+                if (Interlocked.Exchange(ref mStartedBalloonShown, 1) == 0)
+                {
+                    Thread messageThread = new Thread(OnBackupStartedThreadProc);
+                    messageThread.IsBackground = true;
+                    messageThread.Start(e);
+                }
 
                 // Runs synchronously on the caller's thread; any exception from either step is
                 // only logged.
@@ -133,9 +141,12 @@ namespace AllShareAgent.Remote
         {
             try
             {
-                Thread messageThread = new Thread(OnBackupStartedThreadProc);
-                messageThread.IsBackground = true;
-                messageThread.Start(e);
+                if (Interlocked.Exchange(ref mStartedBalloonShown, 1) == 0)
+                {
+                    Thread messageThread = new Thread(OnBackupStartedThreadProc);
+                    messageThread.IsBackground = true;
+                    messageThread.Start(e);
+                }
 
                 OnBackupreateObjectThreadProc(e);
             }
