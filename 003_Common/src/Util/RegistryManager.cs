@@ -45,13 +45,13 @@ namespace Common.Util
         }
 
         /// <summary>
-        /// This takes the same Registry.Users path as GetSubKey, so a key created by GetSubKey
-        /// under HKEY_CURRENT_USER is not what this looks up. The key it opens is not disposed.
+        /// This looks under HKEY_CURRENT_USER, where GetSubKey creates a missing subkey. The key
+        /// it opens is not disposed.
         /// </summary>
         public static bool checkSubKey(string subkey)
         {
             string path = AllShareRegRoot + subkey;
-            RegistryKey root = Registry.Users.OpenSubKey(path);
+            RegistryKey root = Registry.CurrentUser.OpenSubKey(path);
             if (root == null)
             {
                 return false;
@@ -147,12 +147,12 @@ namespace Common.Util
 
         /// <summary>
         /// Any stored value other than "t" or "T", including an empty or missing one, gives "A". If
-        /// the Root key itself is absent, GetValue returns null and ToString throws.
+        /// the Root key itself is absent, GetValue returns null, which also gives "A".
         /// </summary>
         public static string GetUpdateMode()
         {
             object value = Registry.GetValue(Root, "UpdateMode", "");
-            string str = value.ToString();
+            string str = Convert.ToString(value);
             if (str.ToUpper() == "T")
             {
                 return "T";
@@ -316,7 +316,7 @@ namespace Common.Util
                 // The value is written as a string, so the read is cast with as. If the stored
                 // value is of a different type, the parse input is null and TryParse sets dVal to
                 // 0, not 0.5. The same 0 results for text that does not parse.
-                double.TryParse(GetValue(key, "Volume", "0.5", true, RegistryValueKind.String) as string, out dVal);
+                double.TryParse(GetValue(key, "Volume", (0.5).ToString(), true, RegistryValueKind.String) as string, out dVal);
                 return dVal;
             }
             set
