@@ -499,7 +499,7 @@ namespace AllShareContents.View
                     if (eType == EContentsListType.InMyPCShareShareFolder
                         && parameter != null)
                     {
-                        retValue = (Visibility)value[2];
+                        retValue = (Visibility)value[3];
                     }
                 }
 
