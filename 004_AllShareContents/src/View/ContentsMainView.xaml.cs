@@ -81,7 +81,7 @@ namespace AllShareContents.View
             ui_Libary.uc_transferLibrary.ChangedScrollEvent += new TransferLibrary.ChangedScrollDele(uc_transferLibrary_ChangedScrollEvent);
 
             // FindChild can return null, or the cast can fail, if no EventScrollViewer is found.
-            // The scroll handlers below then throw when they call ScrollToTop.
+            // The media scroll handler below then throws when it calls ScrollToTop.
             scrollViewerListView = UI.ViewUtil.Helper.FindChild(ui_ucContentsList.ui_ucMediaList.ui_lvContentsList, typeof(UI.Controls.EventScrollViewer)) as UI.Controls.EventScrollViewer;
             scrollViewerTransfer = UI.ViewUtil.Helper.FindChild(ui_ucContentsList.ui_ucTransferList.ui_lvContentsList, typeof(UI.Controls.EventScrollViewer)) as UI.Controls.EventScrollViewer;
 		}
@@ -99,7 +99,10 @@ namespace AllShareContents.View
 
         void uc_transferLibrary_ChangedScrollEvent()
         {
-            this.scrollViewerTransfer.ScrollToTop();
+            if (this.scrollViewerTransfer == null)
+                this.scrollViewerTransfer = UI.ViewUtil.Helper.FindChild(ui_ucContentsList.ui_ucTransferList.ui_lvContentsList, typeof(UI.Controls.EventScrollViewer)) as UI.Controls.EventScrollViewer;
+            if (this.scrollViewerTransfer != null)
+                this.scrollViewerTransfer.ScrollToTop();
             
             this.ui_ucContentsList.ui_panelEmptyArea.Visibility = Visibility.Collapsed;
         }
