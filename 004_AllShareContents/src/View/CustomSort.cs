@@ -185,9 +185,14 @@ namespace AllShareContents.View
           return this.sourceSortIndex;
         }
       }
+      else if (x is MediaElementViewModel && y is ContainerElementViewModel)
+      {
+        // Containers sort before media.
+        return 1;
+      }
       else
       {
-        // Any pair not covered above, including a dummy on the right, sorts x first.
+        // Any other pair not covered above, including a dummy on the right, sorts x first.
         return -1;
       }
     }
