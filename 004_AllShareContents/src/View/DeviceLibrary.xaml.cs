@@ -197,7 +197,10 @@ namespace AllShareContents.View
                         ContentsMainModel.Instance.SetCurrentContents(EContentsListType.InDeviceList, true);
 
                         //DMS는 ContetnsList초기화 -> 다른 UDN일 경우 다른 DMS로 변경
-                        device.UpdateContents();
+                        if (device != null)
+                        {
+                            device.UpdateContents();
+                        }
                     }
                 }
             }
@@ -287,10 +290,14 @@ namespace AllShareContents.View
             {
                 // When the first device appears while the device list is showing, it is selected
                 // automatically. The container can be null if it is not generated yet, and the
-                // cast then throws.
+                // selection is then skipped.
                 if (ContentsMainViewModel.Instance.CurrnetListType == EContentsListType.InDeviceList && ui_treeViewShareDeviceList.Items.Count == 1)
                 {
-                    (ui_treeViewShareDeviceList.ItemContainerGenerator.ContainerFromIndex(0) as TreeViewItem).IsSelected = true;
+                    TreeViewItem firstItem = ui_treeViewShareDeviceList.ItemContainerGenerator.ContainerFromIndex(0) as TreeViewItem;
+                    if (firstItem != null)
+                    {
+                        firstItem.IsSelected = true;
+                    }
                 }
             }
         }
@@ -418,12 +425,14 @@ namespace AllShareContents.View
                 {
                     DMSElementModel dmsModel = null;
 
-                    // Dropping onto a folder leaves dmsModel null. The upload check is skipped,
-                    // and building the transfer item throws on dmsModel, which the empty catch
-                    // swallows, so nothing is queued.
+                    // Dropping onto a folder uses the device that owns the folder.
                     if (border.DataContext is DeviceElementViewModel)
                     {
                         dmsModel = ContentsMainModel.Instance.GetDMSElementByUDN((border.DataContext as DeviceElementViewModel).DeviceUDN);
+                    }
+                    else if (border.DataContext is FolderElementViewModel)
+                    {
+                        dmsModel = ContentsMainModel.Instance.GetDMSElementByUDN((border.DataContext as FolderElementViewModel).GetModel.DeviceUDN);
                     }
 
                     //폴더 전송 지원 불가능 디바이스 체크
