@@ -215,7 +215,8 @@ namespace AllShareContents.View
                                 // If the group list has no ScrollViewer in its visual tree yet,
                                 // scrollViewer is null here.
                                 ScrollViewer scrollViewer = UI.ViewUtil.Helper.FindVisualChild<ScrollViewer>(ui_listboxGroupList);
-                                scrollViewer.ScrollToHorizontalOffset(ContentsListHistory[currentListType][CurrentID].ScrollOffest);
+                                if (scrollViewer != null)
+                                    scrollViewer.ScrollToHorizontalOffset(ContentsListHistory[currentListType][CurrentID].ScrollOffest);
                             }
                         }
 
