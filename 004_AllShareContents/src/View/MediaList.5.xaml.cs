@@ -110,10 +110,7 @@ namespace AllShareContents.View
                                 bHaveEditable = bHaveEditable || item.IsEditable;
                             }
                             // The loop stops early only once every flag the menu needs is set.
-                            // bHaveServer can still be false at that point, so Send, Play, Info
-                            // and AddToPlayList may stay disabled even if a later selected item is
-                            // connected.
-                            if (bIsMultiSelect && bHaveMultiplay && bHaveEditable)
+                            if (bIsMultiSelect && bHaveMultiplay && bHaveServer && bHaveEditable)
                             {
                                 break;
                             }
@@ -132,8 +129,8 @@ namespace AllShareContents.View
                                 AllShare.Media.MediaType type = item.MediaElementType;
                             }
                             // This is the same early exit as the group branch. The server flag is
-                            // not part of the exit condition.
-                            if (bIsMultiSelect && bHaveMultiplay && bHaveEditable)
+                            // part of the exit condition.
+                            if (bIsMultiSelect && bHaveMultiplay && bHaveServer && bHaveEditable)
                             {
                                 break;
                             }
