@@ -41,17 +41,17 @@ namespace AllShareContents.View
                     {
                         return 0;
                     }
-                    else if (mX.Album == "")
+                    else if (String.IsNullOrEmpty(mX.Album))
                     {
                         // x is empty but y is not, so y.CompareTo("") is positive and x sorts
                         // after y. Empty values stay last whatever the direction flag says.
                         return mY.Album.CompareTo(mX.Album);
                     }
-                    else if (mY.Album == "")
+                    else if (String.IsNullOrEmpty(mY.Album))
                     {
-                        // The mirror case: "".CompareTo(x) is negative, so non-empty x sorts
-                        // before empty y.
-                        return mY.Album.CompareTo(mX.Album);
+                        // The mirror case: x.CompareTo(y) is positive and is negated, so non-empty
+                        // x sorts before empty y.
+                        return -1 * mX.Album.CompareTo(mY.Album);
                     }
                     else
                     {
@@ -74,13 +74,13 @@ namespace AllShareContents.View
                     {
                         return 0;
                     }
-                    else if (mX.Artist == "")
+                    else if (String.IsNullOrEmpty(mX.Artist))
                     {
                         return mY.Artist.CompareTo(mX.Artist);
                     }
-                    else if (mY.Artist == "")
+                    else if (String.IsNullOrEmpty(mY.Artist))
                     {
-                        return mY.Artist.CompareTo(mX.Artist);
+                        return -1 * mX.Artist.CompareTo(mY.Artist);
                     }
                     else
                     {
@@ -100,13 +100,13 @@ namespace AllShareContents.View
                     {
                         return 0;
                     }
-                    else if (mX.Genre == "")
+                    else if (String.IsNullOrEmpty(mX.Genre))
                     {
                         return mY.Genre.CompareTo(mX.Genre);
                     }
-                    else if (mY.Genre == "")
+                    else if (String.IsNullOrEmpty(mY.Genre))
                     {
-                        return mY.Genre.CompareTo(mX.Genre);
+                        return -1 * mX.Genre.CompareTo(mY.Genre);
                     }
                     else
                     {
