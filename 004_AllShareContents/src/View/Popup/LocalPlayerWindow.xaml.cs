@@ -141,6 +141,7 @@ namespace AllShareContents.View.Popup
         void LocalPlayerWindow_Unloaded(object sender, RoutedEventArgs e)
         {
             this.Unloaded -= new RoutedEventHandler(LocalPlayerWindow_Unloaded);
+            Microsoft.Win32.SystemEvents.DisplaySettingsChanged -= new EventHandler(SystemEvents_DisplaySettingsChanged);
             this.Drop -= new DragEventHandler(LocalPlayerWindow_Drop);
             (this.uc_player.DataContext as MiniPlayerPopupViewModel).CMD_LocalPlayer_Exit.Execute(null);
 
@@ -651,10 +652,6 @@ namespace AllShareContents.View.Popup
 
                 if (_isChangedSize)
                 {
-                    x = x * (int)_ratioWidth;
-                    y = y * (int)_ratioHeight;
-                    w = w * (int)_ratioWidth;
-                    h = h * (int)_ratioHeight;
                     UI.Dialogs.Win32Wrap.SetWindowPos(((HwndSource)PresentationSource.FromVisual(this)).Handle, UI.Dialogs.Win32Wrap.HWND_TOP, x, y, w, h, 0);
                     _isChangedSize = false;
                 }
