@@ -34,9 +34,9 @@ namespace AllShareContents.ViewModel.ContentsListViewModels.Helper
             // follow media in the result.
             foreach (MediaElementModel element in currentContents)
             {
-                // A null Title or a null SearchText throws here, because ToLower is called without
-                // a null check.
-                if (element.Title.ToLower().Contains(SearchText.ToLower()))
+                // A null SearchText throws here, because ToLower is called on it without
+                // a null check. Items with a null Title are skipped.
+                if (element.Title != null && element.Title.ToLower().Contains(SearchText.ToLower()))
                 {
                     contentsList.Add(new MediaElementViewModel(element));
                 }
@@ -54,10 +54,9 @@ namespace AllShareContents.ViewModel.ContentsListViewModels.Helper
 
         public void SearchContentsByCondition(ObservableCollection<ObjectElementViewModel> contentsList, MediaElementListModel currentContents)
         {
-            // The foreach casts every item to MediaElementViewModel, so contentsList must hold
-            // only media view models here. A ContainerElementViewModel left in it would throw
-            // InvalidCastException.
-            foreach (MediaElementViewModel element in contentsList)
+            // Only the media view models are visited here; any ContainerElementViewModel left
+            // in the list by a title search is skipped and simply cleared below.
+            foreach (MediaElementViewModel element in contentsList.OfType<MediaElementViewModel>().ToList())
             {
                 // The old view models are disposed before Clear drops them, since nothing
                 // references them after the list is emptied.
