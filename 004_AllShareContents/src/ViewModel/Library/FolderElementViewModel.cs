@@ -132,12 +132,20 @@ namespace AllShareContents.ViewModel.Library
                         }
                         break;
 
-                    // A removal rebuilds nothing: every child is disposed and the list is emptied,
-                    // whichever items were removed.
+                    // A removal rebuilds nothing: only the children whose models were removed are
+                    // disposed and taken out of the list.
                     case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
-                        foreach (FolderElementViewModel fm in this.Children)
-                            fm.Dispose();
-                        this.Children.Clear();
+                        if (e.OldItems == null)
+                            break;
+                        for (int i = this.Children.Count - 1; i >= 0; i--)
+                        {
+                            FolderElementViewModel child = this.Children[i] as FolderElementViewModel;
+                            if (child != null && e.OldItems.Contains(child.GetModel))
+                            {
+                                child.Dispose();
+                                this.Children.RemoveAt(i);
+                            }
+                        }
                         break;
                     // Replace and Move leave the child list as it is.
                     case System.Collections.Specialized.NotifyCollectionChangedAction.Replace:
