@@ -169,7 +169,7 @@ namespace AllShareContents.ViewModel.Library
                         // extras behind.
                         foreach (FolderElementModel item in e.OldItems)
                         {
-                            foreach (FolderElementViewModel itemVM in this.Children)
+                            foreach (FolderElementViewModel itemVM in sharedFolderList)
                             {
                                 if (item.FolderID.Equals(itemVM.FolderID))
                                 {
