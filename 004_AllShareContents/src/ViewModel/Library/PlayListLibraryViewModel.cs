@@ -100,7 +100,7 @@ namespace AllShareContents.ViewModel.Library
 			PlayListItemViewModel vm = new PlayListItemViewModel(element);
 			foreach (PlayListItemViewModel PlayListItemVM in PlayList)
 			{
-				if (element.PlayListName.Equals(PlayListItemVM.PlayListName))
+				if (object.Equals(vm.PlayListID, PlayListItemVM.PlayListID))
 				{
 					lock (PlayList)
 					{
