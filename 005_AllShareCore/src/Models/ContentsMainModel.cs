@@ -302,8 +302,7 @@ namespace AllShareCore.Models
         
         /// <summary>
         /// Clears the discovering flag and halts the retry timer. tryCnt goes back to 1 only inside
-        /// the null check, and Close is called on the same timer instance that RefreshDmsList later
-        /// reuses.
+        /// the null check, and the closed timer is replaced by a fresh one for RefreshDmsList.
         /// </summary>
         private void StopDiscovery()
         {
@@ -312,6 +311,7 @@ namespace AllShareCore.Models
             {
                 StopTimer.Stop();
                 StopTimer.Close();
+                StopTimer = new System.Timers.Timer();
                 this.tryCnt = 1;
             }
         }
@@ -709,8 +709,6 @@ namespace AllShareCore.Models
         public void AddSelectedContentsList(MediaElementListModel selectedContents)
         {
             this.AbortLoadThumbnailThread();
-
-            this.LockClearWithThumbnail();
 
             this.CurrentContentsList.AddRange(selectedContents);
 
