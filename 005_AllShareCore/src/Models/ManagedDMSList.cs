@@ -151,7 +151,7 @@ namespace AllShareCore.Models
                 // Indexed items are dropped before the element leaves the list, so the database
                 // never keeps items for a server that is no longer listed.
                 if (IsRemoveFromDB)
-                    ContentsAggregator.Instance.RemoveItems(deviceUDN);
+                    this.StopContentsAggregation(deviceUDN);
 
                 foreach (MainLibraryDMSElement element in this)
                 {

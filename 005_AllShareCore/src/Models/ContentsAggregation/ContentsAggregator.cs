@@ -223,9 +223,9 @@ namespace AllShareCore.Models.ContentsAggregation
 
             
             MainLibraryDMSElement dms = ContentsMainModel.Instance.ManagedDMSListM.GetDMSElementModelByUDN(udn);
-            // A refresh marked failed, for example by StopAggregation, drops the whole browse
-            // result before anything is written.
-            if (dms != null && dms.DeviceRefreshStatus == EDeviceRefreshStatus.FAILED)
+            // A refresh marked failed, for example by StopAggregation, or a server no longer listed
+            // drops the whole browse result before anything is written.
+            if (dms == null || dms.DeviceRefreshStatus == EDeviceRefreshStatus.FAILED)
             {
                 return;
             }
