@@ -750,7 +750,7 @@ namespace AllShareCore.Models
         internal void UpdateIPAddress(string IPAddress)
         {     
             this.DMSIP = IPAddress;
-            Regex range = new Regex(@"http://.*:", RegexOptions.IgnoreCase);
+            Regex range = new Regex(@"http://[^/:]*:", RegexOptions.IgnoreCase);
             if (!string.IsNullOrEmpty(this.ContentUri))
             {
                 this.ContentUri = range.Replace(this.contentUri, @"http://" + IPAddress + ":");
