@@ -109,7 +109,7 @@ namespace AllShareCore.Models
 
         /// <summary>
         /// Finds a folder by path. A folder whose path appears inside the given path is searched
-        /// recursively. The loop runs without taking FolderLock.
+        /// recursively. The loop runs while holding FolderLock.
         /// </summary>
         public FolderElementModel GetFolderByPath(string path)
         {
@@ -118,18 +118,21 @@ namespace AllShareCore.Models
                 return null;
             }
 
-            foreach (FolderElementModel item in this.Folders)
+            lock (FolderLock)
             {
-                if (path.Equals(item.LocalFolderPath))
+                foreach (FolderElementModel item in this.Folders)
                 {
-                    return item;
-                }
-                else if (path.Contains(item.LocalFolderPath))
-                {
-                    FolderElementModel result = item.GetFolderByPath(path);
-                    if (result != null)
+                    if (path.Equals(item.LocalFolderPath))
                     {
-                        return result;
+                        return item;
+                    }
+                    else if (path.Contains(item.LocalFolderPath))
+                    {
+                        FolderElementModel result = item.GetFolderByPath(path);
+                        if (result != null)
+                        {
+                            return result;
+                        }
                     }
                 }
             }
