@@ -523,7 +523,7 @@ namespace AllShareCore.Models
             // The current media is captured before anything is removed, because PlayIndex no
             // longer matches the list once items are gone.
             MediaElementModel curMedia = null;
-            if (PlayIndex >= 0)
+            if (PlayIndex >= 0 && PlayIndex < PlayList.Count)
                 curMedia = PlayList[PlayIndex];
 
             try
@@ -804,7 +804,7 @@ namespace AllShareCore.Models
                 }
                 else
                 {
-                    if (PlayIndex == 0)
+                    if (PlayIndex <= 0)
                         PlayIndex = count - 1;
                     else
                         PlayIndex--;
