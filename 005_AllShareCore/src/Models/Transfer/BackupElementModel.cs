@@ -70,7 +70,7 @@ namespace AllShareCore.Models.Transfer
 
             if (transferedSize < this.FileSize)
             {
-                if ( (this.TransferStatus == ETransferStatus.TransferCompleted) || (this.TransferStatus == ETransferStatus.TransferCancelled) || (this.TransferStatus == ETransferStatus.TransferFailed ))
+                if ( (this.TransferStatus == ETransferStatus.TransferReady) || (this.TransferStatus == ETransferStatus.TransferCompleted) || (this.TransferStatus == ETransferStatus.TransferCancelled) || (this.TransferStatus == ETransferStatus.TransferFailed ))
                 {
                     this.TransferStatus = ETransferStatus.Transfering;
                 }               
