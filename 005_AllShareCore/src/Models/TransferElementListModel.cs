@@ -210,8 +210,7 @@ namespace AllShareCore.Models
                     TransferElementListModel tmpFrontList = new TransferElementListModel();
                     TransferElementListModel tmpSelectedList = new TransferElementListModel();
 
-                    // Every item in the list is disposed below, before the same objects are added
-                    // back.
+                    // The same objects are added back in the new order.
                     tmpFrontList.AddRange(this);
 
                     for (int i = 0; i < startIndex; i++)
@@ -233,11 +232,6 @@ namespace AllShareCore.Models
                     {
                         tmpFrontList.Remove(item);
                         tmpSelectedList.Remove(item);
-                        item.Dispose();
-                    }
-                    foreach (TransferElementModel tmpElement in this)
-                    {
-                        tmpElement.Dispose();
                     }
 
                     this.Clear();
@@ -264,14 +258,13 @@ namespace AllShareCore.Models
 
         /// <summary>
         /// Marks items left ready or in progress as failed, then clears OnTransfering when nothing
-        /// is active. The loop casts every item to BackupElementModel, so any other kind of item
-        /// throws here.
+        /// is active. Every kind of item in the list is reset.
         /// </summary>
         public void ResetPreviousList()
         {
             lock (this)
             {
-                foreach (Transfer.BackupElementModel transfer in this)
+                foreach (TransferElementModel transfer in this)
                 {
                     if ((transfer.TransferStatus == ETransferStatus.Transfering) || (transfer.TransferStatus == ETransferStatus.TransferReady))
                     {
