@@ -193,9 +193,10 @@ namespace AllShareCore.Models
         }
 
         /// <summary>
-        /// This only checks when IsToMyPC is true, and it always measures drive C: rather than the
-        /// drive of the destination path. If free space is below FileSize, it shows a modal notice
-        /// and returns true. The backing field is reset to false without raising PropertyChanged.
+        /// This only checks when IsToMyPC is true, and it measures the drive of LocalFilePath, or
+        /// drive C: when that path has no drive letter. If free space is below FileSize, it shows
+        /// a modal notice and returns true. The backing field is reset to false without raising
+        /// PropertyChanged.
         /// </summary>
         protected bool CheckIsNotEnoughSpace()
         {
@@ -203,7 +204,9 @@ namespace AllShareCore.Models
 
             if (this.IsToMyPC == true)
             {
-                ManagementObject disk = new ManagementObject("win32_logicaldisk.deviceid=\"c:\"");
+                string drive = System.IO.Path.GetPathRoot(this.LocalFilePath);
+                drive = (drive != null && drive.Length >= 2 && drive[1] == ':') ? drive.Substring(0, 2) : "c:";
+                ManagementObject disk = new ManagementObject("win32_logicaldisk.deviceid=\"" + drive + "\"");
                 disk.Get();
 
                 if (disk["FreeSpace"] != null)
