@@ -412,9 +412,13 @@ namespace AllShareCore.Module
                     OnTransferCompleted(new TransferCompletedEventArgs(isSucccess, error, uid));
                 }
 
-                // The queue was empty at the check above; the next AddTransferTask sets the event
-                // again.
+                // The queue was empty at the check above; a task added since then, or by the next
+                // AddTransferTask, sets the event again.
                 QueueManual.Reset();
+                if (this.TaskQueue.Count > 0)
+                {
+                    QueueManual.Set();
+                }
             }
         }
 
