@@ -226,7 +226,11 @@ namespace AllShareCore
 
                         // On the elevated path, unlike start and stop, only the exit code is
                         // checked and info.Exception is ignored.
-                        RunExitInfo info = adminCmdAgent.Run("net stop \"" + serviceName + "\"");
+                        RunExitInfo info = null;
+                        if (sc.Status != ServiceControllerStatus.Stopped)
+                        {
+                            info = adminCmdAgent.Run("net stop \"" + serviceName + "\"");
+                        }
                         if (info != null && info.ExitCode != 0)
                         {
                             return false;
@@ -241,7 +245,10 @@ namespace AllShareCore
                     else
                     {
                         TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
-                        sc.Stop();
+                        if (sc.Status != ServiceControllerStatus.Stopped)
+                        {
+                            sc.Stop();
+                        }
                         sc.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
 
                         timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
