@@ -51,15 +51,14 @@ namespace AllShareCore.Util.DBAccess
                 {
                     return contentsList;
                 }
-                // Only the row count is compared, so a table with the same number of rows but
-                // different items returns the cached list unchanged.
-                if (dataTable.Rows.Count == this.audioContentsList.Count)
-                {
-                    return this.audioContentsList;
-                }
                 AllShareLogger.OutputDebugString("##########Model Update Start - " + DateTime.Now.ToLongTimeString());
                 this.DataTableToAllShareModel(contentsList, dataTable, true);
                 AllShareLogger.OutputDebugString("##########Model Update Finished - " + DateTime.Now.ToLongTimeString());
+                // The cached list is returned only when it holds the same items in the same order.
+                if ((contentsList.Count == this.audioContentsList.Count) && this.hasSameContents(contentsList, this.audioContentsList))
+                {
+                    return this.audioContentsList;
+                }
                 AllShareLogger.OutputDebugString("##########LoadAudioContentsFromDB End");
                 // The cache is replaced only after a full conversion, so a partly filled list from
                 // a failed conversion can still be cached here because the converter swallows its
@@ -196,7 +195,7 @@ namespace AllShareCore.Util.DBAccess
 
         /// <summary>
         /// Same flow as the audio loader with type code 1 and the photo cache, including the
-        /// count-only cache check.
+        /// item-by-item cache check.
         /// </summary>
         public AllShareCore.Models.MediaElementListModel LoadImageContentsFromDB()
         {
@@ -211,13 +210,13 @@ namespace AllShareCore.Util.DBAccess
                 {
                     return contentsList;
                 }
-                if (dataTable.Rows.Count == this.photoContentsList.Count)
-                {
-                    return this.photoContentsList;
-                }
                 AllShareLogger.OutputDebugString("##########Model Update Start - " + DateTime.Now.ToLongTimeString());
                 this.DataTableToAllShareModel(contentsList, dataTable, true);
                 AllShareLogger.OutputDebugString("##########Model Update Finished - " + DateTime.Now.ToLongTimeString());
+                if ((contentsList.Count == this.photoContentsList.Count) && this.hasSameContents(contentsList, this.photoContentsList))
+                {
+                    return this.photoContentsList;
+                }
                 AllShareLogger.OutputDebugString("##########LoadImageContentsFromDB End");
                 this.photoContentsList = contentsList;
                 return contentsList;
@@ -276,7 +275,7 @@ namespace AllShareCore.Util.DBAccess
         }
 
         /// <summary>
-        /// Unlike the library loaders, the full table is converted first and the cache kept only if
+        /// Like the library loaders, the full table is converted first and the cache kept only if
         /// IDs match item by item in order.
         /// </summary>
         public AllShareCore.Models.MediaElementListModel LoadOftenPlayedContents()
@@ -371,13 +370,13 @@ namespace AllShareCore.Util.DBAccess
                 {
                     return contentsList;
                 }
-                if (dataTable.Rows.Count == this.videoContentsList.Count)
-                {
-                    return this.videoContentsList;
-                }
                 AllShareLogger.OutputDebugString("##########Model Update Start - " + DateTime.Now.ToLongTimeString());
                 this.DataTableToAllShareModel(contentsList, dataTable, true);
                 AllShareLogger.OutputDebugString("##########Model Update Finished - " + DateTime.Now.ToLongTimeString());
+                if ((contentsList.Count == this.videoContentsList.Count) && this.hasSameContents(contentsList, this.videoContentsList))
+                {
+                    return this.videoContentsList;
+                }
                 AllShareLogger.OutputDebugString("##########LoadVideoContentsFromDB End");
                 this.videoContentsList = contentsList;
                 return contentsList;
