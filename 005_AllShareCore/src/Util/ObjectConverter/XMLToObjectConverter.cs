@@ -45,7 +45,7 @@ namespace AllShareCore.Util.ObjectConverter
         {
             try
             {
-                XmlSerializer serializer = new XmlSerializer(typeof(object));
+                XmlSerializer serializer = new XmlSerializer(player != null ? player.GetType() : typeof(object));
                 TextWriter textWriter = new StreamWriter(_FileName);
                 serializer.Serialize(textWriter, player);
                 textWriter.Close();
