@@ -49,7 +49,7 @@ namespace AllShareCore.Util.XMLDataConverter
 
                     XElement mediatime = item.Element("MediaPosition").Element("MediaTime");
                     //timePoint 처리
-                    Int64 progressVal = Convert.ToInt32( mediatime.Attribute("timePoint").Value );
+                    Int64 progressVal = Convert.ToInt64( mediatime.Attribute("timePoint").Value );
                                       
 
                     ChapterItem chapItem = new ChapterItem(thumbnailImg, progressVal);
