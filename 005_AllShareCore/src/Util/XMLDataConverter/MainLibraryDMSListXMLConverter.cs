@@ -80,8 +80,15 @@ namespace AllShareCore.Util.XMLDataConverter
 
                 foreach (string fileName in fileEntries)
                 {
-                    XElement xDMSElement = XElement.Load(fileName);
-                    LoadMainLibraryDMSElement(xDMSElement);
+                    try
+                    {
+                        XElement xDMSElement = XElement.Load(fileName);
+                        LoadMainLibraryDMSElement(xDMSElement);
+                    }
+                    catch (Exception ex)
+                    {
+                        AllShareLogger.OutputDebugString("LibraryAddedDMS XML Loading Execption: " + ex.ToString());
+                    }
                 }
             }
             catch (Exception e)
@@ -105,10 +112,10 @@ namespace AllShareCore.Util.XMLDataConverter
 
         public static void SaveMainLibraryDMSElement(MainLibraryDMSElement dmsElement)
         {
-            // File name is the server UDN with every ':' replaced by '_', because Windows file
-            // names cannot contain colons; "uuid:1234" becomes "uuid_1234.xml". The folder path is
-            // joined without a separator, so it must already end with one.
-            string strFileName = LibraryAddedDMSListPath + dmsElement.DeviceUDN.Replace(":", "_") + ".xml";
+            // File name is the server UDN with every ':', '\' and '/' replaced by '_', because
+            // Windows file names cannot contain them; "uuid:1234" becomes "uuid_1234.xml". The
+            // folder path is joined without a separator, so it must already end with one.
+            string strFileName = LibraryAddedDMSListPath + dmsElement.DeviceUDN.Replace(":", "_").Replace("\\", "_").Replace("/", "_") + ".xml";
 
             try
             {
