@@ -203,7 +203,7 @@ namespace AllShareCore.Util.XMLDataConverter
 
         /// <summary>
         /// Loads every *.xml file in the playlist folder, one playlist per file. A file that fails
-        /// to load stops the remaining files, because the try wraps the whole loop.
+        /// to load is logged and skipped, so the remaining files still load.
         /// </summary>
         public void LoadPlayList()
         {
@@ -214,10 +214,17 @@ namespace AllShareCore.Util.XMLDataConverter
                 PlayListItemModel playListItem;
                 foreach ( string fileName in playListItems )
                 {
-                    xPlayListItem = XElement.Load( fileName );
-                    playListItem = LoadPlayListItem( xPlayListItem );
+                    try
+                    {
+                        xPlayListItem = XElement.Load( fileName );
+                        playListItem = LoadPlayListItem( xPlayListItem );
 
-                    LoadContentsInPlayList( playListItem, xPlayListItem );
+                        LoadContentsInPlayList( playListItem, xPlayListItem );
+                    }
+                    catch ( Exception fileException )
+                    {
+                        AllShareLogger.OutputDebugString( "PlayList XML Loading Execption: " + fileException.ToString() );
+                    }
                 }
             }
             catch ( Exception e )
@@ -359,10 +366,10 @@ namespace AllShareCore.Util.XMLDataConverter
 
                 xMediaItem.Add(new XElement("Resources"));
 
-                // Setting Value to null throws, so a null ObjectID, Title, FileLocation,
-                // ContentUri, DurationString or DeviceUDN aborts the rest of this item.
+                // Setting Value to null throws, so a null ObjectID or DeviceUDN aborts the rest
+                // of this item.
                 xMediaItem.Element("ObjectID").Value = media.ObjectID;
-                xMediaItem.Element("Title").Value = media.Title;
+                xMediaItem.Element("Title").Value = media.Title ?? "";
                 xMediaItem.Element("MediaType").Value = ((int)media.MediaElementType).ToString();
 
                 if (media.Album == null)
@@ -370,10 +377,10 @@ namespace AllShareCore.Util.XMLDataConverter
                 else
                     xMediaItem.Element("Album").Value = media.Album;
 
-                xMediaItem.Element("FileLocation").Value = media.FileLocation;
-                xMediaItem.Element("ContentUri").Value = media.ContentUri;
+                xMediaItem.Element("FileLocation").Value = media.FileLocation ?? "";
+                xMediaItem.Element("ContentUri").Value = media.ContentUri ?? "";
                 xMediaItem.Element("Duration").Value = media.Duration.ToString();
-                xMediaItem.Element("DurationString").Value = media.DurationString;
+                xMediaItem.Element("DurationString").Value = media.DurationString ?? "";
                 xMediaItem.Element("FileSize").Value = media.FileSize.ToString();
 
                 if (string.IsNullOrEmpty(media.ThumbnailUri))
