@@ -87,7 +87,7 @@ namespace AllShareDMS
 
             while (true)
             {
-                if (Environment.TickCount >= lazyStartTime)
+                if ((uint)Environment.TickCount >= lazyStartTime)
                 {
                     break;
                 }
