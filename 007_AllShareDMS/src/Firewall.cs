@@ -79,11 +79,12 @@ namespace AllShareDMS
                 p.StandardOutput.ReadToEnd();
                 p.StandardError.ReadToEnd();
                 p.WaitForExit();
+                int exitCode = p.ExitCode;
                 p.Close();
 
-                // A true result only means that netsh ran. Its exit code is not checked, so a
-                // rejected rule still returns true.
-                return true;
+                // A true result means that netsh ran and returned a zero exit code, so a
+                // rejected rule returns false.
+                return exitCode == 0;
             }
             catch
             {
