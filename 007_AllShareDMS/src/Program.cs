@@ -118,17 +118,18 @@ namespace AllShareDMS
 
                         default:
                             AllShareRemote.Util.Logger.OutputDebugString("AllShareDMS : Not supported Option:" + args[0]);
-                            // An unknown option is thrown here and caught below, so it only shows
-                            // up in the debug output, and the process still exits normally.
+                            // An unknown option is thrown here and caught below, so it shows up
+                            // in the debug output and the process exits with an error code.
                             throw new NotImplementedException();
                     }
                 }
             }
             catch (Exception ex)
             {
-                // Every failure from any action ends up here and is logged only as debug output.
-                // The caller gets no error code.
+                // Every failure from any action ends up here and is logged as debug output.
+                // The caller gets a non-zero exit code.
                 AllShareRemote.Util.Logger.OutputDebugString("AllShareDMS : " + ex.ToString());
+                Environment.ExitCode = 1;
             }
 
             AllShareRemote.Util.Logger.OutputDebugString("AllShareDMS : Main (EXIT)");
@@ -236,8 +237,12 @@ namespace AllShareDMS
         private static void RegisterFireWall()
         {
             // Each rule is first deleted and then added, so repeated installs do not pile up
-            // duplicate rules. Paths are built under InstallPath, which is empty unless -path: was
-            // given.
+            // duplicate rules. Paths are built under InstallPath, which falls back to the parent
+            // of this executable's folder when -path: was not given.
+            if (String.IsNullOrEmpty(InstallPath))
+            {
+                InstallPath = Path.GetDirectoryName(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
+            }
             string AllShareServerExe = Path.Combine(InstallPath, @"AllShareDMS\AllShareDMS.exe");
             Firewall.RemoveFirewallRule("Quavilor AllShare Service", AllShareServerExe);
             Firewall.AuthorizeProgram("Quavilor AllShare Service", AllShareServerExe);
