@@ -83,13 +83,14 @@ namespace AllShareDmsUtil.Configuration
             {
                 try
                 {
-                    // If loading fails, the exception is only logged and configurations stays
-                    // null. Every later query on it will then throw.
+                    // If loading fails, the exception is logged and a default tree is created
+                    // in its place.
                     configurations = XElement.Load(configPath);
                 }
                 catch
                 {
                     AllShareRemote.Win32.LogException("[DMS][Configuration] AllShareDmsConfiguration.xml 을 읽어오는데 실패하였습니다.");
+                    CreateConfigurationXML();
                 
                 }
 
@@ -615,9 +616,12 @@ namespace AllShareDmsUtil.Configuration
 
             foreach (string mac in macList)
             {
-                // GetDevice returns null for an unknown MAC, and Remove on null throws after the
-                // agent has already dropped the devices, so the save below is skipped.
-                GetDevice(mac).Remove();
+                // GetDevice returns null for an unknown MAC, which is skipped.
+                XElement device = GetDevice(mac);
+                if (device != null)
+                {
+                    device.Remove();
+                }
             }
             
             SaveConfigurations();
