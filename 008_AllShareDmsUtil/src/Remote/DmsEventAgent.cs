@@ -87,10 +87,10 @@ namespace AllShareDmsUtil.Remote
         private AllShareRemoteClient TrayEventClient = null;
 
         /// <summary>
-        /// Non-generic Queue shared between the enqueuing caller and the delivery thread; neither
-        /// side takes a lock around it.
+        /// Non-generic Queue shared between the enqueuing caller and the delivery thread; the
+        /// synchronized wrapper locks each call made on it.
         /// </summary>
-        private System.Collections.Queue MessageQueue = new System.Collections.Queue();
+        private System.Collections.Queue MessageQueue = System.Collections.Queue.Synchronized(new System.Collections.Queue());
         private System.Threading.Thread MessageExeThread = null;
 
 
@@ -264,7 +264,7 @@ namespace AllShareDmsUtil.Remote
     {
         private AllShareRemoteClient UIEventClient = null;
 
-        private System.Collections.Queue MessageQueue = new System.Collections.Queue();
+        private System.Collections.Queue MessageQueue = System.Collections.Queue.Synchronized(new System.Collections.Queue());
         private System.Threading.Thread MessageExeThread = null;
 
 
