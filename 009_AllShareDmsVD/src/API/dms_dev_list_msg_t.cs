@@ -11,8 +11,7 @@ namespace AllShareDmsVD.API
         int dev_num; 
 
         /// <summary>
-        /// Starts as an empty array, so any input longer than four bytes makes BlockCopy throw and
-        /// FromByte return false.
+        /// Starts as an empty array; FromByte resizes it to hold the entry bytes.
         /// </summary>
         byte[] dev_list = {};
 
@@ -33,6 +32,7 @@ namespace AllShareDmsVD.API
             try
             {
                 dev_num = BitConverter.ToInt32(bytes, 0);
+                dev_list = new byte[bytes.Length - 4];
                 Buffer.BlockCopy(bytes, 4, dev_list, 0, bytes.Length - 4);
             }
             catch (Exception e)
