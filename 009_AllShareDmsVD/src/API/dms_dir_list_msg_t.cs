@@ -34,8 +34,8 @@ namespace AllShareDmsVD.API
         {
             try
             {
-                // Takes only the first byte, so counts above 255 are not read correctly.
-                dir_num = bytes[0];
+                // Reads the count as a 32-bit integer from the start of the reply.
+                dir_num = BitConverter.ToInt32(bytes, 0);
             }
             catch (Exception e)
             {
