@@ -87,6 +87,7 @@ namespace AllShareDmsVD
                         // swallows the ThreadAbortException.
                         CallbackThread.Abort();
                     }
+                    CallbackThread = null;
                 }
             }
             catch (Exception ex)
@@ -113,9 +114,16 @@ namespace AllShareDmsVD
                     {
                         if (this.OnDmsNotificationReceived != null)
                         {
-                            // Handlers run on this thread, and any exception a handler throws ends
-                            // the loop through the outer catch.
-                            this.OnDmsNotificationReceived(notfMsg);
+                            // Handlers run on this thread; an exception a handler throws is logged
+                            // and the loop keeps receiving.
+                            try
+                            {
+                                this.OnDmsNotificationReceived(notfMsg);
+                            }
+                            catch (Exception ex)
+                            {
+                                AllShareRemote.Win32.OutputDebugString(ex.ToString());
+                            }
                         }
                     }
                 }
