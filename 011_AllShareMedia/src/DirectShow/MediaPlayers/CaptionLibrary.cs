@@ -268,8 +268,8 @@ namespace AllShare.Media.DirectShow.MediaPlayers
                         break;
                     }
 
-                    string text1 = Marshal.PtrToStringAuto(p1);
-                    string text2 = Marshal.PtrToStringAuto(p2);
+                    string text1 = (eventCode == EventCode.OleEvent) ? Marshal.PtrToStringAuto(p1) : null;
+                    string text2 = (eventCode == EventCode.OleEvent) ? Marshal.PtrToStringAuto(p2) : null;
 
                     if (eventCode == EventCode.OleEvent)
                     {
@@ -333,10 +333,17 @@ namespace AllShare.Media.DirectShow.MediaPlayers
             {
                 while (true)
                 {
-                    // Keeps the text before each '<' and skips to the next '>'. This assumes every
-                    // '<' has a closing '>'.
-                    retStr += tmpStr.Substring(0, tmpStr.IndexOf('<'));
-                    tmpStr = tmpStr.Substring(tmpStr.IndexOf('>') + 1);
+                    // Keeps the text before each '<' and skips to the next '>'. A '<' with no
+                    // closing '>' is kept as text along with the rest.
+                    int lt = tmpStr.IndexOf('<');
+                    int gt = tmpStr.IndexOf('>', lt);
+                    if (gt < 0)
+                    {
+                        retStr += tmpStr;
+                        break;
+                    }
+                    retStr += tmpStr.Substring(0, lt);
+                    tmpStr = tmpStr.Substring(gt + 1);
                     if (tmpStr.IndexOf('<') < 0)
                     {
                         retStr = retStr + tmpStr;
