@@ -692,8 +692,12 @@ namespace AllShare.Media.DirectShow.MediaPlayers
 					if (_isOpening == true)
 					{
 						// While an open is in progress, only the abort is done; the graph and its
-						// ROT entry are kept, and IsFreeResource stays true because this return
-						// skips its reset.
+						// ROT entry are kept, and the re-entry flag and free event are restored.
+						if (!nForced)
+						{
+							SetCanFreeResourceEvent();
+						}
+						IsFreeResource = false;
 						return;
 					}
 					else
