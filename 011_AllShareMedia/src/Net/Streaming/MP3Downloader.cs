@@ -86,22 +86,22 @@ namespace AllShare.Media.Net.Streaming
 
                 for (int i = 0; i < quarter; i++)
                 {
-                    sReadLen = readStream.Read(data, 0, data.Length);
-                    // Each read may come back short, and no retry is made, so the number of bytes
-                    // copied can fall below the tag size.
+                    sReadLen = this.ReadFull(readStream, data, data.Length);
+                    // Each buffer is filled by repeated reads, so only an early end of stream
+                    // copies fewer bytes than the tag size.
                     writeStream.Write(data, 0, sReadLen);
                     this.Element.CurrentDownloadPosition += sReadLen;
                 }
 
-                sReadLen = readStream.Read(data, 0, remainder);
+                sReadLen = this.ReadFull(readStream, data, remainder);
                 writeStream.Write(data, 0, sReadLen);
                 // The position is advanced by the requested remainder rather than by sReadLen, so
                 // a short read here leaves the position ahead of the bytes actually written.
                 this.Element.CurrentDownloadPosition += remainder;
 
-                // MetaDataSize covers the 10-byte header plus the tag size, so the first audio
-                // frame starts at this offset.
-                this.Element.MetaDataSize = (int)this.Element.CurrentDownloadPosition;
+                // With an ID3 tag, MetaDataSize covers the 10-byte header plus the tag size;
+                // without one it is 0. The first audio frame starts at this offset.
+                this.Element.MetaDataSize = this.CheckID3Header(sHeader) ? (int)this.Element.CurrentDownloadPosition : 0;
                 System.Console.WriteLine("[DOWN] 헤더와 태그를 모두 읽음 : " + this.Element.MetaDataSize);
 
                 // 첫 프레임 정보를 읽어온다
@@ -110,7 +110,8 @@ namespace AllShare.Media.Net.Streaming
                 this.Element.CurrentDownloadPosition += sReadLen;
 
                 // Bitrate를 구한다 
-                this.Element.Bitrate = this.GetBitRate(data, this.GetMPEGVersionID(data), this.GetLayerID(data));
+                byte[] sFrame = this.CheckID3Header(sHeader) ? data : sHeader;
+                this.Element.Bitrate = this.GetBitRate(sFrame, this.GetMPEGVersionID(sFrame), this.GetLayerID(sFrame));
 
                 long binfilePos;
 
@@ -563,7 +564,7 @@ namespace AllShare.Media.Net.Streaming
                 }
                 else if (MPEGVersionID == 0x03 && LayerID == 0x01)
                 {
-                    retBitRate = 620000;
+                    retBitRate = 320000;
                 }
                 else if (MPEGVersionID == 0x02 && LayerID == 0x03)
                 {
@@ -640,6 +641,17 @@ namespace AllShare.Media.Net.Streaming
             }
 
             return retBitRate;
+        }
+
+        private int ReadFull(Stream stream, byte[] buffer, int count)
+        {
+            int total = 0;
+            int n;
+            while (total < count && (n = stream.Read(buffer, total, count - total)) > 0)
+            {
+                total += n;
+            }
+            return total;
         }
 
         private int GetPaddingSize(byte[] AAUHeader)
