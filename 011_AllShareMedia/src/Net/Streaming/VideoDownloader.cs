@@ -321,6 +321,11 @@ namespace AllShare.Media.Net.Streaming
                         isReadyRaised = true;
                     }
                 }
+                if (!isReadyRaised)
+                {
+                    RaiseReadyToPlayForSeek(Element, (double)start / (double)Element.OriginFileSize);
+                    isReadyRaised = true;
+                }
                 Console.WriteLine("[DOWN] SetPosition 완료");
                 // Raised when the stream from start reaches its end.
                 RaiseCompletedEvent(Element);
