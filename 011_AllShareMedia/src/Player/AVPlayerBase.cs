@@ -358,15 +358,22 @@ namespace AllShare.Media.Player
 				}
 			}
 						
+			// The field is set before InjectMedia, since InjectMedia may already move State to
+			// INJECTED and the Injected event and AutoPlay must see the new media. MediaChanged
+			// is still raised only after a successful inject.
+			DlnaMedia previous = _MediaUri;
+			_MediaUri = media;
+
 			if (InjectMedia(media))
 			{
-				// MediaUri is set after InjectMedia, and InjectMedia may already have moved State
-				// to INJECTED. So the Injected event and AutoPlay run while MediaUri still holds
-				// the previous media.
-				MediaUri = media;					
+				if (!ReferenceEquals(previous, media))
+				{
+					OnMediaChangedEventRaise();
+				}
 				return true;
 			}
 
+			_MediaUri = previous;
 			return false;
 		}
 
