@@ -35,6 +35,7 @@ namespace AllShare.Media.Player
 
             this.Buffering = 0.0;
             this.State = PlayerState.BUFFERING;
+            this.PausedByBufferring = false;
 
             // Handlers are detached before disposing so the old downloader cannot raise events
             // into this player after a new track is injected. InvalidMedia is not detached here.
@@ -119,6 +120,7 @@ namespace AllShare.Media.Player
         {
             if (this.State == PlayerState.BUFFERING)
             {
+                PausedByBufferring = true;
                 return true;
             }
             if (string.IsNullOrEmpty(this.filePath))
@@ -267,6 +269,12 @@ namespace AllShare.Media.Player
                     this.IsMute = false;
                     this.Mute(true);
                 }
+            }
+
+            if (PausedByBufferring)
+            {
+                PausedByBufferring = false;
+                Play();
             }
         }
 
