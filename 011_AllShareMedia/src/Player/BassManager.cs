@@ -212,9 +212,9 @@ namespace AllShare.Media.Player
         }
         
         /// <summary>
-        /// Converts a BASS byte offset to a decoder sample index using the class constant 4. For
-        /// example, offset 48000 with 24-bit depth and 2 channels gives 48000/24=2000, then
-        /// ×4=8000, then /2=4000. Storing the offset also means a seek to 0 makes the next read
+        /// Converts a BASS byte offset to a decoder sample index per channel. For example, offset
+        /// 48000 with 24-bit depth (3 bytes) and 2 channels gives 48000/3=16000, then /2=8000.
+        /// Storing the offset also means a seek to 0 makes the next read
         /// return the header again.
         /// </summary>
         private bool MP3HDUserSeek(long offset, IntPtr user)
@@ -227,7 +227,7 @@ namespace AllShare.Media.Player
 
             try
             {
-                uint dst = (uint)((offset / getBitDepth(this._mp3HDDecoder)) * BYTES_PER_SAMPLE /
+                uint dst = (uint)((offset / (getBitDepth(this._mp3HDDecoder) / 8)) /
                     getNumChannels(this._mp3HDDecoder));
                 seek_to_sample_mp3HD(dst, _mp3HDDecoder);
                 this._mp3HDCurrentOffset = offset;
@@ -634,6 +634,7 @@ namespace AllShare.Media.Player
                     getFrameLength(_mp3HDDecoder);
                     getSampleRate(_mp3HDDecoder);
                     _mp3HDLength = getBitDepth(_mp3HDDecoder) / 8 * getNumChannels(_mp3HDDecoder) * getFrameLength(_mp3HDDecoder);
+                    _mp3HDCurrentOffset = 0;
                 }
 
                 if (bIsMP3HD == 1)
@@ -659,13 +660,13 @@ namespace AllShare.Media.Player
         }
 
         /// <summary>
-        /// The previous stream is freed only when the state is not Stop. On failure, LastError
+        /// The previous stream is freed whenever one has been created. On failure, LastError
         /// holds the BASS error and false is returned.
         /// </summary>
         public bool SetSource(string strFilePath)
         {
             _strFilePath = strFilePath;
-            if ((int)_playState != (int)_enumPlayState.Stop)
+            if (_stream != 0)
             {
                 Un4seen.Bass.Bass.BASS_StreamFree(_stream);
             }
