@@ -160,7 +160,10 @@ namespace AllShare.Media.Player
 
         private void EnqueueMessage(ICommand command)
         {
-            MessageQueue.Enqueue(command);
+            lock (ThreadLock)
+            {
+                MessageQueue.Enqueue(command);
+            }
             StartCommandExecution();
         }
 
@@ -200,9 +203,15 @@ namespace AllShare.Media.Player
         {
             try
             {
-                while (MessageQueue.Count > 0)
+                while (true)
                 {
-                    ICommand command = MessageQueue.Dequeue();
+                    ICommand command;
+                    lock (ThreadLock)
+                    {
+                        if (MessageQueue.Count == 0)
+                            break;
+                        command = MessageQueue.Dequeue();
+                    }
                     switch (command.Command)
                     {
                         case RendererCommand.SetAVTransportURI:
@@ -278,7 +287,10 @@ namespace AllShare.Media.Player
             {
                 command.Execute();
                 // Enqueued directly because this already runs on the worker, which keeps draining.
-                MessageQueue.Enqueue(new Commands.Play(this.Renderer));
+                lock (ThreadLock)
+                {
+                    MessageQueue.Enqueue(new Commands.Play(this.Renderer));
+                }
             }
             catch (UPnPException e)
             {
