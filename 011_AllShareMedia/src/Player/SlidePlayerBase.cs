@@ -102,7 +102,7 @@ namespace AllShare.Media.Player
 
         protected override double GetCurrentPosition()
         {
-            return TickCount / PlayInterval;
+            return ((double)TickCount) / Duration;
         }
 
         protected override bool SeekMediaByTime(long second)
