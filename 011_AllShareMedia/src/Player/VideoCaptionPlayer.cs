@@ -82,10 +82,10 @@ namespace AllShare.Media.Player
                     if (lParam == (IntPtr)2 || lParam == (IntPtr)1)
                     {
                         // While a caption file is loaded (any state other than EJECTED), the
-                        // monitor power-off request is dropped. It is returned without being
-                        // marked handled.
+                        // monitor power-off request is dropped. It is marked handled.
                         if (m_State != PlayerState.EJECTED)
                         {
+                            handled = true;
                             return IntPtr.Zero;
                         }
                         //왜이런지 모르겠지만, Monitor power잘라주지 않으면, powerRequest리스트 첫번째에 들어가면서, 우리가 리스팅 됨.
@@ -97,9 +97,9 @@ namespace AllShare.Media.Player
                 }
                 if (wParam == (IntPtr)SC_SCREENSAVE)
                 {
-                    // Screen saver requests are swallowed only when no caption file is loaded. In
-                    // every other state they pass through.
-                    if (m_State == PlayerState.EJECTED)
+                    // Screen saver requests are swallowed while a caption file is loaded. When
+                    // nothing is loaded they pass through.
+                    if (m_State != PlayerState.EJECTED)
                     {
                         handled = true;
                         return IntPtr.Zero;
@@ -155,10 +155,11 @@ namespace AllShare.Media.Player
                         // file name.
                         CaptionPath = AllShareConfigurationData.PlayerTempPath + ToFileNamePart(media.Title) + DateTime.Now.Ticks.ToString() + "." + ToFileNamePart(media.CaptionExt);
                         
-                        // Only one download is kept. The previous client is disposed before a new
-                        // one is started.
+                        // Only one download is kept. The previous client is cancelled and disposed
+                        // before a new one is started.
                         if (webClient != null)
                         {
+                            webClient.CancelAsync();
                             webClient.Dispose();
                         }
 
@@ -219,6 +220,13 @@ namespace AllShare.Media.Player
 
         void webClient_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
+            // A completion from an earlier, replaced client only detaches itself.
+            WebClient client = sender as WebClient;
+            if (client != null && client != webClient)
+            {
+                client.DownloadFileCompleted -= webClient_DownloadFileCompleted;
+                return;
+            }
             // CaptionPath is cleared whatever the outcome, so a cancelled or failed download never
             // opens a stale file.
             if (!e.Cancelled && e.Error == null && !String.IsNullOrEmpty(CaptionPath))
