@@ -631,11 +631,11 @@ namespace AllShare.Media.Player
             if (IsDMRMode)
                 seeking = true;
 
+            if (m_VideoView == null)
+                return false;
+
             if (IsUIThread())
             {
-                if (m_VideoView == null)
-                    return false;
-
                 // Seconds are turned back into 100-nanosecond units. For example, 90 s becomes
                 // 900,000,000. Captions are moved to the same position so they stay in step.
                 m_VideoView.Seek(second * 1000 * 1000 * 10);
@@ -665,11 +665,11 @@ namespace AllShare.Media.Player
             if (IsDMRMode)
                 seeking = true;
 
+            if (m_VideoView == null)
+                return false;
+
             if (IsUIThread())
             {
-                if (m_VideoView == null)
-                    return false;
-
                 // The rate is a fraction of the duration. For example, 0.5 of 1,200,000,000 gives
                 // 600,000,000.
                 long seekPosition = (long)(m_VideoView.MediaDuration * position);
@@ -699,11 +699,11 @@ namespace AllShare.Media.Player
 
         protected override double GetCurrentPosition()
         {
+            if (m_VideoView == null)
+                return 0;
+
             if (IsUIThread())
             {
-                if (m_VideoView == null)
-                    return 0;
-
                 return (double)m_VideoView.MediaPosition / m_VideoView.MediaDuration;
             }
             else
