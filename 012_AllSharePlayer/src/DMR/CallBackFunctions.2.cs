@@ -35,8 +35,8 @@ namespace AllSharePlayer.DMR
         public static List<AllShare.SMP.SMPMedia> PlayItems = new List<AllShare.SMP.SMPMedia>();
 
         /// <summary>
-        /// Queue is not thread-safe; callbacks enqueue while the worker thread dequeues, with no
-        /// lock.
+        /// Queue is not thread-safe; callbacks enqueue while the worker thread dequeues, under a
+        /// lock on the queue.
         /// </summary>
         Queue MessageQueue = new Queue();   // ClassLibrary내 Behavior Class를 Call하는 모든 명령들을 queueing한다.
 
@@ -414,8 +414,11 @@ namespace AllSharePlayer.DMR
         /// <param name="msg"></param>
         private void EnqueueMessage(DmrMessage msg)
         {
-            MessageQueue.Enqueue(msg);
-            StartMessageExecution();
+            lock (MessageQueue)
+            {
+                MessageQueue.Enqueue(msg);
+                StartMessageExecution();
+            }
         }
 
         private void StartMessageExecution()
@@ -445,7 +448,11 @@ namespace AllSharePlayer.DMR
                 // makes a new one.
                 while (MessageQueue.Count > 0)
                 {
-                    DmrMessage msg = MessageQueue.Dequeue() as DmrMessage;
+                    DmrMessage msg;
+                    lock (MessageQueue)
+                    {
+                        msg = MessageQueue.Dequeue() as DmrMessage;
+                    }
                     if (msg != null)
                     {
                         msg.Execute();
