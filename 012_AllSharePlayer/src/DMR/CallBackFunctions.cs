@@ -324,8 +324,11 @@ namespace AllSharePlayer.DMR
         #region messages
         private void EnqueueMessage(DmrMessage msg)
         {
-            MessageQueue.Enqueue(msg);
-            StartMessageExecution();
+            lock (MessageQueue)
+            {
+                MessageQueue.Enqueue(msg);
+                StartMessageExecution();
+            }
         }
 
         private void StartMessageExecution()
@@ -345,15 +348,28 @@ namespace AllSharePlayer.DMR
         {
             try
             {
-                while (MessageQueue.Count > 0)
+                while (true)
                 {
-                    DmrMessage msg = MessageQueue.Dequeue() as DmrMessage;
+                    DmrMessage msg;
+                    lock (MessageQueue)
+                    {
+                        if (MessageQueue.Count == 0)
+                        {
+                            MessageExeThread = null;
+                            return;
+                        }
+                        msg = MessageQueue.Dequeue() as DmrMessage;
+                    }
                     if (msg != null)
                         msg.Execute();
                 }
             }
             catch (Exception ex)
             {
+                lock (MessageQueue)
+                {
+                    MessageExeThread = null;
+                }
                 DLNA.Win32.LogException("Command 수행중 오류가 발생하였습니다.", ex.Message, ex.InnerException);
             }
         }
