@@ -190,11 +190,14 @@ namespace AllSharePlayer.PlayerViewModels
 
             // Removal has two phases: matching entries are flagged IsPlayerDeleted now and taken
             // out of the list about 3 seconds later.
-            foreach (PlayerElementViewModel elementVM in dmr_LIST)
+            lock (dmr_LIST)
             {
-                if (element.DeviceUDN == elementVM.UDN)
+                foreach (PlayerElementViewModel elementVM in dmr_LIST)
                 {
-                    elementVM.IsPlayerDeleted = true;
+                    if (element.DeviceUDN == elementVM.UDN)
+                    {
+                        elementVM.IsPlayerDeleted = true;
+                    }
                 }
             }
             // This thread only starts a System.Timers.Timer and then ends. The timer fires on a
@@ -247,8 +250,11 @@ namespace AllSharePlayer.PlayerViewModels
                                     DeviceRemovedEvent(null, element);
                                 }
 
-                                dmrElement.Dispose();
-                                dmr_LIST.Remove(dmrElement);
+                                lock (dmr_LIST)
+                                {
+                                    dmrElement.Dispose();
+                                    dmr_LIST.Remove(dmrElement);
+                                }
 
                                 // Removing at or before the current position shifts later entries
                                 // down by one, so the selection is stepped back one.
