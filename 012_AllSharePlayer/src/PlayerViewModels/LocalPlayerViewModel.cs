@@ -114,9 +114,8 @@ namespace AllSharePlayer.PlayerViewModels
         {
             get
             {
-                // Throws if CurrentMedia is null; the constructor leaves it null when the selected
-                // player already has current media.
-                return CurrentMedia.Title;
+                // Null while there is no current item.
+                return (CurrentMedia == null) ? null : CurrentMedia.Title;
             }
         }
 
@@ -159,7 +158,7 @@ namespace AllSharePlayer.PlayerViewModels
         {
             get
             {
-                return CurrentMedia.MediaImageSource;
+                return (CurrentMedia == null) ? null : CurrentMedia.MediaImageSource;
             }
         }
 
@@ -279,13 +278,20 @@ namespace AllSharePlayer.PlayerViewModels
                 this._playItemM = new MediaElementModel();
                 this._playItemM.MediaElementType = MediaType.UNKNOWN;
             }
+            else
+            {
+                this._playItemM = _mainModelM.SelectedPlayer.PlayControlValues.CurrentMedia;
+            }
         }
 
         protected override void OnDispose()
         {
-            // Only the selected-player subscription is removed here; the handlers on
-            // _playerControllerM stay attached.
+            // Removes the selected-player subscription and the handlers on _playerControllerM.
             this._mainModelM.SelectedPlayerChangedInit -= new OnSelectedPlayerChanged(OnSelectedPlayerChanged);
+            _playerControllerM.CurrentMediaChanged -= OnPlayListValueChanged;
+            _playerControllerM.RemoteRequestPropertyChanged -= OnPropertyChanged;
+            _playerControllerM.CurrentImageSourceChanged -= OnPropertyChanged;
+            _playerControllerM.OnMediaLoading -= OnLoadingStateChanged;
             this.PlayControllerPanelVM.Dispose();
             this.LocalPlayerInfoVM.Dispose();
         }
