@@ -175,10 +175,14 @@ namespace AllSharePlayer.PlayerViewModels.LocalPlayerViewModels
             this._playerControllerM = selectedPlayer.PlayControlValues;
             this._playerControllerM.LocalPlayerValues.LocalPlayerPropertyChanged += new OnPropertyChanged(OnLocalPlayerPropertyChanged);
 
-            // Only these two are raised; bindings to ScreenRatio, caption size and so on refresh
-            // only when the new controller raises its own events.
+            // Raise every property that reads from the controller so bindings show the new player.
             OnPropertyChanged("IsCaptionOn");
             OnPropertyChanged("FullScreen");
+            OnPropertyChanged("AdjustScreen");
+            OnPropertyChanged("ScreenRatio");
+            OnPropertyChanged("CaptionFontSize");
+            OnPropertyChanged("CaptionSyncValue");
+            OnPropertyChanged("CaptionString");
         }
     }
 }
