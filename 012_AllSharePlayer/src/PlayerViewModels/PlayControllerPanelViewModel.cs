@@ -16,6 +16,7 @@ namespace AllSharePlayer.PlayerViewModels
         private PlayerMainModel _mainModel;
         private PlayerControllerModel _playerControllerM;
         private MediaElementListModel playList;
+        private PlayerElementModel _playerElementM;
         private MediaElementModel CurrentDisplayMedia;
         private PAGETYPE PageTypeForCurrentVM;
 
@@ -240,6 +241,7 @@ namespace AllSharePlayer.PlayerViewModels
 
             _playerControllerM = _mainModel.SelectedPlayer.PlayControlValues;
             playList = _mainModel.SelectedPlayer.PlayList;
+            _playerElementM = _mainModel.SelectedPlayer;
             _playerControllerM.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnControlValueChanged);
 
             _mainModel.SelectedPlayerChangedInit += new AllShareCore.Models.Event.OnSelectedPlayerChanged(OnSelectedPlayerChanged);
@@ -261,15 +263,15 @@ namespace AllSharePlayer.PlayerViewModels
         /// </summary>
         protected override void OnDispose()
         {
-            // These removals act on the player selected at dispose time; handlers left on a player
-            // selected earlier stay attached.
+            // These removals act on the player this view model is currently subscribed to; handlers
+            // on a player selected earlier were removed when the selection changed.
             _mainModel.SelectedPlayerChangedInit -= new AllShareCore.Models.Event.OnSelectedPlayerChanged(OnSelectedPlayerChanged);
             _playerControllerM.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(OnControlValueChanged);
             _playerControllerM.PlayerModeChanged -= new OnPlayerModeChanged(OnPlayerModeChanged);
             _playerControllerM.OnMediaLoading -= new AllShareCore.Models.Event.OnPropertyChanged(OnMediaLoading);
 
-            _mainModel.SelectedPlayer.PlayItemAdded -= new AllShareCore.Models.Event.OnMediaElementAdded(OnPlayListAdded);
-            _mainModel.SelectedPlayer.PlayItemRemoved -= new AllShareCore.Models.Event.OnMediaElementRemoved(OnPlayListRemoved);
+            _playerElementM.PlayItemAdded -= new AllShareCore.Models.Event.OnMediaElementAdded(OnPlayListAdded);
+            _playerElementM.PlayItemRemoved -= new AllShareCore.Models.Event.OnMediaElementRemoved(OnPlayListRemoved);
 
             _playerControllerM.CurrentMediaChanged -= OnPlayListValueChanged;
             _playerControllerM.SelectedItemChanged -= OnPlayListValueChanged;
@@ -451,6 +453,15 @@ namespace AllSharePlayer.PlayerViewModels
             if (selectedPlayer == null)
                 return;
 
+            // Handlers on the previously selected player are removed first.
+            _playerControllerM.CurrentMediaChanged -= OnPlayListValueChanged;
+            _playerControllerM.SelectedItemChanged -= OnPlayListValueChanged;
+            _playerControllerM.PropertyChanged -= OnControlValueChanged;
+            _playerControllerM.PlayerModeChanged -= new OnPlayerModeChanged(OnPlayerModeChanged);
+            _playerControllerM.OnMediaLoading -= new AllShareCore.Models.Event.OnPropertyChanged(OnMediaLoading);
+            _playerElementM.PlayItemAdded -= new AllShareCore.Models.Event.OnMediaElementAdded(OnPlayListAdded);
+            _playerElementM.PlayItemRemoved -= new AllShareCore.Models.Event.OnMediaElementRemoved(OnPlayListRemoved);
+
             // Removing each handler before adding keeps exactly one subscription even if this
             // player was selected before.
             _playerControllerM = selectedPlayer.PlayControlValues;
@@ -469,13 +480,13 @@ namespace AllSharePlayer.PlayerViewModels
             _playerControllerM.OnMediaLoading -= new AllShareCore.Models.Event.OnPropertyChanged(OnMediaLoading);
             _playerControllerM.OnMediaLoading += new AllShareCore.Models.Event.OnPropertyChanged(OnMediaLoading);
 
-            // _mainModel.SelectedPlayer is used here, not the selectedPlayer argument, so it must
-            // already point to the new player.
-            _mainModel.SelectedPlayer.PlayItemAdded -= new AllShareCore.Models.Event.OnMediaElementAdded(OnPlayListAdded);
-            _mainModel.SelectedPlayer.PlayItemRemoved -= new AllShareCore.Models.Event.OnMediaElementRemoved(OnPlayListRemoved);
+            // The selected player is kept so its handlers can be removed later.
+            _playerElementM = selectedPlayer;
+            _playerElementM.PlayItemAdded -= new AllShareCore.Models.Event.OnMediaElementAdded(OnPlayListAdded);
+            _playerElementM.PlayItemRemoved -= new AllShareCore.Models.Event.OnMediaElementRemoved(OnPlayListRemoved);
 
-            _mainModel.SelectedPlayer.PlayItemAdded += new AllShareCore.Models.Event.OnMediaElementAdded(OnPlayListAdded);
-            _mainModel.SelectedPlayer.PlayItemRemoved += new AllShareCore.Models.Event.OnMediaElementRemoved(OnPlayListRemoved);
+            _playerElementM.PlayItemAdded += new AllShareCore.Models.Event.OnMediaElementAdded(OnPlayListAdded);
+            _playerElementM.PlayItemRemoved += new AllShareCore.Models.Event.OnMediaElementRemoved(OnPlayListRemoved);
 
             // Re-raises every bound property so the view reads the new player's values at once.
             OnPropertyChanged("PlayState");
