@@ -42,12 +42,19 @@ namespace AllSharePlayer.PlayerViewModels
             PlayerMainModel model = mainVM.getModel();
             this._SelectedPlayerM = model.SelectedPlayer;
 
-            // Only PlayItemsAdded is hooked to the initial player; item add, remove and connection
-            // events are hooked in OnSelectedPlayerChanged, so the first player's list is only
-            // reflected after a selection change or a refresh.
+            // The initial player's items, item add, remove and connection events are hooked here
+            // as in OnSelectedPlayerChanged, so the first player's list is reflected at once.
             model.SelectedPlayerChangedInit += new OnSelectedPlayerChanged(OnSelectedPlayerChanged);
             model.RefreshPlayList += new OnRefreshPlayList(OnPlayListRefreshed);
             _SelectedPlayerM.PlayItemsAdded += new OnMediaListAdded(OnPlayItemsAdded);
+            _SelectedPlayerM.PlayItemAdded += new OnMediaElementAdded(OnPlayItemAddedToPlayListModel);
+            _SelectedPlayerM.PlayItemRemoved += new OnMediaElementRemoved(OnPlayItemRemovedToPlayListModel);
+            _SelectedPlayerM.PlayerConnectionStatusChanged += new OnPropertyChanged(OnPropertyChanged);
+            foreach (MediaElementModel item in _SelectedPlayerM.PlayList)
+            {
+                this.PlayList.Add(new MediaElementViewModel(item));
+            }
+            SetPlayListNumbering();
             PlayList.CollectionChanged += new NotifyCollectionChangedEventHandler(PlayList_CollectionChanged);
         }
 
@@ -59,6 +66,9 @@ namespace AllSharePlayer.PlayerViewModels
             mainVM.getModel().SelectedPlayerChangedInit -= new OnSelectedPlayerChanged(OnSelectedPlayerChanged);
             mainVM.getModel().RefreshPlayList -= new OnRefreshPlayList(OnPlayListRefreshed);
             _SelectedPlayerM.PlayItemsAdded -= new OnMediaListAdded(OnPlayItemsAdded);
+            _SelectedPlayerM.PlayItemAdded -= new OnMediaElementAdded(OnPlayItemAddedToPlayListModel);
+            _SelectedPlayerM.PlayItemRemoved -= new OnMediaElementRemoved(OnPlayItemRemovedToPlayListModel);
+            _SelectedPlayerM.PlayerConnectionStatusChanged -= new OnPropertyChanged(OnPropertyChanged);
             PlayList.CollectionChanged -= new NotifyCollectionChangedEventHandler(PlayList_CollectionChanged);
 
             // Wrappers are disposed before the clear, since Clear drops the references without
