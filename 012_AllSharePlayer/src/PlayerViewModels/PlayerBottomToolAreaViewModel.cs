@@ -93,7 +93,7 @@ namespace AllSharePlayer.PlayerViewModels
                 return;
             OnSelectionChanged(selectedPlayer.PlayList);
             // Removing first stops a second subscription if the same player is selected again.
-            selectedPlayer.PlayList.OnSelectionChanged -= OnSelectionChanged;
+            _playerElementM.PlayList.OnSelectionChanged -= OnSelectionChanged;
             // Forwards the player's connection status events through this view model's
             // PropertyChanged.
             _playerElementM.PlayerConnectionStatusChanged -= OnPropertyChanged;
