@@ -11,15 +11,15 @@ namespace AllSharePlayer.PlayerViewModels
     public class PlayerListEnum : IEnumerator
     {
         private ObservableCollection<PlayerElementViewModel> playerList;
-        int position;
+        int position = -1;
         public PlayerListEnum(ObservableCollection<PlayerElementViewModel> list)
         {
             this.playerList = list;
         }
 
         /// <summary>
-        /// Always returns true: after the last index the position wraps to 0, so a foreach over
-        /// this enumerator never ends on its own.
+        /// Returns true unless the list is empty: after the last index the position wraps to 0, so a
+        /// foreach over this enumerator never ends on its own.
         /// </summary>
         public bool MoveNext()
         {
@@ -27,7 +27,7 @@ namespace AllSharePlayer.PlayerViewModels
             if (position < playerList.Count)
                 return true;
             position = 0;
-            return true;
+            return playerList.Count > 0;
         }
 
         /// <summary>
