@@ -147,7 +147,7 @@ namespace AllSharePlayer.View
                         deviceListItemPosition = UI.ViewUtil.Helper.AbsolutePosition(Application.Current.MainWindow, newItem);
                     }
 
-                    double deviceWidth = newItem.ActualWidth / 2;
+                    double deviceWidth = (playerMainView.uc_DeviceThumbNailList.selectedReflash ? deviceItem : newItem).ActualWidth / 2;
                     Window mainWindow = Application.Current.MainWindow;
 
                     if (mainWindow == null)
@@ -503,6 +503,8 @@ namespace AllSharePlayer.View
                 deviceVisibility.Begin(oldItem);
                 ((oldItem as DeviceListItem).Resources["Key_StoryboadVisibleOpacity"] as Storyboard).Begin();
                 // The strip move is chained to the end of the shrink through oldstart_Completed.
+                deviceReSize.Completed -= oldstart_Completed;
+                deviceReSize.Completed -= newstart_Completed;
                 deviceReSize.Completed += oldstart_Completed;
                 deviceReSize.Begin(oldItem);
             }
@@ -568,6 +570,7 @@ namespace AllSharePlayer.View
 
             // Completion leads to the growing of the new item in
             // Key_StoryboardMovePosition_Completed.
+            moveStart.Completed -= Key_StoryboardMovePosition_Completed;
             moveStart.Completed += Key_StoryboardMovePosition_Completed;
             moveStart.Begin();
         }
@@ -575,6 +578,7 @@ namespace AllSharePlayer.View
         private void Key_StoryboardMovePosition_Completed(object sender, EventArgs e)
         {
             (sender as ClockGroup).Completed -= new EventHandler(Key_StoryboardMovePosition_Completed);
+            (this.Resources["Key_StoryboardMovePosition"] as Storyboard).Completed -= Key_StoryboardMovePosition_Completed;
 
             if (wavesAnimationEvent != null)
             {
@@ -604,6 +608,8 @@ namespace AllSharePlayer.View
             Storyboard.SetTargetName((newItem as DeviceListItem).Resources["Key_StoryboadOpacity"] as Storyboard, "userControl");
 
             // When the growth ends, newstart_Completed sets the final size and reports visibility.
+            deviceReSize.Completed -= oldstart_Completed;
+            deviceReSize.Completed -= newstart_Completed;
             deviceReSize.Completed += newstart_Completed;
 
             ((newItem as DeviceListItem).Resources["Key_StoryboadOpacity"] as Storyboard).Begin();
