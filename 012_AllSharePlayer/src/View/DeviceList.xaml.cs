@@ -87,10 +87,11 @@ namespace AllSharePlayer.View
         private void DMR_LIST_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
            PlayerMainView playerMainView =   Helper.FindParent(this,typeof(PlayerMainView)) as PlayerMainView;
-           if(playerMainView != null)
+           if(playerMainView == null)
            {
-               playerMainView.uc_DeviceThumbNailList.SelectAreaCheck();
+               return;
            }
+           playerMainView.uc_DeviceThumbNailList.SelectAreaCheck();
             // Only e.NewItems[0] is used. The entry is appended at the end whatever
             // e.NewStartingIndex says.
             if (e.Action == NotifyCollectionChangedAction.Add)
@@ -127,7 +128,7 @@ namespace AllSharePlayer.View
                         pp = Helper.AbsolutePosition(System.Windows.Application.Current.MainWindow, newItem);
                     }
                                   
-                    double w = newItem.ActualWidth / 2;
+                    double w = (playerMainView.uc_DeviceThumbNailList.selectedReflash ? deviceListItem : newItem).ActualWidth / 2;
                     Window window = System.Windows.Application.Current.MainWindow;
                     if (window == null) return;
 
@@ -256,6 +257,9 @@ namespace AllSharePlayer.View
                 // Reset hides the playlist controls and shows the no-device notice.
                 playerMainView.ui_panelPlayListController.Visibility = Visibility.Hidden;
                 playerMainView.uc_NoDeviceConnected.Visibility = System.Windows.Visibility.Visible;
+                ui_panelItemContainer.Children.Clear();
+                oldItem = null;
+                newItem = null;
             }
 
             playerMainView.uc_DeviceThumbNailList.IsDeviceRemove = false;
