@@ -512,8 +512,9 @@ namespace AllSharePlayer.View
             }
             
             var storyboard = this.Resources["Key_StoryboardMoveSelector"] as Storyboard;
-            // The storyboard is a shared resource, so a handler is added on every animated
-            // selection. MoveSelector_Completed removes it from the clock group that fired it.
+            // The storyboard is a shared resource, so any earlier handler is removed before one is
+            // added on every animated selection. MoveSelector_Completed removes it from the clock group that fired it.
+            storyboard.Completed -= new EventHandler(MoveSelector_Completed);
             storyboard.Completed += new EventHandler(MoveSelector_Completed);
             Point vectorFrom = Helper.AbsolutePosition(this.ui_listboxDeviceThumbnail, fe);
             
