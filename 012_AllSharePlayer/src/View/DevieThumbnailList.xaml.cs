@@ -516,6 +516,7 @@ namespace AllSharePlayer.View
 
                 Storyboard story = this.Resources["Key_StoryboardMoveSelector"] as Storyboard;
 
+                story.Completed -= new EventHandler(MoveSelector_Completed);
                 story.Completed += new EventHandler(MoveSelector_Completed);
 
                 // All selector keyframe values are item x within the list minus 28. An item at 200
@@ -612,6 +613,9 @@ namespace AllSharePlayer.View
         private void MoveSelector_Completed(object sender, EventArgs e)
         {
             (sender as ClockGroup).Completed -= new EventHandler(MoveSelector_Completed);
+
+            if (ui_listboxDeviceThumbnail.SelectedIndex == -1)
+                return;
 
             PlayerElementViewModel PlayerElementVM = ui_listboxDeviceThumbnail.Items[ui_listboxDeviceThumbnail.SelectedIndex] as PlayerElementViewModel;
             if (PlayerElementVM != null)
