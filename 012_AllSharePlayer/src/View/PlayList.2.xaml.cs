@@ -702,6 +702,8 @@ namespace AllSharePlayer.View
                             if (isConnected == false
                                 || false == PlayerMainViewModel.Instance.PlayListVM.IsAvailablePlayer)
                                 item.IsEnabled = false;
+                            else
+                                item.IsEnabled = true;
                         }
                         else if (isConnected == false && (Tag == "SendToPlayList" || Tag == "Info"))
                             item.IsEnabled = false;
