@@ -74,14 +74,18 @@ namespace AllSharePlayer.View
         public static bool IsLanguageArab = false;
         private void ui_buttonNextDevice_Click(object sender, RoutedEventArgs e)
         {
-            // Moves one device forward from the thumbnail list's current index. No bounds check
-            // happens here, so the index may run past the last device.
+            // Moves one device forward from the thumbnail list's current index. At the last
+            // device nothing happens.
+            if (uc_DeviceThumbNailList.newIndex + 1 >= uc_DeviceList.ui_panelItemContainer.Children.Count)
+                return;
             uc_DeviceList_DeviceSelectEvent(uc_DeviceThumbNailList.newIndex + 1,null);
         }
 
         private void ui_buttonPrevDevice_Click(object sender, RoutedEventArgs e)
         {
-            // Moves one device back; at the first device this passes -1 on.
+            // Moves one device back; at the first device nothing happens.
+            if (uc_DeviceThumbNailList.newIndex - 1 < 0)
+                return;
             uc_DeviceList_DeviceSelectEvent(uc_DeviceThumbNailList.newIndex - 1, null);
         }
 
