@@ -288,7 +288,7 @@ namespace AllSharePlayer.View
 
     public class ReverseAnimation : DependencyObject
     {
-        public static readonly DependencyProperty IsReverseAnimationProperty = DependencyProperty.Register("IsReverseAnimation", typeof(bool), typeof(ReverseAnimation), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty IsReverseAnimationProperty = DependencyProperty.Register("IsReverseAnimation", typeof(bool), typeof(ReverseAnimation), new UIPropertyMetadata(false));
         public bool IsReverseAnimation
         {
             get { return (bool)GetValue(IsReverseAnimationProperty); }
