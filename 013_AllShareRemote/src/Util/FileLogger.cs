@@ -20,7 +20,7 @@ namespace AllShareRemote.Util
         private StreamWriter mLogFile;
 
         Thread MessageExeThread;
-        Queue MessageQueue = new Queue();
+        Queue MessageQueue = Queue.Synchronized(new Queue());
 
         public FileLogger(string fileName)
         {
@@ -67,8 +67,11 @@ namespace AllShareRemote.Util
         {
             if (Logger.DebugMode == true)
             {
-                MessageQueue.Enqueue(msg);
-                StartMessageExecution();
+                lock (MessageQueue)
+                {
+                    MessageQueue.Enqueue(msg);
+                    StartMessageExecution();
+                }
             }
         }
 
