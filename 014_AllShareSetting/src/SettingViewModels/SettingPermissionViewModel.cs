@@ -150,8 +150,8 @@ namespace AllShareSetting.SettingViewModels
 		}
 
 		/// <summary>
-		/// This is queued on the UI thread in the same way as the add. Remove relies on how
-		/// DeviceViewModel compares for equality, because the item passed in is a new wrapper.
+		/// This is queued on the UI thread in the same way as the add. The entry removed is the
+		/// one whose wrapped model is the model passed in.
 		/// </summary>
 		public void OnRemoteDeviceRemoved(object sender, RemoteDeviceModel remoteDevice)
 		{
@@ -161,7 +161,14 @@ namespace AllShareSetting.SettingViewModels
 												{
 													lock (RemoteDeviceList)
 													{
-														RemoteDeviceList.Remove(new DeviceViewModel(remoteDevice));
+														for (int i = RemoteDeviceList.Count - 1; i >= 0; i--)
+														{
+															if (RemoteDeviceList[i].GetModel == remoteDevice)
+															{
+																RemoteDeviceList.RemoveAt(i);
+																break;
+															}
+														}
 													}
 												}));				
 		}
