@@ -126,7 +126,12 @@ namespace AllShareSetting.SettingViewModels {
 
 			// One dispatcher call is queued per current entry, and each compares device UDNs when
 			// it runs, so every entry with a matching UDN is removed.
-			foreach (SettingPlayerElementViewModel dmrElement in PlayerList)
+			List<SettingPlayerElementViewModel> currentEntries;
+			lock (PlayerList)
+			{
+				currentEntries = new List<SettingPlayerElementViewModel>(PlayerList);
+			}
+			foreach (SettingPlayerElementViewModel dmrElement in currentEntries)
 			{
 				Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
 				{
