@@ -259,10 +259,10 @@ namespace AllShareSetting.View.Page
 
             if (!String.IsNullOrEmpty(saveFolder))
             {
-                DriveInfo drive = new DriveInfo(saveFolder);
+                DriveInfo drive = saveFolder.StartsWith(@"\\") ? null : new DriveInfo(saveFolder);
                 // Only local fixed or removable drives are accepted; network, optical and other
                 // drive types get a notice and the choice is dropped.
-                if (drive.DriveType != DriveType.Fixed && drive.DriveType != DriveType.Removable)
+                if (drive == null || (drive.DriveType != DriveType.Fixed && drive.DriveType != DriveType.Removable))
                 {
                     ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_Notice, Res.ASH_POPUP_NotiCannotSelectAsSharedFolder, POPUPOPTION.NONE,
                        new DefaultPopupContent());
@@ -292,8 +292,8 @@ namespace AllShareSetting.View.Page
 
             if (!String.IsNullOrEmpty(saveFolder))
             {
-                DriveInfo drive = new DriveInfo(saveFolder);
-                if (drive.DriveType != DriveType.Fixed && drive.DriveType != DriveType.Removable)
+                DriveInfo drive = saveFolder.StartsWith(@"\\") ? null : new DriveInfo(saveFolder);
+                if (drive == null || (drive.DriveType != DriveType.Fixed && drive.DriveType != DriveType.Removable))
                 {
                     ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_Notice, Res.ASH_POPUP_NotiCannotSelectAsSharedFolder, POPUPOPTION.NONE,
                        new DefaultPopupContent());
@@ -319,8 +319,8 @@ namespace AllShareSetting.View.Page
 
             if (!String.IsNullOrEmpty(saveFolder))
             {
-                DriveInfo drive = new DriveInfo(saveFolder);
-                if (drive.DriveType != DriveType.Fixed && drive.DriveType != DriveType.Removable)
+                DriveInfo drive = saveFolder.StartsWith(@"\\") ? null : new DriveInfo(saveFolder);
+                if (drive == null || (drive.DriveType != DriveType.Fixed && drive.DriveType != DriveType.Removable))
                 {
                     ModalWindowFrame frame = new ModalWindowFrame(POPUPTYPE.DEFAULT_POPUP, Res.ASH_Popup_Notice, Res.ASH_POPUP_NotiCannotSelectAsSharedFolder, POPUPOPTION.NONE,
                         new DefaultPopupContent());
@@ -373,7 +373,7 @@ namespace AllShareSetting.View.Page
             startInfo.Arguments = @"c:\";
 
 
-            string content = button.Content.ToString();
+            string content = button.Content == null ? null : button.Content.ToString();
             if (content != null)
             {
                 // The trailing backslash makes Explorer open the folder itself rather than select
