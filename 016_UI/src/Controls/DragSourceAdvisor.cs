@@ -131,7 +131,10 @@ namespace UI.Controls
             #region Final Process
             DataObject dataObject = new DataObject();
             // Drop targets must query this same format string to read draggedData back.
-            dataObject.SetData(CurrentFormat, draggedData); 
+            if (draggedData != null)
+            {
+                dataObject.SetData(CurrentFormat, draggedData);
+            }
             return dataObject;
             #endregion
         }
