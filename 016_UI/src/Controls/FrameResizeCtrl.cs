@@ -264,7 +264,7 @@ namespace UI.Controls
 
             // Only heights of at least MinHeight reach MoveWindow. The (int) casts truncate the
             // scaled values.
-            if (sizeY >= _resizeFrame.MinHeight)
+            if (changedSizeY > 0 && sizeY >= _resizeFrame.MinHeight)
                 MoveWindow(hWindow, (int)(moveX * _ratioWidth), (int)(moveY * _ratioHeight), (int)(sizeX * _ratioWidth), (int)(sizeY * _ratioHeight), true);
         }
 
