@@ -110,7 +110,12 @@ namespace UI.Controls
 
                     if (iList != null)
                     {
-                        iList.RemoveAt(removeIndex);
+                        int sourceIndex = iList.IndexOf(itemsControl.Items[removeIndex]);
+
+                        if (sourceIndex != -1)
+                        {
+                            iList.RemoveAt(sourceIndex);
+                        }
                     }
                     else
                     {
