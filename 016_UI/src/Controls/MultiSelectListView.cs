@@ -93,6 +93,16 @@ namespace UI.Controls
 
                 this.scvPrsnt = null;
 
+                if (this.dragAdorner != null)
+                {
+                    AdornerLayer oldLayer = VisualTreeHelper.GetParent(this.dragAdorner) as AdornerLayer;
+                    if (oldLayer != null)
+                    {
+                        oldLayer.Remove(this.dragAdorner);
+                    }
+                    this.dragAdorner = null;
+                }
+
                 this.panelS = ViewUtil.Helper.FindChild(this, typeof(VirtualizingStackPanel)) as VirtualizingStackPanel;
                 this.panelW = ViewUtil.Helper.FindChild(this, typeof(VirtualizingTilePanel)) as VirtualizingTilePanel;
                 // Removing a handler that is not attached does nothing, so this pair never leaves
