@@ -154,7 +154,7 @@ namespace UI.Controls
                     hWindow = IntPtr.Zero;
                 }
             }
-            MainScale = DPIFunctions.GetScale(ControlWindow);
+            MainScale = DPIFunctions.GetScale(ControlWindow != null ? (Visual)ControlWindow : this);
             // The grip grid is added last, so it sits above children that were already present and
             // catches the mouse over them.
             Grid contentGrid = new Grid();
@@ -556,7 +556,7 @@ namespace UI.Controls
                     }
                     else
                     {
-                        left = (int)(newLeft / MainScale);
+                        left = (int)(newLeft);
                         top = (int)(ControlWindow.Top / MainScale);
                         w = (int)(newWidth);
                         h = (int)(ControlWindow.ActualHeight / MainScale);
@@ -621,7 +621,7 @@ namespace UI.Controls
                     left = (int)(ControlWindow.Left / MainScale);
                     top = 0;
                     w = (int)(ControlWindow.ActualWidth / MainScale);
-                    h = (int)((newheight + (ControlWindow.Top + ChangedTop)) / MainScale);
+                    h = (int)(newheight + (int)newTop);
                 }
 
                 Win32Wrap.MoveWindow(hWindow, left, top, w, h, true);
