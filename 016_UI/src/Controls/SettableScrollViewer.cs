@@ -109,7 +109,7 @@ namespace UI.Controls
             set { SetValue(BindableVerticalOffsetProperty, value); }
         }
 
-        public static readonly DependencyProperty BindableVerticalOffsetProperty = DependencyProperty.Register("BindableVerticaloffest", typeof(double), typeof(SettableScrollViewer), new PropertyMetadata(0.0, OnBindableVerticalOffsetChanged));
+        public static readonly DependencyProperty BindableVerticalOffsetProperty = DependencyProperty.Register("BindableVerticalOffset", typeof(double), typeof(SettableScrollViewer), new PropertyMetadata(0.0, OnBindableVerticalOffsetChanged));
         /// <summary>
         /// Same as the horizontal case: each new value is passed straight to
         /// ScrollToVerticalOffset.
