@@ -363,14 +363,14 @@ namespace UI.Controls
                 this.InvalidateMeasure();
             }
 
-            // The selected container is refocused on every arrange, so keyboard input keeps going
-            // to it after scrolling regenerates tiles.
+            // The selected container is refocused on every arrange while keyboard focus is within
+            // the list, so keyboard input keeps going to it after scrolling regenerates tiles.
             int selectedIndex = (ItemsControl.GetItemsOwner(this) as System.Windows.Controls.Primitives.Selector).SelectedIndex;
             if (selectedIndex > -1)
             {
                 ListViewItem tempItem = (ItemsControl.GetItemsOwner(this) as ListView).ItemContainerGenerator.ContainerFromIndex(selectedIndex) as ListViewItem;
 
-                if (tempItem != null)
+                if (tempItem != null && ItemsControl.GetItemsOwner(this).IsKeyboardFocusWithin)
                 {
                     tempItem.Focus();
                 }
@@ -722,9 +722,10 @@ namespace UI.Controls
                     int lastItemIndex;
                     this.GetVisibleRange(out firstItemIndex, out lastItemIndex);
                     ChangedSelectItem = true;
-                    // True while a lower row exists. Example: 10 items with 3 per row gives 10/3 =
+                    SelectedItemIndex = selectedItemIndex;
+                    // True while a lower row exists. Example: 10 items with 3 per row gives (10 - 1)/3 =
                     // 3, so rows 0 to 2 can move down and row 3 cannot.
-                    if (lv.Items.Count / childrenPerRow > selectedItemIndex / childrenPerRow)
+                    if ((lv.Items.Count - 1) / childrenPerRow > selectedItemIndex / childrenPerRow)
                     {
 
                         // When the next row is too short to hold this column, the selection goes
@@ -986,9 +987,9 @@ namespace UI.Controls
                     else if (childrenForRow > 0 && ((selectedItemIndex - (childrenPerRow * pageCount)) < 0))
                     {
                         int tempIndex = selectedItemIndex - childrenPerRow;
-                        // Steps up one row at a time while the index stays positive. Example: from
+                        // Steps up one row at a time while the index stays non-negative. Example: from
                         // 10 with 4 per row, it selects 6 and then 2.
-                        while (tempIndex > 0)
+                        while (tempIndex >= 0)
                         {
                             if (tempIndex < 0)
                             {
