@@ -475,12 +475,12 @@ namespace UI.Dialogs
                 ReflectionHelper.SetPropertyValue(Application.Current.MainWindow, "AddContentPopupSize", size);
             }
 
-            // Steps LastModalWindowProperty back one level, to the owner of the current last
-            // modal.
+            // Steps LastModalWindowProperty back one level, to this window's owner, when this
+            // window is still the current last modal.
             Window lastModal = null;
             if (Application.Current.MainWindow != null)
                 lastModal = (Window)Application.Current.MainWindow.GetValue(UI.ViewUtil.DependencyProperties.LastModalWindowProperty);
-            if (lastModal != null)
+            if (lastModal != null && lastModal == this)
             {
                 if (lastModal.Owner != null)
                 {
