@@ -29,7 +29,7 @@ namespace UI.Dialogs
 
         private void ui_buttonBlock_Click(object sender, RoutedEventArgs e)
         {
-            ViewUtil.PopupHelper.Close(this, MessageBoxResult.OK);
+            ViewUtil.PopupHelper.Close(this, MessageBoxResult.Cancel);
         }
     }
 
