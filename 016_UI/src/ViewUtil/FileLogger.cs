@@ -120,9 +120,12 @@ namespace UI.ViewUtil
                         }
                     }
                 }
-                catch
+                catch (IOException)
                 {
-                    throw;
+                    lock (localBuffer)
+                    {
+                        localBuffer.Insert(0, content);
+                    }
                 }
             }
         }
