@@ -263,10 +263,10 @@ namespace UI.ViewUtil
         {
             DependencyObject obj = element.Parent;
 
-            do
+            while (obj != null && !(obj is System.Windows.Window))
             {
                 obj = LogicalTreeHelper.GetParent(obj);
-            } while (obj.GetType().BaseType != typeof(System.Windows.Window));
+            }
 
             return obj as System.Windows.Window;
         }
@@ -410,14 +410,13 @@ namespace UI.ViewUtil
             // The bitmap is frozen before it is used as the source of the cropped bitmap.
             bmp.Freeze();
 
-            CroppedBitmap cb = new CroppedBitmap(bmp, new Int32Rect(140, 0, (int)targetWidth, (int)targetHeight));
+            CroppedBitmap cb = new CroppedBitmap(bmp, new Int32Rect(Math.Min(140, bmp.PixelWidth - (int)targetWidth), 0, (int)targetWidth, (int)targetHeight));
 
             var stream = new MemoryStream();
             var encoder = new PngBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(cb));
             encoder.Save(stream);
 
-            bmp.Clear();
             return stream;
         }
 
