@@ -78,6 +78,7 @@ namespace Database
 				        catch (System.Exception e)
 				        {
 				            Win32.OutputDebugString("DBManager Exception - CheckTables(String tableName): " + e.ToString());
+				            return false;
 				        }
 						finally
 				        {					
@@ -331,6 +332,17 @@ namespace Database
 		}
 
 			
+		private void ExecuteQueryOrThrow(string txtQuery)
+		{
+			using (SQLiteConnection DBConnect = new SQLiteConnection(DBConnectionURL))
+			{
+				DBConnect.Open();
+				SQLiteCommand command = DBConnect.CreateCommand();
+				command.CommandText = txtQuery;
+				command.ExecuteNonQuery();
+			}
+		}
+
 		public bool InsertDMSRecord(Database.Object.DMSDevice dmsDevice)
 		{
 			try
@@ -339,13 +351,13 @@ namespace Database
 				{
 					//update
 					string txtQuery = UpdateQueryRepository.getUpdateQueryText(DBSchema.DMSListTable, dmsDevice);
-					ExecuteQuery(txtQuery);
+					ExecuteQueryOrThrow(txtQuery);
 				}
 				else
 				{
 					//insert
 					string txtQuery = UpdateQueryRepository.getInsertQueryText(DBSchema.DMSListTable, dmsDevice);
-					ExecuteQuery(txtQuery);
+					ExecuteQueryOrThrow(txtQuery);
 				}
 				return true;
 			}	
@@ -685,7 +697,7 @@ namespace Database
 					        {
 					            foreach (ItemResource item in itemResourceList)
 					            {
-                                    command.CommandText = UpdateQueryRepository.getUpsertQueryText(GetObjectTableNameByType(mediaType), item);
+                                    command.CommandText = UpdateQueryRepository.getUpsertQueryText(DBSchema.ResourceTable, item);
 					                command.ExecuteNonQuery();
 					            }
 					        }
