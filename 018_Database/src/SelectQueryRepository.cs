@@ -19,7 +19,7 @@ namespace Database
 		{
 			string query = "SELECT  " + SelectColumnList + " FROM " + tableName + " WHERE ";
 
-			// With an empty list the query ends in a bare "WHERE ", which is not valid SQL.
+			// With an empty list the condition is always false, so no rows are returned.
 			if (UUIDList.Count > 0)
 			{
 				query += "( ";
@@ -39,6 +39,10 @@ namespace Database
 				// lower() makes the sort ignore case, so "apple" and "Banana" come out in
 				// alphabetical order.
 				query += ") ORDER BY lower(Title) ASC ";
+			}
+			else
+			{
+				query += "1 = 0 ";
 			}
 
 			return query;
