@@ -89,13 +89,19 @@ namespace DLNA.SOAP
 			string rootURL, string baseURL, string path)
 		{
 			// Absolute paths resolve against the scheme and authority, relative ones against the
-			// description's directory; a null path throws.
+			// description's directory; URLs with a scheme are returned as they are; a null path throws.
 			if (path.StartsWith("/"))
 			{
 				return rootURL + path;
 			}
 			else
 			{
+				Uri absolute;
+				if (Uri.TryCreate(path, UriKind.Absolute, out absolute))
+				{
+					return path;
+				}
+
 				return baseURL + path;
 			}
 		}
