@@ -124,6 +124,13 @@ using DLNA.Media;
             return arg;
         }
 
+        private static int ParseIconNumber(string value)
+        {
+            int number = 0;
+            int.TryParse(value, out number);
+            return number;
+        }
+
         /// <summary>
         /// 컨테이너 구문
         /// </summary>
@@ -333,15 +340,15 @@ using DLNA.Media;
             // item.
             var strDevName = Util.TryGetValue( root.Element( XName.Get("deviceFriendlyName", xmlns_sec) ) );
 
-            // Height, width and depth are parsed with Int32.Parse, so an icon missing one of them
-            // or holding a non-number throws when the list is enumerated in the item loop.
+            // Height, width and depth become zero when an icon is missing one of them or holds a
+            // non-number.
             var deviceIcons = root.Descendants(XName.Get("deviceIcon", xmlns_sec)).Select(icon => new DLNA.Icon
             {
                 URL = icon.Value,
                 MimeType = Util.TryGetValue(icon.Attribute(XName.Get("mimetype", xmlns_sec))),
-                Height = Int32.Parse(Util.TryGetValue(icon.Attribute(XName.Get("height", xmlns_sec)))),
-                Width = Int32.Parse(Util.TryGetValue(icon.Attribute(XName.Get("width", xmlns_sec)))),
-                Depth = Int32.Parse(Util.TryGetValue(icon.Attribute(XName.Get("depth", xmlns_sec))))
+                Height = ParseIconNumber(Util.TryGetValue(icon.Attribute(XName.Get("height", xmlns_sec)))),
+                Width = ParseIconNumber(Util.TryGetValue(icon.Attribute(XName.Get("width", xmlns_sec)))),
+                Depth = ParseIconNumber(Util.TryGetValue(icon.Attribute(XName.Get("depth", xmlns_sec))))
             });
             
             foreach (var item in items)
