@@ -42,7 +42,7 @@ namespace DLNA.Controller.Renderer
                 new XAttribute(XNamespace.Xmlns + "sec", Namespace.sec.NamespaceName),
                 new XElement(XName.Get("item", Namespace.DIDL_Lite.NamespaceName),
                 new XAttribute("id", TryGetValue(media.ObjectId)),
-                new XAttribute("restricted", TryGetValue(media.Creator)),
+                new XAttribute("restricted", "1"),
                 new XAttribute("parentID", TryGetValue(media.ObjectParentId)),
                 new XElement(XName.Get("title", Namespace.dc.NamespaceName), TryGetValue(media.Title)),
                  new XElement(XName.Get("gpsLongitude", Namespace.sec.NamespaceName), TryGetValue(media.Longitude)),
