@@ -140,9 +140,8 @@ namespace DLNA.Controller.Server
 
                     // メディア情報を追加
                     mediaList.AddRange(response.MediaList);
-                    // The index moves by the requested block size, not by the number of items
-                    // actually returned.
-                    startingIndex += countPerBrowse;
+                    // The index moves by the number of items actually returned so far.
+                    startingIndex = (uint)mediaList.Count;
 
                     Win32.LogMessage("BROWSE : " + startingIndex + " - " + server.FriendlyName + " - " + objectID);
 
