@@ -68,10 +68,10 @@ namespace DLNA.Controller.Server
 
                     // メディア情報を追加
                     mediaList.AddRange(response.MediaList);
-                    // The index moves by the requested count rather than by what came back, so a
-                    // short page skips ahead; with a block of 30 the requests start at 0, 30, 60
+                    // The index moves by the number of items that came back, so a short page does
+                    // not skip ahead; with full blocks of 30 the requests start at 0, 30, 60
                     // and so on.
-                    startingIndex += countPerBrowse;
+                    startingIndex += (uint)mediaList.Count - beforeCount;
 
                     Win32.LogMessage("SEARCH : " + startingIndex + " - " + server.FriendlyName + " - " + searchCriteria);
 
