@@ -36,7 +36,7 @@ namespace DLNA.Net
             try
             {
                 WebRequest webRequest = base.GetWebRequest(new Uri(url));
-                WebResponse webResponse = webRequest.GetResponse();
+                using (WebResponse webResponse = webRequest.GetResponse())
                 if (((HttpWebResponse)webResponse).StatusCode == HttpStatusCode.OK)
                 {
                     return true;
