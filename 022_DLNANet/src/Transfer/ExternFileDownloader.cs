@@ -34,17 +34,18 @@ namespace DLNA.Net.Transfer
                 Dispose();
 
             client = new ExtendedWebClient(TimeOut);
+            ExtendedWebClient current = client;
             client.DownloadProgressChanged += client_DownloadProgressChanged;
             client.DownloadFileCompleted += client_DownloadFileCompleted;
             FilePath = destURI.LocalPath;
             OnTransferStarted(new TransferStartedEventArgs(WorkID));
-            client.DownloadFileAsync(sourceURI, destURI.LocalPath);
 
-            // Reset comes before the wait so a Set left over from the previous transfer cannot
-            // release this one early.
+            // Reset comes before the download starts so a Set left over from the previous transfer
+            // cannot release this one early.
             SyncLock.Reset();
+            client.DownloadFileAsync(sourceURI, destURI.LocalPath);
             SyncLock.WaitOne();
-            client.Dispose();
+            current.Dispose();
         }
         void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
