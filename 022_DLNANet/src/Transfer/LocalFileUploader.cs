@@ -39,6 +39,7 @@ namespace DLNA.Net.Transfer
         public override void Transfer(Uri sourceURI, Uri destURI, int workID)
         {
             WorkID = workID;
+            UploadThread = Thread.CurrentThread;
             // Dispose is empty in this class, so nothing from an earlier upload is reset here.
             Dispose();
             bool canceled = false;
@@ -119,10 +120,15 @@ namespace DLNA.Net.Transfer
                         WebResponse respons = uploadRequest.GetResponse();
                         respons.Close();
                     }
-                    catch
+                    catch (Exception exp)
                     {
+                        if (error == null && !canceled)
+                        {
+                            error = exp;
+                        }
                     }
                 }
+                UploadThread = null;
                 // Always raised exactly once, for success, error or cancel alike.
                 OnTransferCompleted(new TransferCompletedEventArgs(canceled, error, workID));
             }
