@@ -2,7 +2,7 @@ using System;
 namespace DLNA.Net.Transfer
 {
     /// <summary>
-    /// Picks a transfer class from whether each URI is a file URI and forwards progress from it.
+    /// Picks a transfer class from whether each URI is a file URI and forwards its events.
     /// </summary>
     public class MultiFileTransfer : FileTransferBase
     {
@@ -27,9 +27,11 @@ namespace DLNA.Net.Transfer
             TransferModule = TransferFactory(sourceURI, destURI);
             if (TransferModule != null)
             {
-                // Only progress is wired, so this object raises no started or completed events of
-                // its own; the handlers for those are left unattached.
+                // Started, progress and completed events from the inner module are forwarded
+                // as this object's own.
+                TransferModule.TransferStarted += Transfer_TransferStarted;
                 TransferModule.TransferProgressChanged += Transfer_TransferProgressChanged;
+                TransferModule.TransferCompleted += Transfer_TransferCompleted;
                 TransferModule.Transfer(sourceURI, destURI, workID);
             }
         }
@@ -43,8 +45,8 @@ namespace DLNA.Net.Transfer
         }
         private void Transfer_TransferCompleted(object sender, TransferCompletedEventArgs e)
         {
-            // Assumes TransferModule is still the same instance that raised the event.
-            TransferModule.TransferProgressChanged -= Transfer_TransferProgressChanged;
+            // Detaches from the module that raised the event, which may already be replaced or released.
+            ((FileTransferBase)sender).TransferProgressChanged -= Transfer_TransferProgressChanged;
             OnTransferCompleted(e);
         }
 
