@@ -38,8 +38,11 @@ namespace DLNA.Net.Transfer
                 UploadWebRequest.UserAgent = "DLNADOC/1.50";
                 UploadWebRequest.Headers.Add("transferMode.dlna.org", "Background");
                 // The upload length is taken from the source response; if the source sends no
-                // length, this is -1 and setting it throws.
-                UploadWebRequest.ContentLength = rspns.ContentLength;
+                // length, the upload is sent chunked.
+                if (rspns.ContentLength >= 0)
+                    UploadWebRequest.ContentLength = rspns.ContentLength;
+                else
+                    UploadWebRequest.SendChunked = true;
                 uploadStream = UploadWebRequest.GetRequestStream();
                 //启用下载任务  
                 byte[] bt = new byte[4096];
@@ -53,6 +56,11 @@ namespace DLNA.Net.Transfer
                     currentPosition += readCount;
                     // If totalLen is -1 or 0, the percentage is negative or out of range.
                     OnTransferProgressChanged(new TransferProgressChangedEventArgs((int)(((double)currentPosition / (double)totalLen) * 100d), currentPosition, totalLen, workID));
+                }
+                uploadStream.Close();
+                uploadStream = null;
+                using (WebResponse uploadResponse = UploadWebRequest.GetResponse())
+                {
                 }
                 OnTransferCompleted(new TransferCompletedEventArgs(false, null, workID));
             }
@@ -71,7 +79,15 @@ namespace DLNA.Net.Transfer
                     rspns.Close();
 
                 if (uploadStream != null)
-                    uploadStream.Close();
+                {
+                    try
+                    {
+                        uploadStream.Close();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
 
                 IsBusy = false;
             }
