@@ -332,7 +332,7 @@ namespace FENLEVEL.Thunder.MediaPlatform
             string pstrPN;
 
 
-            if (p4thField.Length == 0) return null;
+            if (p4thField == null || p4thField.Length == 0) return null;
 
             pstrPN = "DLNA.ORG_PN=";
             nStart = p4thField.IndexOf(pstrPN);
@@ -377,7 +377,7 @@ namespace FENLEVEL.Thunder.MediaPlatform
             string pstrTemp;
             string pstrCI;
 
-            if (p4thField.Length == 0) return null;
+            if (p4thField == null || p4thField.Length == 0) return null;
 
             pstrCI = "DLNA.ORG_CI=";
             nStart = p4thField.IndexOf(pstrCI);
@@ -436,7 +436,9 @@ namespace FENLEVEL.Thunder.MediaPlatform
                 {
                         if (pDestPN.CompareTo("JPEG_TN") == 0)
                         {
-                    pDestResource = pItemResource[++count];
+                    if (pItemResource.Length == ++count)
+                        break;
+                    pDestResource = pItemResource[count];
                     continue;
                         }
                 }
@@ -449,7 +451,9 @@ namespace FENLEVEL.Thunder.MediaPlatform
                     // are considered.
                     if (pCI4th.CompareTo("1") == 0)
                     {
-                        pDestResource = pItemResource[++count];
+                        if (pItemResource.Length == ++count)
+                            break;
+                        pDestResource = pItemResource[count];
                         continue;
                     }
                 }
@@ -476,7 +480,7 @@ namespace FENLEVEL.Thunder.MediaPlatform
 
                     // Renderer entries with a different transport are never considered, not even
                     // for a partial match.
-                    if (pDestResource.pTransport.CompareTo(pTransport) != 0)
+                    if (string.Compare(pDestResource.pTransport, pTransport) != 0)
                     {
                         pProtocolInfo = null;
                         Index++;
@@ -486,6 +490,7 @@ namespace FENLEVEL.Thunder.MediaPlatform
                     pPN4th = GetDLNAOrgOnlyPN(p4thField);
                     if (pPN4th != null)
                     {
+                        bDLNAOrgCIExist = 1;
                         if(pDestPN != null)
                         {
                             if (pDestPN.CompareTo(pPN4th) == 0)
@@ -513,7 +518,7 @@ namespace FENLEVEL.Thunder.MediaPlatform
 
                     string pstrOwnMimeType;
                     pstrOwnMimeType = pDestResource.pMimetype;
-                    if (pstrOwnMimeType.CompareTo(pMimetype) == 0 || pstrOwnMimeType.CompareTo("*") == 0)
+                    if (pstrOwnMimeType != null && (pstrOwnMimeType.CompareTo(pMimetype) == 0 || pstrOwnMimeType.CompareTo("*") == 0))
                     {
                         // The first mime match wins, and it clears any earlier partial match.
                         if (pPropURL == null)
