@@ -66,6 +66,8 @@ namespace FENLEVEL.Thunder.MediaPlatform
         private static SMPDMRList[] SMPDMRStruct = new SMPDMRList[40];
 
         int ProfileID = 0;
+        // Holds the callback delegates handed to the native library for as long as this instance lives.
+        private SMP_MRCP_INIT_T instanceMRCPInit;
 
         /// <summary>
         /// Constructor for MediaRndrCtrlPnt class. Create instance for Media DMC, initialize core , initial MRCP client.
@@ -92,6 +94,7 @@ namespace FENLEVEL.Thunder.MediaPlatform
             // The profile ID returned here is the one Start, Stop and Dispose use. It is separate
             // from gnMRCPProfileID, which MRCPIntit sets.
             SMPmrcp.SMPMRCPInitialize( ref stMRCPInit, out ProfileID , descFilePath );
+            instanceMRCPInit = stMRCPInit;
             IsRunning = false;
         }
         public MediaRndrCtrlPnt( string descPath )
@@ -109,6 +112,7 @@ namespace FENLEVEL.Thunder.MediaPlatform
             // Same setup as the default constructor, except that the MRCP description folder comes
             // from the caller.
             SMPmrcp.SMPMRCPInitialize( ref stMRCPInit, out ProfileID, descPath );
+            instanceMRCPInit = stMRCPInit;
             IsRunning = false;
         }
         /// <summary>
