@@ -902,6 +902,7 @@ namespace FENLEVEL.Thunder.MediaPlatform
         private int ProfileID = 0; //MSCP profile ID
         private int CommandSeqID = 0; //Number of Command Request has sent.
         private Dictionary<int, string> CommandDictionary = new Dictionary<int, string>(); //A Dictionary for Command Request ID matching between UDN and CommandID
+        private SMP_MSCP_INIT_T InitInfo; //Keeps the registered callback delegates alive for the native library
         #endregion
 
         #region public
@@ -924,6 +925,7 @@ namespace FENLEVEL.Thunder.MediaPlatform
             init.fnDeviceNotify = DeviceInfoNotification;
             init.fnEventNotify = DeviceStatusNotificationCallback;
             init.fnCommandResponse = DeviceCommandResponseCallback;
+            InitInfo = init;
 
             SMPmscp.SMPMSCPInitialize(ref init, out ProfileID, path);
         }
@@ -945,6 +947,7 @@ namespace FENLEVEL.Thunder.MediaPlatform
             init.fnDeviceNotify = DeviceInfoNotification;
             init.fnEventNotify = DeviceStatusNotificationCallback;
             init.fnCommandResponse = DeviceCommandResponseCallback;
+            InitInfo = init;
 
             SMPmscp.SMPMSCPInitialize(ref init, out ProfileID, descPath);
         }
@@ -1109,6 +1112,16 @@ namespace FENLEVEL.Thunder.MediaPlatform
             {
                 IntPtr nErrorDescription = IntPtr.Zero;
                 SMPmscp.HSmpMSCPCRGetErrorDescription(pCpResponse, ref nErrorDescription);
+                if (pActionName != null && pActionName.CompareTo("Browse") == 0)
+                {
+                    int nFailedCommandID;
+                    SMPmscp.HSmpMSCPCRGetCommandID(pCpResponse, out nFailedCommandID);
+                    CommandDictionary.Remove(nFailedCommandID);
+                    if (this.OnBrowseCompleted != null)
+                    {
+                        this.OnBrowseCompleted(null);
+                    }
+                }
             }
             else if (pActionName.CompareTo("Browse") == 0)
             {
