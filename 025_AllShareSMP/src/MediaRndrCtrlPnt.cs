@@ -1543,9 +1543,8 @@ namespace AllShare.SMP
                 // an error, which marks the end of the list.
                 while (SMP_ERROR_CODE.DERR_NO_ERROR == SMPmrcp.HSmpMRCPGetProtocolInfoByIndex(pProtocolInfoList, nIndexOfSupportedProtoclInfo, ref pProtocolInfoItem))
                 {
-                    // pstrPrtclInfoInRndrList is never assigned from pProtocolInfoItem, so
-                    // ParseProtocolInfo gets null, returns false, and every entry takes this
-                    // branch.
+                    // Entries that cannot be split into four protocolInfo fields are skipped.
+                    pstrPrtclInfoInRndrList = Marshal.PtrToStringUni(pProtocolInfoItem);
                     if (false == ParseProtocolInfo(pstrPrtclInfoInRndrList, ref pstrTransport, ref pstrMimeType, ref pstrField4AndInfoInItemResource))
                     {
                         pstrPrtclInfoInRndrList = null;
