@@ -836,8 +836,10 @@ namespace AllShare.SMP
 
 			Service service = description.Device.GetService(ServiceType.ContentDirectory);
 
-			if (Service.IsNullOrEmpty(service))
-				service.Actions = new List<ServiceActions>();
+			if (Service.IsNullOrEmpty(service)) {
+				if (service != null)
+					service.Actions = new List<ServiceActions>();
+			}
 			else {
 				try {
 					XmlDocument scpdXmlDoc = new XmlDocument();
@@ -953,13 +955,14 @@ namespace AllShare.SMP
 						// under the original request ID when this was a continuation page, so the
 						// caller sees one failure for the whole browse, with an empty list.
 						if (!command_succeed) {
+							int responseID = Action_ID;
 							if (this.BrowseBufferDictionary.ContainsKey(key)) {
-								Action_ID = this.BrowseBufferDictionary.Keys.First(p => p.Equals(key)).
+								responseID = this.BrowseBufferDictionary.Keys.First(p => p.Equals(key)).
 									OriginalResID;
 								this.BrowseBufferDictionary.Remove(key);
 							}
 
-							BrowseResponse errorResponse = new BrowseResponse(Action_ID,
+							BrowseResponse errorResponse = new BrowseResponse(responseID,
 								sentMedia.UDN, sentMedia.ObjectID, new List<SMPMedia>(),
 								command_succeed, true);
 							if (this.browseComplete != null)
@@ -1056,15 +1059,16 @@ namespace AllShare.SMP
 						//에러가 있으면 버퍼를 리셋
 						//최종 요청에 대한 결과를(처음 요청했던 Actionid)를 에러처리한다.
 						if (!command_succeed) {
+							int responseID = Action_ID;
 							if (this.SearchBufferDictionary.ContainsKey(key)) {
-								Action_ID = this.SearchBufferDictionary.Keys.First(p => p.Equals(
+								responseID = this.SearchBufferDictionary.Keys.First(p => p.Equals(
 									key)).OriginalResID;
 
 								this.SearchBufferDictionary.Remove(key);
 							}
 
 							if (this.searchComplete != null) {
-								BrowseResponse errorResponse = new BrowseResponse(Action_ID,
+								BrowseResponse errorResponse = new BrowseResponse(responseID,
 									sentMedia.UDN, sentMedia.ObjectID, new List<SMPMedia>(),
 									command_succeed, true);
 								searchComplete(errorResponse);
