@@ -71,14 +71,20 @@ namespace AllShare.SMP.MessageQueue
                     // Running is checked again, so a message dequeued after Dispose has started is
                     // dropped rather than run.
                     if (callback != null && Running)
-                        callback.Execute();
+                    {
+                        try { callback.Execute(); }
+                        catch (Exception ex)
+                        {
+                            global::Common.Util.AllShareLogger.OutputDebugString(ex.ToString());
+                        }
+                    }
 
                 }
             }
             catch (Exception e)
             {
-                // Any exception from Execute ends the worker thread as well, so later messages are
-                // never run.
+                // An exception from Execute is logged above and the loop goes on; other exceptions
+                // end the worker thread.
                 global::Common.Util.AllShareLogger.OutputDebugString(e.ToString());
             }
         }
