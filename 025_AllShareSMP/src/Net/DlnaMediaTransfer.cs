@@ -322,6 +322,7 @@ namespace AllShare.SMP.Net
                 IsBusy = false;
                 // 응답대기 상태를 해제해서
                 IsCreateObjectResponseWaiting = false;
+                CreateObjectDictionary.Clear();
                 // While waiting for a CreateObject reply no byte transfer is running yet, so the
                 // busy and wait flags are reset here to let the queue move on. Transfer.Cancel is
                 // still called afterwards, and its result is what gets returned.
