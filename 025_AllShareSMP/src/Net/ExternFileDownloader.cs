@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 
@@ -54,29 +55,30 @@ namespace AllShare.SMP.Net
             // The path is kept so that a cancelled download's partial file can be deleted.
             FilePath = destURI.LocalPath;
             OnTransferStarted(new TransferStartedEventArgs(WorkID));
-            client.DownloadFileAsync(sourceURI, destURI.LocalPath);
-            // The client is disposed right after the asynchronous download starts, while its
-            // handlers stay attached and the client field still refers to it.
-            client.Dispose();
+            client.DownloadFileAsync(sourceURI, destURI.LocalPath, new KeyValuePair<string, int>(destURI.LocalPath, WorkID));
+            // The client is disposed when its asynchronous download completes.
         }
 
         void client_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
-            client.DownloadProgressChanged -= client_DownloadProgressChanged;
-            client.DownloadFileCompleted -= client_DownloadFileCompleted;
+            WebClient finished = (WebClient)sender;
+            finished.DownloadProgressChanged -= client_DownloadProgressChanged;
+            finished.DownloadFileCompleted -= client_DownloadFileCompleted;
+            KeyValuePair<string, int> transfer = (KeyValuePair<string, int>)e.UserState;
             // On cancel, the incomplete file is deleted. A failed delete is ignored.
             if (e.Cancelled)
             {//when download is cancelled... remove the fragments(not completed file)
                 try
                 {
-                    File.Delete(FilePath);
+                    File.Delete(transfer.Key);
                 }
                 catch 
                 { 
                 }
             }
 
-            OnTransferCompleted(new TransferCompletedEventArgs(e.Cancelled, e.Error,  WorkID));
+            OnTransferCompleted(new TransferCompletedEventArgs(e.Cancelled, e.Error,  transfer.Value));
+            finished.Dispose();
         }
 
         void client_DownloadProgressChanged(object sender, System.Net.DownloadProgressChangedEventArgs e)
