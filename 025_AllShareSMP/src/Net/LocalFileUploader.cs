@@ -148,13 +148,17 @@ namespace AllShare.SMP.Net
 					try
 					{
 						// Closing the request stream ends the chunked body; the response is then
-						// read only so the connection is released, and any HTTP error is
-						// discarded.
+						// read so the connection is released, and an HTTP error is reported
+						// when no earlier error occurred.
 						WebResponse wr = httpReq.GetResponse();
 						wr.Close();
 					}
-					catch
+					catch (Exception ex)
 					{
+						if (!cancelled && transferEx == null)
+						{
+							transferEx = ex;
+						}
 					}
 				}
 
