@@ -85,9 +85,14 @@ namespace AllShare.SMP.Net
             WorkID = workID;
 
             // The previous transfer is disposed before it is replaced, so only one transfer runs
-            // per instance. Its handlers were only detached if it had completed.
+            // per instance. Its handlers are detached first so it cannot raise events here again.
             if (TransferModule != null)
+            {
+                TransferModule.TransferCompleted -= Transfer_TransferCompleted;
+                TransferModule.TransferProgressChanged -= Transfer_TransferProgressChanged;
+                TransferModule.TransferStarted -= Transfer_TransferStarted;
                 TransferModule.Dispose();
+            }
 
             // The factory never returns null, because the final else branch covers local to local.
             // The null check below is only a guard.
@@ -120,9 +125,13 @@ namespace AllShare.SMP.Net
         {
             // Handlers are detached on completion so that a transfer replaced later cannot raise
             // events through this object again.
-            TransferModule.TransferCompleted -= Transfer_TransferCompleted;
-            TransferModule.TransferProgressChanged -= Transfer_TransferProgressChanged;
-            TransferModule.TransferStarted -= Transfer_TransferStarted;
+            FileTransferBase module = sender as FileTransferBase ?? TransferModule;
+            if (module != null)
+            {
+                module.TransferCompleted -= Transfer_TransferCompleted;
+                module.TransferProgressChanged -= Transfer_TransferProgressChanged;
+                module.TransferStarted -= Transfer_TransferStarted;
+            }
             OnTransferCompleted(e);
         }
 
