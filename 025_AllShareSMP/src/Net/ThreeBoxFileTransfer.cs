@@ -69,6 +69,9 @@ namespace AllShare.SMP.Net
 					this.OnTransferProgressChanged(new TransferProgressChangedEventArgs((int)((double)sentLength / length * 100), sentLength, length, workID));
 				}
 
+				wrs.Close();
+				httpPostReq.GetResponse().Close();
+
 				this.OnTransferCompleted(new TransferCompletedEventArgs(false, null, workID));
 			}
 			catch (Exception ex)
