@@ -290,8 +290,8 @@ namespace AllShare.SMP
         }
 
         /// <summary>
-        /// The lists are copied shallowly: new List objects holding the same elements. The
-        /// constructor throws ArgumentNullException if AlbumArtURIs, Artists or Resources is null.
+        /// The lists are copied shallowly: new List objects holding the same elements. A list
+        /// that is null (AlbumArtURIs, Artists or Resources) stays null in the copy.
         /// </summary>
         public SMPMedia Clone()
         {
@@ -302,7 +302,7 @@ namespace AllShare.SMP
                 ObjectId = ObjectId,
                 ObjectParentId = ObjectParentId,
                 Title = Title,
-                AlbumArtURIs = new List<AlbumArtURI>(AlbumArtURIs),
+                AlbumArtURIs = AlbumArtURIs == null ? null : new List<AlbumArtURI>(AlbumArtURIs),
                 CreateDate = CreateDate,
                 Creator = Creator,
                 Publisher = Publisher,
@@ -320,7 +320,7 @@ namespace AllShare.SMP
                 PlayCount = PlayCount,
                 LastPlayTime = LastPlayTime,
                 ModificationDate = ModificationDate,
-                Artists = new List<Artist>(Artists),
+                Artists = Artists == null ? null : new List<Artist>(Artists),
                 DCMInfo = DCMInfo,
                 MTAMetaInfo = MTAMetaInfo,
                 BookMark = BookMark,
@@ -329,7 +329,7 @@ namespace AllShare.SMP
                 ObjectUpdateID = ObjectUpdateID,
                 Type = Type,
                 ChildCount = ChildCount,
-                Resources = new List<Resource>(Resources),
+                Resources = Resources == null ? null : new List<Resource>(Resources),
                 _OriginalMedia = _OriginalMedia,
                 FValue = FValue,
                 ExposureTime = ExposureTime,
