@@ -164,7 +164,8 @@ namespace AllShare.LiveUpdate
                     }
                     else
                     {
-                        int nResult = percent1.CompareTo(percent2);
+                        int p1, p2;
+                        int nResult = int.TryParse(percent1.Substring(1), out p1) && int.TryParse(percent2.Substring(1), out p2) ? p1.CompareTo(p2) : percent1.CompareTo(percent2);
                         if (nResult == 0)
                         {
                             return VERSION_RESULT.EQUALS;
