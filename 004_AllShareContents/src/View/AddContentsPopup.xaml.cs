@@ -97,8 +97,8 @@ namespace AllShareContents.View
             ui_ucLibary.uc_transferLibrary.ChangedScrollEvent += new AllShareContents.View.TransferLibrary.ChangedScrollDele(uc_transferLibrary_ChangedScrollEvent);
 
             // The scroll viewers are looked up after load because the templates are applied by
-            // then. If the lookup fails, the scroll handlers throw a NullReferenceException on
-            // null.
+            // then. If the lookup fails, the media scroll handler throws a NullReferenceException
+            // on null.
             scrollViewerListView = Helper.FindChild(ui_ucContentsList.ui_ucMediaList.ui_lvContentsList, typeof(EventScrollViewer)) as EventScrollViewer;
             scrollViewerTransfer = Helper.FindChild(ui_ucContentsList.ui_ucTransferList.ui_lvContentsList, typeof(EventScrollViewer)) as EventScrollViewer;
 
@@ -142,7 +142,10 @@ namespace AllShareContents.View
         }
         void uc_transferLibrary_ChangedScrollEvent()
         {
-            scrollViewerTransfer.ScrollToTop();
+            if (scrollViewerTransfer == null)
+                scrollViewerTransfer = Helper.FindChild(ui_ucContentsList.ui_ucTransferList.ui_lvContentsList, typeof(EventScrollViewer)) as EventScrollViewer;
+            if (scrollViewerTransfer != null)
+                scrollViewerTransfer.ScrollToTop();
             ui_ucContentsList.ui_panelEmptyArea.Visibility = Visibility.Collapsed;
         }
 
