@@ -786,7 +786,7 @@ namespace AllShareCore.Models
             // playable.
             if ((byPlayOver && PlayControlValues.RepeatMode == ERepeatMode.RepeatOne))
             {
-                if (playList[PlayIndex].CanPlay)
+                if (PlayIndex >= 0 && playList[PlayIndex].CanPlay)
                     return true;
                 return false;
             }
