@@ -32,9 +32,9 @@ namespace AllShareCore.Util.XMLDataConverter
         {
             try
             {
-                // Colons are replaced because they are not allowed in Windows file names, so
-                // "host:8080" becomes "host_8080.xml".
-                string filePath = photoSlideFilePath + deviceName.Replace(":", "_") + ".xml";
+                // Colons and path separators are replaced because they are not allowed in Windows
+                // file names, so "host:8080" becomes "host_8080.xml".
+                string filePath = photoSlideFilePath + deviceName.Replace(":", "_").Replace("\\", "_").Replace("/", "_") + ".xml";
 
                 if (Directory.Exists(photoSlideFilePath))
                 {
