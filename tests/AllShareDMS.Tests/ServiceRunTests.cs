@@ -111,5 +111,15 @@ namespace AllShareDMS.Tests
             XNamespace ns = "urn:schemas-upnp-org:device-1-0";
             Assert.Equal(udn, (string)XElement.Load(Path.Combine(Install, "xml", "DMS", "DeviceDescription.xml")).Descendants(ns + "UDN").Single());
         }
+
+        [Fact]
+        public void AnUnreadableSettingsFileGivesDefaultsAndTheServiceStillServes()
+        {
+            File.WriteAllText(Path.Combine(Install, "AllShareDmsConfiguration.xml"), "<Configurations><Server>");
+            Run("mono", "AllShareDMS.exe -install -path:" + root);
+            AllShareDmsMessage dms = Start();
+            Assert.True(dms.AddSharingFolder(root));
+            Assert.Equal(new object[] { root }, dms.GetSharingFolderList().ToArray());
+        }
     }
 }
