@@ -20,6 +20,7 @@ namespace AllShareDMS.Tests
         string Install { get { return Path.Combine(root, "AllShareDMS"); } }
         string Registry { get { return Path.Combine(root, "registry"); } }
         string LockFile { get { return Path.Combine(root, "dms.lock"); } }
+        int exitCode;
 
         public ServiceRunTests()
         {
@@ -45,6 +46,7 @@ namespace AllShareDMS.Tests
                 p.BeginErrorReadLine();
                 string output = p.StandardOutput.ReadToEnd();
                 Assert.True(p.WaitForExit(60000));
+                exitCode = p.ExitCode;
                 return output;
             }
         }
@@ -110,6 +112,13 @@ namespace AllShareDMS.Tests
             Assert.Equal(udn, dms.GetDeviceID());
             XNamespace ns = "urn:schemas-upnp-org:device-1-0";
             Assert.Equal(udn, (string)XElement.Load(Path.Combine(Install, "xml", "DMS", "DeviceDescription.xml")).Descendants(ns + "UDN").Single());
+        }
+
+        [Fact]
+        public void AFailedCommandEndsWithAnErrorCode()
+        {
+            Run("mono", "AllShareDMS.exe -nosuchoption");
+            Assert.NotEqual(0, exitCode);
         }
 
         [Fact]
