@@ -107,9 +107,15 @@ namespace AllShareSetting.SettingViewModels
 
         public void OnRemoteDeviceRemoved(object sender, RemoteDeviceModel remoteDevice)
         {
-            // Removal relies on DeviceViewModel equality with a fresh wrapper; without value
-            // equality nothing is removed.
-            RemoteDeviceList.Remove(new DeviceViewModel(remoteDevice));
+            // The entry removed is the one whose wrapped model is the model passed in.
+            for (int i = RemoteDeviceList.Count - 1; i >= 0; i--)
+            {
+                if (RemoteDeviceList[i].GetModel == remoteDevice)
+                {
+                    RemoteDeviceList.RemoveAt(i);
+                    break;
+                }
+            }
         }
 
         public void OnAllRemoteDevicesRemoved(object sender)
