@@ -33,9 +33,9 @@ namespace AllShare.Media.Net.Streaming
                 // bytes, a flags byte and a four-byte size.
                 byte[] sHeader = new byte[10];
 
-                // A single Read may return fewer bytes than asked for even on a valid stream, and
-                // any short first read is treated as invalid media.
-                if (readStream.Read(sHeader, 0, sHeader.Length) < 10)
+                // The block is filled by repeated reads, so only a stream shorter than 10 bytes is
+                // treated as invalid media.
+                if (this.ReadFull(readStream, sHeader, sHeader.Length) < 10)
                 {
                     RaiseInvalidMedia(this.Element);
                     return;
@@ -105,7 +105,7 @@ namespace AllShare.Media.Net.Streaming
                 System.Console.WriteLine("[DOWN] 헤더와 태그를 모두 읽음 : " + this.Element.MetaDataSize);
 
                 // 첫 프레임 정보를 읽어온다
-                sReadLen = readStream.Read(data, 0, 4);
+                sReadLen = this.ReadFull(readStream, data, 4);
                 writeStream.Write(data, 0, sReadLen);
                 this.Element.CurrentDownloadPosition += sReadLen;
 
