@@ -136,12 +136,16 @@ namespace AllShare.Media.Net.Streaming
                     RaiseProgressChangedEvent(Element);
 
                     // The seek is reported ready once, after the buffer amount has arrived. If the
-                    // stream ends first, it is never reported ready.
+                    // stream ends first, it is reported ready at its end.
                     if (!isReadyPlay && totalDownloaded > bytesToBuffer)
                     {
                         RaiseReadyToPlayForSeek(Element, (double)position_long / Element.OriginFileSize);
                         isReadyPlay = true;
                     }
+                }
+                if (!isReadyPlay)
+                {
+                    RaiseReadyToPlayForSeek(Element, (double)position_long / Element.OriginFileSize);
                 }
                 Console.WriteLine("[DOWN] SetPosition 완료");
 
