@@ -350,6 +350,29 @@ namespace AllShareMedia.Tests
             }
         }
 
+        [Fact]
+        public void AudioStreamPlayer_SeekWhereLessThanTheBufferIsLeft_ResumesWhenTheRangeEnds()
+        {
+            using (var server = new Mp3Server())
+            {
+                var player = new AudioStreamPlayer(dir + Path.DirectorySeparatorChar) { AutoPlay = true };
+                int overed = 0;
+                player.OnPlayOvered += (s, e) => Interlocked.Increment(ref overed);
+                try
+                {
+                    var media = new DlnaMedia { Title = "song", Type = ObjectType.Audio, Resources = new List<Resource> { new Resource { URL = server.URL } } };
+                    Assert.True(player.Inject(media));
+                    Assert.True(Wait(() => player.State == PlayerState.PLAYING));
+                    // the range from here holds 0.4 s, less than the five seconds a seek waits for
+                    Assert.True(player.SeekByRate(0.99));
+                    Assert.True(Wait(() => overed == 1));
+                }
+                finally
+                {
+                    player.Dispose();
+                }
+            }
+        }
         #endregion
 
         [Fact]
