@@ -259,14 +259,16 @@ namespace AllShareMedia.Tests
         /// </summary>
         class Mp3Server : IDisposable
         {
-            public readonly byte[] File = Mp3(640030);
+            public readonly byte[] File;
             public readonly ConcurrentBag<string> Ranges = new ConcurrentBag<string>();
             public readonly string URL;
             readonly HttpListener http = new HttpListener();
             readonly ManualResetEvent release = new ManualResetEvent(false);
 
-            public Mp3Server()
+            /// <param name="skip">leading bytes left out: 30 leaves the frames without the tag</param>
+            public Mp3Server(int skip = 0)
             {
+                File = Mp3(640030).Skip(skip).ToArray();
                 var probe = new TcpListener(IPAddress.Loopback, 0);
                 probe.Start();
                 URL = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
@@ -342,6 +344,24 @@ namespace AllShareMedia.Tests
                         file.Read(written, 0, written.Length);
                         Assert.Equal(server.File.Skip(320015).Take(80000), written);
                     }
+                }
+                finally
+                {
+                    player.Dispose();
+                }
+            }
+        }
+
+        [Fact]
+        public void AudioStreamPlayer_StartsATrackWithoutAnId3TagAfterFiveSecondsOfAudio()
+        {
+            using (var server = new Mp3Server(30))
+            {
+                var player = new AudioStreamPlayer(dir + Path.DirectorySeparatorChar) { AutoPlay = true };
+                try
+                {
+                    Assert.True(player.Inject(new DlnaMedia { Title = "song", Type = ObjectType.Audio, Resources = new List<Resource> { new Resource { URL = server.URL } } }));
+                    Assert.True(Wait(() => player.State == PlayerState.PLAYING));
                 }
                 finally
                 {
