@@ -423,9 +423,8 @@ namespace AllSharePlayer.DMR
 
         private void StartMessageExecution()
         {
-            // A new thread is started only when none is running. A message enqueued after the
-            // worker's last Count check but before it exits waits until the next enqueue starts
-            // another thread.
+            // A new thread is started only when none is running. The worker clears
+            // MessageExeThread under the lock as it exits, so no message is left waiting.
             if (MessageExeThread == null || MessageExeThread.IsAlive == false)
             {
                 MessageExeThread = null;
@@ -446,11 +445,16 @@ namespace AllSharePlayer.DMR
             {
                 // The worker runs until the queue is empty and then exits; StartMessageExecution
                 // makes a new one.
-                while (MessageQueue.Count > 0)
+                while (true)
                 {
                     DmrMessage msg;
                     lock (MessageQueue)
                     {
+                        if (MessageQueue.Count == 0)
+                        {
+                            MessageExeThread = null;
+                            return;
+                        }
                         msg = MessageQueue.Dequeue() as DmrMessage;
                     }
                     if (msg != null)
@@ -461,6 +465,10 @@ namespace AllSharePlayer.DMR
             }
             catch (Exception e) 
             {
+                lock (MessageQueue)
+                {
+                    MessageExeThread = null;
+                }
                 Win32.LogException("Command 수행중 오류가 발생하였습니다.", e.Message, e.InnerException);
             }
         }
