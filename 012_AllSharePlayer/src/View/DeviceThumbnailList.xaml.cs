@@ -605,6 +605,8 @@ namespace AllSharePlayer.View
         private void MoveSelector_Completed(object sender, EventArgs e)
         {           
             (sender as ClockGroup).Completed -= new EventHandler(MoveSelector_Completed);
+            if (ui_listboxDeviceThumbnail.SelectedIndex == -1)
+                return;
 
             var psv = this.ui_listboxDeviceThumbnail.Items[ui_listboxDeviceThumbnail.SelectedIndex] as PlayerElementViewModel;
             if (psv != null)
