@@ -83,11 +83,15 @@ namespace AllSharePlayer.View
         {
            // The target index is passed as the sender, boxed, and unboxed with (int) by the
            // handler.
+           if (uc_DeviceThumbNailList.newIndex + 1 >= uc_DeviceList.ui_panelItemContainer.Children.Count)
+               return;
            uc_DeviceList_DeviceSelectEvent(uc_DeviceThumbNailList.newIndex + 1, null);
         }
 
         private void ui_buttonPrevDevice_Click(object sender, RoutedEventArgs e)
         {
+            if (uc_DeviceThumbNailList.newIndex - 1 < 0)
+                return;
             uc_DeviceList_DeviceSelectEvent(uc_DeviceThumbNailList.newIndex - 1, null);
         }
 
