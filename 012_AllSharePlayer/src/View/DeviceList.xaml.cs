@@ -513,6 +513,8 @@ namespace AllSharePlayer.View
                 ((Storyboard)((oldItem as DeviceListItem).Resources["Key_StoryboadVisibleOpacity"])).Begin();
                 // The selection chain runs: shrink old entry, oldstart_Completed, move strip, grow
                 // new entry, newstart_Completed.
+                storyBoard.Completed -= new EventHandler(oldstart_Completed);
+                storyBoard.Completed -= new EventHandler(newstart_Completed);
                 storyBoard.Completed += new EventHandler(oldstart_Completed);
                 storyBoard.Begin(oldItem);
             }
@@ -570,6 +572,7 @@ namespace AllSharePlayer.View
             // nx 100, so an offset of -20 becomes 80.
             frame.Value = (frame.Value + nx);
 
+            storyBoard.Completed -= new EventHandler(Key_StoryboardMovePosition_Completed);
             storyBoard.Completed += new EventHandler(Key_StoryboardMovePosition_Completed);
             storyBoard.Begin();
         }
@@ -581,6 +584,7 @@ namespace AllSharePlayer.View
         void Key_StoryboardMovePosition_Completed(object sender, EventArgs e)
         {
             (sender as ClockGroup).Completed -= Key_StoryboardMovePosition_Completed;
+            (this.Resources["Key_StoryboardMovePosition"] as Storyboard).Completed -= Key_StoryboardMovePosition_Completed;
             if (ui_panelItemContainer.Children.Count == 0) return;
 
             if (wavesAnimationEvent != null)
@@ -611,6 +615,8 @@ namespace AllSharePlayer.View
 
             Storyboard.SetTargetName(storyBoard, "userControl");
             Storyboard.SetTargetName((newItem as DeviceListItem).Resources["Key_StoryboadOpacity"] as Storyboard, "userControl");
+            storyBoard.Completed -= new EventHandler(oldstart_Completed);
+            storyBoard.Completed -= new EventHandler(newstart_Completed);
             storyBoard.Completed += new EventHandler(newstart_Completed);
 
             ((Storyboard)((newItem as DeviceListItem).Resources["Key_StoryboadOpacity"])).Begin();
