@@ -83,6 +83,11 @@ namespace AllSharePlayer.PlayerViewModels.Controller
         {
             mainVM.getModel().SelectedPlayerChangedInit -= new OnSelectedPlayerChanged(OnSelectedPlayerChanged);
             mainVM.getModel().PhotoSlideM.PlayerMainPropertyChanged -= new OnPropertyChanged(OnSlideShowPropertyChanged);
+            if (_selectedPlayerM != null)
+            {
+                _selectedPlayerM.PlayControlValues.SelectedItemChanged -= OnPlayListValueChanged;
+                _selectedPlayerM.PlayControlValues.CurrentMediaChanged -= OnPlayListValueChanged;
+            }
         }
 
         public void OnSlideShowPropertyChanged(Object sender, string propertyName)
