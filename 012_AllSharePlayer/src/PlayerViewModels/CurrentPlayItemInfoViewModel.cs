@@ -47,6 +47,12 @@ namespace AllSharePlayer.PlayerViewModels
         protected override void OnDispose()
         {
             mainVM.getModel().SelectedPlayerChangedInit -= OnSelectedPlayerChanged;
+            if( _selectedPlayerM != null )
+            {
+                _selectedPlayerM.PlayControlValues.OnMediaLoading -= OnLoadingStateChanged;
+                _selectedPlayerM.PlayControlValues.SelectedItemChanged -= OnPlayListValueChanged;
+                _selectedPlayerM.PlayControlValues.CurrentMediaChanged -= OnPlayListValueChanged;
+            }
         }
         #endregion
 
