@@ -97,15 +97,15 @@ namespace AllSharePlayer.View
         /// </summary>
         private void DMR_LIST_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // The parent screen is looked up on every change; the Add path and the Remove path
-            // below use it without a null check, so this control is expected to sit inside a
-            // PlayerMainView.
+            // The parent screen is looked up on every change; outside a PlayerMainView the change
+            // is ignored.
             PlayerMainView playerMainView = UI.ViewUtil.Helper.FindParent(this, typeof(PlayerMainView)) as PlayerMainView;
-            if (playerMainView != null)
+            if (playerMainView == null)
             {
-                playerMainView.uc_DeviceThumbNailList.SelectAreaCheck();
+                return;
             }
-            // Only Add and Remove are handled; Replace, Move and Reset fall through to the flag
+            playerMainView.uc_DeviceThumbNailList.SelectAreaCheck();
+            // Only Add, Remove and Reset are handled; Replace and Move fall through to the flag
             // reset at the end of the method.
             if (e.Action == NotifyCollectionChangedAction.Add)//Device발견이벤트
             {
@@ -263,6 +263,12 @@ namespace AllSharePlayer.View
                     DeviceSelectEvent(ui_panelItemContainer.Children.IndexOf(selectDevice), null);
                     ui_panelItemContainer.Children.RemoveAt(e.OldStartingIndex);
                 }
+            }
+            else if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                ui_panelItemContainer.Children.Clear();
+                oldItem = null;
+                newItem = null;
             }
             // Reached for every action, including ones not handled above.
             playerMainView.uc_DeviceThumbNailList.IsDeviceRemove = false;
