@@ -126,7 +126,7 @@ namespace UI.Controls
 
                         if (interfaceType != null)
                         {
-                            type.GetMethod("RemoveAt").Invoke(itemsControl.ItemsSource, new object[] { removeIndex });
+                            type.GetMethod("RemoveAt").Invoke(itemsControl.ItemsSource, new object[] { type.GetMethod("IndexOf").Invoke(itemsControl.ItemsSource, new object[] { itemsControl.Items[removeIndex] }) });
                         }
                     }
                 }
