@@ -310,7 +310,7 @@ namespace DLNA.Controller.Server
 
                     // メディア情報を追加
                     mediaList.AddRange(response.MediaList);
-                    startingIndex2 += countPerBrowse;
+                    startingIndex2 = (uint)mediaList.Count;
 
                     Win32.LogMessage("BROWSE : " + startingIndex2 + " - " + server.FriendlyName + " - " + objectID);
 
