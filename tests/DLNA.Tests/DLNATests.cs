@@ -105,6 +105,22 @@ namespace DLNA.Tests
         }
 
         [Fact]
+        public void Browse_AndBrowseAll_CollectAll45_WhenTheServerAnswersShortPages()
+        {
+            peers.Server.PageSize = 10;
+            try
+            {
+                var server = Server();
+                Assert.Equal(45, server.Browse("0", BrowseFlag.BrowseDirectChildren, "*", string.Empty).Count);
+                Assert.Equal(45, server.BrowseAll().Count);
+            }
+            finally
+            {
+                peers.Server.PageSize = int.MaxValue;
+            }
+        }
+
+        [Fact]
         public void Browse_OfUnknownObject_ThrowsUPnPExceptionWithFaultCode()
         {
             var error = Assert.Throws<UPnPException>(() => Server().Browse("missing", BrowseFlag.BrowseDirectChildren, "*", string.Empty));

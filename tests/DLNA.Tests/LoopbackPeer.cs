@@ -28,6 +28,8 @@ namespace DLNA.Tests
         public readonly string DeviceType;
         public readonly string BaseURL;
         public int Items = 45;
+        /// <summary>The most items one Browse or Search answer holds, as some servers cap a page.</summary>
+        public int PageSize = int.MaxValue;
         public readonly byte[] Media = Enumerable.Range(0, 10000).Select(i => (byte)i).ToArray();
         public readonly Dictionary<string, byte[]> Uploads = new Dictionary<string, byte[]>();
         /// <summary>Renderer state, as the last actions set it.</summary>
@@ -198,7 +200,7 @@ namespace DLNA.Tests
                             + "<faultstring>UPnPError</faultstring><detail><UPnPError xmlns=\"urn:schemas-upnp-org:control-1-0\"><errorCode>701</errorCode>"
                             + "<errorDescription>No such object</errorDescription></UPnPError></detail></s:Fault></s:Body></s:Envelope>";
                     }
-                    int start = int.Parse(arg("StartingIndex")), count = Math.Max(0, Math.Min(int.Parse(arg("RequestedCount")), Items - start));
+                    int start = int.Parse(arg("StartingIndex")), count = Math.Max(0, Math.Min(Math.Min(int.Parse(arg("RequestedCount")), PageSize), Items - start));
                     output.Add("Result"); output.Add(Didl(start, count));
                     output.AddRange(new[] { "NumberReturned", count.ToString(), "TotalMatches", Items.ToString(), "UpdateID", "1" });
                     break;
