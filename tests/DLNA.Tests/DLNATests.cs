@@ -121,6 +121,16 @@ namespace DLNA.Tests
         }
 
         [Fact]
+        public void BrowseParse_ADeviceIconWithoutDepth_StillGivesTheItem()
+        {
+            string didl = "<DIDL-Lite xmlns=\"" + Namespace.DIDL_Lite.NamespaceName + "\" xmlns:dc=\"" + Namespace.dc.NamespaceName
+                + "\" xmlns:sec=\"" + Namespace.sec.NamespaceName + "\"><sec:deviceIcon sec:mimetype=\"image/png\" sec:width=\"48\" sec:height=\"48\">"
+                + "http://10.0.0.9/icon.png</sec:deviceIcon><item id=\"1\" parentID=\"0\" restricted=\"1\"><dc:title>Track 1</dc:title></item></DIDL-Lite>";
+            var media = Assert.Single(BrowseParse.ResponseParse(didl, "uuid:server"));
+            Assert.Equal(48, media.DeviceIConList[0].Width);
+        }
+
+        [Fact]
         public void Browse_OfUnknownObject_ThrowsUPnPExceptionWithFaultCode()
         {
             var error = Assert.Throws<UPnPException>(() => Server().Browse("missing", BrowseFlag.BrowseDirectChildren, "*", string.Empty));
