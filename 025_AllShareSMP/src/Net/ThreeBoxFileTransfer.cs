@@ -50,8 +50,11 @@ namespace AllShare.SMP.Net
 				httpPostReq.UserAgent = "DLNADOC/1.50";
 				httpPostReq.Headers.Add("transferMode.dlna.org", "Background");
 				// Content length is copied from the source response; when the source sends no
-				// length this is -1, which the setter rejects and the transfer fails.
-				httpPostReq.ContentLength = wr.ContentLength;
+				// length, the upload is sent chunked.
+				if (wr.ContentLength >= 0)
+					httpPostReq.ContentLength = wr.ContentLength;
+				else
+					httpPostReq.SendChunked = true;
 
 				wrs = httpPostReq.GetRequestStream();
 				byte[] buf = new byte[1024];
@@ -94,7 +97,13 @@ namespace AllShare.SMP.Net
 
 				if (wrs != null)
 				{
-					wrs.Close();
+					try
+					{
+						wrs.Close();
+					}
+					catch
+					{
+					}
 				}
 
 				this.IsBusy = false;
