@@ -97,5 +97,27 @@ namespace AllShareSMP.Tests
                 queue.Dispose();
             }
         }
+
+        class Failing : ISMPMessage
+        {
+            public override void Execute() { throw new System.Net.WebException("browse failed"); }
+        }
+
+        [Fact]
+        public void MessageQueueGoesOnAfterAMessageThrows()
+        {
+            ManualResetEvent done = new ManualResetEvent(false);
+            AllShareMessageQueue queue = new AllShareMessageQueue();
+            try
+            {
+                queue.EnqueueMessage(new Failing());
+                queue.EnqueueMessage(new Step { Log = new List<int>(), N = 1, Done = done });
+                Assert.True(done.WaitOne(5000));
+            }
+            finally
+            {
+                queue.Dispose();
+            }
+        }
     }
 }
