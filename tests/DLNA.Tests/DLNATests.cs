@@ -209,6 +209,28 @@ namespace DLNA.Tests
         }
 
         [Fact]
+        public void Upload_RejectedByTheServer_IsReportedAsError_ThroughMultiFileTransfer()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllBytes(file, peers.Server.Media);
+                var errors = new System.Collections.Generic.List<Exception>();
+                var transfer = new MultiFileTransfer();
+                transfer.TransferCompleted += (s, e) => errors.Add(e.Error);
+                transfer.Transfer(new Uri(file), new Uri(peers.Server.BaseURL + "upload/rejected"), 1);
+                transfer.Transfer(new Uri(peers.Server.BaseURL + "media/2"), new Uri(peers.Server.BaseURL + "upload/rejected"), 2);
+                Assert.Equal(2, errors.Count);
+                Assert.IsType<System.Net.WebException>(errors[0]);
+                Assert.IsType<System.Net.WebException>(errors[1]);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void Download_AndLocalCopy_ThroughMultiFileTransfer()
         {
             string downloaded = Path.GetTempFileName(), copied = Path.GetTempFileName();

@@ -16,8 +16,9 @@ namespace DLNA.Tests
     /// objects under container "0", ConnectionManager) or a renderer (AVTransport,
     /// RenderingControl, ConnectionManager). It answers M-SEARCH, sends NOTIFY alive/byebye,
     /// serves its description, SCPDs and media over HTTP on this PC's address, answers SOAP
-    /// (Browse of an unknown object gives fault 701), takes uploads at its import URIs, and
-    /// sends an initial GENA NOTIFY to each SUBSCRIBE callback. Run inside ./netns.sh.
+    /// (Browse of an unknown object gives fault 701), takes uploads at its import URIs (refusing
+    /// upload/rejected with 500), and sends an initial GENA NOTIFY to each SUBSCRIBE callback. Run
+    /// inside ./netns.sh.
     /// </summary>
     public class LoopbackPeer : IDisposable
     {
@@ -131,7 +132,7 @@ namespace DLNA.Tests
             else if (path.StartsWith("scpd/")) reply = Scpd(service);
             else if (path.StartsWith("control/")) reply = Control(service, Encoding.UTF8.GetString(body), response);
             else if (path.StartsWith("media/")) { response.ContentLength64 = Media.Length; response.OutputStream.Write(Media, 0, Media.Length); }
-            else if (path.StartsWith("upload/")) { lock (Uploads) Uploads[service] = body; }
+            else if (path.StartsWith("upload/")) { lock (Uploads) Uploads[service] = body; if (service == "rejected") response.StatusCode = 500; }
             else if (request.HttpMethod == "SUBSCRIBE")
             {
                 response.AddHeader("SID", "uuid:sid-" + service);
