@@ -304,7 +304,7 @@ namespace Database.Object
 				return url;
 			}
 
-			Regex rex = new Regex("http://.*:(?<path>.*)", RegexOptions.IgnoreCase);
+			Regex rex = new Regex("http://[^/:]*:(?<path>.*)", RegexOptions.IgnoreCase);
 			Match match = rex.Match(url);
 			if (match.Success)
 			{
