@@ -136,10 +136,11 @@ namespace AllShareSlideShowService
 				executable.StandardOutput.ReadToEnd();
 				executable.StandardError.ReadToEnd();
 				executable.WaitForExit();
+				int exitCode = executable.ExitCode;
 				executable.Close();
-				// True means netsh ran to completion; its exit code is not checked, so a rejected
-				// command still returns true.
-				return true;
+				// True means netsh ran to completion and returned a zero exit code, so a rejected
+				// command returns false.
+				return exitCode == 0;
 			}
 			catch
 			{
