@@ -98,6 +98,7 @@ namespace AllShare.SMP.Parser
             // A single Icon is created outside the loop and filled on every pass; if Icon is a
             // class, every list entry ends up as the last icon read.
             Icon icon = new Icon();
+            Uri absolute;
             foreach (XElement icons in device.Descendants(XName.Get("icon", nsUpnpDevice1)))
             {
                 icon.MimeType = TryGetValue(icons.Element(XName.Get("mimetype", nsUpnpDevice1)));
@@ -105,11 +106,15 @@ namespace AllShare.SMP.Parser
                 int.TryParse(TryGetValue(icons.Element(XName.Get("height", nsUpnpDevice1))), out icon.Height);
                 int.TryParse(TryGetValue(icons.Element(XName.Get("depth", nsUpnpDevice1))), out icon.Depth);
                 string path = TryGetValue(icons.Element(XName.Get("url", nsUpnpDevice1)));
-                // A path starting with "/" is resolved against host and port only; any other path
-                // is appended to the description base.
+                // A path starting with "/" is resolved against host and port only, a URL with a
+                // scheme is kept as it is, and any other path is appended to the description base.
                 if (path.StartsWith("/"))
                 {
                     icon.URL = string.Format("{0}://{1}:{2}", Uri.UriSchemeHttp, ip, port) + path;
+                }
+                else if (Uri.TryCreate(path, UriKind.Absolute, out absolute))
+                {
+                    icon.URL = path;
                 }
                 else
                 {
@@ -137,6 +142,10 @@ namespace AllShare.SMP.Parser
                 if (tempPath.StartsWith( "/" ))
                 {
                     service.SCPDURL = string.Format("{0}://{1}:{2}", Uri.UriSchemeHttp, ip, port) + tempPath;
+                }
+                else if (Uri.TryCreate(tempPath, UriKind.Absolute, out absolute))
+                {
+                    service.SCPDURL = tempPath;
                 }
                 else
                 {
