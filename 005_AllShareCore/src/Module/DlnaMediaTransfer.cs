@@ -33,6 +33,12 @@ namespace AllShareCore.Module
 
         MultiFileTransfer Transfer;     // 전송모듈
 
+        /// <summary>
+        /// The last completed event of the transfer module; a failed download or upload is
+        /// reported only there.
+        /// </summary>
+        TransferCompletedEventArgs TransferResult;
+
         object QueueLockObject;     // 큐의 락오브젝트
 
         Dictionary<int, TransferTask> CreateObjectDictionary;
@@ -388,6 +394,11 @@ namespace AllShareCore.Module
                                     break;
                                 }
                         }
+
+                        if (error == null && this.TransferResult != null && this.TransferResult.UID == uid)
+                        {
+                            error = this.TransferResult.Error;
+                        }
                     }
                     // Cancel 한경우
                     catch (ThreadAbortException e)
@@ -572,6 +583,11 @@ namespace AllShareCore.Module
         {
             // Goes through OnTransferProgressChanged so the PreProgress filter applies.
             OnTransferProgressChanged(e);
+        }
+
+        private void Transfer_TransferCompleted(object sender, TransferCompletedEventArgs e)
+        {
+            this.TransferResult = e;
         }
 
         #region Event Raise
