@@ -20,6 +20,7 @@ namespace AllShareCore.Module
             this.QueueManual = new ManualResetEvent(false);
             this.Transfer = new MultiFileTransfer();
             this.Transfer.TransferProgressChanged += Transfer_TransferProgressChanged;
+            this.Transfer.TransferCompleted += Transfer_TransferCompleted;
             this.StartTransferThread();
         }
 
