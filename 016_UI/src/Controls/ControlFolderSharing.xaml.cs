@@ -43,10 +43,10 @@ namespace UI.Controls
             // An empty path skips the check and raises no event.
             if(selectedPath != "")
             {
-                DriveInfo info = new DriveInfo(selectedPath);
-                // Only fixed, removable and network drives are accepted. Any other type, such as
-                // CD-ROM or RAM disk, shows the notice and raises no event.
-                if(info.DriveType != DriveType.Fixed &&
+                DriveInfo info = selectedPath.StartsWith(@"\\") ? null : new DriveInfo(selectedPath);
+                // Only fixed, removable and network drives, a UNC path among them, are accepted. Any
+                // other type, such as CD-ROM or RAM disk, shows the notice and raises no event.
+                if(info != null && info.DriveType != DriveType.Fixed &&
                     info.DriveType != DriveType.Removable &&
                     info.DriveType != DriveType.Network )
                 {
