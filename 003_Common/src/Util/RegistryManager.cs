@@ -335,7 +335,7 @@ namespace Common.Util
                 RegistryKey key = GetSubKey(PlayerKey);
                 // The cast requires a DWORD value. A value stored as a string throws
                 // InvalidCastException here.
-                return (int)key.GetValue("RendererType", (int)0);
+                return (int)key.GetValue("RendererType", 0);
             }
         }
 
@@ -346,7 +346,7 @@ namespace Common.Util
                 RegistryKey key = GetSubKey(DlnaKey);
                 // Parsing through ToString accepts both a DWORD and a numeric string. The default
                 // is 3000.
-                return int.Parse(key.GetValue("WebRequestTimeout", (int)3000).ToString());
+                return int.Parse(key.GetValue("WebRequestTimeout", 3000).ToString());
             }
         }
 
@@ -355,7 +355,7 @@ namespace Common.Util
             get
             {
                 RegistryKey key = GetSubKey(DlnaKey);
-                return int.Parse(key.GetValue("BrowseAmountAtOnce", (int)50).ToString());
+                return int.Parse(key.GetValue("BrowseAmountAtOnce", 50).ToString());
             }
         }
 
@@ -364,7 +364,7 @@ namespace Common.Util
             get
             {
                 RegistryKey key = GetSubKey(DlnaKey);
-                return int.Parse(key.GetValue("BrowseRequestTimeout", (int)3000).ToString());
+                return int.Parse(key.GetValue("BrowseRequestTimeout", 3000).ToString());
             }
         }
 
@@ -399,7 +399,7 @@ namespace Common.Util
             {
                 // A direct cast like this throws if the value is not a DWORD. It also throws if
                 // Root\Setting is missing, because GetValue then returns null.
-                return (int)Registry.GetValue(Root + SettingKey, "PrevRepeatMode", (int)0);
+                return (int)Registry.GetValue(Root + SettingKey, "PrevRepeatMode", 0);
             }
             set
             {
@@ -434,7 +434,7 @@ namespace Common.Util
             get
             {
                 // PlayingTime defaults to 5 when the value is absent.
-                return (int)Registry.GetValue(Root + SettingKey, "PlayingTime", (int)5);
+                return (int)Registry.GetValue(Root + SettingKey, "PlayingTime", 5);
             }
             set
             {
@@ -907,7 +907,7 @@ namespace Common.Util
             {
                 // This is read from HKEY_LOCAL_MACHINE, and the cast requires a DWORD, with a
                 // default of 54010. Writing under that hive generally needs administrative rights.
-                return (int)Registry.GetValue(DmsRoot, "SlideShowPortNumber", (int)54010);
+                return (int)Registry.GetValue(DmsRoot, "SlideShowPortNumber", 54010);
             }
             set
             {

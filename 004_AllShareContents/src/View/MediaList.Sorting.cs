@@ -387,7 +387,7 @@ namespace AllShareContents.View
                     return;
                 }
                 String SortPath = headerClicked.Column.HeaderStringFormat;
-                switch ((string)SortPath)
+                switch (SortPath)
                 {
                     // The type column ignores direction and steps the MediaType cycle instead. The
                     // direction passed on for it stays Ascending.

@@ -29,7 +29,7 @@ namespace AllShare.Media.Net
             {
                 if (_receivedPrecent > 0)
                 {
-                    return (double)_receivedPrecent / 100.0;
+                    return _receivedPrecent / 100.0;
                 }
                 if (OriginFileSize > 0 && CurrentDownloadPosition > 0)
                 {

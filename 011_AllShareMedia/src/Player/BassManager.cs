@@ -473,7 +473,7 @@ namespace AllShare.Media.Player
         /// </summary>
         public bool Stop()
         {
-            if ((int)_playState == (int)_enumPlayState.Stop)
+            if (_playState == (int)_enumPlayState.Stop)
             {
                 return true;
             }
@@ -494,7 +494,7 @@ namespace AllShare.Media.Player
         /// </summary>
         public bool Eject()
         {
-            if ((int)_playState != (int)_enumPlayState.Stop)
+            if (_playState != (int)_enumPlayState.Stop)
             {
                 Stop();
             }
@@ -573,7 +573,7 @@ namespace AllShare.Media.Player
                 return 0.0f;
             }
             double current = Un4seen.Bass.Bass.BASS_ChannelBytes2Seconds(_stream, nPostion); // the elapsed time length
-            return (double)current / total;
+            return current / total;
         }
 
         /// <summary>

@@ -110,7 +110,7 @@ namespace AllShare.Media.Player
             // A value equal to Duration is accepted.
             if (second > Duration) return false;
 
-            TickCount = (long)second;
+            TickCount = second;
             OnStateChangedEventRaise();
             return true;
         }

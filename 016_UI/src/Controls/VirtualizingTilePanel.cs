@@ -912,9 +912,9 @@ namespace UI.Controls
                         int childrenPerRow = CalculateChildrenPerRow(_viewport);
                         // Scrolls so the previous row is at the top when the current row starts at
                         // or above the top edge, or when the previous row is cut off by the top.
-                        if (ChildHeight * (index / childrenPerRow) <= VerticalOffset || ChildHeight * (SelectedItemIndex / childrenPerRow) < VerticalOffset && ChildHeight * (index / (int)childrenPerRow) > VerticalOffset)
+                        if (ChildHeight * (index / childrenPerRow) <= VerticalOffset || ChildHeight * (SelectedItemIndex / childrenPerRow) < VerticalOffset && ChildHeight * (index / childrenPerRow) > VerticalOffset)
                         {
-                            SetVerticalOffset(ChildHeight * (SelectedItemIndex / (int)childrenPerRow));
+                            SetVerticalOffset(ChildHeight * (SelectedItemIndex / childrenPerRow));
                         }
                         else
                         {
