@@ -712,8 +712,7 @@ namespace AllShare.DLNADmrStack
 		public string CreateDeviceUDN() {
 			IntPtr sPtr = new IntPtr();
 		    dmr_create_device_udn(ref sPtr);
-		    string Str = Marshal.PtrToStringUni(sPtr);
-			return Str;
+			return Marshal.PtrToStringUni(sPtr);
 		}
 
 	    /// <summary>

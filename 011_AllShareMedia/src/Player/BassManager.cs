@@ -135,9 +135,7 @@ namespace AllShare.Media.Player
                 return 0;
             }
 
-        	long result = _mp3HDLength;
-
-            return result;
+            return _mp3HDLength;
         }        
         /// <summary>
         /// The first call, while _mp3HDCurrentOffset is 0, returns the WAV header instead of audio;

@@ -27,8 +27,7 @@ namespace AllShareCore.Util.ObjectConverter
                 MemoryStream mem = new MemoryStream(memData);
                 BinaryFormatter binForm = new BinaryFormatter();
                 mem.Position = 0;
-                object obj = binForm.Deserialize(mem);
-                return obj;
+                return binForm.Deserialize(mem);
             }
             catch (Exception e)
             {
