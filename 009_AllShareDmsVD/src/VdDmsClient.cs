@@ -56,7 +56,7 @@ namespace AllshareDmsVD
         /// Combines STANDARD_RIGHTS_REQUIRED with every SERVICE_ bit listed above: 0x000F0000 |
         /// 0x1FF = 0x000F01FF.
         /// </summary>
-        public const long _SERVICE_ALL_ACCESS = STANDARD_RIGHTS_REQUIRED | 0x00000001 | 0x00000002 | 0x00000004 | 0x00000008 | 0x00000010 | 0x00000020 | 0x00000040 | 0x00000080 | 0x00000100;
+        public const long _SERVICE_ALL_ACCESS = STANDARD_RIGHTS_REQUIRED | SERVICE_QUERY_CONFIG | SERVICE_CHANGE_CONFIG | SERVICE_QUERY_STATUS | SERVICE_ENUMERATE_DEPENDENTS | SERVICE_START | SERVICE_STOP | SERVICE_PAUSE_CONTINUE | SERVICE_INTERROGATE | SERVICE_USER_DEFINED_CONTROL;
 
         public const String DmsServiceName = "QuavilorAllShare";
 
@@ -360,22 +360,22 @@ namespace AllshareDmsVD
                 upnp_acl_commd_req_t aclCmdMsg = new upnp_acl_commd_req_t();
                 aclCmdMsg.setCommand(upnp_acl_commd_t.UPNP_ACL_COMMD_ALW_CP);
 
-                if (ipAddress.Length < 16)
+                if (ipAddress.Length < Upnp.UPNP_ACL_IP_ADDR_STR_LEN)
                 {
                     System.Buffer.BlockCopy(ipAddress, 0, aclCmdMsg.getIpAddress(), 0, ipAddress.Length);
                 }
                 else
                 {
-                    System.Buffer.BlockCopy(ipAddress, 0, aclCmdMsg.getIpAddress(), 0, 16);
+                    System.Buffer.BlockCopy(ipAddress, 0, aclCmdMsg.getIpAddress(), 0, Upnp.UPNP_ACL_IP_ADDR_STR_LEN);
                 }
-                System.Buffer.BlockCopy(macAddress, 0, aclCmdMsg.getMacAddress(), 0, 18);
-                if (deviceName.Length < 31)
+                System.Buffer.BlockCopy(macAddress, 0, aclCmdMsg.getMacAddress(), 0, Upnp.UPNP_ACL_MAC_ADDR_STR_LEN);
+                if (deviceName.Length < Upnp.UPNP_ACL_DEV_NAME_STR_LEN)
                 {
                     System.Buffer.BlockCopy(deviceName, 0, aclCmdMsg.getDeviceName(), 0, deviceName.Length);
                 }
                 else
                 {
-                    System.Buffer.BlockCopy(deviceName, 0, aclCmdMsg.getDeviceName(), 0, 31);
+                    System.Buffer.BlockCopy(deviceName, 0, aclCmdMsg.getDeviceName(), 0, Upnp.UPNP_ACL_DEV_NAME_STR_LEN);
                 }
 
                 int result = send_UPNP_ACL_COMMAND_REQ(aclCmdMsg, (int)DMS_MSG_CMD_SET.DMS_MSG_CMD_ACCEPT_CP);
@@ -395,22 +395,22 @@ namespace AllshareDmsVD
                 upnp_acl_commd_req_t aclCmdMsg = new upnp_acl_commd_req_t();
                 aclCmdMsg.setCommand(upnp_acl_commd_t.UPNP_ACL_COMMD_DEN_CP);
 
-                if (ipAddress.Length < 16)
+                if (ipAddress.Length < Upnp.UPNP_ACL_IP_ADDR_STR_LEN)
                 {
                     System.Buffer.BlockCopy(ipAddress, 0, aclCmdMsg.getIpAddress(), 0, ipAddress.Length);
                 }
                 else
                 {
-                    System.Buffer.BlockCopy(ipAddress, 0, aclCmdMsg.getIpAddress(), 0, 16);
+                    System.Buffer.BlockCopy(ipAddress, 0, aclCmdMsg.getIpAddress(), 0, Upnp.UPNP_ACL_IP_ADDR_STR_LEN);
                 }
-                System.Buffer.BlockCopy(macAddress, 0, aclCmdMsg.getMacAddress(), 0, 18);
-                if (deviceName.Length < 31)
+                System.Buffer.BlockCopy(macAddress, 0, aclCmdMsg.getMacAddress(), 0, Upnp.UPNP_ACL_MAC_ADDR_STR_LEN);
+                if (deviceName.Length < Upnp.UPNP_ACL_DEV_NAME_STR_LEN)
                 {
                     System.Buffer.BlockCopy(deviceName, 0, aclCmdMsg.getDeviceName(), 0, deviceName.Length);
                 }
                 else
                 {
-                    System.Buffer.BlockCopy(deviceName, 0, aclCmdMsg.getDeviceName(), 0, 31);
+                    System.Buffer.BlockCopy(deviceName, 0, aclCmdMsg.getDeviceName(), 0, Upnp.UPNP_ACL_DEV_NAME_STR_LEN);
                 }
 
                 int result = send_UPNP_ACL_COMMAND_REQ(aclCmdMsg, (int)DMS_MSG_CMD_SET.DMS_MSG_CMD_DENY_CP);
@@ -430,23 +430,23 @@ namespace AllshareDmsVD
                 upnp_acl_commd_req_t aclCmdMsg = new upnp_acl_commd_req_t();
                 aclCmdMsg.setCommand(upnp_acl_commd_t.UPNP_ACL_COMMD_REM_CP);
 
-                if (ipAddress.Length < 16)
+                if (ipAddress.Length < Upnp.UPNP_ACL_IP_ADDR_STR_LEN)
                 {
                     System.Buffer.BlockCopy(ipAddress, 0, aclCmdMsg.getIpAddress(), 0, ipAddress.Length);
                 }
                 else
                 {
-                    System.Buffer.BlockCopy(ipAddress, 0, aclCmdMsg.getIpAddress(), 0, 16);
+                    System.Buffer.BlockCopy(ipAddress, 0, aclCmdMsg.getIpAddress(), 0, Upnp.UPNP_ACL_IP_ADDR_STR_LEN);
                 }
 
-                System.Buffer.BlockCopy(macAddress, 0, aclCmdMsg.getMacAddress(), 0, 18);
-                if (deviceName.Length < 31)
+                System.Buffer.BlockCopy(macAddress, 0, aclCmdMsg.getMacAddress(), 0, Upnp.UPNP_ACL_MAC_ADDR_STR_LEN);
+                if (deviceName.Length < Upnp.UPNP_ACL_DEV_NAME_STR_LEN)
                 {
                     System.Buffer.BlockCopy(deviceName, 0, aclCmdMsg.getDeviceName(), 0, deviceName.Length);
                 }
                 else
                 {
-                    System.Buffer.BlockCopy(deviceName, 0, aclCmdMsg.getDeviceName(), 0, 31);
+                    System.Buffer.BlockCopy(deviceName, 0, aclCmdMsg.getDeviceName(), 0, Upnp.UPNP_ACL_DEV_NAME_STR_LEN);
                 }
 
                 int result = send_UPNP_ACL_COMMAND_REQ(aclCmdMsg, (int)DMS_MSG_CMD_SET.DMS_MSG_CMD_REMOVE_CP);

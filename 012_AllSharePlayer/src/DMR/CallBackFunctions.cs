@@ -209,10 +209,10 @@ namespace AllSharePlayer.DMR
 
         private void UpdateVolumeToDMR()
         {
-            ushort vol = (ushort)(AllShareCore.Models.PlayerMainModel.Instance.MiniPlayerControllerM.VolumeValue * 100);
+            ushort vol = (ushort)(AllShareCore.Models.PlayerMainModel.Instance.MiniPlayerControllerM.VolumeValue * DmrAPIWrapper.MAX_DMVOLUME);
             dmr_rparam_t val = new dmr_rparam_t();
-            val.cmd = 23;
-            val.dir = (byte)1;
+            val.cmd = (byte)d_cmd_t.R_VOL;
+            val.dir = DmrAPIWrapper.D_SET;
             val.inst_id = 0;
             val.channel = 0;
             val.val.us = vol;
@@ -248,12 +248,12 @@ namespace AllSharePlayer.DMR
             try
             {
                 dmr_rparam_t param = (dmr_rparam_t)Marshal.PtrToStructure(data, typeof(dmr_rparam_t));
-                if (param.cmd != 22)
+                if (param.cmd != (byte)d_cmd_t.R_MUTE)
                 {
                     return -1;
                 }
 
-                if (param.dir == 1 && param.vflag == 2)
+                if (param.dir == DmrAPIWrapper.D_SET && param.vflag == 2)
                 {
                     EnqueueMessage(new DmrMessage(new DmrMuteMsgExe()));
                     return 0;
@@ -281,12 +281,12 @@ namespace AllSharePlayer.DMR
             try
             {
                 dmr_rparam_t param = (dmr_rparam_t)Marshal.PtrToStructure(data, typeof(dmr_rparam_t));
-                if (param.cmd != 23)
+                if (param.cmd != (byte)d_cmd_t.R_VOL)
                 {
                     return -1;
                 }
 
-                if (param.dir == 1 || param.dir == 0)
+                if (param.dir == DmrAPIWrapper.D_SET || param.dir == 0)
                 {
                     EnqueueMessage(new DmrMessage(new DmrVolumeMsgExe(param)));
                     return 0;
