@@ -13,7 +13,7 @@ using Xunit;
 namespace AllShare.Tests
 {
     /// <summary>
-    /// M14: the update check (AllShareUpdateAgent, started by the window and by Help > Check for Updates)
+    /// The update check (AllShareUpdateAgent, started by the window and by Help > Check for Updates)
     /// fetches the version XML from its fixed address, or the test one when LiveUpdateTestMode is set.
     /// Here the machine's proxy setting (http_proxy, which Mono reads) points it at a server on loopback.
     /// Its completion handler, which reads AllShareVersion/major, minor and UpdateDate and compares them

@@ -24,7 +24,7 @@ using Xunit;
 namespace AllShare.Tests
 {
     /// <summary>
-    /// M12: the media server's events reach the main window's AllShareUIEventMessage. The window
+    /// The media server's events reach the main window's AllShareUIEventMessage. The window
     /// (MainFrame.StartRemoteServer) registers it as AllShare.UIRemoteAgent from port 41010 on and
     /// writes the port it got to the port file, where the service reads it. Every handler of
     /// AllShareUIEventMessage calls System.Windows.Application (PresentationFramework) and the

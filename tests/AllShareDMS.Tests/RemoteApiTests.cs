@@ -20,7 +20,7 @@ namespace AllShareDMS.Tests
     public class DmsCollection : ICollectionFixture<DmsFixture> { }
 
     /// <summary>
-    /// D2–D5 through ServerRemoteObject over remoting, as the main program calls it.
+    /// The media server's remote API through ServerRemoteObject over remoting, as the main program calls it.
     /// </summary>
     [Collection("dms")]
     public class RemoteApiTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace AllShareDMS.Tests
 {
     /// <summary>
-    /// D1: the service as the README starts it (mono-service, InstallPath from -install -path:), with a
+    /// The service as the README starts it (mono-service, InstallPath from -install -path:), with a
     /// registry of its own (MONO_REGISTRY_PATH) so no other program's settings are touched.
     /// </summary>
     public class ServiceRunTests : IDisposable

@@ -14,7 +14,7 @@ using Xunit;
 namespace MainJobs.Tests
 {
     /// <summary>
-    /// M2 and M5: the observers that ContentsMainModel and PlayerMainModel create (with the user agent
+    /// The observers that ContentsMainModel and PlayerMainModel create (with the user agent
     /// they give) find the loopback peers; run inside ./netns.sh. The models that list what they find
     /// cannot load under Mono (see the README).
     /// </summary>
@@ -43,7 +43,7 @@ namespace MainJobs.Tests
         }
 
         [Fact]
-        public void M2_ServerObserverListsTheMediaServerOnlyAndDropsItOnByeBye()
+        public void ServerObserverListsTheMediaServerOnlyAndDropsItOnByeBye()
         {
             using (XDenyServerObserver servers = new XDenyServerObserver(UserAgent))
             {
@@ -66,7 +66,7 @@ namespace MainJobs.Tests
 
         // A renderer that denies this PC says so in its alive (X-DENIED_IP): it leaves the list and stays out.
         [Fact]
-        public void M5_RendererObserverListsTheRendererAndDropsItWhenItDeniesThisPC()
+        public void RendererObserverListsTheRendererAndDropsItWhenItDeniesThisPC()
         {
             using (XDenyRendererObserver renderers = new XDenyRendererObserver(UserAgent))
             {

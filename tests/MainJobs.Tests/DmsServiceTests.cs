@@ -14,7 +14,7 @@ using Xunit;
 namespace MainJobs.Tests
 {
     /// <summary>
-    /// M11: the main program's control of the media-server service through MyDMSServiceHelper and its
+    /// The main program's control of the media-server service through MyDMSServiceHelper and its
     /// RemoteClient. The service is started as MainFrame starts it (StartService, then UpdateUDN), under
     /// mono-service through the ServiceController stand-in, installed in a test folder with a machine
     /// registry of its own; this process is told its install folder and published port, and the old
@@ -63,7 +63,7 @@ namespace MainJobs.Tests
         }
 
         [Fact]
-        public void M11_SharedFoldersRescanNameAndAccessReachTheRunningMediaServer()
+        public void SharedFoldersRescanNameAndAccessReachTheRunningMediaServer()
         {
             StartDms();
             MyDMSServiceHelper dms = MyDMSServiceHelper.Instance;

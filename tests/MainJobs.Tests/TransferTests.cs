@@ -19,7 +19,7 @@ using Xunit;
 namespace MainJobs.Tests
 {
     /// <summary>
-    /// M8: the transfer queue that TransferElementModel hands its uploads and downloads to
+    /// The transfer queue that TransferElementModel hands its uploads and downloads to
     /// (ContentsMainModel.TransferList.TransferMgr, the DlnaMediaTransfer singleton), with the arguments
     /// UploadStart and DownloadStart give it, against the loopback media server; run inside ./netns.sh.
     /// </summary>
@@ -63,7 +63,7 @@ namespace MainJobs.Tests
         }
 
         [Fact]
-        public void M8_UploadsByCreateObjectDownloadsAndCancelsTheRunningTransfer()
+        public void UploadsByCreateObjectDownloadsAndCancelsTheRunningTransfer()
         {
             DMS server = Server();
             DlnaMedia track = server.BrowseAll().First();
