@@ -166,7 +166,7 @@ namespace AllShareCore.Module
                     converter.SavePhotoSlideXML(DeviceUDN, mediaList);
                     // Colons in the device UDN become underscores in the file name, e.g. "uuid:ab"
                     // gives ".../SlideShow/uuid_ab.xml".
-                    string photoListURI = "http://" + RegistryManager.SlideShowIPAddress + ":" + RegistryManager.SlideShowPortNumber + "/SlideShow/" + DeviceUDN.Replace(":", "_").Replace("\\", "_").Replace("/", "_") + ".xml";
+                    string photoListURI = "http://" + RegistryManager.SlideShowIPAddress + ":" + RegistryManager.SlideShowPortNumber + "/SlideShow/" + PhotoSlideListXMLConverter.FileName(DeviceUDN);
                     AllShareLogger.OutputDebugString("StartPhotoSlide() photoSlide photolist xml url: " + photoListURI);
                     // Player lookup and Play run on the UI dispatcher because player models are
                     // bound to the WPF UI; this method itself returns before playback starts.

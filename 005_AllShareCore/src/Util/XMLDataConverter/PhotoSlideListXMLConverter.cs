@@ -28,13 +28,21 @@ namespace AllShareCore.Util.XMLDataConverter
 
         }
 
+        /// <summary>
+        /// The list's file name, which the slideshow URL also names. Colons and path separators are
+        /// replaced because they are not allowed in Windows file names, so "host:8080" becomes
+        /// "host_8080.xml".
+        /// </summary>
+        public static string FileName(string deviceName)
+        {
+            return deviceName.Replace(":", "_").Replace("\\", "_").Replace("/", "_") + ".xml";
+        }
+
         public void SavePhotoSlideXML(string deviceName, MediaElementListModel mediaList)
         {
             try
             {
-                // Colons and path separators are replaced because they are not allowed in Windows
-                // file names, so "host:8080" becomes "host_8080.xml".
-                string filePath = photoSlideFilePath + deviceName.Replace(":", "_").Replace("\\", "_").Replace("/", "_") + ".xml";
+                string filePath = photoSlideFilePath + FileName(deviceName);
 
                 if (Directory.Exists(photoSlideFilePath))
                 {
