@@ -44,7 +44,8 @@ namespace AllShare.Media.Net.Streaming
                 int sID3TagSize = 0;
 
                 // ID3 Header 정보 체크. (Check Sync Word & ID3 Version : Max-Min, ID3 Header Flags : Max-Min)
-                if (this.CheckID3Header(sHeader) == true)
+                bool hasID3Header = this.CheckID3Header(sHeader);
+                if (hasID3Header)
                 {
                     sID3TagSize = this.GetID3TagLength(sHeader);
                     System.Console.WriteLine("[DOWN] ID3 Header 크기 : " + sID3TagSize);
@@ -101,7 +102,7 @@ namespace AllShare.Media.Net.Streaming
 
                 // With an ID3 tag, MetaDataSize covers the 10-byte header plus the tag size;
                 // without one it is 0. The first audio frame starts at this offset.
-                this.Element.MetaDataSize = this.CheckID3Header(sHeader) ? (int)this.Element.CurrentDownloadPosition : 0;
+                this.Element.MetaDataSize = hasID3Header ? (int)this.Element.CurrentDownloadPosition : 0;
                 System.Console.WriteLine("[DOWN] 헤더와 태그를 모두 읽음 : " + this.Element.MetaDataSize);
 
                 // 첫 프레임 정보를 읽어온다
@@ -110,7 +111,7 @@ namespace AllShare.Media.Net.Streaming
                 this.Element.CurrentDownloadPosition += sReadLen;
 
                 // Bitrate를 구한다 
-                byte[] sFrame = this.CheckID3Header(sHeader) ? data : sHeader;
+                byte[] sFrame = hasID3Header ? data : sHeader;
                 this.Element.Bitrate = this.GetBitRate(sFrame, this.GetMPEGVersionID(sFrame), this.GetLayerID(sFrame));
 
                 long binfilePos;
