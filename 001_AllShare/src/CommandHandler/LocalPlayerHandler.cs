@@ -172,6 +172,11 @@ namespace AllShare.CommandHandler
             }
 
             var videoPlayer = pcm.CurrentMediaPlayer as VideoPlayer;
+            // As with the screen size, only a VideoPlayer takes a ratio, so for any other player
+            // the stored setting is left unchanged.
+            if (videoPlayer == null)
+                return;
+
             var lpv = pcm.LocalPlayerValues;
             // The ratio is stored in LocalPlayerValues first and then passed to the player as its
             // integer enum value.
@@ -193,6 +198,9 @@ namespace AllShare.CommandHandler
             }
 
             var videoPlayer = pcm.CurrentMediaPlayer as VideoPlayer;
+            if (videoPlayer == null)
+                return;
+
             var lpv = pcm.LocalPlayerValues;
             lpv.ScreenRatio = EScreenRatio.Normal;
             videoPlayer.SetScreenRatio((int)EScreenRatio.Normal);
@@ -212,6 +220,9 @@ namespace AllShare.CommandHandler
             }
 
             var videoPlayer = pcm.CurrentMediaPlayer as VideoPlayer;
+            if (videoPlayer == null)
+                return;
+
             var lpv = pcm.LocalPlayerValues;
             lpv.ScreenRatio = EScreenRatio.Wide;
             videoPlayer.SetScreenRatio((int)EScreenRatio.Wide);
