@@ -50,12 +50,10 @@ namespace AllShareContents.View
         #region event handler
 
         /// <summary>
-        /// Subscriptions are made on first load only, because the handler removes itself; Unloaded
-        /// removes them again.
+        /// Subscriptions are made on each load; Unloaded removes them again.
         /// </summary>
         void Library_Loaded(object sender, RoutedEventArgs e)
         {
-            this.Loaded -= new RoutedEventHandler(Library_Loaded);
             uc_mainLibrary.ChangedSelectItemEvent += new MainLibrary.ChangedSelectItemDele(library_ChangedSelectItemEvent);
             uc_transferLibrary.ChangedSelectItemEvent += new TransferLibrary.ChangedSelectItemDele(library_ChangedSelectItemEvent);
             uc_deviceLibrary.ChangedSelectItemEvent += new DeviceLibrary.ChangedSelectItemDele(library_ChangedSelectItemEvent);
@@ -67,7 +65,6 @@ namespace AllShareContents.View
 
         void Library_Unloaded(object sender, RoutedEventArgs e)
         {
-            this.Unloaded -= new RoutedEventHandler(Library_Unloaded);
             uc_mainLibrary.ChangedSelectItemEvent -= new MainLibrary.ChangedSelectItemDele(library_ChangedSelectItemEvent);
             uc_transferLibrary.ChangedSelectItemEvent -= new TransferLibrary.ChangedSelectItemDele(library_ChangedSelectItemEvent);
             uc_deviceLibrary.ChangedSelectItemEvent -= new DeviceLibrary.ChangedSelectItemDele(library_ChangedSelectItemEvent);

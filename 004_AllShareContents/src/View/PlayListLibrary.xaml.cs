@@ -156,8 +156,7 @@ namespace AllShareContents.View
         {
             InitializeComponent();
 
-            // Both handlers detach themselves, so the bindings and hooks below are set up once per
-            // control, not on every reload.
+            // Loaded hooks the list and Unloaded unhooks it, so each reload sets the hooks again.
             this.Loaded += new RoutedEventHandler(PlayList_Loaded);
             this.Unloaded += new RoutedEventHandler(PlayList_Unloaded);
 
@@ -193,7 +192,6 @@ namespace AllShareContents.View
         /// </summary>
         private void PlayList_Loaded(object sender, RoutedEventArgs e)
         {
-            this.Loaded -= PlayList_Loaded;
             ((INotifyCollectionChanged)ui_listBoxPlayList.Items).CollectionChanged += new NotifyCollectionChangedEventHandler(ui_listBoxPlayList_CollectionChanged);
             
             // The ScrollViewer lives in the ListBox template, so it can only be found once the
@@ -229,7 +227,6 @@ namespace AllShareContents.View
 
         private void PlayList_Unloaded(object sender, RoutedEventArgs e)
         {
-            this.Unloaded -= PlayList_Unloaded;
             // Removing a new delegate instance works because delegates with the same target and
             // method compare equal.
             ((INotifyCollectionChanged)ui_listBoxPlayList.Items).CollectionChanged -= new NotifyCollectionChangedEventHandler(ui_listBoxPlayList_CollectionChanged);
