@@ -1219,9 +1219,9 @@ namespace AllShareCore.Models
 
                 if (IsLoading)
                 {
-                    // Image and audio clear the loading state at once; the other types go through
-                    // the delayed reset.
-                    if (currentMedia.MediaElementType == MediaType.IMAGE || currentMedia.MediaElementType == MediaType.AUDIO)
+                    // Image and audio, or no media after a reset, clear the loading state at once;
+                    // the other types go through the delayed reset.
+                    if (currentMedia == null || currentMedia.MediaElementType == MediaType.IMAGE || currentMedia.MediaElementType == MediaType.AUDIO)
                     { 
                         IsLoading = false;
                         return;
