@@ -673,9 +673,9 @@ namespace AllSharePlayer.View
                     {
                         string Tag = (item as MenuItem).Tag.ToString();
 
-                        // Pause is shown instead of Play only when the item is STOPPED, playable
+                        // Pause is shown instead of Play only when the item is PLAYING, playable
                         // and editable. Otherwise Play is shown.
-                        if (state == PlayerState.STOPPED && canPlay == true && isEditable == true)
+                        if (state == PlayerState.PLAYING && canPlay == true && isEditable == true)
                         {
                             if (Tag == "Play")
                                 item.Visibility = Visibility.Hidden;

@@ -706,9 +706,9 @@ namespace AllSharePlayer.View
                     {
                         string path = (control as MenuItem).Tag.ToString();
 
-                        // Pause replaces Play only when the item is Stopped, playable and
+                        // Pause replaces Play only when the item is playing, playable and
                         // editable; otherwise Play is shown.
-                        if (playingState == AllShare.Media.Player.PlayerState.STOPPED &&
+                        if (playingState == AllShare.Media.Player.PlayerState.PLAYING &&
                             canPlay == true && isEditable == true)
                         {
                             if (path == "Play")
