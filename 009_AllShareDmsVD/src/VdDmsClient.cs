@@ -866,26 +866,28 @@ namespace AllshareDmsVD
         }
 
         /// <summary>
-        /// Sends msg and overwrites it with the reply. Always returns ERROR_MME_SUCCESS, even on
-        /// timeout or socket error, so callers' result checks never see a failure from here. With
-        /// no reply, msg.FromByte reparses the request buffer as it was sent.
+        /// Sends msg and overwrites it with the reply. Returns ERROR_MME_SUCCESS only when a reply
+        /// came; on timeout or socket error it returns ERROR_MME_EXCEPTION and msg is left as sent.
         /// </summary>
         private int WinDMSMsgSndRcv(dms_msg_t msg, int sec)
         {
+            int result = (int)ALLSHARE_RESULT.ERROR_MME_EXCEPTION;
             try
             {
                 IPEndPoint _local = new IPEndPoint(IPAddress.Loopback, UPNP_APP_SVC_PORT);
 
                 Socket _sock2 = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-                // ReceiveTimeout is in milliseconds, so sec = 10 gives a 10 ms wait per attempt.
-                _sock2.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, sec);
+                // ReceiveTimeout is in milliseconds and sec in seconds, so sec = 10 waits 10 s per attempt.
+                _sock2.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, sec * 1000);
 
                 Byte[] buffer = msg.ToByte();
 
-                AdvSndRcvData(_sock2, buffer, _local);
-
                 // AdvSndRcvData received into the same buffer, so this parses the reply in place.
-                msg.FromByte(buffer);
+                if (AdvSndRcvData(_sock2, buffer, _local) > 0)
+                {
+                    msg.FromByte(buffer);
+                    result = (int)ALLSHARE_RESULT.ERROR_MME_SUCCESS;
+                }
 
                 // Skipped if anything above throws, which leaves the socket open.
                 _sock2.Close();
@@ -907,7 +909,7 @@ namespace AllshareDmsVD
             {
                 AllShareRemote.Win32.OutputDebugString(ex.ToString());
             }
-            return (int)ALLSHARE_RESULT.ERROR_MME_SUCCESS;
+            return result;
         }
 
         /// <summary>
