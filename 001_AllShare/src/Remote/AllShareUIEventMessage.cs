@@ -657,6 +657,9 @@ namespace AllShare.Remote
                 if (e != null)
                 {
                     bool isOnBackupList = false;
+                    // The Size text goes through Convert.ToInt64 here, on this thread, so a value
+                    // that is not a number throws before the UI callback and is logged below.
+                    long size = Convert.ToInt64(e.Size);
 
                     Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (System.Action)(() =>
                     {
@@ -668,10 +671,7 @@ namespace AllShare.Remote
                             {
                                 if (backupModel.TransferID.Equals(e.UploadItemID) == true)
                                 {
-                                    // The Size text goes through Convert.ToInt64, so a value that
-                                    // is not a number throws here and is logged by the outer
-                                    // handler.
-                                    backupModel.OnBackupStarted(e.UploadItemID, Convert.ToInt64(e.Size), e.FilePath);
+                                    backupModel.OnBackupStarted(e.UploadItemID, size, e.FilePath);
                                     isOnBackupList = true;
                                 }
                             }
