@@ -491,13 +491,7 @@ namespace AllShareContents.View.Popup
                         }
                     }
 
-                    // The image strip is added on top of the fitted height here instead of being
-                    // reserved during fitting.
-                    if (mediaType == AllShare.Media.MediaType.Image)
-                    {
-                        imageSourceHeight += tagYHeight;
-                    }
-
+                    // The fitting above already reserves the strip height for every type.
                     return imageSourceHeight;
                 }
 
