@@ -44,9 +44,9 @@ namespace AllShareCore.Models
 
         public void AddPlayItemToBGM(MediaElementModel playItem)
         {
-            // The clone is discarded, so the same instance that was passed in is what gets stored
-            // and announced.
-            playItem.Clone();
+            // A clone is stored and announced, so an item added twice gives two separate entries
+            // and the caller's instance is not shared with this list.
+            playItem = playItem.Clone();
             BGMList.Add(playItem);
 
             OnPlayItemAddedEventRaise(playItem);
@@ -55,7 +55,7 @@ namespace AllShareCore.Models
 
         public void AddPlayItemToPhotoSlide(MediaElementModel playItem)
         {
-            playItem.Clone();
+            playItem = playItem.Clone();
             PhotoSlideList.Add(playItem);
 
             OnPlayItemAddedEventRaise(playItem);
