@@ -504,9 +504,9 @@ namespace AllShare.DLNADmrStack
 				
 				// fill allocated memory with element values
 				Marshal.StructureToPtr(chs[0], new IntPtr(rs.chs.ToInt64()), false);
-				// The second record goes at byte 8 and the third at byte 16.
-				Marshal.StructureToPtr(chs[1], new IntPtr(rs.chs.ToInt64() + (4*2)), false);
-				Marshal.StructureToPtr(chs[2], new IntPtr(rs.chs.ToInt64() + (4*2)*2), false);
+				// Each record goes one marshalled record size after the one before it.
+				Marshal.StructureToPtr(chs[1], new IntPtr(rs.chs.ToInt64() + Marshal.SizeOf(chs[0])), false);
+				Marshal.StructureToPtr(chs[2], new IntPtr(rs.chs.ToInt64() + Marshal.SizeOf(chs[0])*2), false);
                 // Success here is only DRERR_NO_ERROR. Any other code leaves apiStatus unchanged.
                 ret = (derr.DRERR_NO_ERROR == dmr_init(ref rs, protocol_info, "PC-AllShare", "AllShare2.0", dmr_udn, deviceId));
 				if(ret) {
