@@ -307,10 +307,11 @@ namespace AllShareDMS
                     if (sc.Status != ServiceControllerStatus.Running)
                     {
                         sc.Start();
-                        // WaitForStatus with no timeout blocks until the service reports Running.
+                        // Waits up to 300 seconds for Running, then WaitForStatus throws a timeout
+                        // that is rethrown, so a service that fails to start does not hang this.
                         // Because OnStart returns quickly, this does not include the lazy start
                         // delay.
-                        sc.WaitForStatus(ServiceControllerStatus.Running);
+                        sc.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(300));
                         AllShareRemote.Util.Logger.OutputDebugString("AllShareDMS : " + AllShareDmsUtil.Configuration.ConfigurationManager.ServiceName + " Started.");
                     }
                 }
