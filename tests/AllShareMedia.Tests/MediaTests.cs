@@ -128,6 +128,7 @@ namespace AllShareMedia.Tests
             srt.SetPosition(10000000);
             Assert.Empty(shown);
             Assert.Null(CaptionParserFactory.CreateCaptionParser(Path.Combine(dir, "none.avi"), null));
+            Assert.Null(CaptionParserFactory.CreateCaptionParser(Path.Combine(dir, "none"), null));
         }
 
         #endregion

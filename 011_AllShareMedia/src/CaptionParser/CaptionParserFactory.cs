@@ -22,8 +22,9 @@ namespace AllShare.Media.CaptionParser
             string DIRECTORY_NAME = "";
             if (!String.IsNullOrEmpty(fileName))
             {
-                // strip the extension
-                DIRECTORY_NAME = fileName.Substring(0, fileName.LastIndexOf('.')) ;
+                // strip the extension; a name without one is the base as it stands
+                int extension = fileName.LastIndexOf('.');
+                DIRECTORY_NAME = extension < 0 ? fileName : fileName.Substring(0, extension);
             }
 
             string smiFile = DIRECTORY_NAME + ".smi";
