@@ -5,7 +5,7 @@ namespace AllSharePlayer.DMR.Behavior
 {
     /// <summary>
     /// Handles a remote controller's seek request by turning the requested position into a fraction
-    /// of the local player's duration.
+    /// of the playing controller's duration.
     /// </summary>
     public class DmrSeekMsgExe : IDmrMsgExe
     {
@@ -20,7 +20,18 @@ namespace AllSharePlayer.DMR.Behavior
 
         int IDmrMsgExe.Execute()
         {
-            double duration = PlayerMainModel.Instance.LocalPlayerM.PlayControlValues.Duration;
+            // The seek goes to the controller that play and stop use for the mini-player setting.
+            PlayerControllerModel pcm = null;
+            if (Common.Util.RegistryManager.IsMiniPlayerMode)
+            {
+                pcm = PlayerMainModel.Instance.LocalPlayerM.PlayControlValues;
+            }
+            else
+            {
+                pcm = PlayerMainModel.Instance.MiniPlayerControllerM;
+            }
+
+            double duration = pcm.Duration;
             // Integer division drops the remainder. For example, a target of 90500 becomes 90 and
             // a target of 999 becomes 0.
             int seekTime = uridata.target / 1000;
@@ -34,7 +45,7 @@ namespace AllSharePlayer.DMR.Behavior
                 progress = 1;
             }
 
-            bool ret = PlayerMainModel.Instance.LocalPlayerM.PlayControlValues.Seek(progress);
+            bool ret = pcm.Seek(progress);
 
             // Returns 0 when Seek reports success and -1 otherwise.
             if (ret == true)
