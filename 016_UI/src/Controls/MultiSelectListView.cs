@@ -293,9 +293,9 @@ namespace UI.Controls
         {
             if (this.IsMouseCaptured)
             {
-                // The timer is only created when there is no stack panel. The null check keeps
+                // The timer serves both the tile and the stack panel layouts. The null check keeps
                 // repeated capture changes from starting a second timer.
-                if (_autoScrollTimer == null && this.panelS == null)
+                if (_autoScrollTimer == null)
                 {
                     this._autoScrollTimer = new DispatcherTimer(DispatcherPriority.Send);
                     this._autoScrollTimer.Interval = TimeSpan.FromSeconds(0.2);
