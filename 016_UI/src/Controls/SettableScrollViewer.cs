@@ -25,12 +25,15 @@ namespace UI.Controls
 
         void SettableScrollViewer_Loaded(object sender, RoutedEventArgs e)
         {
-        	// The parent must be a Grid whose second child is a ScrollViewer. Otherwise the
-        	// binding source is null, or the cast or index throws before the binding is set.
+        	// The bar follows the second child of a Grid parent. Without such a parent and child
+        	// there is nothing to follow, and no binding is set.
+        	Grid grid = Parent as Grid;
+        	if (grid == null || grid.Children.Count < 2)
+        		return;
         	ScrollBar ssender = Helper.FindVisualChild<ScrollBar>(sender as SettableScrollViewer);
 			Binding binding=new Binding("ComputedVerticalScrollBarVisibility")
 			{
-				Source=(Parent as Grid).Children[1] as ScrollViewer
+				Source=grid.Children[1] as ScrollViewer
 			};
 			if(ssender!=null&&binding!=null)
 			ssender.SetBinding(ScrollViewer.VerticalScrollBarVisibilityProperty,binding);
