@@ -49,8 +49,25 @@ namespace Database
 			DBCMD_PRAGMA_SYNC_OFF = SynchronousOff
 		}
 		
+		// A pragma holds only for the connection that runs it, and each operation opens its own
+		// connection, so every pragma set through ExecutePRAGMACommand is run again on each
+		// connection as it opens.
+		private readonly List<_dbCommandEnum> _pragmaCommands = new List<_dbCommandEnum>();
+
 		private DBManager()
 		{
+			SQLiteConnection.Changed += new SQLiteConnectionEventHandler(OnConnectionChanged);
+		}
+
+		private void OnConnectionChanged(object sender, ConnectionEventArgs e)
+		{
+			if (e.EventType != SQLiteConnectionEventType.Opened)
+				return;
+			lock (_pragmaCommands)
+			{
+				foreach (_dbCommandEnum pragma in _pragmaCommands)
+					ExecuteDBCommand((SQLiteConnection)sender, pragma);
+			}
 		}
 
 		public bool CheckTables(string tableName)
@@ -1404,6 +1421,12 @@ namespace Database
 						try
 						{
 				        	ExecuteDBCommand(DBConnect, dbCommandEnum);		
+							lock (_pragmaCommands)
+							{
+								// Set again, it moves to the end, so it still overrides an earlier opposite setting.
+								_pragmaCommands.Remove(dbCommandEnum);
+								_pragmaCommands.Add(dbCommandEnum);
+							}
 				        }
 				        catch (System.Exception e)
 				        {

@@ -84,6 +84,15 @@ namespace Database.Tests
             CreateSchema();     // a second start keeps what is there
             Assert.True(db.InsertDMSRecord(new DMSDevice(Server, 1, "Server", "10.0.0.9", true)));
             Assert.True(db.CheckIsAddToLibraryByUUID(Server));
+
+            // the start's pragmas hold on every connection opened after them, not only on their own
+            using (var connection = new System.Data.SQLite.SQLiteConnection("Data Source=" + file))
+            {
+                connection.Open();
+                var command = connection.CreateCommand();
+                command.CommandText = "PRAGMA synchronous";
+                Assert.Equal(0L, Convert.ToInt64(command.ExecuteScalar()));
+            }
         }
 
         [Fact]
