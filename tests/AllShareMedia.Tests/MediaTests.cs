@@ -256,7 +256,8 @@ namespace AllShareMedia.Tests
 
         /// <summary>
         /// Serves one MP3: HEAD gives its size; a whole-file GET sends the first 100000 bytes and
-        /// then holds the rest back until released; a Range GET sends from the offset at once.
+        /// then holds the rest back until released; a Range GET sends from the offset at once
+        /// (nothing past the file's end).
         /// </summary>
         class Mp3Server : IDisposable
         {
@@ -265,11 +266,14 @@ namespace AllShareMedia.Tests
             public readonly string URL;
             readonly HttpListener http = new HttpListener();
             readonly ManualResetEvent release = new ManualResetEvent(false);
+            readonly long size;
 
             /// <param name="skip">leading bytes left out: 30 leaves the frames without the tag</param>
-            public Mp3Server(int skip = 0)
+            /// <param name="size">the size HEAD gives instead of the file's own, when set</param>
+            public Mp3Server(int skip = 0, long size = 0)
             {
                 File = Mp3(640030).Skip(skip).ToArray();
+                this.size = size > 0 ? size : File.Length;
                 var probe = new TcpListener(IPAddress.Loopback, 0);
                 probe.Start();
                 URL = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
@@ -294,10 +298,10 @@ namespace AllShareMedia.Tests
                     if (range != null)
                     {
                         Ranges.Add(range);
-                        from = int.Parse(range.Substring("bytes=".Length).TrimEnd('-'));
+                        from = (int)Math.Min(long.Parse(range.Substring("bytes=".Length).TrimEnd('-')), File.Length);
                         response.StatusCode = 206;
                     }
-                    response.ContentLength64 = File.Length - from;
+                    response.ContentLength64 = (context.Request.HttpMethod == "HEAD" ? size : File.Length) - from;
                     if (context.Request.HttpMethod != "HEAD")
                     {
                         if (range == null)
@@ -345,6 +349,27 @@ namespace AllShareMedia.Tests
                         file.Read(written, 0, written.Length);
                         Assert.Equal(server.File.Skip(320015).Take(80000), written);
                     }
+                }
+                finally
+                {
+                    player.Dispose();
+                }
+            }
+        }
+
+        [Fact]
+        public void AudioStreamPlayer_SeekPastTwoGigabytes_RequestsTheRangeFromThatByte()
+        {
+            using (var server = new Mp3Server(size: 3000000000))
+            {
+                var player = new AudioStreamPlayer(dir + Path.DirectorySeparatorChar) { AutoPlay = true };
+                try
+                {
+                    Assert.True(player.Inject(new DlnaMedia { Title = "song", Type = ObjectType.Audio, Resources = new List<Resource> { new Resource { URL = server.URL } } }));
+                    Assert.True(Wait(() => player.State == PlayerState.PLAYING));
+                    Assert.True(player.SeekByRate(0.75));
+                    Assert.True(Wait(() => player.State == PlayerState.PLAYING && player.GetCurrentPlayingTime() >= 140000));
+                    Assert.Equal(new[] { "bytes=2250000000-" }, server.Ranges);
                 }
                 finally
                 {

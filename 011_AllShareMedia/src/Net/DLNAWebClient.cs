@@ -11,13 +11,13 @@ namespace AllShare.Media.Net
     class DLNAWebClient : WebClient
     {
         public int TimeOut { get; private set; }
-        public int Range { get; private set; } //for Range Header
+        public long Range { get; private set; } //for Range Header
         public DLNAWebClient()
         {
             this.TimeOut = 10000;
             this.Range = 0;
         }
-        public DLNAWebClient(int range)
+        public DLNAWebClient(long range)
         {
             this.TimeOut = 10000;
             this.Range = range;

@@ -108,7 +108,7 @@ namespace AllShare.Media.Net.Streaming
             try
             {
                 Console.WriteLine("[DOWN] SetPosition 시작");
-                downClient = new DLNAWebClient((int)position_long);
+                downClient = new DLNAWebClient(position_long);
                 downStream = downClient.OpenRead(new Uri(Element.URL));
 
                 fileStream = new FileStream(Element.FilePath,

@@ -73,7 +73,7 @@ namespace AllShare.Media.Net.Streaming
                 // 950,000.
                 Console.WriteLine("[DOWN] 준비단계 시작");
                 // The value passed here matches the file offset the tail is written at below.
-                webClient = new DLNAWebClient((int)preDownPoint);
+                webClient = new DLNAWebClient(preDownPoint);
                 webStream = webClient.OpenRead(new Uri(Element.URL));
                 writeStream = new FileStream(Element.FilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
                 // Preallocates the full length so the tail can be written at its final offset
@@ -295,7 +295,7 @@ namespace AllShare.Media.Net.Streaming
             try
             {
                 Console.WriteLine("[DOWN] SetPosition 시작");
-                webClient = new DLNAWebClient((int)start);
+                webClient = new DLNAWebClient(start);
 
                 webStream = webClient.OpenRead(new Uri(Element.URL));
                 writeStream = new FileStream(Element.FilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
