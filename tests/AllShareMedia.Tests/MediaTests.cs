@@ -318,6 +318,8 @@ namespace AllShareMedia.Tests
                 catch (Exception) { }
             }
 
+            public void Release() { release.Set(); }
+
             public void Dispose()
             {
                 release.Set();
@@ -349,6 +351,9 @@ namespace AllShareMedia.Tests
                         file.Read(written, 0, written.Length);
                         Assert.Equal(server.File.Skip(320015).Take(80000), written);
                     }
+                    // the whole-file download was stopped by the seek: its rest adds nothing
+                    server.Release();
+                    Assert.False(Wait(() => player.GetBufferring() > 1, 1000));
                 }
                 finally
                 {

@@ -53,11 +53,9 @@ namespace AllShare.Media.Net.Streaming
 
         private void ElementDownloadAsync(DownloadElement arg, long position)
         {
-            // Only one download thread may write the file, so any running one is aborted first.
-            if (this.streamThread != null && this.streamThread.IsAlive)
-            {
-                StopDownloadAsync();
-            }
+            // Only one download thread may write the file, so the first download and any running
+            // jump are aborted first.
+            CancelAsync();
 
             streamThread = new Thread(StreamJump);
             streamThread.IsBackground = true;

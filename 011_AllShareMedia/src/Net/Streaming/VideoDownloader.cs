@@ -264,12 +264,9 @@ namespace AllShare.Media.Net.Streaming
 
         private void ElementDownloadAsync(DownloadElement arg, long position)
         {
-            // Only one jump thread runs at a time; any running one is stopped before a new one
-            // starts.
-            if (streamThread != null && streamThread.IsAlive)
-            {
-                StopDownloadAsync();
-            }
+            // Only one thread writes the file at a time; the first download and any running jump
+            // thread are stopped before a new one starts.
+            CancelAsync();
 
             streamThread = new Thread(new ParameterizedThreadStart(StreamJump));
             // Background, so it does not keep the process alive on exit.
