@@ -384,6 +384,28 @@ namespace AllShareMedia.Tests
         }
 
         [Fact]
+        public void AudioStreamPlayer_PlayAfterAStopThatCutTheDownloadShort_DownloadsTheTrackAgain()
+        {
+            using (var server = new Mp3Server())
+            {
+                var player = new AudioStreamPlayer(dir + Path.DirectorySeparatorChar) { AutoPlay = true };
+                try
+                {
+                    Assert.True(player.Inject(new DlnaMedia { Title = "song", Type = ObjectType.Audio, Resources = new List<Resource> { new Resource { URL = server.URL } } }));
+                    Assert.True(Wait(() => player.State == PlayerState.PLAYING));
+                    Assert.True(player.Stop());
+                    server.Release();
+                    Assert.True(player.Play());
+                    Assert.True(Wait(() => player.State == PlayerState.PLAYING && player.GetBufferring() == 1));
+                }
+                finally
+                {
+                    player.Dispose();
+                }
+            }
+        }
+
+        [Fact]
         public void AudioStreamPlayer_StartsATrackWithoutAnId3TagAfterFiveSecondsOfAudio()
         {
             using (var server = new Mp3Server(30))

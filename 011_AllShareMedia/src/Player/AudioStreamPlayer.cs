@@ -14,6 +14,7 @@ namespace AllShare.Media.Player
     public class AudioStreamPlayer : AudioPlayer
     {
         private DownloaderBase downloader;
+        private DownloadElement element;
         private string filePath;
         private string DownloadPath;
         private bool IsVolumeReserved;
@@ -76,7 +77,8 @@ namespace AllShare.Media.Player
             downloader.InvalidMedia += new DownloaderBase.InvalidMediaDele(downloader_InvalidMedia);
             downloader.ReadyToPlayForSeek += new DownloaderBase.DownloadReadyToPalyForSeek(downloader_ReadyToPlayForSeek);
             
-            downloader.DownloadAsync(new DownloadElement(MediaUri.OriginalMedia.URL, filePath, MediaType.AUDIO));
+            element = new DownloadElement(MediaUri.OriginalMedia.URL, filePath, MediaType.AUDIO);
+            downloader.DownloadAsync(element);
 
             return true;
         }
@@ -114,10 +116,16 @@ namespace AllShare.Media.Player
 
         /// <summary>
         /// While buffering, Play is accepted but does nothing; CheckOverBuffering or the seek
-        /// callback starts playback once enough data exists.
+        /// callback starts playback once enough data exists. Stop cancels the download, so Play
+        /// after a Stop that left the file incomplete downloads it again as Inject does and
+        /// buffers first.
         /// </summary>
         protected override bool PlayMedia()
         {
+            if (this.State == PlayerState.STOPPED && !this.element.AllDownloaded)
+            {
+                InjectMedia(this.MediaUri);
+            }
             if (this.State == PlayerState.BUFFERING)
             {
                 PausedByBufferring = true;
