@@ -248,6 +248,10 @@ namespace AllShare.CommandHandler
                 pcm = PlayerMainModel.Instance.MiniPlayerControllerM;
             }
             var videoPlayer = pcm.CurrentMediaPlayer as VideoPlayer;
+            // Only a VideoPlayer has captions; for any other player the command does nothing.
+            if (videoPlayer == null)
+                return;
+
             // Applies the fixed step through ChangeSubtitleSync; each press repeats the same call.
             videoPlayer.ChangeSubtitleSync(syncValue);
         }
@@ -267,6 +271,9 @@ namespace AllShare.CommandHandler
                 pcm = PlayerMainModel.Instance.MiniPlayerControllerM;
             }
             var videoPlayer = pcm.CurrentMediaPlayer as VideoPlayer;
+            if (videoPlayer == null)
+                return;
+
             videoPlayer.ChangeSubtitleSync(syncValue);
         }
 
@@ -349,6 +356,9 @@ namespace AllShare.CommandHandler
                 pcm = PlayerMainModel.Instance.MiniPlayerControllerM;
             }
             var videoPlayer = pcm.CurrentMediaPlayer as VideoPlayer;
+            if (videoPlayer == null)
+                return;
+
             videoPlayer.ChangeSubtitleSync(syncValue);
 
             var lpv = pcm.LocalPlayerValues;
