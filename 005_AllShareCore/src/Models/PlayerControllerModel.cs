@@ -1696,7 +1696,7 @@ namespace AllShareCore.Models
                 }
             }
 
-            if (IsDMRMode)
+            if (IsDMRMode && currentMedia != null)
             {
                 // The icon image is built on the UI thread; the device name is set directly.
                 System.Windows.Application.Current.Dispatcher.BeginInvoke((Delegate)new System.Action(
