@@ -806,7 +806,7 @@ namespace AllShareCore.Models
                 // The bookmark is saved only for video, only when the position changed and is
                 // positive, and only while playing or paused. The server-side copy is sent only to
                 // the server type checked just below.
-                long pos = CurrentMediaPlayer.GetCurrentPlayingTime();
+                long pos = MediaPlayer.GetCurrentPlayingTime();
 
                 if (currentMedia.BookMark == pos)
                 {
