@@ -1124,7 +1124,7 @@ namespace Database
 			try
 			{				
 				string tableName = GetThumbnailImageTableNameByType(mediaType);
-				if(IsExistAtTable(tableName, "ThumbnailURI", itemThumbnail.ThumbnailURI))
+				if(CheckThumbnailItem(mediaType, itemThumbnail.ThumbnailURI, itemThumbnail.UUID))
 					return;
 				
 				using (SQLiteConnection DBConnect = new SQLiteConnection(DBConnectionURL))

@@ -164,6 +164,9 @@ namespace Database.Tests
             db.InsertThumbnail(Image, new ItemThumbnail("gone", gone.ThumbnailURI, new byte[] { 1 }, Server, 1));
             Assert.Equal(image, db.LoadThumbnailItem(Image, kept.ThumbnailURI, Server));
             Assert.Null(db.LoadThumbnailItem(Audio, kept.ThumbnailURI, Server));
+            // another server at the same port and path has its own thumbnail (URIs are kept without the host)
+            db.InsertThumbnail(Image, new ItemThumbnail("other", kept.ThumbnailURI, new byte[] { 2 }, Other, 1));
+            Assert.Equal(new byte[] { 2 }, db.LoadThumbnailItem(Image, kept.ThumbnailURI, Other));
             ItemThumbnailKeyList stored = db.LoadThumbnailItemURI(DBSchema.PhotoThumbnailImageTable, Server);   // as ThumbnailDownloadManager reads it
             Assert.Equal(new[] { "kept", "gone" }, stored.ConvertAll(k => k.Title).ToArray());
 
