@@ -384,6 +384,28 @@ namespace AllShareMedia.Tests
         }
 
         [Fact]
+        public void AudioStreamPlayer_SeekAfterAStopThatCutTheDownloadShort_DownloadsFromThere()
+        {
+            using (var server = new Mp3Server())
+            {
+                var player = new AudioStreamPlayer(dir + Path.DirectorySeparatorChar) { AutoPlay = true };
+                try
+                {
+                    Assert.True(player.Inject(new DlnaMedia { Title = "song", Type = ObjectType.Audio, Resources = new List<Resource> { new Resource { URL = server.URL } } }));
+                    Assert.True(Wait(() => player.State == PlayerState.PLAYING));
+                    Assert.True(player.Stop());
+                    Assert.True(player.SeekByRate(0.05));
+                    Assert.True(Wait(() => player.State == PlayerState.PLAYING));
+                    Assert.Equal(new[] { "bytes=32002-" }, server.Ranges);
+                }
+                finally
+                {
+                    player.Dispose();
+                }
+            }
+        }
+
+        [Fact]
         public void AudioStreamPlayer_PlayAfterAStopThatCutTheDownloadShort_DownloadsTheTrackAgain()
         {
             using (var server = new Mp3Server())

@@ -32,8 +32,11 @@ namespace AllShare.Media.Net.Streaming
                     long startPos = (long)(System.Math.Ceiling(Element.OriginFileSize * position));
 
                     // If the target lies inside the range already downloaded since the last
-                    // restart, the player seeks into the file without downloading again.
-                    if (this.StartPos <= startPos && startPos <= Element.CurrentDownloadPosition)
+                    // restart, and that download still runs or reached the end, the player seeks
+                    // into the file without downloading again. After a cancel (a Stop) the
+                    // download starts again from the target.
+                    if (this.StartPos <= startPos && startPos <= Element.CurrentDownloadPosition &&
+                        (IsDownloading || Element.CurrentDownloadPosition >= Element.OriginFileSize))
                     {
                         RaiseReadyToPlayForSeek(Element, position);
                     }

@@ -220,9 +220,10 @@ namespace AllShare.Media.Net.Streaming
                     long seekPos = (long)Math.Ceiling(Element.OriginFileSize * position);
                     // position is a 0..1 fraction of the file size, rounded up to a byte. For
                     // example, 0.4 of 1,000,000 gives 400,000. If that byte lies between StartPos
-                    // and the downloaded position, playback seeks at once. Otherwise the download
-                    // restarts from that byte.
-                    if (StartPos <= seekPos && seekPos <= (Element.CurrentDownloadPosition))
+                    // and the downloaded position, and that download still runs or reached the
+                    // end, playback seeks at once. Otherwise the download restarts from that byte.
+                    if (StartPos <= seekPos && seekPos <= (Element.CurrentDownloadPosition) &&
+                        (IsDownloading || Element.CurrentDownloadPosition >= Element.OriginFileSize))
                     {
                         RaiseReadyToPlayForSeek(Element, position);
                     }
