@@ -384,6 +384,28 @@ namespace AllShareMedia.Tests
         }
 
         [Fact]
+        public void AudioStreamPlayer_SeekToTheEnd_EndsTheTrack()
+        {
+            using (var server = new Mp3Server())
+            {
+                var player = new AudioStreamPlayer(dir + Path.DirectorySeparatorChar) { AutoPlay = true };
+                int overed = 0;
+                player.OnPlayOvered += (s, e) => Interlocked.Increment(ref overed);
+                try
+                {
+                    Assert.True(player.Inject(new DlnaMedia { Title = "song", Type = ObjectType.Audio, Resources = new List<Resource> { new Resource { URL = server.URL } } }));
+                    Assert.True(Wait(() => player.State == PlayerState.PLAYING));
+                    Assert.True(player.SeekByRate(1.0));
+                    Assert.True(Wait(() => overed == 1 && player.State == PlayerState.STOPPED));
+                }
+                finally
+                {
+                    player.Dispose();
+                }
+            }
+        }
+
+        [Fact]
         public void AudioStreamPlayer_SeekAfterAStopThatCutTheDownloadShort_DownloadsFromThere()
         {
             using (var server = new Mp3Server())

@@ -212,10 +212,16 @@ namespace AllShare.Media.Player
 
         /// <summary>
         /// Seeking only pauses and hands the byte position to the downloader. Playback resumes in
-        /// downloader_ReadyToPlayForSeek.
+        /// downloader_ReadyToPlayForSeek. A seek to the very end ends the track at once, as in the
+        /// local player, since there is nothing left to download or play.
         /// </summary>
         protected override bool SeekMediaByRate(double position)
         {
+            if (position >= 1.0)
+            {
+                return base.SeekMediaByRate(position);
+            }
+
             base.PauseMedia();
 
             this.State = PlayerState.BUFFERING;
