@@ -327,17 +327,31 @@ namespace AllShareMedia.Tests
             }
         }
 
+        /// <summary>
+        /// Injects the server's track into a new stream player as the program does, waits until it
+        /// plays, runs the rest of the test on it and disposes it.
+        /// </summary>
+        void WhilePlaying(Mp3Server server, Action<AudioStreamPlayer> test)
+        {
+            var player = new AudioStreamPlayer(dir + Path.DirectorySeparatorChar) { AutoPlay = true };
+            try
+            {
+                Assert.True(player.Inject(new DlnaMedia { Title = "song", Type = ObjectType.Audio, Resources = new List<Resource> { new Resource { URL = server.URL } } }));
+                Assert.True(Wait(() => player.State == PlayerState.PLAYING));
+                test(player);
+            }
+            finally
+            {
+                player.Dispose();
+            }
+        }
+
         [Fact]
         public void AudioStreamPlayer_StartsAfterFiveSecondsOfAudio_AndSeeksByRestartingAtAByteRange()
         {
             using (var server = new Mp3Server())
-            {
-                var player = new AudioStreamPlayer(dir + Path.DirectorySeparatorChar) { AutoPlay = true };
-                try
+                WhilePlaying(server, player =>
                 {
-                    var media = new DlnaMedia { Title = "song", Type = ObjectType.Audio, Resources = new List<Resource> { new Resource { URL = server.URL } } };
-                    Assert.True(player.Inject(media));
-                    Assert.True(Wait(() => player.State == PlayerState.PLAYING));
                     Assert.Equal(40, player.Duration);
                     Assert.Empty(server.Ranges);
 
@@ -354,141 +368,79 @@ namespace AllShareMedia.Tests
                     // the whole-file download was stopped by the seek: its rest adds nothing
                     server.Release();
                     Assert.False(Wait(() => player.GetBufferring() > 1, 1000));
-                }
-                finally
-                {
-                    player.Dispose();
-                }
-            }
+                });
         }
 
         [Fact]
         public void AudioStreamPlayer_SeekPastTwoGigabytes_RequestsTheRangeFromThatByte()
         {
             using (var server = new Mp3Server(size: 3000000000))
-            {
-                var player = new AudioStreamPlayer(dir + Path.DirectorySeparatorChar) { AutoPlay = true };
-                try
+                WhilePlaying(server, player =>
                 {
-                    Assert.True(player.Inject(new DlnaMedia { Title = "song", Type = ObjectType.Audio, Resources = new List<Resource> { new Resource { URL = server.URL } } }));
-                    Assert.True(Wait(() => player.State == PlayerState.PLAYING));
                     Assert.True(player.SeekByRate(0.75));
                     Assert.True(Wait(() => player.State == PlayerState.PLAYING && player.GetCurrentPlayingTime() >= 140000));
                     Assert.Equal(new[] { "bytes=2250000000-" }, server.Ranges);
-                }
-                finally
-                {
-                    player.Dispose();
-                }
-            }
+                });
         }
 
         [Fact]
         public void AudioStreamPlayer_SeekToTheEnd_EndsTheTrack()
         {
             using (var server = new Mp3Server())
-            {
-                var player = new AudioStreamPlayer(dir + Path.DirectorySeparatorChar) { AutoPlay = true };
-                int overed = 0;
-                player.OnPlayOvered += (s, e) => Interlocked.Increment(ref overed);
-                try
+                WhilePlaying(server, player =>
                 {
-                    Assert.True(player.Inject(new DlnaMedia { Title = "song", Type = ObjectType.Audio, Resources = new List<Resource> { new Resource { URL = server.URL } } }));
-                    Assert.True(Wait(() => player.State == PlayerState.PLAYING));
+                    int overed = 0;
+                    player.OnPlayOvered += (s, e) => Interlocked.Increment(ref overed);
                     Assert.True(player.SeekByRate(1.0));
                     Assert.True(Wait(() => overed == 1 && player.State == PlayerState.STOPPED));
-                }
-                finally
-                {
-                    player.Dispose();
-                }
-            }
+                });
         }
 
         [Fact]
         public void AudioStreamPlayer_SeekAfterAStopThatCutTheDownloadShort_DownloadsFromThere()
         {
             using (var server = new Mp3Server())
-            {
-                var player = new AudioStreamPlayer(dir + Path.DirectorySeparatorChar) { AutoPlay = true };
-                try
+                WhilePlaying(server, player =>
                 {
-                    Assert.True(player.Inject(new DlnaMedia { Title = "song", Type = ObjectType.Audio, Resources = new List<Resource> { new Resource { URL = server.URL } } }));
-                    Assert.True(Wait(() => player.State == PlayerState.PLAYING));
                     Assert.True(player.Stop());
                     Assert.True(player.SeekByRate(0.05));
                     Assert.True(Wait(() => player.State == PlayerState.PLAYING));
                     Assert.Equal(new[] { "bytes=32002-" }, server.Ranges);
-                }
-                finally
-                {
-                    player.Dispose();
-                }
-            }
+                });
         }
 
         [Fact]
         public void AudioStreamPlayer_PlayAfterAStopThatCutTheDownloadShort_DownloadsTheTrackAgain()
         {
             using (var server = new Mp3Server())
-            {
-                var player = new AudioStreamPlayer(dir + Path.DirectorySeparatorChar) { AutoPlay = true };
-                try
+                WhilePlaying(server, player =>
                 {
-                    Assert.True(player.Inject(new DlnaMedia { Title = "song", Type = ObjectType.Audio, Resources = new List<Resource> { new Resource { URL = server.URL } } }));
-                    Assert.True(Wait(() => player.State == PlayerState.PLAYING));
                     Assert.True(player.Stop());
                     server.Release();
                     Assert.True(player.Play());
                     Assert.True(Wait(() => player.State == PlayerState.PLAYING && player.GetBufferring() == 1));
-                }
-                finally
-                {
-                    player.Dispose();
-                }
-            }
+                });
         }
 
         [Fact]
         public void AudioStreamPlayer_StartsATrackWithoutAnId3TagAfterFiveSecondsOfAudio()
         {
             using (var server = new Mp3Server(30))
-            {
-                var player = new AudioStreamPlayer(dir + Path.DirectorySeparatorChar) { AutoPlay = true };
-                try
-                {
-                    Assert.True(player.Inject(new DlnaMedia { Title = "song", Type = ObjectType.Audio, Resources = new List<Resource> { new Resource { URL = server.URL } } }));
-                    Assert.True(Wait(() => player.State == PlayerState.PLAYING));
-                }
-                finally
-                {
-                    player.Dispose();
-                }
-            }
+                WhilePlaying(server, player => { });
         }
 
         [Fact]
         public void AudioStreamPlayer_SeekWhereLessThanTheBufferIsLeft_ResumesWhenTheRangeEnds()
         {
             using (var server = new Mp3Server())
-            {
-                var player = new AudioStreamPlayer(dir + Path.DirectorySeparatorChar) { AutoPlay = true };
-                int overed = 0;
-                player.OnPlayOvered += (s, e) => Interlocked.Increment(ref overed);
-                try
+                WhilePlaying(server, player =>
                 {
-                    var media = new DlnaMedia { Title = "song", Type = ObjectType.Audio, Resources = new List<Resource> { new Resource { URL = server.URL } } };
-                    Assert.True(player.Inject(media));
-                    Assert.True(Wait(() => player.State == PlayerState.PLAYING));
+                    int overed = 0;
+                    player.OnPlayOvered += (s, e) => Interlocked.Increment(ref overed);
                     // the range from here holds 0.4 s, less than the five seconds a seek waits for
                     Assert.True(player.SeekByRate(0.99));
                     Assert.True(Wait(() => overed == 1));
-                }
-                finally
-                {
-                    player.Dispose();
-                }
-            }
+                });
         }
         #endregion
 
