@@ -462,10 +462,12 @@ namespace AllShare.SMP
             }
 
             // Only items are matched; containers are excluded, and so are entries carrying a refID
-            // (references to other items). Searches always start from the root container "0". The
-            // title argument is kept only in BrowseMedia for follow-up pages and is not part of
-            // this criteria string.
+            // (references to other items). Searches always start from the root container "0". A
+            // title keyword narrows the match to items whose title contains it; it is also kept in
+            // BrowseMedia for follow-up pages.
             string searchCriteria = "upnp:class derivedfrom \"object.item\" and @refID exists false";
+            if (!string.IsNullOrEmpty(title))
+                searchCriteria += " and dc:title contains \"" + title.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
 
             lock (this.SearchLock)
             {

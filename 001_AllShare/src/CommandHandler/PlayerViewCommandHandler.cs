@@ -57,7 +57,7 @@ namespace AllShare.CommandHandler
             {
                 if (resume && PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.PlayState == PlayerState.PAUSED)
                 {
-                    PlayerMainModel.Instance.LocalPlayerM.PlayControlValues.Play(currentMediaElement);
+                    PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.Play(currentMediaElement);
                 }
             }
             else if (popup.ReturnPopupResult == MessageBoxResult.OK)
@@ -67,7 +67,7 @@ namespace AllShare.CommandHandler
                 {
                     if (resume && PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.PlayState == PlayerState.PAUSED)
                     {
-                        PlayerMainModel.Instance.LocalPlayerM.PlayControlValues.Play(currentMediaElement);
+                        PlayerMainModel.Instance.SelectedPlayer.PlayControlValues.Play(currentMediaElement);
                     }
                 }
                 else
