@@ -8,7 +8,7 @@ namespace AllShareRemote.Message
         public UpnpActionReceviedEvent()
         {
             // Listeners identify this message by EventType, so the constructor always sets it.
-            EventType = E_EventType.UpnpActionRecevied;
+            EventType = E_EventType.UpnpActionReceived;
         }
     }
 }
